@@ -1,0 +1,4 @@
+namespace TalraZo.System.Runtime.Remoting.Messaging
+{
+	public delegate object HeaderHandler (Header [] headers);
+}

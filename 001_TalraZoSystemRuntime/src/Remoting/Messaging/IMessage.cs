@@ -1,0 +1,5 @@
+namespace TalraZo.System.Runtime.Remoting.Messaging {
+        public interface IMessage {
+                global::System.Collections.IDictionary Properties {get;}
+        }
+}

@@ -1,0 +1,2 @@
+using System.Reflection;
+[assembly: ObfuscateAssemblyAttribute(false)]

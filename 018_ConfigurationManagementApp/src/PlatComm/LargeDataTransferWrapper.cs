@@ -1,0 +1,13 @@
+#region Namespace
+
+using ConfigurationManagementApp.Interfaces;
+using Velledex.PlatformComm.LargeDataTransfer;
+
+#endregion
+
+namespace ConfigurationManagementApp.PlatComm
+{
+    public class LargeDataTransferWrapper
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Velledex.Dragon.TOA.Implementation
+{
+    public interface IDependencyChecking
+    {
+        bool CheckDependencies(string id);
+    }
+}

@@ -1,0 +1,55 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Velledex.Dragon.Utility
+{
+    /// <summary>
+    /// Specifies methods for user interaction.
+    /// </summary>
+    public interface IUserInteraction
+    {
+        /// <summary>
+        /// Registers an icon for the runtime notification icon.
+        /// </summary>
+        /// <param name="image">The image to be associated with an icon.</param>
+        /// <returns>The identity of the icon.</returns>
+        int RegisterIcon(Bitmap image);
+
+        /// <summary>
+        /// Registers an icon for the runtime notification icon.
+        /// </summary>
+        /// <param name="image">The image to be associated with an icon.</param>
+        /// <param name="iconId">The identity of an icon.</param>
+        void RegisterIcon(Bitmap image, int iconId);
+
+        /// <summary>
+        /// Displays the registered icon in the runtime notification icon.
+        /// </summary>
+        /// <param name="iconId">The identity of an icon.</param>
+        void ShowIcon(int iconId);
+
+        /// <summary>
+        /// Hides the previously shown icon from the runtime notification icon.
+        /// </summary>
+        /// <param name="iconId">The identity of an icon.</param>
+        void HideIcon(int iconId);
+
+        /// <summary>
+        /// Displays a specified message box with the informative icon. 
+        /// </summary>
+        /// <param name="text">The text to display in the message box.</param>
+        /// <param name="caption">The text to display in the title bar of the message box.</param>
+        /// <param name="icon">One of the System.Windows.Forms.MessageBoxIcon values that specifies which icon to display in the message box.</param>
+        void ShowNotification(string text, string caption, MessageBoxIcon icon);
+
+        /// <summary>
+        /// Displays a message box.
+        /// </summary>
+        /// <param name="text">The text to display in the message box.</param>
+        /// <param name="caption">The text to display in the title bar of the message box.</param>
+        /// <param name="buttons">One of the System.Windows.Forms.MessageBoxButtons values that specifies which buttons to display in the message box.</param>
+        /// <param name="icon">One of the System.Windows.Forms.MessageBoxIcon values that specifies which icon to display in the message box.</param>
+        /// <returns>One of the System.Windows.Forms.DialogResult values.</returns>
+        DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+
+namespace Velledex.InPlant.Common.DataTransferObjects.Types
+{
+    /// <summary>
+    /// No values are given, so members number from zero in order. Inserting or reordering one
+    /// shifts every later numeric value.
+    /// </summary>
+    [Serializable]
+    public enum ContentType
+    {
+        DeviceDescription,
+        DeviceDescriptionUpdate,
+        Firmware,
+        FirmwareUpdate,
+        Application,
+        ApplicationUpdate,
+        Os,
+        OsUpdate,
+        KBA,
+        Manuals,
+        License,
+        Activation,
+        RegistrationFile,
+        PcContent,
+        PdfFiles,
+        ServiceContract,
+        Custom,
+    }
+}

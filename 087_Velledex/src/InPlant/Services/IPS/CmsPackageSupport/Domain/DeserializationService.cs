@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
+{
+    public static class DeserializationService
+    {
+        /// <summary>
+        /// Passing extraTypes lets derived types in the XML deserialize; null uses the plain
+        /// serializer.
+        /// </summary>
+        public static T ConvertXmlToObject<T>(string absoluteFilePath, Type[] extraTypes = null)
+        {
+            var serializer = extraTypes != null
+                ? new XmlSerializer(typeof(T), extraTypes)
+                : new XmlSerializer(typeof(T));
+
+            using (var stream = File.OpenRead(absoluteFilePath))
+            {
+                // A null resolver stops the reader from fetching external DTDs or entities
+                // referenced by the file.
+                var settings = new XmlReaderSettings { XmlResolver = null };
+                using (var reader = XmlReader.Create(stream, settings))
+                {
+                    return (T)serializer.Deserialize(reader);
+                }
+            }
+        }
+    }
+}

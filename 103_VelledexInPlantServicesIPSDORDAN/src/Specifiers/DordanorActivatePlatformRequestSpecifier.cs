@@ -1,0 +1,21 @@
+using System;
+
+namespace Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers
+{
+    /// <summary>
+    /// Provides an implementation of Specifier of the ActivatePlatform request.
+    /// </summary>
+    [Serializable]
+    public class DordanorActivatePlatformRequestSpecifier : IDordanorRequestSpecifier
+    {
+        /// <summary>
+        /// Gets the Request Header.
+        /// </summary>
+        public DordanorRequestHeader Header { get; set; }
+
+        /// <summary>
+        /// Gets the Request Payload.
+        /// </summary>
+        public IDordanorRequestPayload Payload { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Velledex.InPlant.InformationModel.Platform;
+
+namespace Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers
+{
+    /// <summary>
+    /// Provides an implementation of a Payload of the DordanorAuthenticateUser Response.
+    /// </summary>
+    [Serializable]
+    public class DordanorAuthenticateUserResponsePayload : IDordanorResponsePayload
+    {
+
+        /// <summary>
+        /// Gets the information for the installbase that is activating the platform.
+        /// </summary>
+        public RegistrationInformation InstallBase { get; set; }
+
+    }
+}

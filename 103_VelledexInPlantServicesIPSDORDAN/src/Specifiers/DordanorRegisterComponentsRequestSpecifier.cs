@@ -1,0 +1,18 @@
+namespace Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers
+{
+    /// <summary>
+    /// Provides an implementation of Specifier of the RegisterComponents request.
+    /// </summary>
+    public class DordanorRegisterComponentsRequestSpecifier : IDordanorRequestSpecifier
+    {
+        /// <summary>
+        /// Gets the Request Header.
+        /// </summary>
+        public DordanorRequestHeader Header { get; set; }
+
+        /// <summary>
+        /// Gets the Request Payload.
+        /// </summary>
+        public IDordanorRequestPayload Payload { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Velledex.Dragon
+{
+	/// <summary>
+	/// Shared constants for assembly-level attributes, so every project stamps the same values.
+	/// </summary>
+	public static class AssemblyAttribute
+	{
+        /// <summary>
+        /// Public key used with the strong name key file below; changing either alone breaks
+        /// references to strongly named assemblies.
+        /// </summary>
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010063EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F970B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C73844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243FA51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+		/// <summary>
+		/// Get Company Name
+		/// </summary>
+		public const string AssemblyCompany = "Velledex";
+        public const string AssemblyProduct = "Dragon_InPlantMain_Release_1.10.20177.1";
+		public const string AssemblyCopyright = "Velledex © 2020";
+		public const string AssemblyTrademark = "Velledex";
+		/// <summary>
+		/// An empty culture marks the main assembly as culture-neutral.
+		/// </summary>
+		public const string AssemblyCulture = "";
+		/// <summary>
+		/// AssemblyVersion stays fixed while AssemblyFileVersion changes per build, so binding
+		/// redirects are not needed between builds.
+		/// </summary>
+		public const string AssemblyVersion = "1.0.0.0";
+		public const string AssemblyFileVersion = "1.10.20177.1";
+		public const string StrongNameKeyFile = "Velledex.snk";
+		public const string AssemblyInformationalVersion = "Dragon_InPlantMain_Release_1.10.20177.1";
+	}
+}

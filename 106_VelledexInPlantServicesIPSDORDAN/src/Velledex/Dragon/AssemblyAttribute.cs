@@ -1,0 +1,41 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+namespace Velledex.Dragon
+{
+    /// <summary>
+    /// Currently used for IOTAM InPlant deliverables
+    /// ICON push is remote to INPlant Services
+    /// Subscriber/Internet push is on the Dragon Services.  Used to use a single customer image.
+    /// </summary>
+    public static class AssemblyAttribute
+    {
+        /// <summary>
+        /// See AssemblyInfo.cs or AssemblyInfo_Publish.cs 
+        /// </summary>
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010063EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F970B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C73844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243FA51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+        /// <summary>
+        /// Shared assembly attribute values, held as constants so that the attribute declarations
+        /// can reference them.
+        /// </summary>
+        public const string AssemblyCompany = "Velledex";
+        public const string AssemblyProduct = "Dragon_InPlantMain_Release_1.10.20177.1";
+        public const string AssemblyCopyright = "Velledex © 2020";
+        public const string AssemblyTrademark = "Velledex";
+        /// <summary>
+        /// An empty culture marks this as a neutral, non-satellite assembly.
+        /// </summary>
+        public const string AssemblyCulture = "";
+        /// <summary>
+        /// AssemblyVersion stays fixed while the file version carries the build number.
+        /// Strong-named references bind to AssemblyVersion, so they keep resolving across builds.
+        /// </summary>
+        public const string AssemblyVersion = "1.0.0.0";
+        public const string AssemblyFileVersion = "1.10.20177.1";
+        /// <summary>
+        /// The key file must match the PublicKey above, or the strong name will not match what
+        /// referencing assemblies expect.
+        /// </summary>
+        public const string StrongNameKeyFile = "Velledex.snk";
+        public const string AssemblyInformationalVersion = "Dragon_InPlantMain_Release_1.10.20177.1";
+   }
+}

@@ -1,0 +1,17 @@
+using Velledex.InPlant.Services.IPS.Orchestrator.Common;
+using Velledex.InPlant.Services.IPS.Orchestrator.Interfaces;
+using Velledex.InPlant.Common.DataTransferObjects;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography;
+using Velledex.InPlant.Common.Security.Cryptography;
+
+namespace Velledex.InPlant.Services.IPS.Orchestrator
+{
+    /// <summary>
+    /// Input for checking updates of one platform, named by its id.
+    /// </summary>
+    public class CheckPlatformUpdateOrchestratorSpecifier : OrchestratorSpecifierBase
+    {
+        public string PlatformId { get; set; }
+    }
+}

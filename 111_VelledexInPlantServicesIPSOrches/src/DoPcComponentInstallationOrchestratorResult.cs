@@ -1,0 +1,15 @@
+using Velledex.InPlant.Services.IPS.Orchestrator.Common;
+using Velledex.InPlant.Services.IPS.Orchestrator.Interfaces;
+using Velledex.InPlant.Common.DataTransferObjects;
+using Velledex.InPlant.Common.Status;
+
+namespace Velledex.InPlant.Services.IPS.Orchestrator
+{
+    /// <summary>
+    /// Result of a PC component installation, with the platform's registration file afterwards.
+    /// </summary>
+    public class DoPcComponentInstallationOrchestratorResult : OrchestratorResultBase
+    {
+        public RegistrationFile RegistrationFile { get; set; }
+    }
+}

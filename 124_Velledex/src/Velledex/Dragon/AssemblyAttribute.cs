@@ -1,0 +1,39 @@
+using System.Runtime.CompilerServices;
+
+namespace Velledex.Dragon
+{
+    /// <summary>
+    /// Shared constants that the assembly attributes across the product read, keeping name, version
+    /// and signing settings in one place.
+    /// </summary>
+    public static class AssemblyAttribute
+    {
+        /// <summary>
+        /// Strong-Name key (used by the GAC)
+        /// </summary>
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010063EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F970B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C73844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243FA51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+        /// <summary>
+        /// Dragon's Assembly attributes
+        /// </summary>
+        public const string AssemblyCompany = "Velledex";
+        /// <summary>
+        /// The product string also supplies the file and informational versions in AssemblyInfo, so
+        /// changing it changes all three.
+        /// </summary>
+        public const string AssemblyProduct = "Dragon_InPlantBusinessLogic_Release_1.10.20177.1";
+        public const string AssemblyCopyright = "Velledex © 2020";
+        public const string AssemblyTrademark = "Velledex";
+        public const string AssemblyCulture = "";
+        /// <summary>
+        /// The assembly version stays fixed while the file version carries the build number, so
+        /// strong-named references keep resolving across builds.
+        /// </summary>
+        public const string AssemblyVersion = "1.0.0.0";
+        public const string AssemblyFileVersion = "1.10.20177.1";
+        /// <summary>
+        /// Strong-name key file, relative to the project output directory.
+        /// </summary>
+        public const string StrongNameKeyFile = "Velledex.snk";
+        public const string AssemblyInformationalVersion = "Dragon_InPlantBusinessLogic_Release_1.10.20177.1";
+    }
+}

@@ -1,0 +1,67 @@
+using System.Reflection;
+
+namespace Velledex.Dragon
+{
+    /// <summary>
+    /// Assembly version information.
+    /// </summary>
+    public static class AssemblyAttribute
+    {
+        //The assembly attributes which can be used for different purposes, i.e.
+        //to output it in the About.html or other similar purpose.
+        
+        /// <summary>
+        /// The assembly's public key.
+        /// </summary>
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010063EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F970B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C73844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243FA51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+        
+        /// <summary>
+        /// The assembly's company.
+        /// </summary>
+        public const string AssemblyCompany = "Velledex";
+        
+        /// <summary>
+        /// The assembly's product.
+        /// </summary>
+        public const string AssemblyProduct = "Dragon_InPlantBusinessLogic_Release_1.10.20177.1";
+        
+        /// <summary>
+        /// The assembly's copyright.
+        /// </summary>
+        public const string AssemblyCopyright = "Velledex © 2020";
+        
+        /// <summary>
+        /// The assembly's trademark.
+        /// </summary>
+        public const string AssemblyTrademark = "Velledex";
+        
+        /// <summary>
+        /// The assembly's culture.
+        /// </summary>
+        public const string AssemblyCulture = "";
+        
+        /// <summary>
+        /// The assembly's version.
+        /// </summary>
+        public const string AssemblyVersion = "1.0.0.0";
+        
+        /// <summary>
+        /// The assembly's file version.
+        /// </summary>
+        public const string AssemblyFileVersion = "1.10.20177.1";
+
+        /// <summary>
+        /// The assembly short signing key file name.
+        /// </summary>
+        /// <remarks>
+        /// This is not used in the assembly attributes, but used in the
+        /// MSBuild Signing targert.
+        /// </remarks>
+        public const string StrongNameKeyFile = "Velledex.snk";
+        
+        /// <summary>
+        /// The assembly's informational version.
+        /// </summary>
+        public const string AssemblyInformationalVersion = "Dragon_InPlantBusinessLogic_Release_1.10.20177.1";
+    }
+}

@@ -1,0 +1,11 @@
+namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
+{
+    public interface ICompositeConnectionManager
+    {
+        /// <summary>
+        /// Adding after Start starts the manager immediately.
+        /// </summary>
+        void AddManager(IConnectionManager connectionManager);
+        void RemoveManager(IConnectionManager connectionManager);
+    }
+}

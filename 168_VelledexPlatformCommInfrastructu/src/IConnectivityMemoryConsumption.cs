@@ -1,0 +1,10 @@
+namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
+{
+    /// <summary>
+    /// Reports memory used by connectivity, as an int.
+    /// </summary>
+    public interface IConnectivityMemoryConsumption
+    {
+        int GetConsumedMemory();
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+
+namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
+{
+    /// <summary>
+    /// Flag values may be combined to allow several links.
+    /// </summary>
+    [Flags]
+    public enum MessageDeliveryConnectionType
+    {
+        None      = 0x00, //00000000
+        Usb       = 0x01, //00000001
+        Serial    = 0x02, //00000010
+        TcpEthernet  = 0x04, //00000100
+        TcpWiFi      = 0x08, //00001000
+        TcpCellular     = 0x10, //00010000
+        TcpBluetooth    = 0x20, //00100000
+
+        /// <summary>
+        /// All six link bits set, so every listed connection is allowed.
+        /// </summary>
+        UseBestFit= 0x3F  //00111111
+    }
+
+    public enum MessageDeliveryEncryptionType
+    {
+        None,
+        Encryption128Bit,
+        Encryption256Bit
+    }
+
+    public enum MessageDeliveryType
+    {
+        None,
+        Guaranteed,
+        NotGuaranteed
+    }
+
+    public enum MessageDeliveryVerificationType
+    {
+        None,
+        Crc
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
+{
+    /// <summary>
+    /// Indicates one of the following message types: request, response, informational, control
+    /// </summary>
+    [Serializable]
+    public enum MessageType
+    {
+        /// <summary>
+        /// None is the default for a new header, meaning no type was assigned.
+        /// </summary>
+        None,
+        Request,
+        Response,
+        Informational,
+        Control
+    }
+}

@@ -1,0 +1,10 @@
+namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
+{
+    /// <summary>
+    /// Reports how much memory a component uses.
+    /// </summary>
+    public interface IMemoryConsumption
+    {
+        int GetConsumedMemory();
+    }
+}

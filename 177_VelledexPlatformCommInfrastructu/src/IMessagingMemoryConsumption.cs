@@ -1,0 +1,10 @@
+namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
+{
+	/// <summary>
+	/// Reports memory used by the messaging layer.
+	/// </summary>
+	public interface IMessagingMemoryConsumption
+	{
+		int GetConsumedMemory();
+	}
+}

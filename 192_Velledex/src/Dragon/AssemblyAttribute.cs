@@ -1,0 +1,64 @@
+namespace Velledex.Dragon
+{
+    /// <summary>
+    /// Shared assembly metadata constants; AssemblyInformationalVersion is bound to
+    /// AssemblyProduct, so editing the product string changes both.
+    /// </summary>
+    public static class AssemblyAttribute
+    {
+        #region Constants
+
+        /// <summary>
+        /// The public key for reference assemblies (used to replace public key of other dragon private key assemblies when we build reference assemblies).
+        /// </summary>
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010063EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F970B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C73844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243FA51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+
+        /// <summary>
+        /// The assembly company.
+        /// </summary>
+        public const string AssemblyCompany = "Velledex";
+
+        /// <summary>
+        /// The assembly product.
+        /// </summary>
+        public const string AssemblyProduct = "Dragon_PlatcommBusinessLogic_Release_1.10.20177.1";
+
+        /// <summary>
+        /// The assembly copyright.
+        /// </summary>
+        public const string AssemblyCopyright = "Velledex © 2020";
+
+        /// <summary>
+        /// The assembly trademark.
+        /// </summary>
+        public const string AssemblyTrademark = "Velledex";
+
+        /// <summary>
+        /// The assembly culture.
+        /// </summary>
+        public const string AssemblyCulture = "";
+
+        /// <summary>
+        /// The assembly version.
+        /// </summary>
+        public const string AssemblyVersion = "1.0.0.0";
+
+        /// <summary>
+        /// The assembly file version.
+        /// </summary>
+        public const string AssemblyFileVersion = "1.10.20177.1";
+
+        /// <summary>
+        /// The assembly key file.
+        /// </summary>
+        public const string StrongNameKeyFile = "Velledex.snk";
+
+        /// <summary>
+        /// The public assembly information.
+        /// </summary>
+        public const string AssemblyInformationalVersion =
+            AssemblyProduct;
+
+        #endregion
+    }
+}

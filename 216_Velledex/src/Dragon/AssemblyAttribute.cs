@@ -1,0 +1,27 @@
+using System;
+using System.Reflection;
+
+namespace Velledex.Dragon
+{
+  public static class AssemblyAttribute
+  {
+    public const string PublicKey = "00240000048000009400000006020000002400005253413100040000010001006" +
+                                    "3EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F97" +
+                                    "0B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C7" +
+                                    "3844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243F" +
+                                    "A51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+
+    public const string AssemblyCompany = "Velledex";
+    public const string AssemblyProduct = @"Dragon_InPlantBusinessLogic_Release_" + AssemblyFileVersion;
+    public const string AssemblyCopyright = "Velledex © 2020";
+    public const string AssemblyTrademark = "Velledex";
+    public const string AssemblyCulture = "";
+    public const string AssemblyVersion = "1.0.0.0";
+
+    //Version for File Properties
+    public const string AssemblyFileVersion = "1.10.20177.1";
+    public const string StrongNameKeyFile = "Velledex.snk";
+
+    public const string AssemblyInformationalVersion = @"Dragon_InPlantBusinessLogic_Release_" + AssemblyFileVersion;
+  }
+}

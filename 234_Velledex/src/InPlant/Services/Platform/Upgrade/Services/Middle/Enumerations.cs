@@ -1,0 +1,25 @@
+namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
+{
+    /// <summary>
+    /// Operation types in update service
+    /// </summary>
+    public enum OperationType
+    {
+        /// <summary>
+        /// Values follow member order starting at 0; a separate enum with the same name and members
+        /// exists in the Repository namespace.
+        /// </summary>
+        Install,
+        Update,
+        Remove
+    }
+
+    /// <summary>
+    /// Operation result
+    /// </summary>
+    public enum OperationResult
+    {
+        Success,
+        Fail
+    }
+}

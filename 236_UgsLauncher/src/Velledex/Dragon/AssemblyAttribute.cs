@@ -1,0 +1,58 @@
+namespace Velledex.Dragon
+{
+    /// <summary>
+    /// Defines Assembly wide attributes.
+    /// </summary>
+    public static class AssemblyAttribute
+    {
+        /// <summary>
+        /// Public Key
+        /// </summary>
+        public const string PublicKey = "002400000480000094000000060200000024000052534131000400000100010063EC6F560D67E0DE2152486D9BA3FEA26AFDF2BF15A9F7CC9667B6AC7FE347F970B0F7BFF03BC3FFDEADCC885E3F144276A4E662C8EE82730FAAC129C809D58C73844B1A06C3F942ABC6C6AB67D8307194A02B756C3BD7BB7E180D84C1D2C243FA51C47C070AFBF7F622202D82A88798E782FB2515490C00ABBBDE8BF393A1DC";
+
+        /// <summary>
+        /// The AssemblyCompany information.
+        /// </summary>
+        public const string AssemblyCompany = "Velledex";
+
+        /// <summary>
+        /// The AssemblyProduct information.
+        /// </summary>
+        public const string AssemblyProduct = "UpgradeStudio_Release_1.8.20177.1";
+
+        /// <summary>
+        /// The AssemblyCopyright information.
+        /// </summary>
+        public const string AssemblyCopyright = "Velledex © 2020";
+
+        /// <summary>
+        /// The AssemblyTrademark information.
+        /// </summary>
+        public const string AssemblyTrademark = "Velledex";
+
+        /// <summary>
+        /// The AssemblyCulture information.
+        /// </summary>
+        public const string AssemblyCulture = @"";
+
+        /// <summary>
+        /// The AssemblyVersion information.
+        /// </summary>
+        public const string AssemblyVersion = "1.8.20177.1";
+
+        /// <summary>
+        /// AssemblyFileVersion
+        /// </summary>
+        public const string AssemblyFileVersion = "1.8.20177.1";
+
+        /// <summary>
+        /// The File containing the key to the assembly.
+        /// </summary>
+        public const string StrongNameKeyFile = @"Velledex.snk";
+
+        /// <summary>
+        /// The Assembly version informtion
+        /// </summary>
+        public const string AssemblyInformationalVersion = "UpgradeStudio_Release_1.8.20177.1";
+    }
+}
