@@ -2,7 +2,6 @@ using System.Reflection;
 
 #region Private Public Key
 
-[assembly: AssemblyKeyFile("Velledex.snk")]
 [assembly: AssemblyDelaySign(false)]
 
 namespace Velledex.Dragon

@@ -21,7 +21,6 @@ using Velledex.Dragon;
 [assembly: AssemblyCopyright(AssemblyAttribute.AssemblyCopyright)]
 [assembly: AssemblyTrademark(AssemblyAttribute.AssemblyTrademark)]
 [assembly: AssemblyCulture(AssemblyAttribute.AssemblyCulture)]
-[assembly: AssemblyKeyFile(AssemblyAttribute.StrongNameKeyFile)]
 
 [assembly: AssemblyVersion(AssemblyAttribute.AssemblyVersion)]
 [assembly: AssemblyFileVersion(AssemblyAttribute.AssemblyFileVersion)]

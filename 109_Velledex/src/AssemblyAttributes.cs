@@ -28,7 +28,6 @@ using System.Runtime.InteropServices;
 [assembly: Guid("e0c3d057-a4e7-4a70-ab6f-eca12016266e")]
 
 // Strong name key file name
-[assembly: AssemblyKeyFile("Velledex.snk")]
 ////////////////////////////////////////////////////////////////////////
 // COMMON VERSIONING INFORMATION
 ////////////////////////////////////////////////////////////////////////

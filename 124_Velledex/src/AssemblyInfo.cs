@@ -15,4 +15,3 @@ using System.Runtime.InteropServices;
 
 [assembly: ComVisible(false)]
 
-[assembly: AssemblyKeyFile(Velledex.Dragon.AssemblyAttribute.StrongNameKeyFile)]

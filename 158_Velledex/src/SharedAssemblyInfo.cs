@@ -15,5 +15,4 @@ using Velledex.Dragon;
 [assembly: AssemblyVersion(AssemblyAttribute.AssemblyVersion)]
 [assembly: AssemblyFileVersion(AssemblyAttribute.AssemblyFileVersion)]
 
-[assembly: AssemblyKeyFileAttribute(AssemblyAttribute.StrongNameKeyFile)]
 [assembly: AssemblyInformationalVersion(AssemblyAttribute.AssemblyInformationalVersion)]

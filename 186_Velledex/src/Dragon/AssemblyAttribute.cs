@@ -8,7 +8,6 @@ using System.Security.Permissions;
 	[assembly: System.Reflection.AssemblyVersion("1.0.0.0")]
 
 // Strong name key file (SNK)
-	[assembly: System.Reflection.AssemblyKeyFile("Velledex.snk")]
 
 // Accessibility
 	[assembly: System.Runtime.InteropServices.ComVisible(false)]
