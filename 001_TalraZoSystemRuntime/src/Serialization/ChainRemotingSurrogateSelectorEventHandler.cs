@@ -1,0 +1,4 @@
+namespace TalraZo.System.Runtime.Serialization
+{
+    public delegate void ChainRemotingSurrogateSelectorEventHandler(object sender, ChainRemotingSurrogateSelectorEventArgs e);
+}
