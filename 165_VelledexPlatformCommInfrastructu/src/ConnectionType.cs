@@ -16,5 +16,29 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         TcpCellular = 0x10,
         TcpBluetooth = 0x20,
         Any = Usb | Serial | TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,
+
+        // Other names the code uses for the same links. USB carries the network protocol as
+        // RNDIS or CDC, so Network takes it in with the TCP links.
+        All = Any,
+        ALL = Any,
+        Lan = TcpEthernet,
+        Wlan = TcpWiFi,
+        Bluetooth = TcpBluetooth,
+        Modem = TcpCellular,
+        Rndis = Usb,
+        Cdc = Usb,
+        Network = Usb | TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,
+        // A TCP connection, whichever side opened it, runs over one of the TCP links.
+        LAN_TCP_OUTGOING = TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,
+        LAN_TCP_INCOMING = LAN_TCP_OUTGOING,
+        // Serial ports, and the serial connections that acknowledge at the application layer.
+        MsComSerialPort = Serial,
+        WindowsCeSerialPort = Serial,
+        ApplicationLayer = Serial,
+
+        // Text-message links, which no connection of this build offers.
+        SMS = 0x40,
+        SMSRelay = 0x80,
+        SMSWIS = 0x100,
     }
 }

@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Threading;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Connections.Interfaces;
 using OpenNETCF.Net.NetworkInformation;
 
 namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections

@@ -7,6 +7,15 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
     {
         None = 0,
         Pc = 1,
-        Trex = 2
+        Trex = 2,
+
+        // Other names the code uses for the same platforms: the PC that hosts PlatformComm and
+        // the handhelds that run the applications.
+        Unknown = None,
+        WindowsNt = Pc,
+        WindowsCe = Trex,
+        App = Trex,
+        InPlantEndpoint = Trex,
+        NetworkDevice = Trex
     }
 }

@@ -6,7 +6,6 @@ using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Channels;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms.Interfaces;
 using System.Globalization;
 
 namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
@@ -138,6 +137,13 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
             {
                 // Nothing to do.
             }
+        }
+
+        /// <summary>
+        /// The reporter opens no connections of its own, so it has none to close.
+        /// </summary>
+        public void RequestForDisconnection(string platformName)
+        {
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Channels;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms.Interfaces;
 using System.Globalization;
 
 namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms

@@ -9,9 +9,7 @@ using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.Dragon.Utility.Settings;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Channels;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Channels.Interfaces;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms.Interfaces;
 
 namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
 {

@@ -11,7 +11,10 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         None,
         Delivered,
         NotDelivered,
-        TimeoutExpired
+        TimeoutExpired,
+        Success = Delivered,
+        Failed = NotDelivered,
+        Fail = NotDelivered
     }
 
     /// <summary>

@@ -19,7 +19,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         /// <summary>
         /// All six link bits set, so every listed connection is allowed.
         /// </summary>
-        UseBestFit= 0x3F  //00111111
+        UseBestFit= 0x3F,  //00111111
+        All = UseBestFit
     }
 
     public enum MessageDeliveryEncryptionType
@@ -33,12 +34,24 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
     {
         None,
         Guaranteed,
-        NotGuaranteed
+        NotGuaranteed,
+        /// <summary>
+        /// Sent to every platform; such messages are not kept over a restart.
+        /// </summary>
+        Broadcast
     }
 
     public enum MessageDeliveryVerificationType
     {
         None,
-        Crc
+        Crc,
+        /// <summary>
+        /// The message carries a checksum of its data.
+        /// </summary>
+        ValueAddedChannels = Crc,
+        /// <summary>
+        /// The message carries no checksum.
+        /// </summary>
+        Negative = None
     }
 }

@@ -14,6 +14,17 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         None,
         Empty,
         Confirmed,
-        Available
+        Available,
+        /// <summary>
+        /// Stored on its source platform, waiting to be transferred.
+        /// </summary>
+        Sent,
+        /// <summary>
+        /// Stored on its destination platform, waiting to be handed to the application.
+        /// </summary>
+        Received,
+        Delivered,
+        Undelivered,
+        Unsent
     }
 }

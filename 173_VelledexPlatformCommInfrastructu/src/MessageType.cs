@@ -15,6 +15,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         Request,
         Response,
         Informational,
-        Control
+        Control,
+        ControlRequest = Control
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Velledex.PlatformComm.Core.Utils;
 
 namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatcher
 {

@@ -4,7 +4,6 @@ using System.IO;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.Dragon.Utility.Settings;
-using Velledex.PlatformComm.Core.Utils;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Session;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDatabase;
 

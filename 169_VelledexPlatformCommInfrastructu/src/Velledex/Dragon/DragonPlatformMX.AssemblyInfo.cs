@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Velledex.Dragon;
 
 [assembly: AssemblyCompany(AssemblyAttribute.AssemblyCompany)]
 [assembly: AssemblyProduct(AssemblyAttribute.AssemblyProduct)]

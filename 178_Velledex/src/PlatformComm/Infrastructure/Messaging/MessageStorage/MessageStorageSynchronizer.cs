@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
-using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage.Interfaces;
 
 namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
 {

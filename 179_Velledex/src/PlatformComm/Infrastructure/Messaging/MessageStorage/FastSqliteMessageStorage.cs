@@ -10,7 +10,6 @@ using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.Dragon.Utility.Settings;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
-using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage.Interfaces;
 
 namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
 {

@@ -159,27 +159,29 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Transfer
 		private static ConnectionType SelectConnectionType(IMessage message)
 		{
 			ConnectionType connectionType = ConnectionType.None;
-			if ((message.Header.ConnectionType & ConnectionType.Serial) != 0)
+			// The header's link flags have the same values as the connection types.
+			ConnectionType headerConnectionType = (ConnectionType) message.Header.ConnectionType;
+			if ((headerConnectionType & ConnectionType.Serial) != 0)
 			{
 				connectionType |= ConnectionType.Serial;
 			}
-			if ((message.Header.ConnectionType & ConnectionType.Modem) != 0)
+			if ((headerConnectionType & ConnectionType.Modem) != 0)
 			{
 				connectionType |= ConnectionType.Modem;
 			}
-			if ((message.Header.ConnectionType & ConnectionType.Network) != 0)
+			if ((headerConnectionType & ConnectionType.Network) != 0)
 			{
 				connectionType |= ConnectionType.Network;
 			}
-			if ((message.Header.ConnectionType & ConnectionType.SMS) != 0)
+			if ((headerConnectionType & ConnectionType.SMS) != 0)
 			{
 				connectionType |= ConnectionType.SMS;
 			}
-			if ((message.Header.ConnectionType & ConnectionType.SMSRelay) != 0)
+			if ((headerConnectionType & ConnectionType.SMSRelay) != 0)
 			{
 				connectionType |= ConnectionType.SMSRelay;
 			}
-			if ((message.Header.ConnectionType & ConnectionType.SMSWIS) != 0)
+			if ((headerConnectionType & ConnectionType.SMSWIS) != 0)
 			{
 				connectionType |= ConnectionType.SMSWIS;
 			}

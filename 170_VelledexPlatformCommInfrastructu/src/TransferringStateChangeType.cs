@@ -1,0 +1,22 @@
+namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer
+{
+    public enum TransferringStateChangeType
+    {
+        Initiated,
+        Created,
+        Reserved,
+        Resumed,
+        Paused,
+        ProgressChanged,
+        Completed,
+        Cancelled,
+        Error,
+
+        // The names the transfer request receiver uses for the same changes.
+        InitiateInProgress = Initiated,
+        InProgress = ProgressChanged,
+        Canceled = Cancelled,
+        Failed = Error,
+        Failures = Error
+    }
+}
