@@ -512,7 +512,7 @@ namespace TDC
             string newLog = createLogFolders();
 
             // For example, "<TDCFolder>\Log\O\0" becomes "<TDCFolder>\Log\*".
-            string exclude = newLog.Replace("O\\0", "*");
+            string exclude = newLog.Replace(Path.Combine("O", "0"), "*");
 
             psi.Arguments = string.Format(zipComm, zptetf, exclude);
 
@@ -548,9 +548,9 @@ namespace TDC
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.FileName = Path.Combine(Program.ExecutingFolder, "7Za.exe");
 
-            // This is the parent of m_OutputDir, so m_OutputDir must contain a backslash. For
-            // example, "C:\A\B" gives "C:\A".
-            string zipDir = m_OutputDir.Substring(0, m_OutputDir.LastIndexOf('\\'));
+            // This is the parent of m_OutputDir, so m_OutputDir must contain a directory separator.
+            // For example, "C:\A\B" gives "C:\A".
+            string zipDir = m_OutputDir.Substring(0, m_OutputDir.LastIndexOf(Path.DirectorySeparatorChar));
 
             string zipComm = Helper.Decrypt64(ConfigurationManager.AppSettings["7zip"]);
             // This run uses the full configured command: {0} zip path, {1} folder, {2} password.

@@ -393,10 +393,14 @@ namespace TDC.Common
                 
                 // The system drive is the last resort, tried only after all other fixed and
                 // removable drives.
-                DriveInfo systemDrive = new DriveInfo(Directory.GetDirectoryRoot(Environment.SystemDirectory));
-                if (isDriveOkForTdcOutput(systemDrive, true))
+                // Mono on Linux has an empty system directory, and so no system drive.
+                if (Environment.SystemDirectory != String.Empty)
                 {
-                    return systemDrive.RootDirectory.Name;
+                    DriveInfo systemDrive = new DriveInfo(Directory.GetDirectoryRoot(Environment.SystemDirectory));
+                    if (isDriveOkForTdcOutput(systemDrive, true))
+                    {
+                        return systemDrive.RootDirectory.Name;
+                    }
                 }
             }
             catch (Exception ex)
@@ -428,7 +432,8 @@ namespace TDC.Common
                 }
                 else
                 {
-                    string sysDrive = Directory.GetDirectoryRoot(Environment.SystemDirectory);
+                    // An empty system directory (Mono on Linux) makes no drive the system drive.
+                    string sysDrive = (Environment.SystemDirectory != String.Empty) ? Directory.GetDirectoryRoot(Environment.SystemDirectory) : String.Empty;
                     // Without allowSystemDrive, the system drive is always rejected, even when it
                     // has space.
                     if (drive.RootDirectory.Name != sysDrive && isAvailable && isDriveType)

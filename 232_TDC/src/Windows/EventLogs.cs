@@ -32,13 +32,14 @@ namespace TDC.Windows
 
         public void GetEventLogs()
         {
-            // Only these three properties are fetched, and the loop below skips any entry where
-            // one of them is null.
-            SelectQuery queryObj = new SelectQuery("Win32_NTEventLogFile",
-                                                   "LogFileName='Application' or logfilename='security' or logfilename='system'",
-                                                   new string[] { "Name", "FileName", "Extension" });
             try
             {
+                // Only these three properties are fetched, and the loop below skips any entry where
+                // one of them is null.
+                // It is built inside the try, since a framework without WMI (Mono) throws here.
+                SelectQuery queryObj = new SelectQuery("Win32_NTEventLogFile",
+                                                   "LogFileName='Application' or logfilename='security' or logfilename='system'",
+                                                   new string[] { "Name", "FileName", "Extension" });
                 if (!Directory.Exists(m_OutputDir))
                 {
                     Directory.CreateDirectory(m_OutputDir);
