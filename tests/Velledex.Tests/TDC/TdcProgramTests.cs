@@ -22,7 +22,7 @@ namespace Velledex.Tests.TDC
         private static readonly Type HelperType = Tdc.GetType("TDC.Common.Helper");
 
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "tdc-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_KeyPath = @"Software\VelledexTests\TDC-" + Guid.NewGuid().ToString("N");
+        private readonly string m_KeyPath = @"Software\VelledexTests-TDC-" + Guid.NewGuid().ToString("N");
         private readonly LogManager m_Logger;
         private readonly RegistryKey m_Key;
 
