@@ -4,15 +4,17 @@ using System.Runtime.InteropServices;
 
 namespace Velledex.Dragon.Utility
 {
-    public class EnvironmentExtensions
+    public static class EnvironmentExtensions
     {
         [DllImport("kernel32.dll", EntryPoint = "ExpandEnvironmentStrings", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern int ExpandEnvironmentStrings(string lpSrc, [Out] StringBuilder lpDst, int nSize);
 
-        public static string ExpandEnvironmentVariables(string value)
+        public static string ExpandEnvironmentVariables(this string value)
         {
             if (Environment.OSVersion.Platform == PlatformID.WinCE) return value;
             if (string.IsNullOrEmpty(value)) return value;
+            // Off Windows there is no kernel32; the framework expands the same %NAME% form.
+            if (Environment.OSVersion.Platform == PlatformID.Unix) return Environment.ExpandEnvironmentVariables(value);
             const int size = 0xff;
             int bytesRequired = size, actualBytes = 0;
             var sb = new StringBuilder(size);

@@ -9,7 +9,7 @@ namespace Velledex.Dragon.Utility
 
         protected CompositeResource(IDisposableResource ownedResource)
         {
-            Debug.Assert(ownedResource != null, "Null can't be the owned resource.");
+            System.Diagnostics.Debug.Assert(ownedResource != null, "Null can't be the owned resource.");
             if (ownedResource == null)
             {
                 throw new ArgumentNullException("ownedResource");

@@ -8,7 +8,7 @@ namespace Velledex.Dragon.Utility
     /// <summary>
     /// Defines Dispose design pattern
     /// </summary>
-    public abstract class DisposableResourceBase : IDisposableResource
+    public abstract class DisposableResourceBase : IDisposableResource, ISharedResource
     {
         // List of all events which must be executed on disposing
         private EventHandler _disposed;

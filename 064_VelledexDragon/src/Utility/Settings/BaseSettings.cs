@@ -23,7 +23,7 @@ namespace Velledex.Dragon.Utility.Settings
             {
                 switch (valueKind)
                 {
-                    case SettingsValueKind.Bool:
+                    case SettingsValueKind.Boolean:
                         // A single digit is read as a number so "0" is false and any other digit
                         // is true; longer text must be "True" or "False" in any casing.
                         if(stringValue.Length == 1 && Char.IsDigit(stringValue[0]))
@@ -40,7 +40,7 @@ namespace Velledex.Dragon.Utility.Settings
                         // device locale, matching the format used when writing.
                         value = Convert.ToDouble(stringValue, new CultureInfo("en-US"));
                         break;
-                    case SettingsValueKind.Int:
+                    case SettingsValueKind.Integer:
                         value = Convert.ToInt32(stringValue);
                         break;
                     case SettingsValueKind.String:
@@ -66,7 +66,7 @@ namespace Velledex.Dragon.Utility.Settings
             // rather than being widened.
             switch (valueKind)
             {
-                case SettingsValueKind.Bool:
+                case SettingsValueKind.Boolean:
                     if (!(value is bool))
                     {
                         stringValue = null;
@@ -78,7 +78,7 @@ namespace Velledex.Dragon.Utility.Settings
                         stringValue = null;
                     }
                     break;
-                case SettingsValueKind.Int:
+                case SettingsValueKind.Integer:
                     if (!(value is int))
                     {
                         stringValue = null;
@@ -147,7 +147,7 @@ namespace Velledex.Dragon.Utility.Settings
 
             if (typeof(T) == typeof(bool))
             {
-                valueKind = SettingsValueKind.Bool;
+                valueKind = SettingsValueKind.Boolean;
             }
             else if (typeof(T) == typeof(double))
             {
@@ -155,7 +155,7 @@ namespace Velledex.Dragon.Utility.Settings
             }
             else if (typeof(T) == typeof(int))
             {
-                valueKind = SettingsValueKind.Int;
+                valueKind = SettingsValueKind.Integer;
             }
             else if (typeof(T) == typeof(string))
             {
@@ -215,7 +215,7 @@ namespace Velledex.Dragon.Utility.Settings
 
             if (typeof(T) == typeof(bool))
             {
-                valueKind = SettingsValueKind.Bool;
+                valueKind = SettingsValueKind.Boolean;
             }
             else if (typeof(T) == typeof(double))
             {
@@ -223,7 +223,7 @@ namespace Velledex.Dragon.Utility.Settings
             }
             else if (typeof(T) == typeof(int))
             {
-                valueKind = SettingsValueKind.Int;
+                valueKind = SettingsValueKind.Integer;
             }
             else if (typeof(T) == typeof(string))
             {

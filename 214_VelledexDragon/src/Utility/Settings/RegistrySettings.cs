@@ -99,9 +99,13 @@ namespace Velledex.Dragon.Utility.Settings
 
         protected override string ReadValue(string sectionName, string key)
         {
-            // The subkey is released in finally so a failing read still closes it; an absent value
-            // yields null rather than an empty string.
+            // The subkey is released in finally so a failing read still closes it; an absent
+            // section or value yields null rather than an empty string.
             var subKey = _key.OpenSubKey(sectionName, false);
+            if (subKey == null)
+            {
+                return null;
+            }
             object value;
             try
             {
