@@ -19,6 +19,9 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationMo
         RegistrationFile,
         PcContent,
         ServiceContract,
-        PdfFiles
+        PdfFiles,
+        Undefined,
+        SettingsFile,
+        Excel
     }
 }

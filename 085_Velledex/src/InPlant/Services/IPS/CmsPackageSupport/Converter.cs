@@ -7,8 +7,6 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
     using Common;
 
     using Domain;
-    using Domain.CompressionService;
-    using Domain.CompressionService.Pc;
 
     using VersionedInformationModel;
     using VersionedInformationModel.CmsPackageBase;

@@ -6,6 +6,7 @@ using Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel.Content;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel.CmsPackage;
+using ManifestData = Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel.ManifestData;
 
 namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
 {

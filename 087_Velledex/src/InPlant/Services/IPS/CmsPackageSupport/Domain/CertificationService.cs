@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel;
+using CmsPackageBase = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 
 
 namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
@@ -18,6 +19,15 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
     private static char _pds = Path.DirectorySeparatorChar;
     private string _path;
     private string _certificateLocation;
+
+    /// <summary>
+    /// The archive folder that takes the certificate: the package root, where the Reader
+    /// extracts it from.
+    /// </summary>
+    public string CertificateRootDirectory
+    {
+      get { return string.Empty; }
+    }
 
     // format is contentid#version@contentid#version@
     public CmsPackageBase.Certificate CreateCertificate(string certificateName, string certificateText)

@@ -525,11 +525,11 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
             {
                 // The install type is taken from the free-text description. Any description
                 // containing "reboot" in any letter case, for example "Requires Reboot after
-                // install", gives Reboot, and all other text gives NoReboot. An empty or null
+                // install", gives Reboot, and all other text gives Normal. An empty or null
                 // description leaves InstallType at its default.
                 cmsContent.InstallType = oldCmsPackage.ContentItem.Description.ToUpper().Contains("REBOOT")
                                              ? VersionedInformationModel.CmsPackageBase.Content.InstallType.Reboot
-                                             : VersionedInformationModel.CmsPackageBase.Content.InstallType.NoReboot;
+                                             : VersionedInformationModel.CmsPackageBase.Content.InstallType.Normal;
             }
 
             cmsPackage.Contents = new[] { cmsContent };

@@ -7,6 +7,8 @@ using Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel.CmsPackage;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
+using CmsPackageBase = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.CmsPackageBase;
+using ManifestData = Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel.ManifestData;
 
 namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.FormatHandler
 {
