@@ -108,7 +108,7 @@ namespace EvreRex.Common
 
       // Off-screen buffering only runs on Windows CE; elsewhere OnPaint draws the layers straight
       // to the screen.
-      DoubleBufferingEnabled = (Environment.OSVersion.Platform == PlatformID.WinCE);
+      DoubleBufferingEnabled = (System.Environment.OSVersion.Platform == PlatformID.WinCE);
 
       m_BmpBackground = null;
       m_BmpForeground = null;

@@ -948,7 +948,7 @@ namespace EvreRex.LineChart
                 InternalClip.Dispose();
                 InternalClip = null;
             }
-            InternalClip = new Region(InternalRect);
+            InternalClip = new System.Drawing.Region(InternalRect);
 
             // The indicators are recreated to match the new rectangle, and the pixel cache is
             // invalidated because every coordinate has moved.

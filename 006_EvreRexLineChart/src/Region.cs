@@ -17,7 +17,7 @@ namespace EvreRex.LineChart
 		private Font m_Font = null;
 		private object m_StartValue = null;
 		private object m_EndValue = null;
-		private EvreRex.Common.Layout.Alignment m_Alignment = EvreRex.Common.Layout.Alignment.Far;
+		private EvreRex.Common.Layout.Alignment m_Alignment = EvreRex.Common.Layout.Alignment.TopRight;
 
 		/// <summary>
 		/// Clone starts from this object, so every subclass must return a new object of its own
@@ -165,11 +165,11 @@ namespace EvreRex.LineChart
 		}
 		protected virtual bool ShouldSerializeAlignment()
 		{
-			return (Alignment != EvreRex.Common.Layout.Alignment.Far);
+			return (Alignment != EvreRex.Common.Layout.Alignment.TopRight);
 		}
 		protected virtual void ResetAlignment()
 		{
-			Alignment = EvreRex.Common.Layout.Alignment.Far;
+			Alignment = EvreRex.Common.Layout.Alignment.TopRight;
 		}
 
 		/// <summary>

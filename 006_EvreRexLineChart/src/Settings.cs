@@ -196,7 +196,7 @@ namespace EvreRex.LineChart
         // End value of this region.
         public const object KDefaultRegionEndValue = null;
         // Alignment of this region's label.
-        public const Alignment KDefaultRegionAlignment = Alignment.Center;
+        public const Alignment KDefaultRegionAlignment = Alignment.MiddleCenter;
 
         // Indicators size if indicators are visible
         public const int KDefaultIndicatorsSize = 5;

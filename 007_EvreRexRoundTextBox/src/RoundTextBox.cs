@@ -1229,7 +1229,7 @@ namespace EvreRex.RoundTextBox
 			var clrBorderColor = Focused ? m_BorderColorFocused : m_BorderColor;
 
 			m_DrawingHelper.FillRoundedRect( gxBack, rclOuter, Radius, ikColor, clrBorderColor, KBorderWidth * m_ScaleFactor.Height,
-											GradientFillDirection.FromTopToBottom );
+											GradientFillDirection.TopToBottom );
 		}
 
 		/// <summary>

@@ -483,8 +483,8 @@ namespace EvreRex.TransparentControls
       // code runs after the constructor.
       this.Size = new Size(120, 30);
 
-      this.TextAlignment = EvreRex.Common.Layout.Alignment.LongCenter;
-      this.ImageAlignment = EvreRex.Common.Layout.Alignment.LongLeft;
+      this.TextAlignment = EvreRex.Common.Layout.Alignment.MiddleCenter;
+      this.ImageAlignment = EvreRex.Common.Layout.Alignment.MiddleLeft;
     }
     #endregion
     #region Properties

@@ -310,7 +310,7 @@ namespace EvreRex.TextViewer
                         rect, 
                         Radius, 
                         inkColor,
-                        this.ScrollBarColor, 1, GradientFillDirection.Horizontal);
+                        this.ScrollBarColor, 1, GradientFillDirection.LeftToRight);
                     // Opacity is always held within 0..255, so the byte cast does not wrap.
                     BmGraphics.DrawAlpha(gr, m_BmpBuffer, (byte)Opacity, Parent.VerticalScrollBarArea.X + offset.X, Parent.VerticalScrollBarArea.Y + offset.Y);
                 }

@@ -95,7 +95,7 @@ namespace Velledex.Dragon.Controls
                                ForeColorHighlighted = System.Drawing.Color.White,
                                ImageIndex = (button.Index * 2),
                                ImageMargins = new Margins { Bottom = 0, Left = 0, Right = 0, Top = imagetopmargin },
-                               ImageAlignment = EvreRex.Common.Layout.Alignment.CENTER,
+                               ImageAlignment = EvreRex.Common.Layout.Alignment.MiddleCenter,
                                ImageSelectedIndex = ((button.Index * 2) + 1),
                                ImageHighlightedIndex = ((button.Index * 2) + 1),
                                StretchImage = false,

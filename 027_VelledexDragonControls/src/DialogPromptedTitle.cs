@@ -55,7 +55,7 @@ namespace Velledex.Dragon.Controls
             _prompt.Text = string.Empty;
             // Wrapped lines stay inside the fixed 70-pixel height set above; the label does not
             // grow.
-            _prompt.WrapperMode = EvreRex.Common.TextRenderer.TextWrappingModes.WordWrap;
+            _prompt.WrapperMode = EvreRex.Common.TextRenderer.TextWrappingModes.Auto;
 
             // Hosted in the title panel rather than in this control, so its Location is relative
             // to the panel.

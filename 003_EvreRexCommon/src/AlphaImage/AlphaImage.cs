@@ -61,9 +61,11 @@ namespace EvreRex.Common.AlphaImage
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IImagingFactory
     {
-        void CreateImageFromFile(string filename , out IImage image);
+        [PreserveSig]
+        int CreateImageFromFile(string filename , out IImage image);
         void CreateImageFromStream();
-        void CreateImageFromBuffer(byte[] buffer, uint size , BufferDisposalFlag disposalFlag , out IImage image);
+        [PreserveSig]
+        int CreateImageFromBuffer(byte[] buffer, uint size , BufferDisposalFlag disposalFlag , out IImage image);
         void CreateNewBitmap();
         void CreateImageDecoder(ImageDecoderFlag flags , out IImageDecoder decoder);
         void CreateImageDecoderFromStream(ImageDecoderFlag flags , out IImageDecoder decoder);

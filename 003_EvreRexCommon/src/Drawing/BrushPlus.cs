@@ -84,7 +84,7 @@ namespace EvreRex.Common.Drawing
 
         private BrushType GetType()
         {
-            BrushType type = BrushType.Solid;
+            BrushType type = BrushType.BrushTypeSolidColor;
             SetStatus(PInvoke.GdipGetBrushType(nativeBrush, out type));
             return type;
         }

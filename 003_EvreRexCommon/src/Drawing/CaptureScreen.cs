@@ -52,7 +52,7 @@ namespace EvreRex.Common.Drawing
         {
             // Picks the native entry for the running platform, so the same assembly runs on a
             // device or a desktop.
-            if (Environment.OSVersion.Platform == PlatformID.WinCE)
+            if (System.Environment.OSVersion.Platform == PlatformID.WinCE)
             {
                 return BitBltCE(hdcDest, nXDest, nYDest, nWidth, nHeight, hdcSrc, nXSrc, nYSrc, dwRop);
             }

@@ -23,7 +23,12 @@ namespace EvreRex.Common.Drawing
             RoundTopRight = 0x00002,
 
             RoundBottomLeft = 0x00004,
-            RoundBottomRight = 0x00008
+            RoundBottomRight = 0x00008,
+
+            RoundRectCornersLeft = RoundTopLeft | RoundBottomLeft,
+            RoundRectCornersRight = RoundTopRight | RoundBottomRight,
+            RoundRectCornersTop = RoundTopLeft | RoundTopRight,
+            RoundRectCornersBottom = RoundBottomLeft | RoundBottomRight
         }
 
         /// <summary>

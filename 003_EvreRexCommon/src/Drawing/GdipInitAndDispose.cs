@@ -30,7 +30,7 @@ namespace EvreRex.Common.Drawing
 		{
             GpStatus result;
             // NotSet is treated like Present so that the first call probes the library.
-            if (GdipInitAndDispose.GdiPlusSupported == FeatureCheck.NotSet || GdipInitAndDispose.GdiPlusSupported == FeatureCheck.Present)
+            if (GdipInitAndDispose.GdiPlusSupported == FeatureCheck.NotYetChecked || GdipInitAndDispose.GdiPlusSupported == FeatureCheck.Present)
             {
                 try
                 {

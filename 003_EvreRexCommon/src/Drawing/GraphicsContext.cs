@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using EvreRex.Common.Drawing.Native;
 using EvreRex.Common.AlphaImage;
+using FILETIME = EvreRex.Common.Drawing.Native.FILETIME;
 
 namespace EvreRex.Common.Drawing
 {
@@ -211,6 +212,11 @@ namespace EvreRex.Common.Drawing
         TopRight    = 2,
         BottomLeft  = 4,
         BottomRight = 8,
+        RectCornersLeft = TopLeft | BottomLeft,
+        RectCornersRight = TopRight | BottomRight,
+        RectCornersTop = TopLeft | TopRight,
+        RectCornersBottom = BottomLeft | BottomRight,
+        All = TopLeft | TopRight | BottomLeft | BottomRight
     }
 
     public enum GradientFillDirection

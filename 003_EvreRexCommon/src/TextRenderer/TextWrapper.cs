@@ -249,6 +249,55 @@ namespace EvreRex.Common.TextRenderer
         }
 
         /// <summary>
+        /// Auto wraps the text to the width of the bounds. NoWrap draws each line of the text as
+        /// it is. Shorten wraps, keeps the lines that fit the height and ends the last kept line
+        /// with "..." when lines were dropped.
+        /// </summary>
+        public static void DrawText(Graphics gr, Rectangle aBounds, string sText, Font aFont, Color aForeColor, Alignment anAlignment, TextWrappingModes aWrapMode)
+        {
+            if (sText == null || sText.Length == 0 || aBounds.Width <= 0)
+            {
+                return;
+            }
+
+            if (aWrapMode == TextWrappingModes.NoWrap)
+            {
+                DrawText(gr, aBounds, SplitText(sText.Replace(Environment.NewLine, "\n"), "\n"), aFont, aForeColor, anAlignment);
+            }
+            else if (aWrapMode == TextWrappingModes.Shorten)
+            {
+                bool bCut;
+                string[] lines = WrapText(gr, aFont, sText, aBounds.Size, GeneralBreakingStrings, out bCut);
+                if (lines == null || lines.Length == 0)
+                {
+                    return;
+                }
+                if (bCut)
+                {
+                    lines[lines.Length - 1] = ShortenLine(gr, aFont, lines[lines.Length - 1], aBounds.Width);
+                }
+                DrawText(gr, aBounds, lines, aFont, aForeColor, anAlignment);
+            }
+            else
+            {
+                DrawText(gr, aBounds, sText, aFont, aForeColor, anAlignment);
+            }
+        }
+
+        /// <summary>
+        /// Drops characters from the end until the line with "..." added fits nMaxWidth.
+        /// </summary>
+        public static string ShortenLine(Graphics gr, Font aFont, string sLine, int nMaxWidth)
+        {
+            const string ellipsis = "...";
+            while (sLine.Length > 0 && gr.MeasureString(sLine + ellipsis, aFont).Width > nMaxWidth)
+            {
+                sLine = sLine.Substring(0, sLine.Length - 1);
+            }
+            return sLine + ellipsis;
+        }
+
+        /// <summary>
         /// Maps the nine-way Alignment to a StringFormat. Values not listed keep the defaults,
         /// which are Near in both directions. The caller must dispose the result.
         /// </summary>

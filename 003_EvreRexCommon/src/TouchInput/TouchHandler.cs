@@ -319,7 +319,7 @@ namespace EvreRex.Common.TouchInput
 						prevDragY = lastMouseY;
 						// Every slot gets the start sample, so a speed taken before the history
 						// fills is measured from the drag start.
-						InitDragHistory(rawX, rawY, Environment.TickCount);
+						InitDragHistory(rawX, rawY, System.Environment.TickCount);
 					}
 				}
 			}
@@ -386,7 +386,7 @@ namespace EvreRex.Common.TouchInput
 					// Raw coordinates are used so the flick speed is not damped by the filters.
 					PushToArray<int>(rawX, dragHistoryX, dragHistoryX.Length);
 					PushToArray<int>(rawY, dragHistoryY, dragHistoryY.Length);
-					PushToArray<long>(Environment.TickCount, dragHistoryTimes, dragHistoryTimes.Length);
+					PushToArray<long>(System.Environment.TickCount, dragHistoryTimes, dragHistoryTimes.Length);
 				}
 			}
 

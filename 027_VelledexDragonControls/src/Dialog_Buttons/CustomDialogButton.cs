@@ -56,7 +56,7 @@ namespace Velledex.Dragon.Controls.Dialog_Buttons
                 _buttonCustom[i].BorderWidth = 0;
                 _buttonCustom[i].BorderStyle = BorderStyle.None;
                 _buttonCustom[i].Text = "";
-                _buttonCustom[i].TextAlignment = EvreRex.Common.Layout.Alignment.MIDDLE_CENTER;
+                _buttonCustom[i].TextAlignment = EvreRex.Common.Layout.Alignment.MiddleCenter;
                 _buttonPanel.Controls.Add(_buttonCustom[i]);
 
                 if (i < (MAX_BUTTONS - 1))

@@ -217,7 +217,7 @@ namespace EvreRex.Charts
 
 			Point[] arrowPoints = GetArrowPoints(rcArrow, bArrowLeft);
 
-			m_DrawingHelper.SetSmoothingMode(EvreRex.Common.Drawing.SmoothingMode.AntiAlias);
+			m_DrawingHelper.SetSmoothingMode(EvreRex.Common.Drawing.SmoothingMode.SmoothingModeAntiAlias);
 			m_DrawingHelper.FillPolygon(gr, clrArrow, arrowPoints);
 
 			// The returned size includes padding on both sides; callers use it to shift labels

@@ -17,7 +17,7 @@ namespace EvreRex.Charts
 		/// Each default here is used by the constructor and by the ShouldSerialize and Reset
 		/// methods of its property. Changing one default therefore changes all three together.
 		/// </summary>
-		private static GradientFillDirection KDefaultFillColorDirection = GradientFillDirection.Disabled;
+		private static GradientFillDirection KDefaultFillColorDirection = GradientFillDirection.TopToBottom;
 		private static Color KDefaultBorderColor = Color.LightBlue;
 		private static int KDefaultBorderWidth = 1;
 		private static bool KDefaultIsEmpty = false;

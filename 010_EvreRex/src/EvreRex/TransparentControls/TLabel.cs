@@ -24,7 +24,7 @@ namespace EvreRex.TransparentControls
 		private const int KDefaultTextMarginLeftRight = 4;
 		private const int KDefaultTextMarginTopBottom = 4;
 		private DrawingHelper m_DrawingHelper = new DrawingHelper();
-		private TextWrappingModes m_WrapperMode = TextWrappingModes.None;
+		private TextWrappingModes m_WrapperMode = TextWrappingModes.NoWrap;
 		private EvreRex.Common.Layout.Alignment m_TextAlignment = EvreRex.Common.Layout.Alignment.MiddleCenter;
 
 		// usage of BackgroundRadius property for making rounded edges ongoing skin
@@ -147,11 +147,11 @@ namespace EvreRex.TransparentControls
 		}
 		protected virtual bool ShouldSerializeWrapperMode()
 		{
-			return WrapperMode != TextWrappingModes.None;
+			return WrapperMode != TextWrappingModes.NoWrap;
 		}
 		protected virtual void ResetWrapperMode()
 		{
-			WrapperMode = TextWrappingModes.None;
+			WrapperMode = TextWrappingModes.NoWrap;
 		}
 
 		/// <summary>
@@ -465,7 +465,7 @@ namespace EvreRex.TransparentControls
 					new InkColor(BackColor, BackColor, BackColor, BackColor),
 					BackgroundBorderColor,
 					BackgroundBorderWidth,
-					GradientFillDirection.UpRight);
+					GradientFillDirection.LeftToRight);
 				}
 			}
 			else

@@ -304,15 +304,15 @@ namespace EvreRex.TouchList
                     m_StringFormat.LineAlignment = System.Drawing.StringAlignment.Near;
                     m_StringFormat.Alignment = System.Drawing.StringAlignment.Far;
                     break;
-                case EvreRex.Common.Layout.Alignment.CenterLeft:
+                case EvreRex.Common.Layout.Alignment.MiddleLeft:
                     m_StringFormat.LineAlignment = System.Drawing.StringAlignment.Center;
                     m_StringFormat.Alignment = System.Drawing.StringAlignment.Near;
                     break;
-                case EvreRex.Common.Layout.Alignment.CenterCenter:
+                case EvreRex.Common.Layout.Alignment.MiddleCenter:
                     m_StringFormat.LineAlignment = System.Drawing.StringAlignment.Center;
                     m_StringFormat.Alignment = System.Drawing.StringAlignment.Center;
                     break;
-                case EvreRex.Common.Layout.Alignment.CenterRight:
+                case EvreRex.Common.Layout.Alignment.MiddleRight:
                     m_StringFormat.LineAlignment = System.Drawing.StringAlignment.Center;
                     m_StringFormat.Alignment = System.Drawing.StringAlignment.Far;
                     break;

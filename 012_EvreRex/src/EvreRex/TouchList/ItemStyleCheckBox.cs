@@ -192,16 +192,16 @@ namespace EvreRex.TouchList
                     x = aBounds.Width - anImgWidth;
                     break;
 
-                case Alignment.CenterLeft:
+                case Alignment.MiddleLeft:
                     y = (aBounds.Height - anImgHeight) / 2;
                     break;
 
-                case Alignment.CenterCenter:
+                case Alignment.MiddleCenter:
                     x = (aBounds.Width - anImgWidth) / 2;
                     y = (aBounds.Height - anImgHeight) / 2;
                     break;
 
-                case Alignment.CenterRight:
+                case Alignment.MiddleRight:
                     x = aBounds.Width - anImgWidth;
                     y = (aBounds.Height - anImgHeight) / 2;
                     break;

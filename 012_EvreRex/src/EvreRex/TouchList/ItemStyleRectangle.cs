@@ -389,7 +389,7 @@ namespace EvreRex.TouchList
                     gr1.Clear(m_TransparentColorKey);
 
                     m_DrawingHelper.SetSmoothingMode(SmoothingMode.AntiAlias);
-                    m_DrawingHelper.FillRoundedRect(gr1, rcItem, aRadius, aGradientTemplate, aBorderColor, 1.0f, GradientFillDirection.TB);
+                    m_DrawingHelper.FillRoundedRect(gr1, rcItem, aRadius, aGradientTemplate, aBorderColor, 1.0f, GradientFillDirection.TopToBottom);
                 }
             }
 

@@ -863,7 +863,7 @@ namespace EvreRex.TransparentControls
                 m_RoundRectRenderer.SetSmoothingMode(EvreRex.Common.Drawing.SmoothingMode.HighQuality);
             }
             // The gradient runs horizontally, and a radius of 0 is passed through unchanged.
-            m_RoundRectRenderer.FillRoundedRect(gr, aRect,  m_Radius, aGradientTemplate, aBorderColor, aBorderWidth, EvreRex.Common.Drawing.GradientFillDirection.Horizontal);
+            m_RoundRectRenderer.FillRoundedRect(gr, aRect,  m_Radius, aGradientTemplate, aBorderColor, aBorderWidth, EvreRex.Common.Drawing.GradientFillDirection.LeftToRight);
         }
 
 

@@ -141,7 +141,7 @@ namespace EvreRex.TransparentControls.Primitives
             BorderWidth = 1;
         }
 
-        GradientFillDirection m_GradientDirection = GradientFillDirection.Vertical;
+        GradientFillDirection m_GradientDirection = GradientFillDirection.TopToBottom;
         public GradientFillDirection GradientDirection
         {
             get
@@ -159,11 +159,11 @@ namespace EvreRex.TransparentControls.Primitives
         }
         protected virtual bool ShouldSerializeGradientDirection()
         {
-            return (GradientDirection != GradientFillDirection.Vertical);
+            return (GradientDirection != GradientFillDirection.TopToBottom);
         }
         protected virtual void ResetGradientDirection()
         {
-            GradientDirection = GradientFillDirection.Vertical;
+            GradientDirection = GradientFillDirection.TopToBottom;
         }
 
         protected override void DrawContent(Graphics graphics, Color color, Rectangle actualGfxBounds)
