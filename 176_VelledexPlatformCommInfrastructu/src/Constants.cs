@@ -3,6 +3,11 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
     static class Constants
     {
         /// <summary>
+        /// Fixed identifier shared by every part that uses this service (also in 173's copy of
+        /// this class, which is left out of the build).
+        /// </summary>
+        public const string ServiceId = "00169CE1-2841-0777-AEDC-CBC70800783D";
+        /// <summary>
         /// Each pattern takes one argument in place of {0}, so every channel name is unique per id.
         /// </summary>
         public const string MessageBrokerMessagesInputNamePattern = "MMF_MSG_MSG_{0}";

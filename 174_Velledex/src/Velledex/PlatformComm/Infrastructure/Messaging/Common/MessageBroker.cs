@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
-using Velledex.Dragon.Utility.Utils;
 using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage;
 
 namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
