@@ -10,12 +10,13 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Transfer
     public interface IMessageStorageManager : IDisposableResource
     {
         /// <summary>
-        /// The destination platform has confirmed a message.
+        /// The platform a message was sent to (its destination, or the next one on its route) has
+        /// stored it.
         /// </summary>
         event EventHandler<MessageDeliveredEventArgs> MessageDelivered;
 
         /// <summary>
-        /// A message could not be handed to any platform.
+        /// A message whose delivery is not guaranteed has no route to its destination.
         /// </summary>
         event EventHandler<MessageSentEventArgs> MessageNotSent;
     }

@@ -3,7 +3,7 @@ using System;
 namespace Velledex.PlatformComm.Infrastructure.Messaging.Transfer
 {
 	/// <summary>
-	/// A message has reached its destination platform.
+	/// The platform a message was sent to has stored it.
 	/// </summary>
 	public class MessageDeliveredEventArgs : EventArgs
 	{

@@ -4,7 +4,7 @@ using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 namespace Velledex.PlatformComm.Infrastructure.Messaging.Transfer
 {
 	/// <summary>
-	/// The outcome of handing a message to the transfer service.
+	/// A message handed to the transfer service, or refused by it.
 	/// </summary>
 	public class MessageSentEventArgs : EventArgs
 	{
