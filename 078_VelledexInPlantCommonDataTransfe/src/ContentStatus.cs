@@ -17,6 +17,10 @@ namespace Velledex.InPlant.Common.DataTransferObjects
         /// <summary>
         /// To represent New as Status
         /// </summary>
-        New = 25
+        New = 25,
+        Licensed,
+        Removing,
+        Removed,
+        FutureVersion
     }
 }

@@ -49,6 +49,15 @@ namespace Velledex.InPlant.Common.Helpers
         }
 
         /// <summary>
+        /// Full paths of the files matching searchPattern, below the folder too when searchOption
+        /// says so.
+        /// </summary>
+        public List<string> ListFilenamesInDirectory(string folderpath, string searchPattern, SearchOption searchOption)
+        {
+            return new List<string>(Directory.EnumerateFiles(folderpath, searchPattern, searchOption));
+        }
+
+        /// <summary>
         /// Only immediate subfolders, as full paths; nested folders are not included.
         /// </summary>
         public List<string> ListDirectoryNamesInRoot(string rootPath)

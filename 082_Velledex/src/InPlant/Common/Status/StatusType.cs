@@ -30,7 +30,28 @@ namespace Velledex.InPlant.Common.Status
         /// <summary>
         /// Indicates the status message is coming from the DORDANOR project
         /// </summary>
-        Dordanor
+        Dordanor,
+
+        // Outcomes of a request, as the orchestrator, DORDANOR and FTU callers report them.
+        Success,
+        Successful,
+        Error,
+        Information,
+        Failure,
+        AvaException,
+        W,
+        Connection,
+        wsItemUpdated,
+        W_UPDATE_STATUS_IS_NONE,
+        Sent,
+        Running,
+        None,
+        InProcess,
+        Warn,
+        Validate,
+        Stopped,
+        Completed,
+        CompletedWithWarnings
     }
 
     #endregion CommonStatus
