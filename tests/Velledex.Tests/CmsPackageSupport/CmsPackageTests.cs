@@ -173,17 +173,19 @@ namespace Velledex.Tests.CmsPackageSupport
             Assert.Throws<FileNotFoundException>(() => reader.ReadAndExtractCmsPackage(Path.Combine(_work, "out"), "Other.cmspkg", Path.Combine(_work, "readTemp")));
         }
 
-        [Fact]
-        public void PackageWithoutManifestIsRefused()
+        [Theory]
+        [InlineData("manifest.xml")]
+        [InlineData("Contents/FW-1/")]
+        public void PackageWithoutItsManifestOrAContentFolderIsRefused(string removedEntry)
         {
-            Directory.CreateDirectory(Path.Combine(_work, "out"));
-            using (var zip = new ZipFile())
+            var fileName = Write(TwoContentPackage());
+            using (var zip = ZipFile.Read(Path.Combine(_work, "out", fileName)))
             {
-                zip.AddEntry("Contents/APP-7/tool.cab", "application bytes");
-                zip.Save(Path.Combine(_work, "out", "Bare.cmspkg"));
+                zip.RemoveEntries(zip.Entries.Where(e => e.FileName.StartsWith(removedEntry)).ToList());
+                zip.Save();
             }
 
-            Assert.ThrowsAny<IOException>(() => new Reader().ReadAndExtractCmsPackage(Path.Combine(_work, "out"), "Bare.cmspkg", Path.Combine(_work, "readTemp")));
+            Assert.ThrowsAny<IOException>(() => new Reader().ReadAndExtractCmsPackage(Path.Combine(_work, "out"), fileName, Path.Combine(_work, "readTemp")));
         }
     }
 }
