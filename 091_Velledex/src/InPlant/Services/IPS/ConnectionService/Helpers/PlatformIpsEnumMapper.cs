@@ -49,13 +49,11 @@ namespace Velledex.InPlant.Services.IPS.ConnectionService.Helpers
             switch (connectionType)
             {
                 case PlatformCommConnectionTypeEnum.None: return IpsConnectionTypeEnum.None;
-                case PlatformCommConnectionTypeEnum.Ethernet: return IpsConnectionTypeEnum.Ethernet;
-                case PlatformCommConnectionTypeEnum.WiFi: return IpsConnectionTypeEnum.WiFi;
-                case PlatformCommConnectionTypeEnum.Cellular: return IpsConnectionTypeEnum.Cellular;
-                case PlatformCommConnectionTypeEnum.USB: return IpsConnectionTypeEnum.USB;
-                case PlatformCommConnectionTypeEnum.BlueTooth: return IpsConnectionTypeEnum.BlueTooth;
-                case PlatformCommConnectionTypeEnum.NFC: return IpsConnectionTypeEnum.NFC;
-                case PlatformCommConnectionTypeEnum.Wired: return IpsConnectionTypeEnum.Wired;
+                case PlatformCommConnectionTypeEnum.TcpEthernet: return IpsConnectionTypeEnum.TcpEthernet;
+                case PlatformCommConnectionTypeEnum.TcpWiFi: return IpsConnectionTypeEnum.TcpWiFi;
+                case PlatformCommConnectionTypeEnum.TcpCellular: return IpsConnectionTypeEnum.TcpCellular;
+                case PlatformCommConnectionTypeEnum.Usb: return IpsConnectionTypeEnum.Usb;
+                case PlatformCommConnectionTypeEnum.TcpBluetooth: return IpsConnectionTypeEnum.TcpBluetooth;
                 // Members with no matching case map to None and are then dropped with the other
                 // None entries.
                 default: return IpsConnectionTypeEnum.None;
