@@ -31,7 +31,12 @@ namespace Velledex.Dragon.Utility.Log
                         }
                         else
                         {
-                            GetModuleFileNameWin32(IntPtr.Zero, moduleName, moduleName.Capacity);
+                            // Off Windows there is no kernel32; the running program's path is
+                            // its first command-line argument.
+                            if (Environment.OSVersion.Platform == System.PlatformID.Unix)
+                                moduleName.Append(System.IO.Path.GetFullPath(Environment.GetCommandLineArgs()[0]));
+                            else
+                                GetModuleFileNameWin32(IntPtr.Zero, moduleName, moduleName.Capacity);
                             var moduleNameString = moduleName.ToString();
 
                             var logFolderName = @"Log\";

@@ -283,6 +283,10 @@ namespace Velledex.Dragon.Utility
 
         private static void UpdateMutexSecurity(object mutex)
         {
+            // Mutex access rules are Windows's; elsewhere the framework has none to set.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                return;
+
             var currentAccessControl = GetAccessControlMethodInfo.Invoke(mutex, null);
             AddAcessRuleMethodInfo.Invoke(currentAccessControl, new[] { MutexAccessRule });
             try

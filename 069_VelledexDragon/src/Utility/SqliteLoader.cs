@@ -23,11 +23,16 @@ namespace Velledex.Dragon.Utility
 				if (method != null)
 				{
 					Assembly assembly = (Assembly)method.Invoke(null, null);
-					Module module = assembly.GetModules()[0];
-					// Strips the module file name from its full path to get the entry assembly's
-					// folder, so the relative paths below resolve there.
-					string currentDirectory2 = module.FullyQualifiedName.Replace(module.Name, string.Empty);
-					Directory.SetCurrentDirectory(currentDirectory2);
+					// A host without an entry assembly (such as a test runner's domain) keeps its
+					// current directory.
+					if (assembly != null)
+					{
+						Module module = assembly.GetModules()[0];
+						// Strips the module file name from its full path to get the entry assembly's
+						// folder, so the relative paths below resolve there.
+						string currentDirectory2 = module.FullyQualifiedName.Replace(module.Name, string.Empty);
+						Directory.SetCurrentDirectory(currentDirectory2);
+					}
 				}
 				// The deployer is optional and runs only when its file sits beside the entry
 				// assembly.
