@@ -90,6 +90,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
             _memoryThreshold = memoryThreshold;
             _ramStorage = ramStorage;
             _persistableStorage = persistableStorage;
+
+            Sync.FinishInitialization();
         }
 
         public void Insert(IMessage message, bool raiseEvent = true)

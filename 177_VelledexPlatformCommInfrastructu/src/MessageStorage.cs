@@ -55,6 +55,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
             _headers = new List<MessageHeader>(_storage.GetHeaders());
             _messages = new TimeoutedListEx<IMessage>(MessageTimeout);
             _messages.Expired += MessageExpired;
+
+            Sync.FinishInitialization();
         }
 
         public void Insert(IMessage message, bool raiseEvent = true)
