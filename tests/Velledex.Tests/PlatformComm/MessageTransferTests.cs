@@ -110,11 +110,14 @@ namespace Velledex.Tests.PlatformComm
         {
             public Side(string name, IConnectionManager connectionManager)
             {
+                Name = name;
                 Service = new ReportedPlatforms();
                 Platforms = new PlatformManager(new ChannelManager(name, connectionManager, 5),
                     new CompositeConnectionEstablisher(), Service);
                 Transfer = new MessageTransferService(Platforms, new TopologyAnalyzer(Platforms));
             }
+
+            public string Name { get; private set; }
 
             public ReportedPlatforms Service { get; private set; }
 

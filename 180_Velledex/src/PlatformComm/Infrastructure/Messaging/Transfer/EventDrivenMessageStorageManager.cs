@@ -38,6 +38,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Transfer
 		public event EventHandler<MessageDeliveredEventArgs> MessageDelivered;
 		public event EventHandler<MessageSentEventArgs> MessageNotSent;
 
+		/// <param name="messageDeliveryTracker">The tracker of the messages sent here; it follows
+		/// this manager's events.</param>
 		/// <param name="maxQueuedSendRequests">How many messages may wait in the platforms' send
 		/// queues at once.</param>
 		public EventDrivenMessageStorageManager(IMessageStorage messageStorage, IMessageDeliveryTracker messageDeliveryTracker,
