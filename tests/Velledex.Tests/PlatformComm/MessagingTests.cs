@@ -54,7 +54,7 @@ namespace Velledex.Tests.PlatformComm
             }
         }
 
-        private sealed class Host : IDisposable
+        internal sealed class Host : IDisposable
         {
             private readonly MessageStorageManagerProxy _storageManager;
 
