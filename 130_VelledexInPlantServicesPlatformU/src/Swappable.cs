@@ -22,7 +22,10 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
         /// <summary>
         /// Backup battery for device.
         /// </summary>
-        Battery = 3
+        Battery = 3,
+        CoreBoard = 4,
+        Io = 5,
+        Other = 6
     }
 
     /// <summary>

@@ -58,6 +58,21 @@ namespace Velledex.Dragon.Swappable
         /// <summary>
         ///     Unknown module.
         /// </summary>
-        Unknown
+        Unknown,
+
+        /// <summary>
+        ///     Core board module.
+        /// </summary>
+        CoreBoard,
+
+        /// <summary>
+        ///     Core module.
+        /// </summary>
+        Core,
+
+        /// <summary>
+        ///     I/O module.
+        /// </summary>
+        Io
     }
 }

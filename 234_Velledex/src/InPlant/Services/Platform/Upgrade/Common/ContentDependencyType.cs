@@ -15,6 +15,14 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Common
         /// <summary>
         /// Hardware dependency.
         /// </summary>
-        Hardware
+        Hardware,
+        /// <summary>
+        /// Dependency on another content, named by its identifier.
+        /// </summary>
+        Content,
+        /// <summary>
+        /// Dependency on a swappable module, named by its module type.
+        /// </summary>
+        Module
     }
 }

@@ -20,6 +20,11 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
         /// </summary>
         private const string LicenseFolder = "NANDData\\License\\";
 
+        /// <summary>
+        /// PDF files go to the PDF folder of the storage card.
+        /// </summary>
+        private const string PdfFolder = "SDMemory\\PDF\\";
+
         private const int SignatureLength = 10;
 
         #endregion
@@ -167,6 +172,10 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                         {
                             contents.Add(new OsContent(cmsContent.Id, manifest, cmsContent.FileName));
                         }
+                        break;
+
+                    case Cms.ContentType.PdfFiles:
+                        contents.Add(new CommonContent(cmsContent.Id, manifest, new List<string> { cmsContent.FileName }, PdfFolder));
                         break;
 
                     default:
