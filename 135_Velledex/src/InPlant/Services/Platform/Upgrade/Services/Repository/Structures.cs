@@ -88,6 +88,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Repository
 		/// <summary>
 		/// Rejected by OsUpdater.Update before any device access.
 		/// </summary>
-		Unsupported = 10
+		Unsupported = 10,
+		/// <summary>
+		/// The names the OS content repository uses for the same image types.
+		/// </summary>
+		IMAGE_INVALID = Unsupported,
+		IMAGE_NK = Nk,
+		IMAGE_EBOOT = Boot,
+		IMAGE_ROS = Ros
 	}
 }
