@@ -16,3 +16,5 @@ using System.Runtime.CompilerServices;
 
 
 [assembly: InternalsVisibleToAttribute("Velledex.InPlant.Services.Platform.Upgrade.Bvt" + ", PublicKey=" + Velledex.Dragon.AssemblyAttribute.PublicKey)]
+// UpdateShell (234) returns the exit codes that UpdateShellLogic reads.
+[assembly: InternalsVisibleToAttribute("UpdateShell")]

@@ -93,11 +93,12 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                 throw new FileNotFoundException(string.Format("The manifest does not exist: {0}", manifestPath));
             }
 
-            // Each listed content needs its own folder under "contents", named by its Id; an empty
-            // Contents list passes once the manifest exists.
+            // Each listed content needs its own folder under "Contents", named by its Id, as the
+            // packages and the deployment service spell it; an empty Contents list passes once the
+            // manifest exists.
             foreach (Content content in installPackage.Contents)
             {
-                string contentPath = extractionPath + "\\contents\\" + content.Id;
+                string contentPath = extractionPath + "\\Contents\\" + content.Id;
                 if (!Directory.Exists(contentPath))
                 {
                     throw new DirectoryNotFoundException(string.Format("The content folder does not exist: {0}", contentPath));
