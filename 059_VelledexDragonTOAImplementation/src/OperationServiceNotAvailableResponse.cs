@@ -6,7 +6,7 @@ namespace Velledex.Dragon.TOA.Implementation
     {
         public OperationServiceNotAvailableResponse(string serviceName)
         {
-            Status = StatusValue.OperaionHandlerNotAvailable;
+            Status = StatusValue.TargetDoesNotSupportOperation;
             Message = serviceName;
         }
         

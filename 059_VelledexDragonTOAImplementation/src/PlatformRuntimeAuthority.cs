@@ -85,11 +85,11 @@ namespace Velledex.Dragon.TOA.Implementation
 
             switch (targetOperation.OperationType)
             {
-                case OperationType.Inquire:
-                case OperationType.Deliver:
+                case OperationType.Query:
+                case OperationType.Read:
                      access = AccessType.Read;
                     break;
-                case OperationType.Install:
+                case OperationType.Write:
                     access = AccessType.Create;
                     break;
             }
@@ -110,7 +110,7 @@ namespace Velledex.Dragon.TOA.Implementation
                     {
                         var result = _deviceActivationChecking.ActivationCheck(new ActivationCheckRequest(_platformId));
 
-                        if (result.ActivationCheckStatus != ActivationCheckStatus.Valid)
+                        if (result.ActivationCheckStatus != ActivationCheckStatus.ValidActivation)
                         {
                             isDeviceActivated = false;    
                         }
@@ -124,7 +124,7 @@ namespace Velledex.Dragon.TOA.Implementation
                     {
                         if(!isDeviceActivated)
                         {
-                            response.Status = StatusValue.DeviceNotActivated;
+                            response.Status = StatusValue.PlatformNotActivated;
                             response.Message = Velledex.Dragon.TOA.Implementation.TOA_Implemntation.BootActivationWarning;
                         }
                         else
@@ -143,7 +143,7 @@ namespace Velledex.Dragon.TOA.Implementation
                         {
                             var result = _licenseChecking.LicenseCheck(new LicenseCheckRequest(_platformId, targetOperation.TargetReference.TargetId));
 
-                            isApplicationLicensed = result.LicenseCheckStatus == LicenseCheckStatus.Valid;
+                            isApplicationLicensed = result.LicenseCheckStatus == LicenseCheckStatus.ValidLicense;
                         }
                         catch (Exception)
                         {
@@ -158,29 +158,29 @@ namespace Velledex.Dragon.TOA.Implementation
 
                         if (!isUserAuthorized)
                         {
-                            response.Status = StatusValue.UnauthorizedUser;
+                            response.Status = StatusValue.UserNotAuthorized;
                             response.Message = Velledex.Dragon.TOA.Implementation.TOA_Implemntation.UserNotAuthorized;
                         }
                         else if (!isDeviceActivated && false == isCore)
                         {
-                            response.Status = StatusValue.DeviceNotActivatedApplication;
+                            response.Status = StatusValue.PlatformNotActivatedAndNonCore;
                             response.Message = Velledex.Dragon.TOA.Implementation.TOA_Implemntation.DeviceNotActivatedApplication;
                         }
                         else if (!isApplicationLicensed)
                         {
-                            response.Status = StatusValue.UnlicensedApplication;
+                            response.Status = StatusValue.LicenseExpired;
                             response.Message = Velledex.Dragon.TOA.Implementation.TOA_Implemntation.ApplicationNotLicensed;                
                         }
                         else if (!isApplicationDependencyPresent)
                         {
-                            response.Status = StatusValue.ApplicationDependencyNotSatisfied;
+                            response.Status = StatusValue.DependencyCheckFailed;
                             response.Message = Velledex.Dragon.TOA.Implementation.TOA_Implemntation.ApplicationDependencyNotPresent;
                         }
                     }
                 }
                 catch (Exception exception)
                 {
-                    response.Status = StatusValue.UnexpectedException;
+                    response.Status = StatusValue.Failed;
                     response.Message = string.Format("Exception in TOA- reason- {0}", exception.Message);
                 }   
             }

@@ -7,8 +7,10 @@ using Velledex.Dragon.DevicePackageSupport.DdDeviceData;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageDomain;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageIM;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceCommon;
+using Constants = Velledex.Dragon.DevicePackageSupport.DdDeviceCommon.Constants;
 using Velledex.Dragon.Utility;
-namespace Velledex.Dragon.DeviceInfoLocatorService
+using Velledex.Dragon.DeviceInfoLocatorService.Interface;
+namespace Velledex.Dragon.DeviceInfoLocatorService.Implementation
 {
     /// <summary>
     /// This class implements IDeviceInfoLocatorService using the IMetadataReader class to access the metadata
@@ -29,7 +31,7 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
              {
                  case DdProtocol.HART:
                      return "HART";
-                 case DdProtocol.FF:
+                 case DdProtocol.FoundationFieldbus:
                      return "FF";
                  default:
                      // Enum values other than HART and FF come out as "NONE", and "NONE" does not
@@ -40,13 +42,13 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
 
          private static DdProtocol ConvertStringProtocolToEnum( string protocolStr )
          {
-             var deviceProtocol = DdProtocol.NONE;
+             var deviceProtocol = DdProtocol.None;
              // Matching goes through the Cmp extension, so the accepted spellings and case are
              // whatever Cmp allows. Any other text maps to NONE.
              if ( protocolStr.Cmp( "HART" ) )
                  deviceProtocol = DdProtocol.HART;
              else if ( protocolStr.Cmp( "FF" ) )
-                 deviceProtocol = DdProtocol.FF;
+                 deviceProtocol = DdProtocol.FoundationFieldbus;
 
              return deviceProtocol;
          }
@@ -86,7 +88,7 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
             var protocolAsEnum = ConvertStringProtocolToEnum( protocol );
             // NONE is the marker for an unrecognised name. Each protocol-based query rejects it
             // before it reaches the metadata reader.
-            if ( protocolAsEnum == DdProtocol.NONE )
+            if ( protocolAsEnum == DdProtocol.None )
                 throw new ArgumentException( "Could not parse the protocol name", "protocol" );
 
             return _metadataReader.GetManufacturers( protocolAsEnum );
@@ -101,7 +103,7 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
         public IDictionary<ulong, string> GetManufacturerDeviceTypes( string protocol, ulong manufacturerId )
         {
             var protocolAsEnum = ConvertStringProtocolToEnum( protocol );
-            if ( protocolAsEnum == DdProtocol.NONE )
+            if ( protocolAsEnum == DdProtocol.None )
                 throw new ArgumentException( "Could not parse the protocol name", "protocol" );
 
             return _metadataReader.GetDevices( protocolAsEnum, manufacturerId );
@@ -117,7 +119,7 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
          public IEnumerable<ulong> GetDeviceTypeDeviceRevisions( string protocol, ulong manufacturerId, ulong deviceType )
          {
              var protocolAsEnum = ConvertStringProtocolToEnum( protocol );
-             if ( protocolAsEnum == DdProtocol.NONE )
+             if ( protocolAsEnum == DdProtocol.None )
                  throw new ArgumentException( "Could not parse the protocol name", "protocol" );
 
              // The reader's result is returned as is, with no null check or copy.
@@ -136,7 +138,7 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
              ulong deviceRevision )
          {
              var protocolAsEnum = ConvertStringProtocolToEnum( protocol );
-             if ( protocolAsEnum == DdProtocol.NONE )
+             if ( protocolAsEnum == DdProtocol.None )
                  throw new ArgumentException( "Could not parse the protocol name", "protocol" );
 
              return _metadataReader.GetDdRevision( protocolAsEnum, manufacturerId, deviceType, deviceRevision );
@@ -153,7 +155,7 @@ namespace Velledex.Dragon.DeviceInfoLocatorService
          public string GetDeviceInfoFilePath( string protocol, ulong manufacturerId, ulong deviceType, ulong deviceRevision )
          {
              var protocolAsEnum = ConvertStringProtocolToEnum( protocol );
-             if ( protocolAsEnum == DdProtocol.NONE )
+             if ( protocolAsEnum == DdProtocol.None )
                  throw new ArgumentException( "Could not parse the protocol name", "protocol" );
 
              // The device revision is not used here. Every revision of a device type shares the

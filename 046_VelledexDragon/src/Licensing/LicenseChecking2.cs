@@ -43,7 +43,7 @@ namespace Velledex.Dragon.Licensing
             }
 
             License license = null;
-            LicenseCheckStatus status = LicenseCheckStatus.success;
+            LicenseCheckStatus status = LicenseCheckStatus.ValidLicense;
 
             try
             {
@@ -53,37 +53,37 @@ namespace Velledex.Dragon.Licensing
                 {
                     if (license.SerialNumber != licenseCheckRequest.PlatformId)
                     {
-                        status = LicenseCheckStatus.licensePlatformIdMismatch;
+                        status = LicenseCheckStatus.InvalidPlatformId;
                     }
 
-                    if (status == LicenseCheckStatus.success &&
+                    if (status == LicenseCheckStatus.ValidLicense &&
                        license.AppId != licenseCheckRequest.ApplicationId)
                     {
-                        status = LicenseCheckStatus.licenseAppIdMismatch;
+                        status = LicenseCheckStatus.InvalidApplicationId;
                     }
 
-                    if (status == LicenseCheckStatus.success && 
+                    if (status == LicenseCheckStatus.ValidLicense && 
                         license.DurationDays != 999)
                     {
                         if (license.StartDate.CompareTo(DateTime.Now) > 0) {
-                            status = LicenseCheckStatus.licenseUsePeriodHasntStarted;
+                            status = LicenseCheckStatus.InvalidLicenseStartDate;
                         }
 
                         if (CalculateLicenseExperationDate(license) < DateTime.Now)
                         {
-                            status = LicenseCheckStatus.licenseExpired;
+                            status = LicenseCheckStatus.LicenseIsExpired;
                         }
                     }
                 }
                 else
                 {
-                    status = LicenseCheckStatus.licenseNotFound;
+                    status = LicenseCheckStatus.LicenseNotFound;
                     license = new License();
                 }
             }
             catch (Exception)
             {
-                status = LicenseCheckStatus.licenseInvalidFormat;
+                status = LicenseCheckStatus.InvalidLicense;
                 license = new License();
             }
 

@@ -2,6 +2,7 @@ namespace Velledex.Dragon.Licensing
 {
     using System.Text;
 
+    using Dordanor.License.Business;
     using Velledex.Dragon.Licensing.Interface;
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace Velledex.Dragon.Licensing
     using System.Linq;
     using System.Text;
 
+    using Dordanor.License.Business;
     using Velledex.Dragon.Licensing.Interface;
     using Velledex.Dragon.Utility.Log;
 

@@ -58,6 +58,31 @@ namespace Velledex.Dragon.Swappable
         /// <summary>
         ///     Unknown module.
         /// </summary>
-        Unknown
+        Unknown,
+
+        /// <summary>
+        ///     Extended battery module.
+        /// </summary>
+        eBattery,
+
+        /// <summary>
+        ///     NFC module.
+        /// </summary>
+        Nfc,
+
+        /// <summary>
+        ///     Core board module.
+        /// </summary>
+        CoreBoard,
+
+        /// <summary>
+        ///     Core module.
+        /// </summary>
+        Core,
+
+        /// <summary>
+        ///     IO module.
+        /// </summary>
+        Io
     }
 }

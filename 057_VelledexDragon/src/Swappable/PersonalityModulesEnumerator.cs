@@ -25,16 +25,16 @@ namespace Velledex.Dragon.Swappable
             switch (moduleId)
             {
                 case 2:
-                    moduleType = ModuleType.ImxCpu;
+                    moduleType = ModuleType.Cpu;
                     break;
                 case 4:
-                    moduleType = ModuleType.Cell3G4G;
+                    moduleType = ModuleType.Cellular;
                     break;
                 case 7:
                     moduleType = ModuleType.Wireless;
                     break;
                 case 6:
-                    moduleType = ModuleType.Cam;
+                    moduleType = ModuleType.Camera;
                     break;
                 case 5:
                     moduleType = ModuleType.Cdb;

@@ -8,6 +8,7 @@ using System.Xml.Linq;
 
 using Velledex.Dragon.DevicePackageSupport.Common;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceCommon;
+using Constants = Velledex.Dragon.DevicePackageSupport.DdDeviceCommon.Constants;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceIM;
 
 #endregion
@@ -75,7 +76,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                 Ddrootpath, protocol, manufacturerId, deviceType);
             // HART names need exactly two more characters after the device revision ("03??.*"). FF
             // allows any tail, so FF names carry extra characters before the extension.
-            string searchPatternFileFilter = protocol == DdProtocol.DdProtocolHART
+            string searchPatternFileFilter = protocol == DdProtocol.HART
                                                  ? String.Format("{0:x2}??.*", deviceRevision)
                                                  : String.Format("{0:x2}*.*", deviceRevision);
 
@@ -116,13 +117,13 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                     // For FF, a file name ending in "5" switches the CFF lookup to the exact
                     // device and description revision. Otherwise any CFF for the device revision
                     // is taken.
-                    if (protocol == DdProtocol.DdProtocolFF && fileinfo.Name.EndsWith("5"))
+                    if (protocol == DdProtocol.FoundationFieldbus && fileinfo.Name.EndsWith("5"))
                     {
                         isManufacturerCompliant = true;
                     }
                 }
 
-                if (protocol == DdProtocol.DdProtocolFF)
+                if (protocol == DdProtocol.FoundationFieldbus)
                 {
                     var cffPath = isManufacturerCompliant
                                       ? String.Format("{0:x2}{1:x2}*.cff", deviceRevision, maxddRev)
@@ -191,13 +192,13 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                             foreach (FileInfo nextFileInsideDirectory in nextDeviceTypeDir.GetFiles(searchPatternForDuplicates))
                             {
                                 ddfilesofdeviceList.Add(new DdFile(nextFileInsideDirectory.Name));
-                                if (protocol == DdProtocol.DdProtocolFF && nextFileInsideDirectory.Name.EndsWith("5"))
+                                if (protocol == DdProtocol.FoundationFieldbus && nextFileInsideDirectory.Name.EndsWith("5"))
                                 {
                                     isManufacturerCompliant = true;
                                 }
                             }
 
-                            if (protocol == DdProtocol.DdProtocolFF)
+                            if (protocol == DdProtocol.FoundationFieldbus)
                             {
                                 var cffPath = isManufacturerCompliant
                                                   ? String.Format("{0}*.cff", devRevAndDdRev)
@@ -330,7 +331,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
 
             switch (ddDevice.Protocol)
             {
-                case DdProtocol.DdProtocolHART:
+                case DdProtocol.HART:
                     // HART type is six-digit hex manufacturer and four-digit hex type, e.g. 0x26
                     // and 0x1a give "000026\001a". The backslash is literal, not
                     // Path.DirectorySeparatorChar.
@@ -338,7 +339,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
 
                     break;
 
-                case DdProtocol.DdProtocolFF:
+                case DdProtocol.FoundationFieldbus:
                     // The FF type is written in decimal, unlike HART, so the same number gives a
                     // different folder name.
                     pathToDdDictionary += string.Format(@"{0:x6}\{1}", ddDevice.ManufacturerId, ddDevice.DeviceType);
@@ -368,9 +369,9 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
             }
             switch (ddProtocol)
             {
-                case DdProtocol.DdProtocolHART:
+                case DdProtocol.HART:
                     return string.Format(@"{0}{1}HART", Ddrootpath, seperator);
-                case DdProtocol.DdProtocolFF:
+                case DdProtocol.FoundationFieldbus:
                     return string.Format(@"{0}{1}FF", Ddrootpath, seperator);
                 default:
                     throw new ArgumentOutOfRangeException("ddProtocol");

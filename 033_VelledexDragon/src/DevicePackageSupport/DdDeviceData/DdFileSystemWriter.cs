@@ -4,6 +4,7 @@ using System.IO;
 
 using Velledex.Dragon.DevicePackageSupport.Common;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceCommon;
+using Constants = Velledex.Dragon.DevicePackageSupport.DdDeviceCommon.Constants;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceIM;
 
 namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData

@@ -1,5 +1,6 @@
 using Velledex.Dragon.DevicePackageSupport.Common;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceCommon;
+using Constants = Velledex.Dragon.DevicePackageSupport.DdDeviceCommon.Constants;
 using Velledex.Dragon.DevicePackageSupport.DdDeviceIM;
 
 using System;
@@ -122,7 +123,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
             }
 
             // Anything other than HART is labelled "FF".
-            string result = ddDevice.Protocol == DdProtocol.DdProtocolHART
+            string result = ddDevice.Protocol == DdProtocol.HART
                                 ? string.Format("HART")
                                 : string.Format("FF");
             // e.g. HART, manufacturer 0x26, type 0x1a, device revision 3, description revision 5
@@ -145,7 +146,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                 throw new ArgumentNullException("ddDictionary");
             }
 
-            string result = ddDictionary.Protocol == DdProtocol.DdProtocolHART
+            string result = ddDictionary.Protocol == DdProtocol.HART
                                 ? string.Format("HART")
                                 : string.Format("FF");
             result += string.Format("_{0}", ddDictionary.DictionaryName);
@@ -165,7 +166,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                 throw new ArgumentNullException("ddDevice");
             }
 
-            string result = ddDevice.Protocol == DdProtocol.DdProtocolHART
+            string result = ddDevice.Protocol == DdProtocol.HART
                                 ? string.Format("HART")
                                 : string.Format("FF");
             result += string.Format("_{0:x6}_{1:x4}", ddDevice.ManufacturerId, ddDevice.DeviceType);
@@ -188,7 +189,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                 throw new ArgumentNullException("ddDictionary");
             }
 
-            string result = ddDictionary.Protocol == DdProtocol.DdProtocolHART
+            string result = ddDictionary.Protocol == DdProtocol.HART
                                 ? string.Format("HART")
                                 : string.Format("FF");
             result += string.Format("_{0}", ddDictionary.DictionaryName);

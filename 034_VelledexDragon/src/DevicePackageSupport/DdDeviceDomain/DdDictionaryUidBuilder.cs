@@ -41,8 +41,8 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceDomain
 		/// <returns>the unique identifier for the DD dictionary construct</returns>
 		public static string GetDdDictionaryUid(DdProtocol protocol, string dictionaryName)
 		{
-			// Produces "protocol|name", for example "FF|FfDictionary". A null name is formatted as
-			// empty, which leaves "FF|", so the caller should pass a real name.
+			// Produces "protocol|name", for example "FoundationFieldbus|FfDictionary". A null name is formatted as
+			// empty, which leaves "FoundationFieldbus|", so the caller should pass a real name.
 			return string.Format("{0}|{1}", protocol, dictionaryName);
 		}
 	}

@@ -25,12 +25,12 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceDomain
 			DdDictionary ddHartDictionary = ddFileSystemReaderSource.GetDdDictionary(DdProtocol.HART, "HartDictionary");
 			// Only these two fixed dictionary names are read, one per protocol; any other
 			// dictionary in the source is not copied.
-			DdDictionary ddFfDictionary = ddFileSystemReaderSource.GetDdDictionary(DdProtocol.FF, "FfDictionary");
+			DdDictionary ddFfDictionary = ddFileSystemReaderSource.GetDdDictionary(DdProtocol.FoundationFieldbus, "FfDictionary");
 
 			// handle the DdDevices.
 			List<DdDevice> ddHartDevices = ddFileSystemReaderSource.GetDdDevices(DdProtocol.HART);
 			// Only HART and FF devices are gathered, so devices of any other protocol stay behind.
-			List<DdDevice> ddFfDevices = ddFileSystemReaderSource.GetDdDevices(DdProtocol.FF);
+			List<DdDevice> ddFfDevices = ddFileSystemReaderSource.GetDdDevices(DdProtocol.FoundationFieldbus);
 
 			// copy the hart dictionary.
 			string ddHartDictionaryPath = DdItemConversion.GetFullPath(ddHartDictionary, ddFileSystemReaderSource.Ddrootpath);

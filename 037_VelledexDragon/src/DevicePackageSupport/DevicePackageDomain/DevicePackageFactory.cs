@@ -175,7 +175,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageDomain
 
             if (!manifest.DeviceInfo.IsDictionary)
             {
-                ddItem = new DdDevice((DeviceProtocol) manifest.DeviceInfo.Protocol,
+                ddItem = new DdDevice(manifest.DeviceInfo.Protocol,
                     manifest.DeviceInfo.ManufacturerId,
                     manifest.DeviceInfo.DeviceId,
                     manifest.DeviceInfo.DeviceRev,
