@@ -135,7 +135,7 @@ namespace Velledex.Dragon.TOA.Implementation
                     }
                     else
                     {
-                        var userInfo = new UserInfo(new Guid(), "user1");
+                        var userInfo = new UserInfo(new Guid(), "user1", null);
 
                         isUserAuthorized = _authorization.IsAuthorized(userInfo, resource, access);
 
