@@ -61,6 +61,16 @@ namespace Velledex.Dragon.Swappable
         Unknown,
 
         /// <summary>
+        ///     Extended battery module.
+        /// </summary>
+        eBattery,
+
+        /// <summary>
+        ///     NFC module.
+        /// </summary>
+        Nfc,
+
+        /// <summary>
         ///     Core board module.
         /// </summary>
         CoreBoard,
