@@ -1219,11 +1219,11 @@ namespace EvreRex.RoundTextBox
 
 			if ( Environment.OSVersion.Platform == PlatformID.WinCE )
 			{
-				m_DrawingHelper.SetSmoothingMode( SmoothingMode.AntiAlias );
+				m_DrawingHelper.SetSmoothingMode( SmoothingMode.SmoothingModeAntiAlias );
 			}
 			else
 			{
-				m_DrawingHelper.SetSmoothingMode( SmoothingMode.Default );
+				m_DrawingHelper.SetSmoothingMode( SmoothingMode.SmoothingModeDefault );
 			}
 
 			var clrBorderColor = Focused ? m_BorderColorFocused : m_BorderColor;
@@ -1813,7 +1813,7 @@ namespace EvreRex.RoundTextBox
 
 			if ( m_bIsCursorVisible )
 			{
-				m_DrawingHelper.SetSmoothingMode( SmoothingMode.None );
+				m_DrawingHelper.SetSmoothingMode( SmoothingMode.SmoothingModeNone );
 				m_DrawingHelper.DrawLine( aGr, m_CursorColor, m_cdCursor.X, m_cdCursor.Y, m_cdCursor.X, m_cdCursor.Y + m_cdCursor.Height, m_ScaleFactor.Width * KCursorWidth );
 			}
 		}
@@ -2377,7 +2377,7 @@ namespace EvreRex.RoundTextBox
 
 			var rectBounds = new Rectangle( aRec.X, aRec.Y, aRec.Width - 1, aRec.Height - 1 );
 
-			m_DrawingHelper.SetSmoothingMode( SmoothingMode.AntiAlias );
+			m_DrawingHelper.SetSmoothingMode( SmoothingMode.SmoothingModeAntiAlias );
 			m_DrawingHelper.FillEllipse( aGr, m_ClearButtonColor, rectBounds );
 			m_DrawingHelper.DrawCircle( aGr, m_ClearButtonColor, rectBounds, KBorderWidth );
 

@@ -545,7 +545,7 @@ namespace EvreRex.TextViewer
 			{
                 // The stored radius is multiplied by the screen scale width on read. The setter
                 // stores the value unscaled, so reading it back can return a different number.
-                return (int)(m_Radius * HardwareParameters.ScaleFactor.ScaleDimensions.Width);
+                return (int)(m_Radius * Common.HardwareParameters.ScaleFactor.ScaleDimensions.Width);
 			}
 			set
 			{

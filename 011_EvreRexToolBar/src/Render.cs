@@ -70,7 +70,7 @@ namespace EvreRex.ToolBar
 			RectangleF r = GetBoundsF(bounds, aCursorSettings.Margins);
 			float radius = ScaledBorderArch(aCursorSettings.CursorRadius);
 
-			aDrawingHelper.SetSmoothingMode(SmoothingMode.HighSpeed);
+			aDrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeHighSpeed);
 
 			// The gradient path uses CursorBackground; the flat path builds an InkColor from
 			// CursorColor alone.
@@ -115,7 +115,7 @@ namespace EvreRex.ToolBar
 			DrawImage(gr, imageRect, imageIndex, aTool.StretchImage, aTool.ImageAlignment);
 
 			Rectangle textRect = GetMarginizedBounds(aBounds, aTool.TextMargins);
-			TextRenderer.TextWrapper.DrawText(gr, textRect, aTool.Text, titleFont, fontColor, aTool.TextAlignment);
+			Common.TextRenderer.TextWrapper.DrawText(gr, textRect, aTool.Text, titleFont, fontColor, aTool.TextAlignment);
 		}
 
 		#endregion Tool

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using EvreRex.Common;
 using EvreRex.Common.Drawing;
 using EvreRex.Common.Layout;
 using System.ComponentModel;

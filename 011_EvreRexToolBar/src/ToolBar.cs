@@ -1280,7 +1280,7 @@ namespace EvreRex.ToolBar
          
             // The fill is drawn without anti-aliasing. PaintBackground itself switches to high
             // quality before filling.
-            this.m_DrawingHelper.SetSmoothingMode(SmoothingMode.None);
+            this.m_DrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeNone);
             if (this.Focused)
             {
                 this.PaintBackground(gxOff, this.GradientBackgroundFocused);
@@ -1295,11 +1295,11 @@ namespace EvreRex.ToolBar
             {
                 // Smoothing the border is applied only on Windows CE. On other platforms the
                 // border is drawn aliased.
-                m_DrawingHelper.SetSmoothingMode(SmoothingMode.AntiAlias);
+                m_DrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeAntiAlias);
             }
             else
             {
-                m_DrawingHelper.SetSmoothingMode(SmoothingMode.None);
+                m_DrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeNone);
             }
             
             if (this.Focused)
@@ -1641,7 +1641,7 @@ namespace EvreRex.ToolBar
                 correction = CBorderSize;
             }
 
-            m_DrawingHelper.SetSmoothingMode(SmoothingMode.HighQuality);
+            m_DrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeHighQuality);
             // Only the corners away from the docked edge are rounded. Fill draws a plain rectangle
             // with radius 0, and Bottom keeps the full height because the bottom edge is open.
             switch (this.Dock)

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using EvreRex.Common;
 using EvreRex.Common.TextRenderer;
 using EvreRex.Common.Layout;
-using EvreRex.Common.Skinning;
-using EvreRex.Common.Imaging;
 using EvreRex.Common.Drawing;
 
 namespace EvreRex.TransparentControls

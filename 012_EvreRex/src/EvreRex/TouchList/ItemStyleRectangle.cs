@@ -107,7 +107,7 @@ namespace EvreRex.TouchList
         {
             // The getter returns the stored value times the screen height scale, while the setter
             // stores the value as given. With a scale of 2, setting 6 reads back as 12.
-            get { return m_Radius * HardwareParameters.ScaleFactor.ScaleDimensions.Height; }
+            get { return m_Radius * Common.HardwareParameters.ScaleFactor.ScaleDimensions.Height; }
             set
             {
                 m_Radius = value;
@@ -279,7 +279,7 @@ namespace EvreRex.TouchList
                 {
                     // Corner ellipse size, twice the scaled radius: a radius of 6 at scale 1.5
                     // gives 2 × 9 = 18 px.
-                    int aRadius = 2 * (int)(HardwareParameters.ScaleFactor.ScaleDimensions.Height * m_Radius);
+                    int aRadius = 2 * (int)(Common.HardwareParameters.ScaleFactor.ScaleDimensions.Height * m_Radius);
                     // basic draw using solid color
                     if (FillColor.Equals(Color.Transparent))
                     {
@@ -388,7 +388,7 @@ namespace EvreRex.TouchList
 
                     gr1.Clear(m_TransparentColorKey);
 
-                    m_DrawingHelper.SetSmoothingMode(SmoothingMode.AntiAlias);
+                    m_DrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeAntiAlias);
                     m_DrawingHelper.FillRoundedRect(gr1, rcItem, aRadius, aGradientTemplate, aBorderColor, 1.0f, GradientFillDirection.TopToBottom);
                 }
             }

@@ -860,7 +860,7 @@ namespace EvreRex.TransparentControls
             if (Environment.OSVersion.Platform == PlatformID.WinCE)
             {
                 // High-quality smoothing is only requested on CE.
-                m_RoundRectRenderer.SetSmoothingMode(EvreRex.Common.Drawing.SmoothingMode.HighQuality);
+                m_RoundRectRenderer.SetSmoothingMode(EvreRex.Common.Drawing.SmoothingMode.SmoothingModeHighQuality);
             }
             // The gradient runs horizontally, and a radius of 0 is passed through unchanged.
             m_RoundRectRenderer.FillRoundedRect(gr, aRect,  m_Radius, aGradientTemplate, aBorderColor, aBorderWidth, EvreRex.Common.Drawing.GradientFillDirection.LeftToRight);

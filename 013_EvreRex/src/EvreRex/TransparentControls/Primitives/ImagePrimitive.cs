@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Reflection;
-using EvreRex.Common.Helpers2;
 using EvreRex.Common;
 using EvreRex.Common.Drawing;
 
