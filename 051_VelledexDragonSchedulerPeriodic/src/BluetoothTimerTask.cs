@@ -32,15 +32,15 @@ namespace Velledex.Dragon.Scheduler.Periodic {
         #endregion
 
         /// <summary>
-        /// Cycles Off, High, Low, then back to Off; any other value restarts at Off.
+        /// Cycles Off, Connected, Disconnected, then back to Off; any other value restarts at Off.
         /// </summary>
         private BluetoothLevel GetNextLevel() {
             switch (_level) {
                 case BluetoothLevel.Off:
-                    return BluetoothLevel.High;
-                case BluetoothLevel.High:
-                    return BluetoothLevel.Low;
-                case BluetoothLevel.Low:
+                    return BluetoothLevel.Connected;
+                case BluetoothLevel.Connected:
+                    return BluetoothLevel.Disconnected;
+                case BluetoothLevel.Disconnected:
                     return BluetoothLevel.Off;
             }
 

@@ -31,23 +31,23 @@ namespace Velledex.Dragon.Scheduler.Periodic {
         #endregion
 
         /// <summary>
-        /// Cycles None, Off, Low, Medium, High, then back to None; unknown values restart at None.
+        /// Cycles Disconnected, Off, Poor, Good, Excellent, then back to Disconnected; unknown values restart at Disconnected.
         /// </summary>
         private WiFiLevel GetNextLevel() {
             switch (_level) {
-                case WiFiLevel.None:
+                case WiFiLevel.Disconnected:
                     return WiFiLevel.Off;
                 case WiFiLevel.Off:
-                    return WiFiLevel.Low;
-                case WiFiLevel.Low:
-                    return WiFiLevel.Medium;
-                case WiFiLevel.Medium:
-                    return WiFiLevel.High;
-                case WiFiLevel.High:
-                    return WiFiLevel.None;
+                    return WiFiLevel.Poor;
+                case WiFiLevel.Poor:
+                    return WiFiLevel.Good;
+                case WiFiLevel.Good:
+                    return WiFiLevel.Excellent;
+                case WiFiLevel.Excellent:
+                    return WiFiLevel.Disconnected;
             }
 
-            return WiFiLevel.None;
+            return WiFiLevel.Disconnected;
         }
 
         #region Method: IWiFiTimerTask

@@ -20,9 +20,9 @@ namespace Velledex.Dragon.Controls.Models
 		public WiFiStatusBarModel(IWiFiTimerTask timer)
 		{
 			this._timer = timer;
-			// The level stays Unknown until the timer reports a value, since nothing else here
+			// The level stays Disconnected until the timer reports a value, since nothing else here
 			// sets it.
-			Level = Scheduler.Periodic.Interface.WiFiLevel.Unknown;
+			Level = Scheduler.Periodic.Interface.WiFiLevel.Disconnected;
 		}
 		#endregion
 
