@@ -1,5 +1,4 @@
-// Stand-in for Microsoft.WindowsCE.Forms.Message (Compact Framework): a window message with
-// its handle, number and two parameters.
+// Stand-in for Microsoft.WindowsCE.Forms.Message of the Compact Framework: a window message.
 using System;
 
 namespace Microsoft.WindowsCE.Forms
@@ -14,12 +13,7 @@ namespace Microsoft.WindowsCE.Forms
 
         public static Message Create(IntPtr hWnd, int msg, IntPtr wparam, IntPtr lparam)
         {
-            Message message = new Message();
-            message.HWnd = hWnd;
-            message.Msg = msg;
-            message.WParam = wparam;
-            message.LParam = lparam;
-            return message;
+            return new Message { HWnd = hWnd, Msg = msg, WParam = wparam, LParam = lparam };
         }
     }
 }
