@@ -260,6 +260,8 @@ namespace EvreRex.TransparentControls
 
     protected override void OnMouseDown(MouseEventArgs e)
     {
+      if (e.Button == MouseButtons.Left)
+        m_Hover = true;
       base.OnMouseDown(e);
       RedrawBackground();
     }

@@ -145,6 +145,16 @@ namespace EvreRex.TextViewer
 			}
 		}
 
+		public Color ScrollBarColor
+		{
+			get { return m_ScrollBar.ScrollBarColor; }
+			set
+			{
+				m_ScrollBar.ScrollBarColor = value;
+				RedrawForeground();
+			}
+		}
+
 		public VerticalIndicatorScrollBar ScrollBar
 		{
 			get { return m_ScrollBar; }

@@ -42,12 +42,12 @@ namespace Velledex.Dragon.Controls
             this.SelectedToolIndexChanged += OnSelectedToolIndexChanged;
             this.SelectedToolPressedAgain += OnSelectedToolPressedAgain;
             
-            SetAlignment(Interface.ApplicationBarVAlign.BOTTOM);
-            SetButtonSize(Interface.ApplicationBarButtonSize.FULL);
+            SetAlignment(Interface.ApplicationBarVAlign.Bottom);
+            SetButtonSize(Interface.ApplicationBarButtonSize.Static);
             Buttons = new System.Collections.Generic.List<Interface.IApplicationBarButton>();
             IsInitialized = false;
             IsVisible = false;
-            Mode = Interface.ApplicationBarMode.NONE;
+            Mode = Interface.ApplicationBarMode.None;
             Size = new System.Drawing.Size(480, 74);
 
             this.ResumeLayout(false);

@@ -72,8 +72,8 @@ namespace Velledex.Dragon.Controls
         public void AddButton(IApplicationBarButton button, int imagetopmargin)
         {
             if (button == null) return;
-            if (Alignment == ApplicationBarVAlign.TOP && Buttons.Count > (MaxTopAlignButtons - 1)) return;
-            if (Alignment == ApplicationBarVAlign.BOTTOM && Buttons.Count > (MaxTopAlignButtons - 1)) return;
+            if (Alignment == ApplicationBarVAlign.Top && Buttons.Count > (MaxTopAlignButtons - 1)) return;
+            if (Alignment == ApplicationBarVAlign.Bottom && Buttons.Count > (MaxTopAlignButtons - 1)) return;
             // Text must be unique within a bar: SelectButton looks buttons up by Text with
             // SingleOrDefault, which would throw on duplicates. A repeated text is silently
             // dropped.
@@ -150,20 +150,20 @@ namespace Velledex.Dragon.Controls
         public void SetAlignment(ApplicationBarVAlign alignment)
         {
             Alignment = alignment;
-            Location = alignment == ApplicationBarVAlign.TOP ? _topLocation : _bottomLocation;
-            Cursor.CursorColor = (alignment == ApplicationBarVAlign.TOP) ? WindowManagement.VelledexBlue : System.Drawing.Color.Black;
-            Cursor.CursorBackground.Color1 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Gainsboro : System.Drawing.Color.Black;
-            Cursor.CursorBackground.Color4 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.FromArgb(64, 64, 64) : System.Drawing.Color.Black;
+            Location = alignment == ApplicationBarVAlign.Top ? _topLocation : _bottomLocation;
+            Cursor.CursorColor = (alignment == ApplicationBarVAlign.Top) ? WindowManagement.VelledexBlue : System.Drawing.Color.Black;
+            Cursor.CursorBackground.Color1 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Gainsboro : System.Drawing.Color.Black;
+            Cursor.CursorBackground.Color4 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.FromArgb(64, 64, 64) : System.Drawing.Color.Black;
 
-            GradientBackground.Color1 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.White : System.Drawing.Color.DimGray;
-            GradientBackground.Color2 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
-            GradientBackground.Color3 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
-            GradientBackground.Color4 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Silver : System.Drawing.Color.DimGray;
+            GradientBackground.Color1 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.White : System.Drawing.Color.DimGray;
+            GradientBackground.Color2 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
+            GradientBackground.Color3 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
+            GradientBackground.Color4 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Silver : System.Drawing.Color.DimGray;
 
-            GradientBackgroundFocused.Color1 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.White : System.Drawing.Color.DimGray;
-            GradientBackgroundFocused.Color2 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
-            GradientBackgroundFocused.Color3 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
-            GradientBackgroundFocused.Color4 = (alignment == ApplicationBarVAlign.TOP) ? System.Drawing.Color.Silver : System.Drawing.Color.DimGray;
+            GradientBackgroundFocused.Color1 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.White : System.Drawing.Color.DimGray;
+            GradientBackgroundFocused.Color2 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
+            GradientBackgroundFocused.Color3 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Empty : System.Drawing.Color.Black;
+            GradientBackgroundFocused.Color4 = (alignment == ApplicationBarVAlign.Top) ? System.Drawing.Color.Silver : System.Drawing.Color.DimGray;
         }
 
         public void SelectButton(string buttonName)
@@ -185,13 +185,13 @@ namespace Velledex.Dragon.Controls
         public void SetButtonSize(ApplicationBarButtonSize size)
         {
             ButtonSize = size;
-            if (size == ApplicationBarButtonSize.FULL)
+            if (size == ApplicationBarButtonSize.Static)
             {
-                ToolsPerPage = Alignment == ApplicationBarVAlign.TOP ? MaxTopAlignButtons : MaxBottomAlignButtons;
+                ToolsPerPage = Alignment == ApplicationBarVAlign.Top ? MaxTopAlignButtons : MaxBottomAlignButtons;
             }
             else
             {
-                ToolsPerPage = Alignment == ApplicationBarVAlign.TOP ? ((Tools.Count < MaxTopAlignButtons) ? Tools.Count : MaxTopAlignButtons) : ((Tools.Count < MaxBottomAlignButtons) ? Tools.Count : MaxBottomAlignButtons);
+                ToolsPerPage = Alignment == ApplicationBarVAlign.Top ? ((Tools.Count < MaxTopAlignButtons) ? Tools.Count : MaxTopAlignButtons) : ((Tools.Count < MaxBottomAlignButtons) ? Tools.Count : MaxBottomAlignButtons);
             }
         }
 

@@ -8,9 +8,7 @@ using Velledex.Dragon.Controls.Interface;
 using System.Windows.Forms;
 
 using EvreRex.TransparentControls;
-using EvreRex.Common.Enums;
 
-using Velledex.Dragon.Controls.Properties;
 using EvreRex.Common.Layout;
 
 ///

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using EvreRex.Common.Layout;
 using EvreRex.TransparentControls;
 using EvreRex.TextViewer;
-using EvreRex.TButtons;
 using Velledex.Dragon.Controls.Interface;
 using Velledex.Dragon.Controls.Presenters;
 
@@ -119,7 +118,7 @@ namespace Velledex.Dragon.Controls
             _scrollableTitle.Size = new System.Drawing.Size(this.Width, this.Height);
             _scrollableTitle.Location = new System.Drawing.Point(0, 0);
             _scrollableTitle.AutoScroll = true;
-            _scrollableTitle.ScrollBarAnimationType = ScrollbarAnimationType.Static;
+            _scrollableTitle.ScrollBarAnimationType = ScrollbarAnimationType.AlwaysVisible;
             _scrollableTitle.ScrollBarWidth = 5;
 
 
@@ -163,7 +162,7 @@ namespace Velledex.Dragon.Controls
                 {
                     _scrollableTitle.Size = new System.Drawing.Size(this.Width, this.Height);
                     _scrollableTitle.AutoScroll = true;
-                    _scrollableTitle.ScrollBarAnimationType = ScrollbarAnimationType.Static;
+                    _scrollableTitle.ScrollBarAnimationType = ScrollbarAnimationType.AlwaysVisible;
                     _scrollableTitle.ScrollBarWidth = 5;
                     _scrollableTitle.ScrollBarColor = Color.Black;
                 }

@@ -5,6 +5,7 @@ namespace Velledex.Dragon.Controls
     using System.Drawing;
     using System.Threading;
     using Common;
+    using Velledex.Dragon.Navigation;
     using Interface;
     using EvreRex.TransparentControls;
 

@@ -99,9 +99,9 @@ namespace Velledex.Dragon.Controls
             DateTime currTime = DateTime.Now;
             xAxis.GridLinesVisible = false;
             xAxis.LabelsVisible = true;
-            // FloatLeft keeps the newest time on the right edge, so the window runs back from now;
+            // Strip keeps the newest time on the right edge, so the window runs back from now;
             // any other mode runs forward from now.
-            if (animationType == AnimationMode.FloatLeft)
+            if (animationType == AnimationMode.Strip)
             {
                 xAxis.MinValue = currTime - TimeSpan.FromMilliseconds(_millisecondsRetained);
                 xAxis.MaxValue = currTime;
@@ -128,7 +128,7 @@ namespace Velledex.Dragon.Controls
             _lineChart.Margins.Top = 20;
             _lineChart.Margins.Bottom = 50;
             _lineChart.Margins.Left = 70;
-            _lineChart.MouseMode = MouseMode.NoSelection;
+            _lineChart.MouseMode = MouseMode.None;
             _lineChart.Size = parent.Size;
             _lineChart.XAxis = xAxis;
 
@@ -303,7 +303,7 @@ namespace Velledex.Dragon.Controls
                 // hold at least one point.
                 int lastIndex = _lineChart.ChartData[0].DataItems.Count - 1;
                 var startTime = (DateTime)_lineChart.ChartData[0].DataItems[lastIndex].X;
-                if (_lineChart.AnimationMode == AnimationMode.FloatLeft)
+                if (_lineChart.AnimationMode == AnimationMode.Strip)
                 {
                     xAxis.MinValue = startTime - TimeSpan.FromMilliseconds(length);
                     xAxis.MaxValue = startTime;
@@ -368,7 +368,7 @@ namespace Velledex.Dragon.Controls
                 lastTime = DateTime.Now;
             }
 
-            if (_defaultAnimationMode == AnimationMode.FloatLeft)
+            if (_defaultAnimationMode == AnimationMode.Strip)
             {
                 DateTime defaultMinValTime = lastTime - TimeSpan.FromMilliseconds(_millisecondsRetained);
                 xAxis.MinValue = defaultMinValTime;

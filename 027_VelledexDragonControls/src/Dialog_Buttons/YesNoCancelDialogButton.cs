@@ -4,10 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Velledex.Dragon.Controls.Interface;
-using Velledex.Dragon.Controls.Properties;
 
 using EvreRex.TransparentControls;
-using EvreRex.Common.Enums;
 using EvreRex.Common.Layout;
 
 namespace Velledex.Dragon.Controls.Dialog_Buttons

@@ -123,9 +123,9 @@ namespace Velledex.Dragon.Controls.Utilities
             /// </summary>
             public const int DefaultHeight = 74;
             public const int DefaultWidth = 480;
-            public const ApplicationBarMode DefaultMode = ApplicationBarMode.Show;
+            public const ApplicationBarMode DefaultMode = ApplicationBarMode.Default;
             public const ApplicationBarVAlign DefaultVerticalAlignment = ApplicationBarVAlign.Top;
-            public const ApplicationBarButtonSize DefaultButtonSize = ApplicationBarButtonSize.Standard;
+            public const ApplicationBarButtonSize DefaultButtonSize = ApplicationBarButtonSize.Dynamic;
         }
 
         public struct DialogButtons {
