@@ -23,13 +23,13 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
         public EStatus Extract( string binFilePath, HornetDeviceInfo hornetDeviceInfo )
         {
-            CdbUpdateMgr.Log( "Extracting hornet bin image file", new Dictionary<string, object>() { { "File :", binFilePath } }, TraceEventType.Information, EVerbosity.STANDARD );
+            CdbUpdateMgr.Log( "Extracting hornet bin image file", new Dictionary<string, object>() { { "File :", binFilePath } }, TraceEventType.Information, EVerbosity.MAJOR_STEP_LOG );
             FileInfo fileInfo = new FileInfo( binFilePath );
             if( hornetDeviceInfo.m_SystemRomMfgId == HornetDeviceConfig.FLASH_MFG_ST )
             {
                 if( ( hornetDeviceInfo.m_SoftwareRevMajor < 6 ) || ( ( hornetDeviceInfo.m_SoftwareRevMajor == 6 ) && ( hornetDeviceInfo.m_SoftwareRevMinor < 8 ) ) )
                 {
-                    return EStatus.VERSION_NOT_SUPPORTED;
+                    return EStatus.WRONG_BBLK_VERSION;
                 }
 
             }
@@ -37,14 +37,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             {
                 if( ( hornetDeviceInfo.m_SoftwareRevMajor < 6 ) || ( ( hornetDeviceInfo.m_SoftwareRevMajor == 6 ) && ( hornetDeviceInfo.m_SoftwareRevMinor < 9 ) ) )
                 {
-                    return EStatus.VERSION_NOT_SUPPORTED;
+                    return EStatus.WRONG_BBLK_VERSION;
                 }
 
             }
 
             if( fileInfo.Extension != ".bin" )
             {
-                return EStatus.INVALID_ARGUMENT;
+                return EStatus.INVALID_IMAGE_FILE_FORMATE;
             }
             BinaryReader reader = new BinaryReader( new FileStream( binFilePath, FileMode.Open, FileAccess.Read ) );
             //Read file data
@@ -57,7 +57,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // rejected.
             if( ( m_BinFileData.Length > hornetDeviceInfo.SystemApplicationSize ) || ( ( m_BinFileData.Length % HORNET_PAGE_SIZE ) != 0 ) ) //Invalid file 
             {
-                return EStatus.FILE_INVALID;
+                return EStatus.INVALID_IMAGE_FILE_SIZE;
             }
 
             //Calculate fletcher checksum and store it in the first two bytes
@@ -73,9 +73,9 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             m_EndAddress = ( uint ) m_StartAddress + ( uint ) ( m_BinFileData.Length - 1 );
 
             CdbUpdateMgr.Log( "Bin image info", new Dictionary<string, object>()
-                    { { "Size :", m_BinFileData.Length }, { "Start Address :", m_StartAddress }, { "Checksum :", cdbChksum } }, TraceEventType.Information, EVerbosity.DETAIL );
+                    { { "Size :", m_BinFileData.Length }, { "Start Address :", m_StartAddress }, { "Checksum :", cdbChksum } }, TraceEventType.Information, EVerbosity.MINOR_STEP_LOG );
 
-            return EStatus.OK;
+            return EStatus.SUCCESS;
 
         }
 

@@ -76,7 +76,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <summary>
         /// Default verbosity level
         /// </summary>
-        private const EVerbosity DEFAULT_VERBOSITY_LEVEL = EVerbosity.NORMAL;
+        private const EVerbosity DEFAULT_VERBOSITY_LEVEL = EVerbosity.MAJOR_STEP_LOG;
 
         /// <summary>
         /// Cdb EEprom download progress
@@ -162,7 +162,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <returns>Status</returns>
         public EStatus Download( string hornetImagePath, string picImagePath )
         {
-            Log( "Starting Cdb hardware flash download", null, TraceEventType.Start, EVerbosity.STANDARD );
+            Log( "Starting Cdb hardware flash download", null, TraceEventType.Start, EVerbosity.MAJOR_STEP_LOG );
 
             // Uses the same lock as instance creation, so only one download runs at a time. A
             // second caller blocks until the first one returns.
@@ -177,48 +177,48 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
                 //Move hornet to boot loader mode
                 EStatus eResult = m_HornetFlashLoader.PrepareBootLoader();
-                if( eResult != EStatus.OK )
+                if( eResult != EStatus.SUCCESS )
                 {
-                    Log( "Error while preparing hornet in boot loader mode", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.NORMAL );
+                    Log( "Error while preparing hornet in boot loader mode", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.MAJOR_STEP_LOG );
                 }
                 else
                 {
-                    Log( "Erasing hornet flash", null, TraceEventType.Start, EVerbosity.STANDARD ); //Erase Hornet flash
+                    Log( "Erasing hornet flash", null, TraceEventType.Start, EVerbosity.MAJOR_STEP_LOG ); //Erase Hornet flash
                     // The Hornet flash is erased before the PIC image is written, and the Hornet
                     // image is written last, after a second boot loader entry.
                     eResult = m_HornetFlashLoader.EraseFlash();
-                    if( eResult != EStatus.OK )
+                    if( eResult != EStatus.SUCCESS )
                     {
-                        Log( "Hornet flash erase operation failed ", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.NORMAL );
+                        Log( "Hornet flash erase operation failed ", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.MAJOR_STEP_LOG );
                     }
                     else
                     {
                         RestartCdbHw();
                         //Flash PIC
-                        Log( "Downloading PIC flash", null, TraceEventType.Start, EVerbosity.STANDARD );
+                        Log( "Downloading PIC flash", null, TraceEventType.Start, EVerbosity.MAJOR_STEP_LOG );
                         eResult = m_PicFlashLoader.ImageDownload( picImagePath );
-                        if( eResult != EStatus.OK )
+                        if( eResult != EStatus.SUCCESS )
                         {
-                            Log( "PIC flash download operation failed", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.NORMAL );
+                            Log( "PIC flash download operation failed", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.MAJOR_STEP_LOG );
                         }
                         else
                         {
                             RestartCdbHw();
                             //Flash Hornet
-                            Log( "Downloading Hornet flash", null, TraceEventType.Start, EVerbosity.STANDARD );
+                            Log( "Downloading Hornet flash", null, TraceEventType.Start, EVerbosity.MAJOR_STEP_LOG );
                             eResult = m_HornetFlashLoader.PrepareBootLoader(); //Move hornet to boot loader mode
 
-                            if( eResult != EStatus.OK )
+                            if( eResult != EStatus.SUCCESS )
                             {
-                                Log( "Error while preparing hornet in boot loader mode", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.NORMAL );
+                                Log( "Error while preparing hornet in boot loader mode", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.MAJOR_STEP_LOG );
                             }
                             else
                             {
 
                                 eResult = m_HornetFlashLoader.ImageDownload( hornetImagePath );
-                                if( eResult != EStatus.OK )
+                                if( eResult != EStatus.SUCCESS )
                                 {
-                                    Log( "Hornet flash download operation failed", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.NORMAL );
+                                    Log( "Hornet flash download operation failed", new Dictionary<string, object>() { { "Status :", eResult } }, TraceEventType.Error, EVerbosity.MAJOR_STEP_LOG );
                                 }
                                 else
                                 {
@@ -234,7 +234,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
                 // The abort event fires only when a step reports USER_ABORT, and it resets the
                 // board once more before firing.
-                if( eResult == EStatus.USER_ABORT )
+                if( eResult == EStatus.DOWNLOAD_ABORT_BY_USER )
                 {
                     OnAbortDownloadCompleteEvent( null );
                 }
@@ -248,7 +248,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// </summary>
         public void AbortDownload()
         {
-            Log( "Download abort by user", null, TraceEventType.Suspend, EVerbosity.MIN );
+            Log( "Download abort by user", null, TraceEventType.Suspend, EVerbosity.ERROR_LOG );
             // The flags are only set here. The running loaders read them, and this method does not
             // take MgrLock, so it can run during a download.
             m_HornetFlashLoader.m_AbortDownload = true;
@@ -281,7 +281,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <param name="evArgs">event arguments</param>
         private void CalculateDownloadProgress( object sender, EventArgs evArgs )
         {
-            Log( "Received calculate download progress event", null, TraceEventType.Information, EVerbosity.STANDARD );
+            Log( "Received calculate download progress event", null, TraceEventType.Information, EVerbosity.MAJOR_STEP_LOG );
             uint progress = m_HornetFlashLoader.GetDownloadProgress();
             progress += m_PicFlashLoader.GetDownloadProgress();
             // Averages the two loaders, so each one finishing alone gives at most 50 percent.
@@ -291,7 +291,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // download.
             if( progress > m_DownloadProgress )
             {
-                Log( string.Format( "Download progress :{0}", progress ), null, TraceEventType.Information, EVerbosity.STANDARD );
+                Log( string.Format( "Download progress :{0}", progress ), null, TraceEventType.Information, EVerbosity.MAJOR_STEP_LOG );
                 var progressArgs = new DownloadProgressUpdateArgs();
                 progressArgs.Percent = progress;
                 //Send event to client
@@ -306,7 +306,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <param name="evArgs">Event arguments</param>
         private void OnDownloadProgressUpdateEvent( DownloadProgressUpdateArgs evArgs )
         {
-            Log( "Sending download progress update event", null, TraceEventType.Information, EVerbosity.STANDARD );
+            Log( "Sending download progress update event", null, TraceEventType.Information, EVerbosity.MAJOR_STEP_LOG );
             // The handler is copied first, so an unsubscribe on another thread cannot null it
             // between the check and the call.
             var downloadProgressHandler = evDownloadProgressUpdate;
@@ -323,7 +323,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         private void OnAbortDownloadCompleteEvent( EventArgs evArgs )
         {
             RestartCdbHw();
-            Log( "Sending abort download complete event", null, TraceEventType.Information, EVerbosity.STANDARD );
+            Log( "Sending abort download complete event", null, TraceEventType.Information, EVerbosity.MAJOR_STEP_LOG );
             var AbortDownloadCompleteHandler = evAbortDownloadComplete;
             if( AbortDownloadCompleteHandler != null )
             {
@@ -337,7 +337,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// </summary>
         private void RestartCdbHw()
         {
-            Log( "Restarting Cdb hardware", null, TraceEventType.Information, EVerbosity.MIN );
+            Log( "Restarting Cdb hardware", null, TraceEventType.Information, EVerbosity.ERROR_LOG );
             // Holds the reset line low for 100 ms and then releases it. Callers block for that
             // time.
             m_LibSystemMx.SetPinMx( CDB_RESET_PIN, PIN_STATE_LOW ); //Hold reset line low
@@ -346,7 +346,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
         }
 
-        internal static void Log( string message, Dictionary<string, object> properties = null, TraceEventType severity = TraceEventType.Verbose, EVerbosity verbosity = EVerbosity.NORMAL )
+        internal static void Log( string message, Dictionary<string, object> properties = null, TraceEventType severity = TraceEventType.Verbose, EVerbosity verbosity = EVerbosity.MAJOR_STEP_LOG )
         {
             // Entries are dropped until a logger is set, and any entry whose verbosity is above
             // the configured level is also dropped.

@@ -195,7 +195,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             m_TotalBytesDownloaded = 0;
             m_TotalBytesToDownload = 0;
 
-            CdbUpdateMgr.Log("Erasing hornet flash", null, TraceEventType.Information, EVerbosity.Critical);
+            CdbUpdateMgr.Log("Erasing hornet flash", null, TraceEventType.Information, EVerbosity.ERROR_LOG);
 
             // Erase lower application area
             EStatus eRetStatus = InitiateDownload(m_HornetDeviceInfo.LowApplicationStartAddress,
@@ -206,7 +206,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             {
                 CdbUpdateMgr.Log("Erasing hornet lower flash section failed",
                                  new Dictionary<string, object> {{"Status :", eRetStatus}},
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
                 return eRetStatus;
             }
 
@@ -218,7 +218,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             if (eRetStatus != EStatus.SUCCESS)
             {
                 CdbUpdateMgr.Log("Hornet abort download failed", new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
             }
             else
             {
@@ -231,7 +231,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 {
                     CdbUpdateMgr.Log("Erasing hornet higher flash section failed",
                                      new Dictionary<string, object> {{"Status :", eRetStatus}},
-                                     TraceEventType.Error, EVerbosity.Basic);
+                                     TraceEventType.Error, EVerbosity.ERROR_LOG);
                     return eRetStatus;
                 }
 
@@ -242,7 +242,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 {
                     CdbUpdateMgr.Log("Hornet abort download failed",
                                      new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                     TraceEventType.Error, EVerbosity.Basic);
+                                     TraceEventType.Error, EVerbosity.ERROR_LOG);
                 }
             }
 
@@ -257,7 +257,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         public EStatus ImageDownload(string binFilePath)
         {
             CdbUpdateMgr.Log("Starting hornet flash download", null, TraceEventType.Information,
-                             EVerbosity.Critical);
+                             EVerbosity.ERROR_LOG);
 
             // Initialize
             m_TotalBytesDownloaded = 0;
@@ -278,7 +278,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                          "ROM mfg Id", 
                                          m_HornetDeviceInfo.m_SystemRomMfgId
                                      }
-                                 }, TraceEventType.Verbose, EVerbosity.Debug);
+                                 }, TraceEventType.Verbose, EVerbosity.DEVLOPER_LOG);
 
             // Extract Bin Image
             EStatus eRetStatus = m_BinImageData.Extract(binFilePath, m_HornetDeviceInfo);
@@ -287,7 +287,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             {
                 CdbUpdateMgr.Log("Extracting hornet bin image failed",
                                  new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
                 return eRetStatus;
             }
 
@@ -300,7 +300,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             {
                 CdbUpdateMgr.Log("Initiating hornet flash download failed",
                                  new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
                 return eRetStatus;
             }
 
@@ -310,7 +310,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             if (eRetStatus != EStatus.SUCCESS)
             {
                 CdbUpdateMgr.Log("Hornet flash download failed", new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
                 return eRetStatus;
             }
 
@@ -321,7 +321,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             {
                 CdbUpdateMgr.Log("Terminate hornet flash download failed",
                                  new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
             }
 
             return eRetStatus;
@@ -334,7 +334,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         public EStatus PrepareBootLoader()
         {
             CdbUpdateMgr.Log("Preparing hornet in boot loader mode", null, TraceEventType.Information,
-                             EVerbosity.Critical);
+                             EVerbosity.ERROR_LOG);
 
             // Poll the device to put in boot loader mode
             // Check for device availability
@@ -343,7 +343,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             if (eRetStatus != EStatus.SUCCESS)
             {
                 CdbUpdateMgr.Log("Hornet polling failed", new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
                 return eRetStatus;
             }
 
@@ -354,7 +354,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             if (eRetStatus != EStatus.SUCCESS)
             {
                 CdbUpdateMgr.Log("Hornet set address failed", new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                 TraceEventType.Error, EVerbosity.Basic);
+                                 TraceEventType.Error, EVerbosity.ERROR_LOG);
                 return eRetStatus;
             }
 
@@ -369,7 +369,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 {
                     CdbUpdateMgr.Log("Hornet identity request failed",
                                      new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                     TraceEventType.Error, EVerbosity.Basic);
+                                     TraceEventType.Error, EVerbosity.ERROR_LOG);
                     return eRetStatus;
                 }
 
@@ -381,7 +381,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 if(eRetStatus != EStatus.SUCCESS)
                 {
                     CdbUpdateMgr.Log("Hornet read prom Id failed", new Dictionary<string, object> { { "Status :", eRetStatus } },
-                                    TraceEventType.Error, EVerbosity.Basic);
+                                    TraceEventType.Error, EVerbosity.ERROR_LOG);
                 }
             }
 
@@ -393,7 +393,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <summary>
         /// Poll the Hornet device to check its availability
         /// </summary>
-        /// <returns>EStatus.SUCCESS if device is available, EStatus.HORNET_POLLING_FAILED if device unavailable, positive number as a result of MACROs otherwise</returns>
+        /// <returns>EStatus.SUCCESS if device is available, EStatus.HORNET_DEVICE_POLLING_TIMEOUT if device unavailable, positive number as a result of MACROs otherwise</returns>
         private EStatus Poll()
         {
             const UInt32 timeout = 5000;
@@ -405,14 +405,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // Poll the device for a maximum of 5 seconds
             byte[] responseBytes = new byte[MAX_RSP_MESSAGE_SIZE];
 
-            CdbUpdateMgr.Log("Polling hornet device", null, TraceEventType.Verbose, EVerbosity.High);
+            CdbUpdateMgr.Log("Polling hornet device", null, TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
             // The loop counts in 50 ms steps up to 5000. That gives up to 100 poll attempts, each
             // re-sending the request, and the loop ends early on the first poll ack.
             for (UInt32 count = 0; count < timeout; count += waitTime)
             {
                 if (!m_PhysicalPort.SendData(requestBytes))
-                    return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                    return EStatus.ERR_TX_REQ;
 
                 // Check response
                 if (m_PhysicalPort.RcvData(ref responseBytes) == 0)
@@ -429,7 +429,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                                  count
                                              }
                                          }, 
-                                         TraceEventType.Verbose, EVerbosity.High);
+                                         TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
                     return EStatus.SUCCESS;
                 }
 
@@ -442,10 +442,10 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
             }
 
-            return EStatus.HORNET_POLLING_FAILED;
+            return EStatus.HORNET_DEVICE_POLLING_TIMEOUT;
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             // Prepare Request
             CdbUpdateMgr.Log("Setting hornet device to permanent address", null,
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
             // Set-address is still sent to the temporary address. Every request after it goes to
             // m_DeviceAddress, which the constructor sets to 0x01.
             byte[] requestBytes = BuildTxReq(TEMPORARY_ADDRESS, HOST_ADDRESS,
@@ -470,7 +470,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             // Send request
             if (!m_PhysicalPort.SendData(requestBytes))
-                return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                return EStatus.ERR_TX_REQ;
 
             // Check response
             if (m_PhysicalPort.RcvData(ref responseBytes) != 0)
@@ -489,24 +489,24 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
             }
 
-            return EStatus.HORNET_SET_ADDRESS_FAILED;
+            return EStatus.UNABLE_TO_SET_HORNET_DEVICE_ADDRESS;
         }
 
         /// <summary>
         /// To get the identity of hornet device
         /// </summary>
         /// <returns>EStatus.SUCCESS in Identity received successfully and device initialized in passed connection mode
-        ///  EStatus.HORNET_IDENTITY_FALIED if identity message not received on port passed, a positive number as a result of MACROs</returns>
+        ///  EStatus.UNABLE_TO_READ_HORNET_DEVICE_ID if identity message not received on port passed, a positive number as a result of MACROs</returns>
         private EStatus Identity()
         {
             // Read messages
             byte[] responseBytes = new byte[MAX_RSP_MESSAGE_SIZE];
 
             CdbUpdateMgr.Log("Reading hornet device information", null, TraceEventType.Verbose,
-                             EVerbosity.High);
+                             EVerbosity.MINOR_STEP_LOG);
 
             // Prepare Identity request
             byte[] requestBytes = BuildTxReq(m_HornetDeviceInfo.m_DeviceAddress, HOST_ADDRESS,
@@ -514,7 +514,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             // Send identity request
             if (!m_PhysicalPort.SendData(requestBytes))
-                return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                return EStatus.ERR_TX_REQ;
 
             // Check response
             if (m_PhysicalPort.RcvData(ref responseBytes) != 0)
@@ -543,10 +543,10 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
             }
 
-            return EStatus.HORNET_IDENTITY_FALIED;
+            return EStatus.UNABLE_TO_READ_HORNET_DEVICE_ID;
         }
 
         /// <summary>
@@ -559,14 +559,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             byte[] responseBytes = new byte[MAX_RSP_MESSAGE_SIZE];
 
             CdbUpdateMgr.Log("Reading hornet device flash part information", null,
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
             // Prepare request
             byte[] requestBytes = BuildTxReq(m_HornetDeviceInfo.m_DeviceAddress, HOST_ADDRESS, MessagesDesignator.READ_PEROM_ID, null);
 
             // Send request
             if (!m_PhysicalPort.SendData(requestBytes))
-                return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                return EStatus.ERR_TX_REQ;
             
             // Check response
             if (m_PhysicalPort.RcvData(ref responseBytes) != 0)
@@ -593,10 +593,10 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
             }
 
-            return EStatus.HORNET_READ_PROM_ID_FAILED;
+            return EStatus.UNABLE_TO_READ_HORNET_PROM_ID;
         }
 
         /// <summary>
@@ -622,13 +622,13 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             dataBytes[8] = 1; // For download firmware on this download type is not supported
 
             // Prepare request
-            CdbUpdateMgr.Log("Initiating hornet flash download", null, TraceEventType.Verbose, EVerbosity.High);
+            CdbUpdateMgr.Log("Initiating hornet flash download", null, TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
             byte[] requestBytes = BuildTxReq(m_HornetDeviceInfo.m_DeviceAddress, HOST_ADDRESS,
                                              MessagesDesignator.INITIATE_DOWNLOAD, dataBytes);
 
             // Send request
             if (!m_PhysicalPort.SendData(requestBytes))
-                return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                return EStatus.ERR_TX_REQ;
 
             // Check response
             do
@@ -652,24 +652,24 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                                              time
                                                          }
                                                      }, 
-                                                      TraceEventType.Verbose, EVerbosity.Debug);
+                                                      TraceEventType.Verbose, EVerbosity.DEVLOPER_LOG);
                                 return EStatus.SUCCESS;
                             case InitiateDownloadStatus.TOO_BIG_FOR_ROM:
-                                return EStatus.FLASH_DOWNLOAD_FAILED;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_TOO_BIG;
                             case InitiateDownloadStatus.INVALID_SECTOR:
-                                return EStatus.HORNET_FLASH_DOMAIN_INVALID_SECTOR;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_INVALID_SECTOR;
                             case InitiateDownloadStatus.IS_WRITE_PROTECTED:
-                                return EStatus.HORNET_SYSTEM_ROM_WRITE_PROTECTED;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_IS_WRITE_PROTECTED;
                             case InitiateDownloadStatus.SEQUENCE_ALREADY_ACTIVE:
-                                return EStatus.HORNET_DOWNLOAD_SEQUENCE_ACTIVE;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_ALREADY_ACTIVE;
                             case InitiateDownloadStatus.BAD_DOMAIN_NUMBER:
-                                return EStatus.HORNET_FLASH_DOMAIN_BAD_NUMBER;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_BAD_DOMAIN_NUM;
                             case InitiateDownloadStatus.TOO_MANY_DOMAINS:
-                                return EStatus.HORNET_FLASH_DOMAIN_TOO_MANY;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_TOO_MANY_DOMAINS;
                             case InitiateDownloadStatus.BOOT_BLOCK_MISMATCH:
-                                return EStatus.HORNET_BOOT_BLOCK_MISMATCH;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_BOOT_BLK_MISMATCH;
                             default:
-                                return EStatus.HORNET_INIT_DOWNLOAD_FAILED;
+                                return EStatus.HORNET_FLASH_INIT_DOWNLOAD_INVALID_STATUS;
                         }
                     }
 
@@ -682,14 +682,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
                 }
 
                 // Check incase download has to be aborted
                 if (m_AbortDownload)
                 {
                     AbortDownload();
-                    return EStatus.OPERATION_ABORTED;
+                    return EStatus.DOWNLOAD_ABORT_BY_USER;
                 }
 
                 // Time tick
@@ -698,7 +698,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             while (time < 90000);
 
             // Timeout
-            return EStatus.HORNET_INITIATE_DOWNLOAD_TIMEOUT;
+            return EStatus.HORNET_FLASH_INIT_DOWNLOAD_TIMEOUT;
         }
 
         /// <summary>
@@ -712,13 +712,13 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             // Prepare Request
             CdbUpdateMgr.Log("Aborting hornet flash download", null,
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
             byte[] requestBytes = BuildTxReq(m_HornetDeviceInfo.m_DeviceAddress, HOST_ADDRESS,
                                              MessagesDesignator.ABORT_DOWNLOAD, null);
 
             // Send request
             if (!m_PhysicalPort.SendData(requestBytes))
-                return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                return EStatus.ERR_TX_REQ;
 
             // Check response
             if (m_PhysicalPort.RcvData(ref responseBytes) != 0)
@@ -736,10 +736,10 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
             }
 
-            return EStatus.HORNET_ABORT_DOWNLOAD_FAILED;
+            return EStatus.UNABLE_TO_ABORT_HORNET_FLASH_DOWNLOAD;
         }
 
         /// <summary>
@@ -766,7 +766,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             CdbUpdateMgr.Log("Hornet flash download", 
                              new Dictionary<string, object>(){ { "Page Count :", pageCount } },
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
             for (UInt32 i = 0; i < pageCount; i++)
             {
@@ -787,11 +787,11 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              startAddress
                                          }
                                      }, 
-                                     TraceEventType.Verbose, EVerbosity.High);
+                                     TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
                 // Send request
                 if (!m_PhysicalPort.SendData(requestBytes))
-                    return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                    return EStatus.ERR_TX_REQ;
 
                 UInt32 time = 0;
                 bool isSuccessGet = false;
@@ -813,19 +813,19 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                     break;
                                 case DownloadStatus.WRITE_FAILED:
                                     AbortDownload();
-                                    return EStatus.HORNET_PAGE_WRITE_FAILED;
+                                    return EStatus.HORNET_FLASH_DOWNLOAD_WRITE_FAILED;
                                 case DownloadStatus.INVALID_SECTOR:
                                     AbortDownload();
-                                    return EStatus.HORNET_PAGE_WRITE_INVALID_SECTOR;
+                                    return EStatus.HORNET_FLASH_DOWNLOAD_INVALID_SECTOR;
                                 case DownloadStatus.NOT_INITIATED:
                                     AbortDownload();
-                                    return EStatus.HORNET_PAGE_WRITE_NOT_INITIATED;
+                                    return EStatus.HORNET_FLASH_DOWNLOAD_NOT_INITIATED;
                                 case DownloadStatus.INVALID_DOWNLOAD_MSG:
                                     AbortDownload();
-                                    return EStatus.HORNET_PAGE_WRITE_INVALID_REQUEST;
+                                    return EStatus.HORNET_FLASH_DOWNLOAD_INVALID_MESSAGE;
                                 default:
                                     AbortDownload();
-                                    return EStatus.HORNET_PAGE_WRITE_UNKNOWN_ERROR;
+                                    return EStatus.HORNET_FLASH_DOWNLOAD_INTERNAL_PROGRAM_ERROR;
                             }
                         }
                         else
@@ -839,7 +839,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                                             BitConverter.ToString(responseBytes)
                                                         }
                                                     },
-                                                    TraceEventType.Error, EVerbosity.Debug);
+                                                    TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
                         }
                     }
                     else
@@ -849,7 +849,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                             // Timeout
                         {
                             AbortDownload();
-                            return EStatus.HORNET_PAGE_WRITE_TIMEOUT;
+                            return EStatus.HORNET_FLASH_DOWNLOAD_TIMEOUT;
                         }
 
                         // Time tick
@@ -864,7 +864,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                                  time
                                              }
                                          }, 
-                                         TraceEventType.Verbose, EVerbosity.Debug);
+                                         TraceEventType.Verbose, EVerbosity.DEVLOPER_LOG);
 
                     // This adds 50 on every receive attempt, including ones that got data, so the
                     // logged total is an attempt count times 50, not measured time.
@@ -874,7 +874,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     if (m_AbortDownload)
                     {
                         AbortDownload();
-                        return EStatus.OPERATION_ABORTED;
+                        return EStatus.DOWNLOAD_ABORT_BY_USER;
                     }
                 }
 
@@ -895,7 +895,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                          totalTime
                                      }
                                  }, 
-                                 TraceEventType.Verbose, EVerbosity.Debug);
+                                 TraceEventType.Verbose, EVerbosity.DEVLOPER_LOG);
 
 
             // Download completed
@@ -918,11 +918,11 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             const UInt16 waitTime = 50;
 
             CdbUpdateMgr.Log("Terminating hornet flash download", null,
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
             // Send request
             if (!m_PhysicalPort.SendData(requestBytes))
-                return EStatus.PHYSICAL_PORT_COMMUNICATION_FAILURE;
+                return EStatus.ERR_TX_REQ;
 
             do
             {
@@ -940,7 +940,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                                      time
                                                  }
                                              }, 
-                                             TraceEventType.Verbose, EVerbosity.Debug);
+                                             TraceEventType.Verbose, EVerbosity.DEVLOPER_LOG);
                         return EStatus.SUCCESS;
                     }
 
@@ -955,17 +955,17 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                         switch ((TerminateDownloadStatus)responseBytes[MESSAGE_BODY])
                         {
                             case TerminateDownloadStatus.NOT_RECEIVED:
-                                return EStatus.HORNET_BYTES_NOT_RECEIVED;
+                                return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_PACKET_NOT_RECEIVED;
                             case TerminateDownloadStatus.WRITE_FAILED:
-                                return EStatus.HORNET_VERIFY_FAILED;
+                                return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_PACKET_FAILED_DURING_WRITE;
                             case TerminateDownloadStatus.NOT_ACTIVE:
-                                return EStatus.HORNET_DOWNLOAD_SEQUENCE_NOT_ACTIVE;
+                                return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_DOWNLOAD_NOT_ACTIVE;
                             case TerminateDownloadStatus.CHECKSUM_BAD:
-                                return EStatus.HORNET_CHECKSUM_BAD;
+                                return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_CHECKSUM_MISMATCH;
                             case TerminateDownloadStatus.CANNOT_WRITE_PEROMDIR:
-                                return EStatus.HORNET_CANNOT_WRITE_PEROM_DIR;
+                                return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_CANNOT_WRITE_PEROM_DIRECTORY;
                             default:
-                                return EStatus.HORNET_TERMINATE_DOWNLOAD_UNKNOWN_ERROR;
+                                return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_INTERNAL_PROGRAM_ERROR;
                         }
                     }
 
@@ -978,11 +978,11 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                                              BitConverter.ToString(responseBytes)
                                          }
                                      }, 
-                                     TraceEventType.Error, EVerbosity.Debug);
+                                     TraceEventType.Error, EVerbosity.DEVLOPER_LOG);
 
                     // A response that is neither ack fails at once with no retry, unlike the empty
                     // reads, which go on waiting.
-                    return EStatus.HORNET_TERMINATE_DOWNLOAD_FAILED;
+                    return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_NO_ACK;
                 }
 
                 //***************************************************************
@@ -997,8 +997,8 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             // Timeout
             if (m_AbortDownload)
-                return EStatus.OPERATION_ABORTED;
-            return EStatus.HORNET_DOWNLOAD_TERMINATE_TIMEOUT;
+                return EStatus.DOWNLOAD_ABORT_BY_USER;
+            return EStatus.HORNET_FLASH_TERMINATE_DOWNLOAD_TIMEOUT;
         }
 
         /// <summary>
@@ -1008,7 +1008,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         private void OnPageDownloadEvent(EventArgs evArgs)
         {
             CdbUpdateMgr.Log("Sending hornet page download event", null,
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
             // Raise the event
             EventHandler ev = EvCalculateDownloadProgress;
@@ -1086,7 +1086,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // Return progress
             CdbUpdateMgr.Log(string.Format("Hornet flash download progress: {0}%", progress),
                              null,
-                             TraceEventType.Verbose, EVerbosity.High);
+                             TraceEventType.Verbose, EVerbosity.MINOR_STEP_LOG);
 
             return progress;
         }

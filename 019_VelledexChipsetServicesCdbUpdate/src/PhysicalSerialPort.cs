@@ -47,7 +47,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         public void OpenPort()
         {
             CdbUpdateMgr.Log("Opening serial port: " + m_SerialPort.PortName, null,
-                                TraceEventType.Information, EVerbosity.eHigh);
+                                TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
             m_SerialPort.Open();
         }
         
@@ -60,7 +60,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // Logged before the write, so the block appears in the trace even when the write then
             // fails.
             CdbUpdateMgr.Log("Tx Data", new Dictionary<string, object> { { "Data :", BitConverter.ToString(txData) } },
-                                TraceEventType.Information, EVerbosity.eUltimate);
+                                TraceEventType.Information, EVerbosity.DEVLOPER_LOG);
             
             // Drops any bytes still queued from an earlier send, so only this block goes out.
             m_SerialPort.DiscardOutBuffer();
@@ -72,7 +72,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             catch (Exception e)
             {
                 CdbUpdateMgr.Log("Exception generated during sending data", new Dictionary<string, object> { { "Exception :", e } },
-                            TraceEventType.Error, EVerbosity.eMinimal);
+                            TraceEventType.Error, EVerbosity.ERROR_LOG);
                 // A failed write is reported as false rather than thrown, so callers must check
                 // the result.
                 return false;
@@ -114,21 +114,21 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                         // Logs the whole array, so bytes past numBytesRead are left over from
                         // before this call.
                         CdbUpdateMgr.Log("Rx Data", new Dictionary<string, object> { { "Data :", BitConverter.ToString(rxData) } },
-                                            TraceEventType.Information, EVerbosity.eUltimate);
+                                            TraceEventType.Information, EVerbosity.DEVLOPER_LOG);
                     }
                     break;
                 }
                 catch (Exception e)
                 {
                     CdbUpdateMgr.Log("Exception generated during receiving data", new Dictionary<string, object> { { "Exception :", e } },
-                                        TraceEventType.Error, EVerbosity.eMinimal);
+                                        TraceEventType.Error, EVerbosity.ERROR_LOG);
 
                     if (numBytesRead != 0)
                     {
                         CdbUpdateMgr.Log("Rx Data before exception", new Dictionary<string, object> { { "Data :", BitConverter.ToString(rxData) } },
-                                            TraceEventType.Information, EVerbosity.eUltimate);
+                                            TraceEventType.Information, EVerbosity.DEVLOPER_LOG);
                         CdbUpdateMgr.Log(string.Format("Number of bytes to read {0}", m_SerialPort.BytesToRead), null,
-                                            TraceEventType.Information, EVerbosity.eMedium);
+                                            TraceEventType.Information, EVerbosity.MAJOR_STEP_LOG);
                     }
                     // Any other error discards the partial reply and returns 0, the same as no
                     // reply; an empty rxData also ends here.
@@ -146,7 +146,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         public void ClosePort()
         {
             CdbUpdateMgr.Log("Closing serial port", null, 
-                                TraceEventType.Information, EVerbosity.eHigh);
+                                TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
             m_SerialPort.Close();
         }
     }

@@ -107,7 +107,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         {
             EStatus retStatus;
 
-            CdbUpdateMgr.Log("Starting PIC flash download", null, System.Diagnostics.TraceEventType.Start, EVerbosity.MethodExecution);
+            CdbUpdateMgr.Log("Starting PIC flash download", null, System.Diagnostics.TraceEventType.Start, EVerbosity.DEVLOPER_LOG);
 
             // The counters are cleared on each call so progress from an earlier download is not
             // added in. The byte total is rebuilt while the hex file is parsed.
@@ -129,7 +129,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                         {"Device Id :", m_PicDeviceInfo.m_DeviceId}, 
                         {"Num PM pages:", m_PicDeviceInfo.NumProgramMemPages}, 
                         {"Num CM words:", m_PicDeviceInfo.NumConfigWords}
-                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
 
                 // Extraction of hex file data
                 retStatus = ExtractHexFile(hexFilePath);
@@ -175,7 +175,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // 37. Before any data has been counted the total is 0, and 0 is returned so there is
             // no division by zero.
             UInt32 downloadProgress = m_TotalBytesToDownload == 0 ? 0 : m_TotalBytesDownloaded * 100 / m_TotalBytesToDownload;
-            CdbUpdateMgr.Log(String.Format("PIC flash download progress: {0}%", downloadProgress), null, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            CdbUpdateMgr.Log(String.Format("PIC flash download progress: {0}%", downloadProgress), null, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
             return downloadProgress;
         }
 
@@ -183,8 +183,8 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// Verifies the PIC boot block version
         /// </summary>
         /// <returns>
-        /// EStatus.WRONG_PIC_BBLK_REV - if PIC boot block version is not latest
-        /// EStatus.NO_RESPONSE - if there is no response from device during boot block version read
+        /// EStatus.PIC_BBLK_SW_REV_NOT_SUPPORTED - if PIC boot block version is not latest
+        /// EStatus.RX_REQ_TIMEOUT - if there is no response from device during boot block version read
         /// EStatus.SUCCESS - if actual boot block version and new boot block version are same
         /// </returns>
         //Responsibility of latest PIC boot block > To get and verify its BB version (PIC Boot Block)
@@ -198,7 +198,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <summary>
         /// Read PIC DeviceId
         /// </summary>
-        /// <returns>EStatus.NO_RESPONSE if there is no response from device; EStatus.SUCCESS otherwise</returns>
+        /// <returns>EStatus.RX_REQ_TIMEOUT if there is no response from device; EStatus.SUCCESS otherwise</returns>
         private EStatus ReadId()
         {
             Byte[] responseMsg = new Byte[MAX_RSP_MESSAGE_SIZE];
@@ -227,7 +227,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             requestMsg[count] = checksum;
 
             count = 0;
-            CdbUpdateMgr.Log("Reading PIC device Id", null, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            CdbUpdateMgr.Log("Reading PIC device Id", null, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
             // 100 attempts to read id
             while (count < (50 * 100))
@@ -236,7 +236,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 // repeated until a reply comes or the attempts run out.
                 if (!m_PhysicalPort.SendData(requestMsg))
                 {
-                    return EStatus.FLASH_ERROR; // Header transmission failed
+                    return EStatus.ERR_TX_REQ; // Header transmission failed
                 }
 
                 if (m_PhysicalPort.RcvData(ref responseMsg) != 0)
@@ -254,12 +254,12 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     CdbUpdateMgr.Log("PIC device Id successfully read", new Dictionary<String, Object>() {
                         {"Time :",count},
                         {"Response :",BitConverter.ToString(responseMsg)}
-                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
 
                     // Only the supported boot block version can be updated
                     if (m_PicDeviceInfo.m_BblkSWRev != PIC_BBLK_SW_REV_SUPPORTED)
                     {
-                        return EStatus.WRONG_PIC_BBLK_REV;
+                        return EStatus.PIC_BBLK_SW_REV_NOT_SUPPORTED;
                     }
                     return EStatus.SUCCESS; // Received header as required
                 }
@@ -268,7 +268,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 // delay is taken between them here, so any timing comes from SendData and RcvData.
                 count += 50;
             }
-            return EStatus.NO_RESPONSE; // Didn’t get the Header response
+            return EStatus.RX_REQ_TIMEOUT; // Didn’t get the Header response
         }
 
         /// <summary>
@@ -280,11 +280,11 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         {
             CdbUpdateMgr.Log("Extracting PIC hex image file", new Dictionary<String, Object>() {
                 {"File :",filePath}
-            }, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
             // Initialize the page mem array containing program memory pages based on the detected device
             if (m_PicDeviceInfo.Family == PicFamily.DS_PIC30_F)
             {
-                return EStatus.UNKNOWN_PIC_ID;
+                return EStatus.WRONG_PIC_DEVICE_ID;
             }
 
             UInt16 numPages = m_PicDeviceInfo.NumProgramMemPages;
@@ -305,7 +305,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             for (UInt16 cmWord = 0; cmWord < numConfigWords; cmWord++)
             {
                 m_ConfigWords[cmWord] = new PicPageMem(
-                        (UInt32)m_PicDeviceInfo.ConfigMemStartAddress + (cmWord * m_PicDeviceInfo.PicInstSizeWords),
+                        (UInt32)m_PicDeviceInfo.ConfigMemStartAddress + (UInt32)(cmWord * m_PicDeviceInfo.PicInstSizeWords),
                     PageMemoryType.CONFIGURATION,
                     m_PicDeviceInfo.ConfigWordSize);
             }
@@ -314,7 +314,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // the page arrays are built, so a rejected file still leaves empty pages behind.
             if (new FileInfo(filePath).Extension != ".hex")
             {
-                return EStatus.NOT_HEX_FILE_EXTENSION;
+                return EStatus.INVALID_IMAGE_FILE_FORMATE;
             }
 
             StreamReader hexFileReader = new StreamReader(new FileStream(filePath, FileMode.Open, FileAccess.Read));
@@ -322,7 +322,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             UInt32 extendedAddress = 0;
 
             // Default return status
-            EStatus retStatus = EStatus.PIC_HEX_FILE_INCOMPLETE;
+            EStatus retStatus = EStatus.INVALID_DATA_IN_HEX_FILE;
 
             while (!hexFileReader.EndOfStream)
             {
@@ -360,20 +360,20 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                         case (Byte)RecordType.START_SEGMENT_ADDRESS:
                         case (Byte)RecordType.START_LINER_ADDRESS:
                         default:
-                            retStatus = EStatus.UNKNOWN_RECORD_TYPE;
+                            retStatus = EStatus.INVALID_RECORD_TYPE_IN_HEX_FILE;
                             break;
                     }
                 }
                 else
                 {
-                    CdbUpdateMgr.Log("Blank line in hex image", null, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    CdbUpdateMgr.Log("Blank line in hex image", null, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
                 }
                 // Abort is polled once per line. It resets the chip and returns DOWNLOAD_ABORT
                 // even though nothing has been written yet.
                 if (m_AbortDownload == true)
                 {
                     RestartProcessor();
-                    retStatus = EStatus.DOWNLOAD_ABORT;
+                    retStatus = EStatus.DOWNLOAD_ABORT_BY_USER;
                 }
                 // The first failing line stops parsing, and that line is logged so it can be
                 // found.
@@ -396,7 +396,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <returns>EStatus.SUCCESS if downloaded successfully; EStatus enum error code otherwise</returns>
         private EStatus Download()
         {
-            CdbUpdateMgr.Log("Starting PIC PM and CM pages download", null, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            CdbUpdateMgr.Log("Starting PIC PM and CM pages download", null, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
             // The buffer is one byte longer than a page, and only its first three bytes are used
             // below.
@@ -444,7 +444,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     {
                         CdbUpdateMgr.Log(String.Format("Downloading PIC PM page {0}", pageMem), new Dictionary<String, Object>(){
                             {"Address :", m_ProgramMemPages[pageMem].StartAddress}
-                        }, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+                        }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
                         retStatus = WritePm(m_ProgramMemPages[pageMem].StartAddress, m_ProgramMemPages[pageMem].PageData);
 
@@ -472,7 +472,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     {
                         CdbUpdateMgr.Log(String.Format("Downloading PIC CM word {0}", cmEntry), new Dictionary<String, Object>() {
                             {"Address :", m_ConfigWords[cmEntry].StartAddress},
-                        }, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+                        }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
                         retStatus = WriteCm(m_ConfigWords[cmEntry].StartAddress, m_ConfigWords[cmEntry].PageData);
 
@@ -509,7 +509,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             Byte[] data = new Byte[m_PicDeviceInfo.PicInstSizeByte];
             // If numBytes is 0 the loop never runs, and the record comes back as
             // PIC_HEX_FILE_INCOMPLETE, which stops parsing.
-            EStatus retStatus = EStatus.PIC_HEX_FILE_INCOMPLETE;
+            EStatus retStatus = EStatus.INVALID_DATA_IN_HEX_FILE;
 
             // Intel-hex data for the PIC holds four bytes per instruction. The loop steps by 4 and
             // keeps only the first three. For example, "563412 00" yields 0x56 0x34 0x12, and the
@@ -529,12 +529,12 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     // subtraction wraps to a very large number. That fails the range test below
                     // and is not indexed.
                     UInt32 pageNum = (UInt32)(address - (UInt32)m_PicDeviceInfo.ProgramMemStartAddress) /
-                        (m_PicDeviceInfo.NumInstProgramMemPage * m_PicDeviceInfo.PicInstSizeWords);
+                        (UInt32)(m_PicDeviceInfo.NumInstProgramMemPage * m_PicDeviceInfo.PicInstSizeWords);
 
                     if (pageNum >= (UInt32)m_PicDeviceInfo.NumProgramMemPages)
                     {
                         // Address is not in the Program Memory range
-                        retStatus = EStatus.UNKNOWN_PIC_ADDRESS;
+                        retStatus = EStatus.PAGE_NUM_GREATER_THAN_AVILABEL_PAGES;
                     }
                     else
                     {
@@ -550,12 +550,12 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 else
                 {
                     UInt32 configpageNum = (UInt32)(address - (UInt32)m_PicDeviceInfo.ConfigMemStartAddress) /
-                        (m_PicDeviceInfo.NumInstConfigPage * m_PicDeviceInfo.PicInstSizeWords);
+                        (UInt32)(m_PicDeviceInfo.NumInstConfigPage * m_PicDeviceInfo.PicInstSizeWords);
 
                     if (configpageNum >= (UInt32)m_PicDeviceInfo.NumConfigWords)
                     {
                         // Address is not in the Configuration Memory range
-                        retStatus = EStatus.UNKNOWN_PIC_ADDRESS;
+                        retStatus = EStatus.PAGE_NUM_GREATER_THAN_AVILABEL_PAGES;
                     }
                     else
                     {
@@ -573,7 +573,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                         {"Count :",curByte},
                         {"Address :",address},
                         {"data :",BitConverter.ToString(data)}
-                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
                     break;
                 }
 
@@ -618,7 +618,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             count = 0;
             CdbUpdateMgr.Log("Reading PM page", new Dictionary<String, Object>(){
                 {"Address :", address},
-            }, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
             //Try sending request 3 sec no response exit
             while (count < 3000)
             {
@@ -628,7 +628,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
                 else
                 {
-                    return EStatus.FLASH_ERROR; //Header transmission failed
+                    return EStatus.ERR_TX_REQ; //Header transmission failed
                 }
             }
 
@@ -640,7 +640,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 {
                     CdbUpdateMgr.Log("PM Page successfully read", new Dictionary<String, Object>() {
                         {"Read time :",count},
-                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
                     return EStatus.SUCCESS; //Received header as reqd
                 }
                 else
@@ -650,12 +650,12 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     if (m_AbortDownload == true)
                     {
                         RestartProcessor();
-                        return EStatus.DOWNLOAD_ABORT;
+                        return EStatus.DOWNLOAD_ABORT_BY_USER;
                     }
                     count += 50; //50 ms each time more clock stretches
                 }
             }
-            return EStatus.BBLK_READ_PM_ERROR; //Didn’t get the Header response
+            return EStatus.PIC_PROGRAM_PAGE_MEM_READ_TIMEOUT; //Didn’t get the Header response
         }
 
         /// <summary>
@@ -693,7 +693,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             count = 0;
             CdbUpdateMgr.Log("Writing PM page", new Dictionary<String, Object>(){
                 {"Address :", address},
-            }, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
             //msg transmit - ok msg recv from device like 01h if not ok timeout
             while (count < 3000)
@@ -704,7 +704,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
                 else
                 {
-                    return EStatus.FLASH_ERROR; //Header transmission failed
+                    return EStatus.ERR_TX_REQ; //Header transmission failed
                 }
             }
 
@@ -718,18 +718,18 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     {
                         CdbUpdateMgr.Log("PM Page successfully written", new Dictionary<String, Object>() {
                         {"Write time :",count},
-                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
                         return EStatus.SUCCESS; //Received header as reqd
                     }
                     else if (dummyByte[0] == (Byte)Command.NACK)
                     {
-                        return EStatus.PIC_WRITE_PM_FAILED; //NAK Resp recieved.
+                        return EStatus.RECEIVED_NEGATIVE_ACK; //NAK Resp recieved.
                     }
                     else
                     {
                         CdbUpdateMgr.Log("Invalid response to write PM request", new Dictionary<String, Object>() {
                         {"Response :", BitConverter.ToString(dummyByte)}
-                    }, System.Diagnostics.TraceEventType.Error, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Error, EVerbosity.MINOR_STEP_LOG);
                     }
                 }
                 // Unlike ReadPm, abort is checked after every poll here, including after an
@@ -737,11 +737,11 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 if (m_AbortDownload == true)
                 {
                     RestartProcessor();
-                    return EStatus.DOWNLOAD_ABORT;
+                    return EStatus.DOWNLOAD_ABORT_BY_USER;
                 }
                 count += 50; //50ms each time more clock stretches
             }
-            return EStatus.BBLK_WRITE_PM_ERROR; //Didn’t get the Header response
+            return EStatus.PIC_PROGRAM_PAGE_MEM_WRITE_TIMEOUT; //Didn’t get the Header response
         }
 
         /// <summary>
@@ -775,7 +775,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             count = 0;
             CdbUpdateMgr.Log("Writing CM word", new Dictionary<String, Object>() {
                 {"Address :", address},
-            }, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
             while (count < 3000)
             {
@@ -785,7 +785,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
                 else
                 {
-                    return EStatus.FLASH_ERROR; //Header transmission failed
+                    return EStatus.ERR_TX_REQ; //Header transmission failed
                 }
             }
 
@@ -799,31 +799,31 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     {
                         CdbUpdateMgr.Log("CM word successfully written", new Dictionary<String, Object>() {
                         {"Write time :",count},
-                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Information, EVerbosity.MINOR_STEP_LOG);
                         return EStatus.SUCCESS; //Received header as reqd
                     }
                     else
                     {
                         CdbUpdateMgr.Log("Invalid response to write CM request", new Dictionary<String, Object>() {
                         {"Response :", BitConverter.ToString(dummyByte)}
-                    }, System.Diagnostics.TraceEventType.Error, EVerbosity.MoreInformation);
+                    }, System.Diagnostics.TraceEventType.Error, EVerbosity.MINOR_STEP_LOG);
                     }
                 }
 
                 if (m_AbortDownload == true)
                 {
                     RestartProcessor();
-                    return EStatus.DOWNLOAD_ABORT;
+                    return EStatus.DOWNLOAD_ABORT_BY_USER;
                 }
                 count += 50; //50ms each time more clock stretches
             }
-            return EStatus.BBLK_WRITE_CM_ERROR; //Didn’t get the Header response
+            return EStatus.PIC_CONFIG_MEM_WRITE_TIMEOUT; //Didn’t get the Header response
         }
 
         /// <summary>
         /// Restart PIC
         /// </summary>
-        /// <returns>EStatus.SUCCESS if PIC is restarted. EStatus.FLASH_ERROR error code otherwise</returns>
+        /// <returns>EStatus.SUCCESS if PIC is restarted. EStatus.ERR_TX_REQ error code otherwise</returns>
         private EStatus RestartProcessor()
         {
             // Reset carries no payload and no reply is read. Success only means that SendData
@@ -839,7 +839,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             Byte checksum = requestMsg.Aggregate<Byte, Byte>(0, (current, dataByte) => (Byte)(current ^ dataByte));
             requestMsg[count] = checksum; //Attach the checksum
-            CdbUpdateMgr.Log("Restarting PIC processor", null, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            CdbUpdateMgr.Log("Restarting PIC processor", null, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
             // The chip's reply to the reset is not awaited, so a caller that reuses the port right
             // after this may still receive one.
@@ -849,7 +849,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             }
             else
             {
-                return EStatus.FLASH_ERROR;
+                return EStatus.ERR_TX_REQ;
             }
         }
 
@@ -859,7 +859,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <param name="evArgs">event-related information</param>
         private void OnPageDownloadEvent(EventArgs evArgs)
         {
-            CdbUpdateMgr.Log("Sending PIC page download event", null, System.Diagnostics.TraceEventType.Information, EVerbosity.ExtraInformation);
+            CdbUpdateMgr.Log("Sending PIC page download event", null, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
             // The handler is copied to a local first, so a listener unsubscribing between the null
             // check and the call cannot cause a null invocation.
             EventHandler evCalculateDownloadProgress = EvCalculateDownloadProgress;
@@ -926,15 +926,15 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <param name="address">address where the data is to be populated</param>
         /// <param name="data">data bytes to be populated</param>
         /// <returns>
-        /// EStatus.INSERT_DATA_FAIL - if specified address is below the page start address
-        /// EStatus.INSERT_DATA_OUT_OF_RANGE - if specified address is beyond the page
+        /// EStatus.ADDRESS_IS_LESS_THAN_PAGE_MEM_ADDRESS - if specified address is below the page start address
+        /// EStatus.ADDRESS_IS_GREATER_THAN_PAGE_MEM_ADDRESS - if specified address is beyond the page
         /// EStatus.SUCCESS - if data populated successfully
         /// </returns>
         public EStatus InsertData(PicDeviceInfo devInfo, UInt32 address, Byte[] data)
         {
             if (address < m_StartAddress)
             {
-                return EStatus.INSERT_DATA_FAIL;
+                return EStatus.ADDRESS_IS_LESS_THAN_PAGE_MEM_ADDRESS;
             }
 
             if (m_MemType == PageMemoryType.PROGRAM)
@@ -943,14 +943,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 // configuration entry covers a single instruction, PicInstSizeWords units.
                 if (address >= (m_StartAddress + ((UInt32)devInfo.NumInstProgramMemPage * devInfo.PicInstSizeWords)))
                 {
-                    return EStatus.INSERT_DATA_OUT_OF_RANGE;
+                    return EStatus.ADDRESS_IS_GREATER_THAN_PAGE_MEM_ADDRESS;
                 }
             }
             else if (m_MemType == PageMemoryType.CONFIGURATION)
             {
                 if (address >= (m_StartAddress + devInfo.PicInstSizeWords))
                 {
-                    return EStatus.INSERT_DATA_OUT_OF_RANGE;
+                    return EStatus.ADDRESS_IS_GREATER_THAN_PAGE_MEM_ADDRESS;
                 }
             }
 
