@@ -1346,11 +1346,16 @@ namespace EvreRex.Common
         /// Picks the decoder once per process, from the static constructor. The order of preference
         /// is: the Imaging API unless Environment.WinCESettings.UsePngLibrary is set, then WIC,
         /// then PNGNative.dll with its helper DLLs. If none is found the type stays None, and every
-        /// load, clear or draw on the device throws.
+        /// load, clear or draw on the device throws. Off the device nothing is probed.
         /// </summary>
         static void DetectPngDecoder()
         {
             m_PngDecoderType = PngDecoder.None;
+
+            // The decoders are device components; elsewhere images take the Bitmap paths, and
+            // probing the COM factories would only fail (under Mono it ends the process).
+            if (System.Environment.OSVersion.Platform != PlatformID.WinCE)
+                return;
 
             if (!Environment.WinCESettings.UsePngLibrary && ImagingApiFactory != null)
             {
