@@ -3,12 +3,12 @@ using System;
 namespace Velledex.Dragon.Security
 {
     /// <summary>
-    /// Something access is granted to, such as an application or a setting, named by its id.
+    ///     Represents a security resource, the target of an authorization check.
     /// </summary>
     [Serializable]
     public class Resource
     {
-        public Guid Id { get; set; }
+        public string Id { get; set; }
 
         public string Name { get; set; }
 
@@ -16,7 +16,7 @@ namespace Velledex.Dragon.Security
         {
         }
 
-        public Resource(Guid id, string name)
+        public Resource(string id, string name)
         {
             Id = id;
             Name = name;
@@ -24,7 +24,7 @@ namespace Velledex.Dragon.Security
 
         public override string ToString()
         {
-            return string.Format(Localization.ResourceDescription, Name, Id.ToString("B"));
+            return string.Format(Localization.ResourceDescription, Name, Id);
         }
     }
 }
