@@ -74,7 +74,7 @@ namespace HandheldLibraries
                 case "security":
                     Console.WriteLine(new UserInfo(Guid.NewGuid(), "operator", "plant"));
                     Console.WriteLine(new Group(Guid.NewGuid(), "Technicians"));
-                    Console.WriteLine(new Resource(Guid.NewGuid(), "Calibration"));
+                    Console.WriteLine(new Resource("calibration", "Calibration"));
                     return 0;
                 default:
                     Console.WriteLine("usage: HandheldLibraries toc|scheduler|calculator|device|registry|security");
