@@ -89,7 +89,7 @@ namespace Velledex.InPlant.Services.IPS.ConnectionService.Mock
                                     ctypes.Add(ConnectionType.TcpEthernet);
                                     break;
                                 case "TCPWIFI":
-                                    ctypes.Add(ConnectionType.TcpWifi);
+                                    ctypes.Add(ConnectionType.TcpWiFi);
                                     break;
                                 case "TCPCELLULAR":
                                     ctypes.Add(ConnectionType.TcpCellular);

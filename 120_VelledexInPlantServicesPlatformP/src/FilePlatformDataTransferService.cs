@@ -56,10 +56,10 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.Mock
                     var progressResult = new TransferProgressResult();
                     progressResult.PercentCompleted=progressVal;
 
-                    // The percentages go 10, 20, ..., 100: the first report is Starting, the last
+                    // The percentages go 10, 20, ..., 100: the first report is Initial, the last
                     // is Completed, and the eight between are Transferring.
                     if (progressVal==10)    
-                        progressResult.TransferState = DataTransferState.Starting;
+                        progressResult.TransferState = DataTransferState.Initial;
                     else if (progressVal==100)
                         progressResult.TransferState = DataTransferState.Completed;
                     else

@@ -89,7 +89,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
                         };
                         if (a == 10)
                         {
-                            resultset.State = PlatformRegistrationServiceState.Starting;
+                            resultset.State = PlatformRegistrationServiceState.Initial;
 
                         }
                         else if (a == 100)
@@ -98,7 +98,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
                         }
                         else
                         {
-                            resultset.State = PlatformRegistrationServiceState.InProgress;
+                            resultset.State = PlatformRegistrationServiceState.Running;
                         }
                             
                         System.Threading.Thread.Sleep(500);

@@ -546,7 +546,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
 
                     _dpercentProgress = _dpercentProgress + eachPercentage;
                     _rpr.PercentCompletedValue = _dpercentProgress;
-                    _rpr.State = PlatformRegistrationServiceState.InProgress;
+                    _rpr.State = PlatformRegistrationServiceState.Running;
 
                     progress.Report(_rpr);
 

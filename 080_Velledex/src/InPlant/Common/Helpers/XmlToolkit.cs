@@ -26,7 +26,7 @@ namespace Velledex.InPlant.Common.Helpers
         /// <summary>
         /// Uses typeof(T), so the root element must match T.
         /// </summary>
-        public static T ConvertXmlToObject<T>(string xmlToDeserialize)
+        public static T ConvertXmlToObject<T>(this string xmlToDeserialize)
         {
             var xmlSerializer = new XmlSerializer(typeof(T));
             T result;

@@ -34,7 +34,7 @@ namespace Velledex.InPlant.Services.IPS.PackageBuilder
                 Location = info.Location,
                 Version = info.Version,
                 ContentTypeDetail = new PackageModels.CmsPackageBase.Content.ContentTypeDetail { 
-                ContentType = PackageModels.CmsPackageBase.Content.ContentType.PDF,
+                ContentType = PackageModels.CmsPackageBase.Content.ContentType.PdfFiles,
                 Items = new PackageModels.CmsPackageBase.Content.Data[] {
                 new PackageModels.CmsPackageBase.Content.Data("FileType","PDF", null),
                 new PackageModels.CmsPackageBase.Content.Data("Flag","Certificate", null)}

@@ -17,7 +17,7 @@ namespace Velledex.InPlant.Services.IPS.PackageBuilder
         /// </summary>
         public void CreatePackage(ContentType type, object item)
         {
-            if (type == ContentType.Pdf)
+            if (type == ContentType.PdfFiles)
             {
                 // The item must be a PdfInfo when the type is Pdf, otherwise the cast throws
                 // InvalidCastException.
