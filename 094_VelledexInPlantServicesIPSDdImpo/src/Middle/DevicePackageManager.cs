@@ -9,11 +9,11 @@ using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
 using Velledex.InPlant.Services.IPS.DdImportService.Models;
 using Velledex.InPlant.Services.IPS.DdImportService.Middle;
-using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Visualization;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain;
 using System.Diagnostics;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageIM;
 using Velledex.Dragon.DevicePackageSupport.Common;
+using DeviceInfo = Velledex.InPlant.Services.IPS.DdImportService.Models.DeviceInfo;
 
 
 namespace Velledex.InPlant.Services.IPS.DdImportService.Middle

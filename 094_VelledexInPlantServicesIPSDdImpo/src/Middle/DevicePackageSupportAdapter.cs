@@ -6,6 +6,7 @@ using Velledex.Dragon.DevicePackageSupport.DevicePackageData;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageDomain;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageIM;
 using Velledex.InPlant.Services.IPS.DdImportService.Models;
+using DeviceInfo = Velledex.InPlant.Services.IPS.DdImportService.Models.DeviceInfo;
 
 namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
 {

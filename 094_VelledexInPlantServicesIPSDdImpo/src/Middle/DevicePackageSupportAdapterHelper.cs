@@ -7,6 +7,7 @@ using Velledex.Dragon.DevicePackageSupport.Common;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageDomain;
 using Velledex.Dragon.DevicePackageSupport.DevicePackageIM;
 using Velledex.InPlant.Services.IPS.DdImportService.Models;
+using DeviceInfo = Velledex.InPlant.Services.IPS.DdImportService.Models.DeviceInfo;
 
 namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
 {
@@ -52,7 +53,7 @@ namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
 
             var ddFilesListItem = new DdFiles(ddFilesListItems);
             // Any protocol not starting with "H" is treated as Foundation Fieldbus.
-            var protocol = modelddItem.Protocol.StartsWith("H") ? DdProtocol.Hart :  DdProtocol.Ff;
+            var protocol = modelddItem.Protocol.StartsWith("H") ? DdProtocol.HART : DdProtocol.FoundationFieldbus;
 
             return new DdDevice(
                     protocol,
@@ -82,7 +83,7 @@ namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
             }
 
             var ddFilesListItem = new DdFiles(ddFilesListItems);
-            var protocol = modelddItem.Protocol.StartsWith("H") ? DdProtocol.Hart : DdProtocol.Ff;
+            var protocol = modelddItem.Protocol.StartsWith("H") ? DdProtocol.HART : DdProtocol.FoundationFieldbus;
 
             return new DdDictionary(
                 protocol,
