@@ -81,7 +81,7 @@ namespace Velledex.Dragon.TOA.Implementation
 
             var response = new AuthorizeTargetOperationResponse();
 
-            var access = AccessType.Undefined;
+            var access = AccessType.NoAccess;
 
             switch (targetOperation.OperationType)
             {
@@ -90,7 +90,7 @@ namespace Velledex.Dragon.TOA.Implementation
                      access = AccessType.Read;
                     break;
                 case OperationType.Write:
-                    access = AccessType.Create;
+                    access = AccessType.Write;
                     break;
             }
 

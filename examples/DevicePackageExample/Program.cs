@@ -151,8 +151,9 @@ namespace DevicePackageExample
                     installed.PackageName, installed.VersionInfo, installed.ManufacturerName, installed.DeviceName,
                     installed.InstallationDateTime);
             }
+            string protocolFolder = Path.Combine(devices, "HART");
             Console.WriteLine("{0} installed package(s); description files in the devices folder: {1}", count,
-                Directory.GetFiles(devices, "*", SearchOption.AllDirectories).Length - 1);
+                Directory.Exists(protocolFolder) ? Directory.GetFiles(protocolFolder, "*", SearchOption.AllDirectories).Length : 0);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Velledex.Dragon.TOA.Bootstrapper
 		private static String GetPlatformId()
 		{
 			string platformId = string.Empty;
-			Module cpuModule = GetModule("ImxCpu", 81);
+			Swappable.Module cpuModule = GetModule("ImxCpu", 81);
 
 			if (cpuModule != null)
 			{
@@ -81,9 +81,9 @@ namespace Velledex.Dragon.TOA.Bootstrapper
 		/// <param name="moduleName">A module name. (Parameter unused)</param>
 		/// <param name="moduleAddress">An I2C address</param>
 		/// <returns>A module object. Null if the module is not connected.</returns>
-		private static Module GetModule(string moduleName, byte moduleAddress)
+		private static Swappable.Module GetModule(string moduleName, byte moduleAddress)
 		{
-			Module module = null;
+			Swappable.Module module = null;
 			ILibSystemMx manager = new LibSystemMx();
 
 			uint result = manager.I2CModuleCheckMx(moduleAddress);
@@ -98,7 +98,7 @@ namespace Velledex.Dragon.TOA.Bootstrapper
 					string moduleVersion = string.Format("{0}.{1}.{2}", data.HwMajorVersion, data.HwMinorVersion, data.HwBuildNumber);
 					string moduleSerialNumber = data.ModuleSerialNumber.Trim('\0');
 
-					module = new Module(moduleId, moduleType, moduleVersion, moduleSerialNumber, data.DataOfProduction);
+					module = new Swappable.Module(moduleId, moduleType, moduleVersion, moduleSerialNumber, data.DataOfProduction);
 				}
 				else
 				{
