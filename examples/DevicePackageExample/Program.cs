@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
+using Bootstrap.Interface;
+using Bootstrapper.Installer.Cf;
 using Ionic.Zip;
 using Velledex.Dragon.DeviceInfoLocatorService;
 using Velledex.Dragon.DeviceInfoLocatorService.Interface;
@@ -16,7 +18,8 @@ namespace DevicePackageExample
     /// <summary>
     /// Builds two device packages (.ddpkg) from a description tree, installs the certified one into
     /// a devices folder with its sqlite metadata, lists it, asks the device info locator about it
-    /// and uninstalls it. The package whose certificate the validator does not accept is refused.
+    /// and uninstalls it. The package whose certificate the validator does not accept is refused. The
+    /// installer takes its dependencies from the bootstrapper installer (014).
     /// </summary>
     public static class Program
     {
@@ -50,13 +53,17 @@ namespace DevicePackageExample
             string certified = BuildPackage(source, certificates, packages, 0x1a, 3, 5, "Valve", "DevicePackageVelledexCertified");
             string uncertified = BuildPackage(source, certificates, packages, 0x2b, 1, 2, "Gauge", "Made elsewhere");
 
+            // The installer's dependencies as the bootstrapper hands them to its consumer.
             var logger = new ExampleLogger();
+            IBootstrapperConsumer bootstrapper = new BootstrapperInstaller(logger, devices, extraction,
+                new DdFileSystemReader(devices), new DdFileSystemWriter(devices, logger), new DevicePackageExtractor(),
+                new DevicePackageFileSystemReader(), new InstalledDevicePackageMetaDataRepository());
             var metadataStore = new SqliteMetadataReaderWriter(database, manufacturerTable);
-            var ddFileSystemWriter = new DdFileSystemWriter(devices, logger);
-            var packageReader = new DevicePackageFileSystemReader();
-            var installer = new DevicePackageInstaller(logger, ddFileSystemWriter, new DevicePackageExtractor(),
-                new InstalledDevicePackageMetaDataRepository(), packageReader, metadataStore, metadataStore,
-                extraction, devices, metadata);
+            var ddFileSystemWriter = bootstrapper.GetDdFileSystemWriter();
+            var packageReader = bootstrapper.GetDevicePackageRepositoryReader();
+            var installer = new DevicePackageInstaller(bootstrapper.GetLogger(), ddFileSystemWriter, bootstrapper.GetDevicePackageExtractor(),
+                bootstrapper.GetInstalledDevicePackageMetaDataRepository(), packageReader, metadataStore, metadataStore,
+                bootstrapper.GetDevicePackageExtractionPath(), bootstrapper.GetTargetDevicesPath(), metadata);
 
             foreach (var packageName in new[] { certified, uncertified })
             {
@@ -73,7 +80,7 @@ namespace DevicePackageExample
 
             List(metadataStore, devices);
 
-            IDeviceInfoLocatorService locator = Bootstrapper.Bootstrap1(database, devices, metadata, manufacturerTable);
+            IDeviceInfoLocatorService locator = Velledex.Dragon.DeviceInfoLocatorService.Bootstrapper.Bootstrap1(database, devices, metadata, manufacturerTable);
             foreach (var protocol in locator.GetProtocols())
             {
                 foreach (var manufacturer in locator.GetProtocolManufacturers(protocol))
@@ -92,7 +99,7 @@ namespace DevicePackageExample
                 }
             }
 
-            new DevicePackageUninstaller(new InstalledDevicePackageMetaDataRepository(), ddFileSystemWriter, metadataStore, metadata)
+            new DevicePackageUninstaller(bootstrapper.GetInstalledDevicePackageMetaDataRepository(), ddFileSystemWriter, metadataStore, metadata)
                 .UninstallDevicePackage(certified);
             Console.WriteLine("Uninstalled {0}", certified);
 
