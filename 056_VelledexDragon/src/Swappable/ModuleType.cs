@@ -81,7 +81,7 @@ namespace Velledex.Dragon.Swappable
         Core,
 
         /// <summary>
-        ///     IO module.
+        ///     I/O module.
         /// </summary>
         Io
     }
