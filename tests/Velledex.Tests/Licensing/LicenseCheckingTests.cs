@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Text;
+using Dordanor.License.Business;
+using Dordanor.License.Entities;
+using Velledex.Dragon.Licensing;
+using Velledex.Dragon.Licensing.Interface;
+using Velledex.Dragon.Utility.Log;
+using Xunit;
+
+namespace Velledex.Tests.Licensing
+{
+    /// <summary>
+    /// The licence rules through the storage, manager and checkers as the licensing bootstrapper
+    /// joins them, on keys each test generates for its own serial and dates.
+    /// </summary>
+    public class LicenseCheckingTests : IDisposable
+    {
+        private const string Serial = "A1B2C3D4E5F6";
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "LicenseCheckingTests_" + Guid.NewGuid().ToString("N"));
+        private readonly LicenseStorage _storage;
+        private readonly LicenseManager _manager;
+
+        public LicenseCheckingTests()
+        {
+            _storage = new LicenseStorage(_folder);
+            _manager = new LicenseManager(_storage);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        private void Store(string appId, int startInDays, long durationDays, string serial = Serial)
+        {
+            string key = LicenseKey.GenerateKey(new LicenseParts
+            {
+                SerialNumber = serial, AppId = appId, StartDate = DateTime.Today.AddDays(startInDays), DurationDays = durationDays
+            });
+            _manager.AddLicense(LicenseHelper.GetLicense(Encoding.Unicode.GetBytes(key)));
+        }
+
+        private LicenseCheckStatus Check2(string appId, string serial = Serial)
+        {
+            return new LicenseChecking2(LogManager.Logger, _manager).LicenseCheck(new LicenseCheckRequest(serial, appId)).LicenseCheckStatus;
+        }
+
+        [Theory]
+        [InlineData(-10, 365, LicenseCheckStatus.ValidLicense)]
+        [InlineData(-400, 30, LicenseCheckStatus.LicenseIsExpired)]
+        [InlineData(10, 365, LicenseCheckStatus.InvalidLicenseStartDate)]
+        [InlineData(-4000, 999, LicenseCheckStatus.ValidLicense)]
+        public void LicenseCheckJudgesTheLicencePeriod(int startInDays, long durationDays, LicenseCheckStatus expected)
+        {
+            Store("TREX000123", startInDays, durationDays);
+
+            Assert.Equal(expected, Check2("TREX000123"));
+        }
+
+        [Fact]
+        public void LicenseCheckFindsNoLicenceForAnotherSerialOrApplication()
+        {
+            Store("TREX000123", -10, 365);
+
+            Assert.Equal(LicenseCheckStatus.LicenseNotFound, Check2("TREX000123", "F6E5D4C3B2A1"));
+            Assert.Equal(LicenseCheckStatus.LicenseNotFound, Check2("TREX000124"));
+        }
+
+        [Fact]
+        public void LicenseCheckReportsAnUnreadableLicenceFile()
+        {
+            File.WriteAllText(Path.Combine(_folder, Serial + "TREX000123.dat"), "not a key");
+
+            var result = new LicenseChecking2(LogManager.Logger, _manager).LicenseCheck(new LicenseCheckRequest(Serial, "TREX000123"));
+
+            Assert.Equal(LicenseCheckStatus.InvalidLicense, result.LicenseCheckStatus);
+            Assert.NotNull(result.License);
+        }
+
+        [Fact]
+        public void CheckCountsOnlyActiveLicencesOfTheApplication()
+        {
+            Store("TREX000123", -10, 365);
+            Store("TREXEXPIRE", -400, 30);
+            var checking = new LicenseChecking(_manager);
+
+            Assert.True(checking.Check("TREX000123"));
+            Assert.False(checking.Check("TREXEXPIRE"));
+            Assert.False(checking.Check("TREX9999"));
+        }
+
+        [Fact]
+        public void CheckRefusesAnApplicationIdOfTheWrongForm()
+        {
+            Assert.Throws<ArgumentException>(() => new LicenseChecking(_manager).Check("APP0000001"));
+        }
+
+        [Fact]
+        public void ANewLicenceReplacesTheOldOneOfTheSameApplication()
+        {
+            Store("TREX000123", -400, 30);
+            Store("TREX000123", -10, 365);
+
+            var license = Assert.Single(_manager.GetLicenses());
+            Assert.Equal(DateTime.Today.AddDays(-10), license.StartDate);
+            Assert.Empty(_manager.GetAllExpiredLicenses());
+        }
+
+        [Fact]
+        public void LicenceFileIsCopiedIntoTheStorage()
+        {
+            string incoming = Path.Combine(_folder, "incoming");
+            Directory.CreateDirectory(incoming);
+            string file = Path.Combine(incoming, Serial + "00TREX1234.dat");
+            File.WriteAllText(file, LicenseKey.GenerateKey(new LicenseParts
+            {
+                SerialNumber = Serial, AppId = "00TREX1234", StartDate = DateTime.Today, DurationDays = 10
+            }));
+
+            _manager.AddLicenseFile(file);
+
+            Assert.True(new LicenseChecking(_manager).Check("TREX1234"));
+        }
+
+        [Theory]
+        [InlineData(Serial, ActivationCheckStatus.ValidActivation)]
+        [InlineData("F6E5D4C3B2A1", ActivationCheckStatus.ActivationNotFound)]
+        public void ActivationIsTheActivationLicenceOfThePlatform(string platformId, ActivationCheckStatus expected)
+        {
+            Store(Constants.ActivationAppId, -1, Constants.NoLimitDuration);
+            var checking = new DeviceActivationChecking(LogManager.Logger, new LicenseChecking2(LogManager.Logger, _manager));
+
+            Assert.Equal(expected, checking.ActivationCheck(new ActivationCheckRequest(platformId)).ActivationCheckStatus);
+        }
+
+        [Fact]
+        public void ExpiredActivationIsReported()
+        {
+            Store(Constants.ActivationAppId, -40, 30);
+            var checking = new DeviceActivationChecking(LogManager.Logger, new LicenseChecking2(LogManager.Logger, _manager));
+
+            Assert.Equal(ActivationCheckStatus.ActivationIsExpired, checking.ActivationCheck(new ActivationCheckRequest(Serial)).ActivationCheckStatus);
+        }
+
+        [Fact]
+        public void RegistrationFlagFollowsTheActivationLicence()
+        {
+            var activation = new DeviceActivation(new LicenseChecking(_manager));
+            Assert.False(activation.GetRegistrationFlag());
+
+            Store(Constants.ActivationAppId, -1, Constants.NoLimitDuration);
+
+            Assert.True(activation.GetRegistrationFlag());
+        }
+    }
+}

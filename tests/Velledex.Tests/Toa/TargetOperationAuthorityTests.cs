@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using Dordanor.License.Business;
+using Dordanor.License.Entities;
+using Microsoft.Win32;
+using Velledex.Dragon.LibSystemMX.Interfaces;
+using Velledex.Dragon.LibSystemMX.StandIn;
+using Velledex.Dragon.Licensing;
+using Velledex.Dragon.Licensing.Interface;
+using Velledex.Dragon.Swappable;
+using Velledex.Dragon.TOA.Bootstrapper;
+using Velledex.Dragon.TOA.Implementation;
+using Velledex.Dragon.TOA.Interface;
+using Velledex.Dragon.Utility.Log;
+using Velledex.Dragon.Utility.Settings;
+using Velledex.InPlant.Services.Platform.Upgrade.Common;
+using Velledex.InPlant.Services.Platform.Upgrade.Services.Middle;
+using Velledex.InPlant.Services.Platform.Upgrade.Services.Repository;
+using Velledex.InPlant.Services.Platform.Upgrade.Services.Top;
+using Xunit;
+using Constants = Velledex.Dragon.Licensing.Interface.Constants;
+using OperationType = Velledex.Dragon.TOA.Interface.OperationType;
+
+namespace Velledex.Tests.Toa
+{
+    /// <summary>
+    /// The TOA's decisions through the parts the TOA bootstrapper joins: activation and licences
+    /// from licence files, dependencies from the content registry and the modules on the bus.
+    /// </summary>
+    public class TargetOperationAuthorityTests : IDisposable
+    {
+        private const string Serial = "A1B2C3D4E5F6";
+        private readonly string _name = "TargetOperationAuthorityTests_" + Guid.NewGuid().ToString("N");
+        private readonly string _root;
+        private readonly RegistrySettings _settings;
+        private readonly LicenseManager _licenses;
+
+        public TargetOperationAuthorityTests()
+        {
+            _root = Path.Combine(Path.GetTempPath(), _name);
+            _settings = new RegistrySettings(@"HKEY_CURRENT_USER\" + _name, true);
+            _settings.WriteValue(Constants.LicenseServiceId, "ContentsFolder", SettingsValueKind.String, Path.Combine(_root, "Contents"));
+            _licenses = new LicenseManager(new LicenseStorage(Path.Combine(_root, "Licenses")));
+            var registry = new ContentRegistryMock(_settings);
+            registry.AddContent(Application("TREX000123", "Camera", false));
+            registry.AddContent(Application("TREX000456", "Cdb", false));
+            registry.AddContent(Application("TREX000789", "Camera", true));
+        }
+
+        public void Dispose()
+        {
+            _settings.Dispose();
+            Registry.CurrentUser.DeleteSubKeyTree(_name, false);
+            Directory.Delete(_root, true);
+        }
+
+        private static Content Application(string id, string module, bool isCore)
+        {
+            return new ApplicationContent
+            {
+                Id = id,
+                Manifest = new ContentManifest
+                {
+                    Id = id, Name = id, Version = new ContentVersion(1, 0, 0, 0),
+                    Dependency = new[] { new ContentDependency(module, module, ContentDependencyType.Module) },
+                    Details = new[] { new ContentDetail { Key = "IsCore", Value = isCore ? "true" : "false" } }
+                }
+            };
+        }
+
+        private void License(string appId)
+        {
+            string key = LicenseKey.GenerateKey(new LicenseParts { SerialNumber = Serial, AppId = appId, StartDate = DateTime.Today, DurationDays = 30 });
+            _licenses.AddLicense(new License { Id = key, SerialNumber = Serial, AppId = appId });
+        }
+
+        private StatusValue Authorize(string targetId)
+        {
+            var bus = new ModuleBusStandIn();
+            bus.Fit(0x54, new I2CSystemDataEx { ModuleId = 6, ModuleSerialNumber = "300000000003", DataOfProduction = "2026" });
+            var licenseChecking = new LicenseChecking2(LogManager.Logger, _licenses);
+            var registryService = new RegistryService(new ContentRegistryMock(_settings), ContentRegistryMock.Create(Path.Combine(_root, "Temp")));
+            var authority = new TargetOperationAuthority(new PlatformRuntimeAuthority(Serial, new AuthorizationMockForBootstrapper(),
+                new DeviceActivationChecking(LogManager.Logger, licenseChecking),
+                new DependencyChecking(new BrowseService(registryService), new ModuleChecking(new PersonalityModulesEnumerator(bus))),
+                licenseChecking, new ContentMetadataAccessor(_settings)), new UserDeviceAuthority());
+
+            return authority.AuthorizeTargetOperation(new TargetOperation(new TargetReference(targetId), OperationType.Query), new object()).Status;
+        }
+
+        [Fact]
+        public void ActivationTargetAsksForTheActivationLicence()
+        {
+            Assert.Equal(StatusValue.PlatformNotActivated, Authorize("ACTIVATION"));
+
+            License(Constants.ActivationAppId);
+
+            Assert.Equal(StatusValue.Success, Authorize("ACTIVATION"));
+        }
+
+        [Fact]
+        public void ActivatedDeviceNeedsTheLicenceAndTheModulesOfTheApplication()
+        {
+            License(Constants.ActivationAppId);
+            License("TREX000123");
+            License("TREX000456");
+
+            Assert.Equal(StatusValue.Success, Authorize("TREX000123"));
+            Assert.Equal(StatusValue.DependencyCheckFailed, Authorize("TREX000456"));
+            Assert.Equal(StatusValue.LicenseExpired, Authorize("TREX000789"));
+        }
+
+        [Fact]
+        public void DeviceNotActivatedRunsCoreApplicationsOnly()
+        {
+            License("TREX000123");
+            License("TREX000789");
+
+            Assert.Equal(StatusValue.PlatformNotActivatedAndNonCore, Authorize("TREX000123"));
+            Assert.Equal(StatusValue.Success, Authorize("TREX000789"));
+        }
+
+        [Fact]
+        public void UserAndDeviceOperationsGoToTheUserDeviceAuthority()
+        {
+            var authority = new TargetOperationAuthority(null, new UserDeviceAuthority());
+            var operation = new UserDeviceTargetOperation(new UserDeviceTargetReference(new ToaUserInfo("user1"),
+                new ToaDeviceInfo(ToaDeviceInfoProtocol.Hart, 0x26, 0x1a, "1234")), OperationType.Read);
+
+            Assert.Equal(StatusValue.Success, authority.AuthorizeTargetOperation(operation, null).Status);
+            Assert.Equal(StatusValue.TargetDoesNotSupportOperation, new TargetOperationAuthority(null, null).AuthorizeTargetOperation(operation, null).Status);
+        }
+    }
+}
