@@ -3,9 +3,11 @@ using System.IO;
 using System.Text;
 using Dordanor.License.Business;
 using Dordanor.License.Entities;
+using Microsoft.Win32;
 using Velledex.Dragon.Licensing;
 using Velledex.Dragon.Licensing.Interface;
 using Velledex.Dragon.Utility.Log;
+using Velledex.Dragon.Utility.Settings;
 using Xunit;
 
 namespace Velledex.Tests.Licensing
@@ -152,6 +154,39 @@ namespace Velledex.Tests.Licensing
             Store(Constants.ActivationAppId, -1, Constants.NoLimitDuration);
 
             Assert.True(activation.GetRegistrationFlag());
+        }
+
+        [Fact]
+        public void BootstrapperChecksTheStorageNamedInTheLicensingSettings()
+        {
+            Store("TREX000123", -10, 365);
+            using (var settings = new RegistrySettings(RegistrySettings.RootPath, true))
+            {
+                bool sectionExisted = Array.IndexOf(settings.GetSections(), Constants.LicenseServiceId) >= 0;
+                string before = settings.ReadValue<string>(Constants.LicenseServiceId, Constants.LicenseStorageRegistryKeyName, string.Empty);
+                settings.WriteValue(Constants.LicenseServiceId, Constants.LicenseStorageRegistryKeyName, SettingsValueKind.String, _folder);
+                try
+                {
+                    Assert.True(Bootstrapper.Build().Check("TREX000123"));
+                    Assert.Equal(LicenseCheckStatus.ValidLicense, Bootstrapper2.Build().LicenseCheck(new LicenseCheckRequest(Serial, "TREX000123")).LicenseCheckStatus);
+                }
+                finally
+                {
+                    if (!sectionExisted)
+                    {
+                        Registry.LocalMachine.OpenSubKey(RegistrySettings.RootPath.Substring(@"HKEY_LOCAL_MACHINE\".Length), true)
+                            .DeleteSubKeyTree(Constants.LicenseServiceId);
+                    }
+                    else if (before.Length == 0)
+                    {
+                        settings.DeleteValue(Constants.LicenseServiceId, Constants.LicenseStorageRegistryKeyName);
+                    }
+                    else
+                    {
+                        settings.WriteValue(Constants.LicenseServiceId, Constants.LicenseStorageRegistryKeyName, SettingsValueKind.String, before);
+                    }
+                }
+            }
         }
     }
 }
