@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using System.Threading;

@@ -4,7 +4,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using System.Threading;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using Velledex.InPlant.Common.UserManager;
 

@@ -9,7 +9,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 {

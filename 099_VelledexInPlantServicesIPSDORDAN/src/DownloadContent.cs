@@ -7,7 +7,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.IO;
 using System.Linq;

@@ -16,7 +16,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
     
     using Velledex.InPlant.InformationModel.Platform;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
     using Velledex.InPlant.Common.Status;
     using Velledex.InPlant.Common.DataTransferObjects;

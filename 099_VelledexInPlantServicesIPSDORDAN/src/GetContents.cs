@@ -33,7 +33,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
         #region Fields
 
         private IDordanorLogger _logger;
-        private Microsoft.Practices.Unity.IUnityContainer _container;
+        private Unity.IUnityContainer _container;
         private string _infoId = string.Empty;
 
         #endregion
@@ -45,7 +45,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
             _logger = logger;
         }
 
-        public GetContents(Microsoft.Practices.Unity.IUnityContainer container)
+        public GetContents(Unity.IUnityContainer container)
         {
             _container = container;
             _logger = container.Resolve<IDordanorLogger>();

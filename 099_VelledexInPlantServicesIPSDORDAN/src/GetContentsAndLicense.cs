@@ -14,7 +14,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using System.Collections.Generic;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
-using Microsoft.Practices.Unity;
+using Unity;
 using ContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks

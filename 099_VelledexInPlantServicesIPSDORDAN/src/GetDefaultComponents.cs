@@ -12,7 +12,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
     using VelledexCloudServices = Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
     
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Sends a default-components request through the encrypted cloud proxy and returns the mapped

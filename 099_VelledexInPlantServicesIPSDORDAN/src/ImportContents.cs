@@ -14,7 +14,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Velledex.InPlant.Common.Status;
 using System.IO;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks

@@ -14,7 +14,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
     using Interfaces.Tasks;
     using LocalRepository;    
     using Messages;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Proxy.VelledexCloudServices;
 
     /// <summary>

@@ -9,7 +9,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Common.Helpers;
 #endregion
 

@@ -1,7 +1,7 @@
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 using System;
 using System.Threading;

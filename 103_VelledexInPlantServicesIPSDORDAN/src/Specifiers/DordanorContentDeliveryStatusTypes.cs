@@ -38,6 +38,16 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers
         /// Values are implicit and numbered by position, so inserting or reordering members changes
         /// the numbers of every later member.
         /// </summary>
-        FailedInstallation
+        FailedInstallation,
+
+        /// <summary>
+        /// Content added to the platform's install base
+        /// </summary>
+        AddContent,
+
+        /// <summary>
+        /// The delivery has ended
+        /// </summary>
+        End
     }
 }

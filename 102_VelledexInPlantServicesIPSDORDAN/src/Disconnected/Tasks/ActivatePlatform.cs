@@ -9,7 +9,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
 {

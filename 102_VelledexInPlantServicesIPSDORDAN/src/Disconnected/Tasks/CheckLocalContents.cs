@@ -3,7 +3,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,6 +12,7 @@ using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.
 using Velledex.InPlant.Common.DataTransferObjects;
 using System.Linq;
 using System.Collections.Generic;
+using Content = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Content;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
 {
@@ -57,7 +58,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
                 requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber = Helper.ResolveToParentSerialNumber(requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber);
 
                 var platformId = requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber;
-                var contentSourceLocation = requestSpecifier.Payload.ContentSourceLocation;
+                var contentSourceLocation = ((DordanorCheckUpdatesRequestPayload)requestSpecifier.Payload).ContentSourceLocation;
                 IQueryable<Content> contents;
                 IEnumerable<RegistrationFile> registrationFiles;
 
@@ -73,7 +74,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
                 // repository's own default is used.
                 if(!string.IsNullOrEmpty(contentSourceLocation) && contentSourceLocation != _settings.GetValue("IpsContentRepository"))
                 {
-                    ipsContentRepo.RfConnectionString = requestSpecifier.Payload.ContentSourceLocation;
+                    ipsContentRepo.RfConnectionString = ((DordanorCheckUpdatesRequestPayload)requestSpecifier.Payload).ContentSourceLocation;
                 }
                 registrationFiles = await ipsContentRepo.GetAllRfs(platformId);
 

@@ -13,7 +13,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
   using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
   using Velledex.InPlant.InformationModel.Platform;
 
-  using Microsoft.Practices.Unity;
+  using Unity;
 
   /// <summary>
   /// This task class supports checking PC updates

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
@@ -11,6 +11,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using System.Collections.Generic;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel;
+using CmsPackageBase = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
 {

@@ -12,7 +12,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
   using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
   using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 
-  using Microsoft.Practices.Unity;
+  using Unity;
 
   /// <summary>
   /// This task handles the get contents and license request

@@ -4,7 +4,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Threading;

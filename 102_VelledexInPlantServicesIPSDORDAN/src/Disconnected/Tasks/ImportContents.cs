@@ -4,18 +4,18 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
-using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Extensions;
 using Velledex.InPlant.InformationModel.Platform;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Common.Helpers;
 using Velledex.InPlant.Common.Status;
 using System.IO;
 using Velledex.InPlant.Common.DataTransferObjects;
+using Content = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Content;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
 {

@@ -4,7 +4,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
    using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
    using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
    using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
-   using Microsoft.Practices.Unity;
+   using Unity;
    using System;
    using System.Diagnostics.CodeAnalysis;
    using System.Threading;

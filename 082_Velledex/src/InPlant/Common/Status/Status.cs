@@ -75,6 +75,15 @@ namespace Velledex.InPlant.Common.Status
         }
 
         /// <summary>
+        /// Constructor used by the DORDANOR messages: a message, optional inner statuses and the
+        /// success flag, typed Dordanor unless given.
+        /// </summary>
+        public Status(object message, StatusType type = StatusType.Dordanor, List<Status> data = null, bool success = true)
+            : this(message, type, (IEnumerable<Status>)data, success)
+        {
+        }
+
+        /// <summary>
         /// Data of status
         /// </summary>
         public object StatusData

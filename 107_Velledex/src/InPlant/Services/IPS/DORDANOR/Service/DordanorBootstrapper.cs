@@ -4,7 +4,8 @@ using System.Text;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
 {

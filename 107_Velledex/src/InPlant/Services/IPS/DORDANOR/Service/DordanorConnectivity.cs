@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
 {

@@ -2,7 +2,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Bootstrapper.CloudServices
 {
     using System;
     using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Injection;
+    using Unity.Lifetime;
     using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
     using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks;
     using IPS.DORDANOR.CloudServices.Proxy;

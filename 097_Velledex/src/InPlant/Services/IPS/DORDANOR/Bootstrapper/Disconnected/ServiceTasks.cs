@@ -1,7 +1,8 @@
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Bootstrapper.Disconnected
 {
     using System;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Injection;
 
     using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
     using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;

@@ -2,7 +2,8 @@ using System;
 using Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Bootstrapper.MockServices
 {
