@@ -47,7 +47,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
             return string.Format("{0}.{1}", parsed.Major, parsed.Minor);
         }
 
-        public static List<RegistrationInformation> MapRegFileToRegInfo(List<RegistrationFile> registrationFiles)
+        public static List<RegistrationInformation> MapRegFileToRegInfo(this List<RegistrationFile> registrationFiles)
         {
             return registrationFiles.Select(MapRegFileToRegInfo).ToList();
         }
@@ -96,7 +96,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
             };
         }
 
-        public static List<RegistrationFile> MapRegInfoToRegFile(List<RegistrationInformation> registrationInformation)
+        public static List<RegistrationFile> MapRegInfoToRegFile(this List<RegistrationInformation> registrationInformation)
         {
             return registrationInformation.Select(MapRegInfoToRegFile).ToList();
         }
@@ -154,7 +154,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
         /// <summary>
         /// Registration files are saved with their applications' details left out.
         /// </summary>
-        public static List<RegistrationFile> TrimContentsForRegistration(List<RegistrationFile> registrationFiles)
+        public static List<RegistrationFile> TrimContentsForRegistration(this List<RegistrationFile> registrationFiles)
         {
             foreach (var application in registrationFiles.Where(rf => rf.Software != null && rf.Software.Applications != null)
                          .SelectMany(rf => rf.Software.Applications))
@@ -163,6 +163,17 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
             }
 
             return registrationFiles;
+        }
+
+        public static List<RegistrationInformation> TrimContentsForRegistration(this List<RegistrationInformation> registrationInformation)
+        {
+            foreach (var content in registrationInformation.Where(ri => ri.Contents != null).SelectMany(ri => ri.Contents)
+                         .Where(c => c.ContentTypeDetail != null))
+            {
+                content.ContentTypeDetail.Items = null;
+            }
+
+            return registrationInformation;
         }
 
         /// <summary>

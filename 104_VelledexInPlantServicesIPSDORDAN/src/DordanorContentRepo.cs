@@ -155,6 +155,21 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
         }
 
         /// <summary>
+        /// Deletes the waiting registration files of the platforms, once DORDANOR has them.
+        /// </summary>
+        public void DeleteFile(List<string> serialNumbers)
+        {
+            foreach (var serialNumber in serialNumbers)
+            {
+                var path = Path.Combine(InstallBaseConnectionString, RegistrationFilesFolder, serialNumber + ".xml");
+                if (File.Exists(path))
+                {
+                    FileHelper.Delete(path);
+                }
+            }
+        }
+
+        /// <summary>
         /// Adds the install base's contents to the ones already waiting for its platform (the
         /// repository's PlatformId, or else the install base's serial number).
         /// </summary>

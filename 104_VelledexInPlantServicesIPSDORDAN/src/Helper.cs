@@ -35,7 +35,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
         /// A platform's sub-serial such as "123456789012_S" (a swappable or slot) belongs to the
         /// platform before the underscore.
         /// </summary>
-        public static string ResolveToParentSerialNumber(string serialNumber)
+        public static string ResolveToParentSerialNumber(this string serialNumber)
         {
             if (string.IsNullOrEmpty(serialNumber))
             {
