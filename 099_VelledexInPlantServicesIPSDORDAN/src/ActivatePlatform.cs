@@ -8,6 +8,7 @@ using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using System.Threading;
+using VelledexCloudServices = Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 {

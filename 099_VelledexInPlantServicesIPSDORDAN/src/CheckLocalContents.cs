@@ -1,6 +1,4 @@
 using Velledex.InPlant.Common.Configurations;
-using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Main;
-using Velledex.InPlant.Services.IPS.DORDANOR.Common.Exceptions;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;

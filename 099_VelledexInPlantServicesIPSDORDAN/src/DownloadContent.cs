@@ -1,6 +1,6 @@
 using Velledex.InPlant.Common.Configurations;
-using Velledex.InPlant.Common.UserManager.Interfaces;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel;
+using CmsPackageBase = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
@@ -15,6 +15,7 @@ using System.Net;
 using System.Threading.Tasks;
 using DordanorResponseMessages = Velledex.InPlant.Services.IPS.DORDANOR.Messages.DordanorResponseMessages;
 using Helpers = Velledex.InPlant.Common.Helpers;
+using System.ComponentModel;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 {

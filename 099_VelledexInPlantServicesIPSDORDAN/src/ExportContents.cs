@@ -21,6 +21,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
     using Velledex.InPlant.Common.Status;
     using Velledex.InPlant.Common.DataTransferObjects;
     using Velledex.InPlant.Common.Helpers;
+    using Content = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Content;
 
     /// <summary>
     /// Copies each requested content file and registration record from the local repository into

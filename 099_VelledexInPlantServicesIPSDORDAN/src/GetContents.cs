@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Velledex.InPlant.Common.FileUserManager;
 using Velledex.InPlant.Common.Helpers;
 using Velledex.InPlant.Common.Status;
-using Velledex.InPlant.Common.UserManager.Interfaces;
 using Velledex.InPlant.Common.UserManager.Models;
 using Velledex.InPlant.InformationModel.Platform;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy;
@@ -17,13 +15,14 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
-using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.AdminBase;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
 using Velledex.InPlant.Common.Crypthograpy.SystemSecurity;
 using ContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
+using VelledexCloudServices = Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
+using Unity;
 
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks

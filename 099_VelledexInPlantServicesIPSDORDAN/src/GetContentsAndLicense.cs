@@ -1,4 +1,3 @@
-using Velledex.InPlant.Common.CmsDataTransferObjects.Request;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;

@@ -16,6 +16,7 @@ using Velledex.InPlant.Common.Status;
 using System.IO;
 using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
+using Content = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Content;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 {

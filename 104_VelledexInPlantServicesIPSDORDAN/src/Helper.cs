@@ -73,6 +73,11 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
             }
         }
 
+        public static bool DordanorStringContains(this string sourceString, string whatToFind)
+        {
+            return DordanorServicesHelper.DordanorStringContains(sourceString, whatToFind);
+        }
+
         public static bool DordanorStringContains<T>(T sourceString, string whatToFind)
         {
             return DordanorServicesHelper.DordanorStringContains(sourceString, whatToFind);

@@ -36,7 +36,7 @@ namespace Velledex.InPlant.Services.IPS.PackageTranscriberService
 
             string zipFile = null;
 
-            ISettings settings = new AppConfigSettings(Configurations.Configuration.User);
+            ISettings settings = new AppConfigSettings(Configuration.User);
             string tempPath1 = settings.GetValue("IpsTranscribedPackagesRepository");
             // The repository setting is joined to the platform name by plain concatenation, so it
             // must already end with a separator or the platform folder lands beside it.
@@ -132,7 +132,7 @@ namespace Velledex.InPlant.Services.IPS.PackageTranscriberService
                 throw new ArgumentNullException("platformName");
             }
 
-            var settings = new AppConfigSettings(Configurations.Configuration.User);
+            var settings = new AppConfigSettings(Configuration.User);
             string directory = settings.GetValue("IpsTranscribedPackagesRepository");
             string tmpDirectoryName = directory + platformName;
             // Deletes recursively and throws if the platform folder does not exist.

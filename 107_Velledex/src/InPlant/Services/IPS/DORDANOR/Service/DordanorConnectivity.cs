@@ -24,7 +24,11 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
             NotFound,
             Faulted,
             Cancelled,
-            NoInternet
+            NoInternet,
+            // The names the callers check for: the service answered, or it did not.
+            Connected = Discovered,
+            UpdateAvailable = Discovered,
+            NoConnectionToDordanor = Faulted
         } ;
 
         #endregion

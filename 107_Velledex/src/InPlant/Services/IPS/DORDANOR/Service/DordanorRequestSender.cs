@@ -346,6 +346,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
             }
 
             // IsComplete is set on both the success and the failure path.
+            if (response.Header == null) response.Header = new DordanorResponseHeader();
             response.Header.IsComplete = true;
             return response;
         }

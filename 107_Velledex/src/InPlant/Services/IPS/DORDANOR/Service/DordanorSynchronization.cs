@@ -6,7 +6,6 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
-using Velledex.InPlant.Services.IPS.DORDANOR.Messages.SpecifierTypeToMsgConvertors;
 using Unity;
 using Unity.Lifetime;
 using System;
