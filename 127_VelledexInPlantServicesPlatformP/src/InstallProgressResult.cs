@@ -14,6 +14,9 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService
 		Completed,
 		Extracting,
 		Registering,
+		Staging,
+		Started,
+		InProgress,
 	}
 
 	/// <summary>

@@ -40,5 +40,12 @@ namespace Velledex.InPlant.Common.DataTransferObjects.Types
         PayloadImage,
         FirmwareBundle,
         PlatformContent,
+        DD,
+        OS,
+        Media,
+        Documentation,
+        Knowledgebase,
+        LicenseFile,
+        ActivationFile,
     }
 }
