@@ -1,0 +1,189 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
+using Velledex.Dragon.Utility.Settings;
+using Velledex.InPlant.Services.IPS.CmsPackageSupport;
+using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel;
+using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
+using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
+using Velledex.InPlant.Services.Platform.Upgrade;
+using Velledex.InPlant.Services.Platform.Upgrade.Services.Middle;
+using Velledex.InPlant.Services.Platform.Upgrade.Services.Repository;
+using Velledex.InPlant.Services.Platform.Upgrade.Services.Top;
+using Xunit;
+using ContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
+
+namespace Velledex.Tests.Upgrade
+{
+    /// <summary>
+    /// Runs UpdateShell.exe under Mono over folders of a temporary folder, with its registry
+    /// section written into a registry of its own (MONO_REGISTRY_PATH), on packages written by the
+    /// CMS writer.
+    /// </summary>
+    public class UpdateShellTests : IDisposable
+    {
+        private const string PcId = "8EF8AA7D-07FA-45AD-ADA4-62341F0D1AA7";
+        private const int Success = 0, InvalidArguments = 1, InternalError = 2, RestartRequired = 3;
+
+        private readonly string _work = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public UpdateShellTests()
+        {
+            var section = Path.Combine(_work, "registry", "LocalMachine", "software", "classes", "hcp",
+                "velledex_process_management", "platformcommunications", PcId.ToLowerInvariant());
+            Directory.CreateDirectory(section);
+            var values = new[] { "Incoming", "Temp", "Contents", "Audit", "UnloadFiles" }.Select(key =>
+            {
+                Directory.CreateDirectory(Path.Combine(_work, key));
+                return string.Format("<value name=\"{0}Folder\" type=\"string\">{1}{2}</value>", key, Path.Combine(_work, key), Path.DirectorySeparatorChar);
+            });
+            File.WriteAllText(Path.Combine(section, "values.xml"),
+                "<values>" + string.Concat(values) + "<value name=\"OverrideMode\" type=\"string\">False</value></values>");
+            File.WriteAllText(AuditFile, string.Empty);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_work, true);
+        }
+
+        private string AuditFile
+        {
+            get { return Path.Combine(_work, "Audit", "AuditRepository.txt"); }
+        }
+
+        private string ContentsFolder
+        {
+            get { return Path.Combine(_work, "Contents"); }
+        }
+
+        private int UpdateShell(params string[] args)
+        {
+            var startInfo = new ProcessStartInfo("mono",
+                "\"" + typeof(ShellLog).Assembly.Location + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            {
+                UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
+            };
+            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(_work, "registry");
+            using (var process = Process.Start(startInfo))
+            {
+                process.StandardOutput.ReadToEnd();
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        /// <summary>
+        /// Writes a one-content package into the incoming folder, named by its package ID as the
+        /// upgrade services expect, and returns its URI.
+        /// </summary>
+        private string WritePackage(string packageId, string contentId, ContentType contentType, InstallType installType)
+        {
+            var source = Path.Combine(_work, "source");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "tool.exe"), "tool bytes");
+            var content = new Content
+            {
+                Id = contentId, FileName = "tool.exe", Version = "3.2", Description = "Tool", Publisher = "Maker",
+                Location = Path.Combine(source, "tool.exe"), InstallType = installType, ContentDependency = new ContentDependency(),
+                ContentTypeDetail = new ContentTypeDetail(contentType, new[] { new Data("CreationDate", "2024-05-01") })
+            };
+            var package = new CmsPackageVersion1(new[] { content }, new PackageInformation(packageId + ".zip", packageId, "5.0"));
+            var fileName = new Writer().CreatePackage(package, Path.Combine(_work, "Incoming"), Path.Combine(_work, "writeTemp"));
+            return new Uri(Path.Combine(_work, "Incoming", fileName)).AbsoluteUri;
+        }
+
+        [Fact]
+        public void UpdateDeploysRegistersAndAuditsTheApplication()
+        {
+            var uri = WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None);
+
+            Assert.Equal(RestartRequired, UpdateShell("update", uri));
+
+            Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7", "tool.exe")));
+            Assert.Contains("<Id>APP-7</Id>", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7.xml")));
+            Assert.Contains("APP-7 Install Success", File.ReadAllText(AuditFile));
+            Assert.False(File.Exists(Path.Combine(_work, "Incoming", "ToolPackage.cmspkg")));
+        }
+
+        [Fact]
+        public void OnlyAnApplicationOrARebootStepAsksForARestart()
+        {
+            Assert.Equal(Success, UpdateShell("update", WritePackage("Article", "KBA-1", ContentType.KBA, InstallType.None)));
+            Assert.Equal(RestartRequired, UpdateShell("update", WritePackage("RebootArticle", "KBA-2", ContentType.KBA, InstallType.Reboot)));
+
+            Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-1.xml")));
+            Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-2.xml")));
+        }
+
+        [Fact]
+        public void UninstallRemovesTheFilesAndTheRegistrationAndAuditsIt()
+        {
+            UpdateShell("update", WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
+
+            Assert.Equal(RestartRequired, UpdateShell("uninstall", "APP-7"));
+
+            Assert.False(Directory.Exists(Path.Combine(ContentsFolder, "APP-7")));
+            Assert.False(File.Exists(Path.Combine(ContentsFolder, "APP-7.xml")));
+            Assert.Contains("APP-7 Remove Success", File.ReadAllText(AuditFile));
+        }
+
+        [Fact]
+        public void UninstallOfAnUnknownIdFailsBeforeAnythingIsAudited()
+        {
+            Assert.Equal(InternalError, UpdateShell("uninstall", "APP-7"));
+
+            Assert.Equal(string.Empty, File.ReadAllText(AuditFile));
+        }
+
+        [Fact]
+        public void PackageWithoutItsContentFolderFailsValidationAndInstallsNothing()
+        {
+            var uri = WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None);
+            using (var zip = ZipFile.Read(new Uri(uri).LocalPath))
+            {
+                zip.RemoveEntry("Contents/APP-7/tool.exe");
+                zip.Save();
+            }
+
+            Assert.Equal(InternalError, UpdateShell("update", uri));
+
+            Assert.Empty(Directory.GetFileSystemEntries(ContentsFolder));
+        }
+
+        [Fact]
+        public void MissingOrMalformedArgumentsAreRefused()
+        {
+            Assert.Equal(InvalidArguments, UpdateShell());
+            Assert.Equal(InvalidArguments, UpdateShell("update"));
+            Assert.Equal(InvalidArguments, UpdateShell("update", "not a URI"));
+            Assert.Equal(InvalidArguments, UpdateShell("uninstall"));
+            Assert.Equal(InvalidArguments, UpdateShell("remove", "APP-7"));
+        }
+
+        /// <summary>
+        /// Browse, as the PlatformComm upgrade receiver (146) wires it over the same contents
+        /// folder: the registration file lists what UpdateShell installed.
+        /// </summary>
+        [Fact]
+        public void RegistrationFileListsTheInstalledContents()
+        {
+            UpdateShell("update", WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
+            var settings = new MemorySettings();
+            settings.WriteValue(PcId, "ContentsFolder", SettingsValueKind.String, ContentsFolder);
+            var browseLogic = new BrowseLogic(new BrowseService(new RegistryService(new ContentRegistryPc(settings, PcId), null)),
+                new HardwareInfoService());
+
+            var registrationFile = browseLogic.GenerateRegistrationFile();
+
+            Assert.Contains("<Id>APP-7</Id>", registrationFile);
+            Assert.Contains("<Version>3.2.0.0</Version>", registrationFile);
+            Assert.Contains("<Type>Application</Type>", registrationFile);
+            Assert.Contains("<InstalledDate>" + DateTime.UtcNow.ToString("yyyy-MM-dd"), registrationFile);
+        }
+    }
+}
