@@ -20,17 +20,23 @@ namespace Velledex.Tests.Upgrade
     /// <summary>
     /// Runs UpdateShell.exe under Mono over folders of a temporary folder, with its registry
     /// section written into a registry of its own (MONO_REGISTRY_PATH), on packages written by the
-    /// CMS writer.
+    /// CMS writer: through UpdateShellLogic, as the PlatformComm upgrade receiver (146) runs it, or
+    /// directly where the exit code itself is checked.
     /// </summary>
     public class UpdateShellTests : IDisposable
     {
         private const string PcId = "8EF8AA7D-07FA-45AD-ADA4-62341F0D1AA7";
-        private const int Success = 0, InvalidArguments = 1, InternalError = 2, RestartRequired = 3;
+        private const int InvalidArguments = 1, InternalError = 2;
 
         private readonly string _work = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly string _registryPath = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+        private readonly UpdateShellLogic _updateShellLogic =
+            new UpdateShellLogic(Path.GetDirectoryName(typeof(ShellLog).Assembly.Location));
 
         public UpdateShellTests()
         {
+            // UpdateShellLogic's child processes inherit this process's environment.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(_work, "registry"));
             var section = Path.Combine(_work, "registry", "LocalMachine", "software", "classes", "hcp",
                 "velledex_process_management", "platformcommunications", PcId.ToLowerInvariant());
             Directory.CreateDirectory(section);
@@ -46,6 +52,7 @@ namespace Velledex.Tests.Upgrade
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", _registryPath);
             Directory.Delete(_work, true);
         }
 
@@ -67,7 +74,6 @@ namespace Velledex.Tests.Upgrade
                 UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
             };
             startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-            startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(_work, "registry");
             using (var process = Process.Start(startInfo))
             {
                 process.StandardOutput.ReadToEnd();
@@ -81,7 +87,7 @@ namespace Velledex.Tests.Upgrade
         /// Writes a one-content package into the incoming folder, named by its package ID as the
         /// upgrade services expect, and returns its URI.
         /// </summary>
-        private string WritePackage(string packageId, string contentId, ContentType contentType, InstallType installType)
+        private string WritePackage(string packageId, string contentId, ContentType contentType, InstallType installType, params Data[] details)
         {
             var source = Path.Combine(_work, "source");
             Directory.CreateDirectory(source);
@@ -90,19 +96,24 @@ namespace Velledex.Tests.Upgrade
             {
                 Id = contentId, FileName = "tool.exe", Version = "3.2", Description = "Tool", Publisher = "Maker",
                 Location = Path.Combine(source, "tool.exe"), InstallType = installType, ContentDependency = new ContentDependency(),
-                ContentTypeDetail = new ContentTypeDetail(contentType, new[] { new Data("CreationDate", "2024-05-01") })
+                ContentTypeDetail = new ContentTypeDetail(contentType, details.Length > 0 ? details : new[] { new Data("CreationDate", "2024-05-01") })
             };
             var package = new CmsPackageVersion1(new[] { content }, new PackageInformation(packageId + ".zip", packageId, "5.0"));
             var fileName = new Writer().CreatePackage(package, Path.Combine(_work, "Incoming"), Path.Combine(_work, "writeTemp"));
             return new Uri(Path.Combine(_work, "Incoming", fileName)).AbsoluteUri;
         }
 
+        private bool Update(string uri)
+        {
+            bool restartRequired, exitRequired;
+            _updateShellLogic.Update(uri, out restartRequired, out exitRequired);
+            return restartRequired;
+        }
+
         [Fact]
         public void UpdateDeploysRegistersAndAuditsTheApplication()
         {
-            var uri = WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None);
-
-            Assert.Equal(RestartRequired, UpdateShell("update", uri));
+            Assert.True(Update(WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None)));
 
             Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7", "tool.exe")));
             Assert.Contains("<Id>APP-7</Id>", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7.xml")));
@@ -113,8 +124,8 @@ namespace Velledex.Tests.Upgrade
         [Fact]
         public void OnlyAnApplicationOrARebootStepAsksForARestart()
         {
-            Assert.Equal(Success, UpdateShell("update", WritePackage("Article", "KBA-1", ContentType.KBA, InstallType.None)));
-            Assert.Equal(RestartRequired, UpdateShell("update", WritePackage("RebootArticle", "KBA-2", ContentType.KBA, InstallType.Reboot)));
+            Assert.False(Update(WritePackage("Article", "KBA-1", ContentType.KBA, InstallType.None)));
+            Assert.True(Update(WritePackage("RebootArticle", "KBA-2", ContentType.KBA, InstallType.Reboot)));
 
             Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-1.xml")));
             Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-2.xml")));
@@ -123,9 +134,12 @@ namespace Velledex.Tests.Upgrade
         [Fact]
         public void UninstallRemovesTheFilesAndTheRegistrationAndAuditsIt()
         {
-            UpdateShell("update", WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
+            Update(WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
 
-            Assert.Equal(RestartRequired, UpdateShell("uninstall", "APP-7"));
+            bool restartRequired;
+            _updateShellLogic.Uninstall(new[] { "APP-7" }, out restartRequired);
+
+            Assert.True(restartRequired);
 
             Assert.False(Directory.Exists(Path.Combine(ContentsFolder, "APP-7")));
             Assert.False(File.Exists(Path.Combine(ContentsFolder, "APP-7.xml")));
@@ -135,7 +149,8 @@ namespace Velledex.Tests.Upgrade
         [Fact]
         public void UninstallOfAnUnknownIdFailsBeforeAnythingIsAudited()
         {
-            Assert.Equal(InternalError, UpdateShell("uninstall", "APP-7"));
+            bool restartRequired;
+            Assert.Throws<InvalidOperationException>(() => _updateShellLogic.Uninstall(new[] { "APP-7" }, out restartRequired));
 
             Assert.Equal(string.Empty, File.ReadAllText(AuditFile));
         }
@@ -167,12 +182,13 @@ namespace Velledex.Tests.Upgrade
 
         /// <summary>
         /// Browse, as the PlatformComm upgrade receiver (146) wires it over the same contents
-        /// folder: the registration file lists what UpdateShell installed.
+        /// folder: the registration file lists what UpdateShell installed, an OS cab as an OS part.
         /// </summary>
         [Fact]
         public void RegistrationFileListsTheInstalledContents()
         {
-            UpdateShell("update", WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
+            Update(WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
+            Update(WritePackage("ShellCab", "OS-1", ContentType.OS, InstallType.None, new Data("FileType", "Cab")));
             var settings = new MemorySettings();
             settings.WriteValue(PcId, "ContentsFolder", SettingsValueKind.String, ContentsFolder);
             var browseLogic = new BrowseLogic(new BrowseService(new RegistryService(new ContentRegistryPc(settings, PcId), null)),
@@ -183,6 +199,8 @@ namespace Velledex.Tests.Upgrade
             Assert.Contains("<Id>APP-7</Id>", registrationFile);
             Assert.Contains("<Version>3.2.0.0</Version>", registrationFile);
             Assert.Contains("<Type>Application</Type>", registrationFile);
+            Assert.Contains("<Id>OS-1</Id>", registrationFile);
+            Assert.Contains("<Type>OsPart</Type>", registrationFile);
             Assert.Contains("<InstalledDate>" + DateTime.UtcNow.ToString("yyyy-MM-dd"), registrationFile);
         }
     }
