@@ -21,8 +21,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
     public class UpgradeBootstrapper
     {
         /// <summary>
-        /// Registry subkey under the settings root that holds every value this bootstrapper reads;
-        /// the local variable names double as value names through nameof.
+        /// Registry subkey under the settings root that holds every value this bootstrapper reads,
+        /// under the value names that UpdateShell reads too (Mono's registry matches names by case).
         /// </summary>
         private const string UpgradeServiceId = "8EF8AA7D-07FA-45AD-ADA4-62341F0D1AA7";
 
@@ -37,13 +37,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
 
             // Environment variables in the stored paths are expanded before use, so the registry
             // may hold paths relative to the machine's profile or system folders.
-            string incomingFolder = settings.ReadValue<string>(UpgradeServiceId, nameof(incomingFolder)).ExpandEnvironmentVariables();
-            string tempFolder = settings.ReadValue<string>(UpgradeServiceId, nameof(tempFolder)).ExpandEnvironmentVariables();
-            string contentsFolder = settings.ReadValue<string>(UpgradeServiceId, nameof(contentsFolder)).ExpandEnvironmentVariables();
-            string auditFolder = settings.ReadValue<string>(UpgradeServiceId, nameof(auditFolder)).ExpandEnvironmentVariables();
-            string unloadFilesFolder = settings.ReadValue<string>(UpgradeServiceId, nameof(unloadFilesFolder)).ExpandEnvironmentVariables();
+            string incomingFolder = settings.ReadValue<string>(UpgradeServiceId, Constants.RegKeyName.IncomingFolder).ExpandEnvironmentVariables();
+            string tempFolder = settings.ReadValue<string>(UpgradeServiceId, Constants.RegKeyName.TempFolder).ExpandEnvironmentVariables();
+            string contentsFolder = settings.ReadValue<string>(UpgradeServiceId, Constants.RegKeyName.ContentsFolder).ExpandEnvironmentVariables();
+            string auditFolder = settings.ReadValue<string>(UpgradeServiceId, Constants.RegKeyName.AuditFolder).ExpandEnvironmentVariables();
+            string unloadFilesFolder = settings.ReadValue<string>(UpgradeServiceId, Constants.RegKeyName.UnloadFilesFolder).ExpandEnvironmentVariables();
             // This flag is read but no object built here consumes it.
-            bool OverrideMode = settings.ReadValue<bool>(UpgradeServiceId, nameof(OverrideMode));
+            bool OverrideMode = settings.ReadValue<bool>(UpgradeServiceId, Constants.RegKeyName.OverrideMode);
             // CreateDirectory does nothing when the folder exists, so these calls are safe to
             // repeat on every start and must run before anything writes into the folders.
             Directory.CreateDirectory(incomingFolder);
