@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
 {
@@ -24,7 +24,11 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
             NotFound,
             Faulted,
             Cancelled,
-            NoInternet
+            NoInternet,
+            // The names the callers check for: the service answered, or it did not.
+            Connected = Discovered,
+            UpdateAvailable = Discovered,
+            NoConnectionToDordanor = Faulted
         } ;
 
         #endregion
