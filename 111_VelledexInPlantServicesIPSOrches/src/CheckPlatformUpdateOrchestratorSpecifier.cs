@@ -3,7 +3,6 @@ using Velledex.InPlant.Services.IPS.Orchestrator.Interfaces;
 using Velledex.InPlant.Common.DataTransferObjects;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using Velledex.InPlant.Common.Security.Cryptography;
 
 namespace Velledex.InPlant.Services.IPS.Orchestrator
 {

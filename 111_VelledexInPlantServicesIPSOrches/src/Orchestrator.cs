@@ -12,7 +12,8 @@ using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.IPS.ConnectionService.Common;
 using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Common.Status;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Velledex.InPlant.Services.IPS.Orchestrator
 {

@@ -1,6 +1,7 @@
 using System;
 using AutoMapper;
-using Microsoft.Practices.Unity;
+using Velledex.InPlant.Services.IPS.DdImportService;
+using Unity;
 
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.DataTransferObjects.Types;
@@ -880,7 +881,10 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
         /// </summary>
         public void RegisterDordanorMappings()
         {
-            Mapper.CreateMap<ThisSI.RegistrationInformation, RegistrationFile>()
+            // The Mapper keeps only its last initialization, so these maps join the other
+            // components' maps there.
+            AutoMapperBootstrapper.Initialize(cfg => {
+            cfg.CreateMap<ThisSI.RegistrationInformation, RegistrationFile>()
                    .ReverseMap()
                    .ForMember(dest => dest.SystemId, opts => opts.MapFrom(src => src.SystemId))
                    .ForMember(dest => dest.RegionalSettings, opts => opts.MapFrom(src => src.RegionalSettings))
@@ -891,7 +895,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
                    .ForMember(dest => dest.FileSize, opts => opts.MapFrom(src => src.FileSize))
                    .ForMember(dest => dest.Location, opts => opts.MapFrom(src => src.Location));
 
-            Mapper.CreateMap<RegistrationFile, ThisSI.RegistrationInformation>()
+            cfg.CreateMap<RegistrationFile, ThisSI.RegistrationInformation>()
                    .ReverseMap()
                    .ForMember(dest => dest.SystemId, opts => opts.MapFrom(src => src.SystemId))
                    .ForMember(dest => dest.RegionalSettings, opts => opts.MapFrom(src => src.RegionalSettings))
@@ -903,7 +907,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
                    .ForMember(dest => dest.Location, opts => opts.MapFrom(src => src.Location));
 
             // Model to DTO for platform attributes. Each listed member copies by name.
-            Mapper.CreateMap<ThisSI.PlatformInformation, SystemAttribute>()
+            cfg.CreateMap<ThisSI.PlatformInformation, SystemAttribute>()
                   .ForMember(dest => dest.Name, opts => opts.MapFrom(src => src.Name))
                   .ForMember(dest => dest.Model, opts => opts.MapFrom(src => src.Model))
                   .ForMember(dest => dest.SerialNumber, opts => opts.MapFrom(src => src.SerialNumber))
@@ -914,7 +918,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
                   .ForMember(dest => dest.Memory, opts => opts.MapFrom(src => src.Memory))
                   .ForMember(dest => dest.DiskDrive, opts => opts.MapFrom(src => src.DiskDrive));
 
-            Mapper.CreateMap<SystemAttribute, ThisSI.PlatformInformation>()
+            cfg.CreateMap<SystemAttribute, ThisSI.PlatformInformation>()
                   .ForMember(dest => dest.Name, opts => opts.MapFrom(src => src.Name))
                   .ForMember(dest => dest.Model, opts => opts.MapFrom(src => src.Model))
                   .ForMember(dest => dest.SerialNumber, opts => opts.MapFrom(src => src.SerialNumber))
@@ -927,7 +931,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
             // Package content to DTO. Description becomes Name, and FileSize becomes Length. The
             // type enum is translated through GetContentType, which reads
             // ContentTypeDetail.ContentType from the source.
-            Mapper.CreateMap<ContentSI.CmsPackageBase.Content.Content, Content>()
+            cfg.CreateMap<ContentSI.CmsPackageBase.Content.Content, Content>()
                 .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
                 .ForMember(dest => dest.Location, opts => opts.MapFrom(src => src.Location))
                 .ForMember(dest => dest.Name, opts => opts.MapFrom(src => src.Description))
@@ -945,7 +949,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
             // DTO back to package content. Name goes to Description and Length to FileSize, the
             // reverse of the map above. ContentTypeDetail is rebuilt by GetContentImContentType,
             // so each mapping creates a new detail object.
-            Mapper.CreateMap<Content, ContentSI.CmsPackageBase.Content.Content>()
+            cfg.CreateMap<Content, ContentSI.CmsPackageBase.Content.Content>()
                 .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
                 .ForMember(dest => dest.Location, opts => opts.MapFrom(src => src.Location))
                 .ForMember(dest => dest.Description, opts => opts.MapFrom(src => src.Name))
@@ -961,20 +965,20 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
 
             // Package content to Application. Only Id, Name (taken from Description), Publisher
             // and Version are set explicitly.
-            Mapper.CreateMap<ContentSI.CmsPackageBase.Content.Content, Application>()
+            cfg.CreateMap<ContentSI.CmsPackageBase.Content.Content, Application>()
                 .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
                 .ForMember(dest => dest.Name, opts => opts.MapFrom(src => src.Description))
                 .ForMember(dest => dest.Publisher, opts => opts.MapFrom(src => src.Publisher))
                 .ForMember(dest => dest.Version, opts => opts.MapFrom(src => src.Version));
 
             // Package content to Os. OsName comes from Description and Build from Version.
-            Mapper.CreateMap<ContentSI.CmsPackageBase.Content.Content, Os>()
+            cfg.CreateMap<ContentSI.CmsPackageBase.Content.Content, Os>()
                 .ForMember(dest => dest.OsName, opts => opts.MapFrom(src => src.Description))
                 .ForMember(dest => dest.Build, opts => opts.MapFrom(src => src.Version));
 
             // Application to package content. The application's Type is turned into a new
             // ContentTypeDetail through GetContentImContentType.
-            Mapper.CreateMap<Application, ContentSI.CmsPackageBase.Content.Content>()
+            cfg.CreateMap<Application, ContentSI.CmsPackageBase.Content.Content>()
                 .ForMember(dest => dest.Id, opts => opts.MapFrom(src => src.Id))
                 .ForMember(dest => dest.Description, opts => opts.MapFrom(src => src.Name))
                 .ForMember(dest => dest.Publisher, opts => opts.MapFrom(src => src.Publisher))
@@ -983,10 +987,11 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
 
             // Key, Value and Detail copy across one-to-one. This map is declared in one direction
             // only, from the package model to the DTO.
-            Mapper.CreateMap<ContentSI.CmsPackageBase.Content.Data, Data>()
+            cfg.CreateMap<ContentSI.CmsPackageBase.Content.Data, Data>()
                 .ForMember(dest => dest.Key, opts => opts.MapFrom(src => src.Key))
                 .ForMember(dest => dest.Value, opts => opts.MapFrom(src => src.Value))
                 .ForMember(dest => dest.Detail, opts => opts.MapFrom(src => src.Detail));
+            });
         }
 
         #region PrivateMethods

@@ -103,7 +103,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
         /// <summary>
         /// Method to map Contents to Content Information Models
         /// </summary>
-        public static List<Common.DataTransferObjects.Content> MapContentImsToContents(List<CmsPackageBase.Content.Content> contentItems)
+        public static List<Common.DataTransferObjects.Content> MapContentImsToContents(this List<CmsPackageBase.Content.Content> contentItems)
         {
             // Untargeted variant: TargetedPlatformId is set to an empty string.
             return MapContentImsToTargetedContents(contentItems, string.Empty);
@@ -112,7 +112,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
         /// <summary>
         /// Method to map Contents to Content Information Models
         /// </summary>
-        public static List<CmsPackageBase.Content.Content> MapContentsToContentIms(List<Common.DataTransferObjects.Content> contents)
+        public static List<CmsPackageBase.Content.Content> MapContentsToContentIms(this List<Common.DataTransferObjects.Content> contents)
         {
             List<CmsPackageBase.Content.Content> contentIms = new List<CmsPackageBase.Content.Content>();
             // A null list throws here; unlike the reverse mapping there is no null guard.
@@ -157,7 +157,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
         /// <summary>
         /// Method to map RegistrationInformation to PlatformInformation
         /// </summary>
-        public static RegistrationInformation MapRegistrationFileToRegistrationInformation(Common.DataTransferObjects.RegistrationFile registrationFile)
+        public static RegistrationInformation MapRegistrationFileToRegistrationInformation(this Common.DataTransferObjects.RegistrationFile registrationFile)
         {
             RegistrationInformation registrationInformation = Mapper.Map<Common.DataTransferObjects.RegistrationFile, RegistrationInformation>(registrationFile);
             // SystemAttributes are mapped on their own and attached at the end, overwriting
@@ -174,7 +174,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
                     Id = "TREX_ARM_OS",
                     Description = registrationFile.Software.InstalledOs.OsName,
                     Version = registrationFile.Software.InstalledOs.Build,
-                    ContentTypeDetail = new ContentTypeDetail(CmsPackageBase.Content.ContentType.Os, null)
+                    ContentTypeDetail = new ContentTypeDetail(CmsPackageBase.Content.ContentType.OS, null)
                 });
             }
 
@@ -308,7 +308,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
         /// <summary>
         /// Method to map Swappable to RegistrationFile
         /// </summary>
-        public static Common.DataTransferObjects.RegistrationFile MapSwappableToRegistrationFile(Common.DataTransferObjects.Swappable swappable, Common.DataTransferObjects.RegistrationFile registrationFile)
+        public static Common.DataTransferObjects.RegistrationFile MapSwappableToRegistrationFile(this Common.DataTransferObjects.Swappable swappable, Common.DataTransferObjects.RegistrationFile registrationFile)
         {
             var swappableRegistrationFile = new Common.DataTransferObjects.RegistrationFile();
             // Time and region fields are copied from the parent file so the swappable entry shares
@@ -354,7 +354,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
         /// <summary>
         /// Method to Map User Context to Dordanor Authentication Credentials
         /// </summary>
-        public static DordanorAuthenticationCredentials MapUserContextToDordanorAuthenticationCredentials(object userContext)
+        public static DordanorAuthenticationCredentials MapUserContextToDordanorAuthenticationCredentials(this object userContext)
         {
             DordanorAuthenticationCredentials dordanorAuthenticationCredentials = new DordanorAuthenticationCredentials();
 

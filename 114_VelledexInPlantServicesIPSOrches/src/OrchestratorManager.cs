@@ -7,7 +7,7 @@ using Velledex.InPlant.Services.IPS.Orchestrator;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.IPS.Orchestrator.Interfaces;
 using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorManager
 {

@@ -2,24 +2,21 @@ using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.InformationModel.Platform;
-using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.Cms20150901;
 using Velledex.InPlant.Services.IPS.ConnectionService.Common;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
-using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface.Enums;
-using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface.Packages.CmsPackage;
-using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Interfaces;
-using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interfaces;
-using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interfaces.Specifiers;
-using Microsoft.Practices.Unity;
+using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Interface;
+using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interface;
+using Velledex.InPlant.Services.Platform.PlatformUpdateService;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface.Factories;
+using PlatformInformation = Velledex.InPlant.InformationModel.Platform.PlatformInformation;
 using CmsPackageBase = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
@@ -73,8 +70,8 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             var dordanorRequestSender = Container.Resolve<IDordanorRequestSender>();
 
             var contents = specifier.Contents;
-            Status.Status status = new Status.Status(null, StatusType.InProcess, true);
-            List<Status.Status> statusList = new List<Status.Status>();
+            Common.Status.Status status = new Common.Status.Status(null, StatusType.InProcess, true);
+            List<Common.Status.Status> statusList = new List<Common.Status.Status>();
 
             //Default the overall status
             var isAllContentsSuccessful = true;
@@ -151,7 +148,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             {
                 // The group status is built only when the service answered with a status;
                 // otherwise the default status with success true is returned.
-                status = new Status.Status(null, StatusType.InProcess, statusList, isAllContentsSuccessful);
+                status = new Common.Status.Status(null, StatusType.InProcess, statusList, isAllContentsSuccessful);
             }
 
             //Return the results

@@ -10,7 +10,7 @@ using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,7 +66,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
           List<Content> contents = new List<Content>();
 
           // Initialize the final results' status.
-          Status.Status overallStatus = new Status.Status( null, StatusType.Information, true );
+          Common.Status.Status overallStatus = new Common.Status.Status( null, StatusType.Information, true );
 
           // Get the list of identified serial numbers and their corresponding registration information.
           IQueryable<RegistrationFile> registrationFiles = specifier.RegistrationFiles.ToList().AsQueryable();
@@ -75,7 +75,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
           string statusMessage = string.Empty;
 
           // Collect the statuses of the operation per serial number.
-          List<Status.Status> statuses = new List<Status.Status>();
+          List<Common.Status.Status> statuses = new List<Common.Status.Status>();
 
           // Are there registrations files?
           if ( registrationFiles.Any() )
@@ -180,7 +180,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
           }
 
           // Create a overall final status.
-          overallStatus = new Status.Status( statusMessage, StatusType.Information, statuses, true );
+          overallStatus = new Common.Status.Status( statusMessage, StatusType.Information, statuses, true );
 
           #endregion Check the updates for the registration files related to the request.
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;

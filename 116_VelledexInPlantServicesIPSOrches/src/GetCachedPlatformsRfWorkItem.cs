@@ -10,13 +10,14 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
     using Velledex.InPlant.Services.IPS.Orchestrator.Common;
     using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
     using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Collections.Generic;
     using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
     using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using PlatformInformation = Velledex.InPlant.InformationModel.Platform.PlatformInformation;
 
     public class GetCachedPlatformsRfWorkItem : OrchestratorWorkItemBase
     {

@@ -15,7 +15,7 @@ using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 {
@@ -78,7 +78,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                         var usbConnections = 0;
                         foreach (var connectionType in connection.ConnectionTypes)
                         {
-                            if (connectionType == ConnectionType.UsbConnection)
+                            if (connectionType == ConnectionType.Usb)
                             {
                                 usbConnections++;
                             }

@@ -8,7 +8,7 @@ using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Common.DataTransferObjects;
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem

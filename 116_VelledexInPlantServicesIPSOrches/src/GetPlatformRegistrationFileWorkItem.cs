@@ -20,7 +20,7 @@ using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 {

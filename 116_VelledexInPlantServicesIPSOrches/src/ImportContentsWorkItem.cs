@@ -7,13 +7,12 @@ using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.InformationModel.Platform;
 using Velledex.InPlant.Common.Status;
 using System.IO;
-using Velledex.InPlant.InformationModel.Platform.Features;
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Common.Status;
 using System.IO;
 using Velledex.InPlant.Common.Logging.Interfaces;

@@ -6,7 +6,7 @@ using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,7 +1,7 @@
 using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

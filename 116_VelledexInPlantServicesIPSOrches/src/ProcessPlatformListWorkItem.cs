@@ -10,7 +10,7 @@ using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

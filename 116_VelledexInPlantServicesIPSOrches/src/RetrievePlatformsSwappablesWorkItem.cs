@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.InformationModel.Platform;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Common.Logging.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;

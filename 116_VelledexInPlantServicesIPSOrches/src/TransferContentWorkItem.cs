@@ -11,7 +11,7 @@ using Velledex.InPlant.Services.Platform.PlatformDataTransferService;
 using Velledex.InPlant.Services.Platform.PlatformDataTransferService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager;

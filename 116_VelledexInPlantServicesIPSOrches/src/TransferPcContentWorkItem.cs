@@ -11,7 +11,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
     using Velledex.InPlant.Common.Status;
     using Velledex.InPlant.Services.IPS.Orchestrator.Common;
     using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     public class TransferPcContentWorkItem : OrchestratorWorkItemBase
     {

@@ -3,7 +3,7 @@ using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -5,7 +5,7 @@ using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mock;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.Platform.PlatformServiceManager.Test.Mock
 {

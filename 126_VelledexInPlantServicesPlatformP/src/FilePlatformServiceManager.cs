@@ -2,7 +2,7 @@ using Velledex.InPlant.Services.Platform.PlatformDataTransferService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformRegistrationService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.InPlant.Services.Platform.PlatformUpdateService.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Services.Platform.PlatformServiceManager.Test.Mock
 {
