@@ -44,7 +44,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 Header = new DordanorRequestHeader
                 {
                     RequestId = Guid.NewGuid(),
-                    RequestType = DordanorRequestType.CheckUpdates,
+                    RequestType = DordanorRequestType.CheckLocalContents,
                     AuthenticationCredentials = OrchestratorMapper.MapUserContextToDordanorAuthenticationCredentials(userContext),
                     IsResposeRequired = true,
                     TimeStamp = DateTime.Now

@@ -98,7 +98,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 Header = new DordanorRequestHeader
                 {
                     RequestId = Guid.NewGuid(),
-                    RequestType = DordanorRequestType.GetContent,
+                    RequestType = DordanorRequestType.ImportContents,
                     AuthenticationCredentials = userContext.MapUserContextToDordanorAuthenticationCredentials(),
                     IsResposeRequired = true,
                     TimeStamp = System.DateTime.Now

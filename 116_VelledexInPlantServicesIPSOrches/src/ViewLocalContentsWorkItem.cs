@@ -51,7 +51,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 var header = new DordanorRequestHeader()
                 {
                     RequestId = Guid.NewGuid(),
-                    RequestType = DordanorRequestType.CheckUpdates,
+                    RequestType = DordanorRequestType.CheckLocalContents,
                     AuthenticationCredentials = OrchestratorMapper.MapUserContextToDordanorAuthenticationCredentials(userContext),
                     IsResposeRequired = true,
                     TimeStamp = DateTime.Now

@@ -47,7 +47,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             req.Header = new DordanorRequestHeader()
             {
                 RequestId = Guid.NewGuid(),
-                RequestType = DordanorRequestType.CheckUpdates,
+                RequestType = DordanorRequestType.CheckLocalContents,
                 AuthenticationCredentials = OrchestratorMapper.MapUserContextToDordanorAuthenticationCredentials(userContext),
                 IsResposeRequired = true,
                 TimeStamp = DateTime.Now

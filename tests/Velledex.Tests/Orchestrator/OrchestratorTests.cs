@@ -1,0 +1,226 @@
+using System;
+using System.IO;
+using System.Linq;
+using Velledex.InPlant.Common.DataTransferObjects;
+using Velledex.InPlant.Common.Helpers;
+using Dordanor.License.Business;
+using Dordanor.License.Entities;
+using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
+using Velledex.InPlant.Services.IPS.Orchestrator;
+using Xunit;
+using ContentType = Velledex.InPlant.Common.DataTransferObjects.Types.ContentType;
+
+namespace Velledex.Tests.Orchestrator
+{
+    /// <summary>
+    /// Each orchestrator operation, run through OrchestratorManager.ExecuteAsync with the
+    /// program's registrations.
+    /// </summary>
+    [Collection("Orchestrator")]
+    public class OrchestratorTests
+    {
+        private const string PlatformId = OrchestratorFixture.PlatformId;
+        private const string Serial = OrchestratorFixture.Serial;
+        private readonly OrchestratorFixture _fixture;
+
+        public OrchestratorTests(OrchestratorFixture fixture)
+        {
+            _fixture = fixture;
+            _fixture.Clear();
+        }
+
+        private string IpsPlatformFolder => Path.Combine(_fixture.Folder("IpsContent"), Serial);
+
+        private static void Succeeded(InPlant.Services.IPS.Orchestrator.Interfaces.OrchestratorResultBase result)
+        {
+            Assert.True(result.Status.IsSuccessful, result.Status.StatusData?.ToString());
+        }
+
+        private Content Content(string id, string version, string location = null)
+        {
+            return new Content { Id = id, Name = id, Version = version, Location = location, ContentType = ContentType.Application, TargetedPlatformId = Serial };
+        }
+
+        [Fact]
+        public void CheckPlatformUpdateListsTheNewerContentsOfTheRepository()
+        {
+            _fixture.Platform("APP-1", "1.0", "APP-3", "2.0");
+            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+            _fixture.Package(IpsPlatformFolder, "APP-3", "1.0");
+
+            var result = _fixture.Execute<CheckPlatformUpdateOrchestratorResult>(new CheckPlatformUpdateOrchestratorSpecifier { PlatformId = PlatformId });
+
+            Succeeded(result);
+            Assert.Equal(new[] { "APP-1" }, result.Contents.Select(c => c.Id));
+        }
+
+        [Fact]
+        public void CheckPcComponentUpdateListsWhatThePcLacks()
+        {
+            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), "PC"), "PC-1", "1.0");
+
+            var result = _fixture.Execute<CheckPcComponentUpdateOrchestratorResult>(new CheckPcComponentUpdateOrchestratorSpecifier { PlatformId = "PC" });
+
+            Succeeded(result);
+            Assert.Equal(new[] { "PC-1" }, result.Contents.Select(c => c.Id));
+        }
+
+        [Fact]
+        public void ViewLocalContentsListsThePackagesAndRegistrationFilesOfThePlatform()
+        {
+            var package = _fixture.Package(IpsPlatformFolder, "APP-1", "1.0");
+            _fixture.Platform("APP-1", "0.9").ConvertObjectToXmlAndSaveToFile(Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial + ".xml"));
+
+            var result = _fixture.Execute<ViewLocalContentsOrchestratorResult>(new ViewLocalContentsOrchestratorSpecifier { PlatformId = Serial });
+
+            Succeeded(result);
+            Assert.Equal(package, result.Contents.Single().Location);
+            Assert.Equal(Serial, result.Contents.Single().TargetedPlatformId);
+            Assert.Equal(new[] { Serial }, result.RegistrationFiles.Select(rf => rf.SystemAttributes.SerialNumber));
+        }
+
+        [Fact]
+        public void GetPlatformUpdateMovesTheDownloadedPackageIntoTheIpsRepository()
+        {
+            var package = _fixture.Package(Path.Combine(_fixture.Folder("DordanorContent"), Serial), "APP-1", "1.1");
+
+            var result = _fixture.Execute<GetPlatformUpdateOrchestratorResult>(new GetPlatformUpdateOrchestratorSpecifier
+            {
+                PlatformId = Serial,
+                Content = Content("APP-1", "1.1", package)
+            });
+
+            Succeeded(result);
+            var stored = Path.Combine(IpsPlatformFolder, Path.GetFileName(package));
+            Assert.Equal(stored, result.Contents.Single().Location);
+            Assert.True(File.Exists(stored));
+        }
+
+        [Fact]
+        public void ExportContentsCopiesThePackagesAndRegistrationFilesToTheTarget()
+        {
+            var package = _fixture.Package(IpsPlatformFolder, "APP-1", "1.0");
+            var registrationFile = _fixture.Platform("APP-1", "0.9");
+            registrationFile.Location = Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial, Serial + ".xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(registrationFile.Location));
+            registrationFile.ConvertObjectToXmlAndSaveToFile(registrationFile.Location);
+            var target = _fixture.Folder("export");
+
+            var result = _fixture.Execute<ExportContentsOrchestratorResult>(new ExportContentsOrchestratorSpecifier
+            {
+                Contents = new[] { Content("APP-1", "1.0", package) },
+                RegistrationFiles = new[] { registrationFile },
+                ContentTargetLocation = target
+            });
+
+            Succeeded(result);
+            Assert.True(File.Exists(Path.Combine(target, Serial, Path.GetFileName(package))));
+            Assert.True(File.Exists(Path.Combine(target, Serial, Serial + ".xml")));
+        }
+
+        [Fact]
+        public void ImportContentsTakesThePackagesOfAMedium()
+        {
+            var medium = _fixture.Folder("medium");
+            var package = _fixture.Package(Path.Combine(medium, Serial), "APP-1", "1.0");
+
+            var result = _fixture.Execute<ImportContentsOrchestratorResult>(new ImportContentsOrchestratorSpecifier
+            {
+                Contents = new[] { Content("APP-1", "1.0", package) },
+                RegistrationFiles = new RegistrationFile[0]
+            });
+
+            Succeeded(result);
+            Assert.Equal(new[] { "APP-1" }, result.Contents.Select(c => c.Id));
+            Assert.True(File.Exists(Path.Combine(IpsPlatformFolder, Path.GetFileName(package))));
+        }
+
+        [Fact]
+        public void OfflineActivationInstallsTheKeyAndRegistersThePlatformActivated()
+        {
+            _fixture.Platform("APP-1", "1.0");
+            var key = LicenseKey.GenerateKey(new LicenseParts
+            {
+                SerialNumber = Serial, AppId = Helper.ActivationDefaultAppId, StartDate = new DateTime(2026, 1, 5), DurationDays = 365
+            });
+
+            // Activation keys name the platform by its serial number.
+            var result = _fixture.Execute<ActivatePlatformOfflineOrchestratorResult>(new ActivatePlatformOfflineOrchestratorSpecifier { PlatformId = Serial, ActivationKey = key });
+
+            Succeeded(result);
+            Assert.True(result.RegistrationFile.RegistrationFlag);
+            Assert.True(_fixture.ReadPlatform().RegistrationFlag);
+        }
+
+        [Fact]
+        public void PlatformInstallationRegistersTheInstalledContentOnThePlatform()
+        {
+            _fixture.Platform("APP-1", "1.0");
+            var package = _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+
+            var result = _fixture.Execute<DoPlatformInstallationOrchestratorResult>(new DoPlatformInstallationOrchestratorSpecifier
+            {
+                PlatformId = PlatformId,
+                Contents = new[] { Content("APP-1", "1.1", package) }
+            });
+
+            Succeeded(result);
+            Assert.Equal("1.1", _fixture.ReadPlatform().Software.Applications.Single(a => a.Id == "APP-1").Version);
+            Assert.False(File.Exists(package));
+        }
+
+        [Fact]
+        public void PlatformUninstallationRemovesTheContentFromThePlatform()
+        {
+            _fixture.Platform("APP-1", "1.0", "APP-2", "1.0");
+            var removed = Content("APP-1", "1.0");
+            removed.ContentStatus = ContentStatus.Installed;
+
+            var result = _fixture.Execute<DoPlatformUninstallationOrchestratorResult>(new DoPlatformUninstallationOrchestratorSpecifier
+            {
+                PlatformId = PlatformId,
+                ContentIds = new[] { "APP-1" },
+                Contents = new[] { removed }
+            });
+
+            Succeeded(result);
+            Assert.Equal(ContentStatus.Removed, removed.ContentStatus);
+            Assert.Equal(new[] { "APP-2" }, _fixture.ReadPlatform().Software.Applications.Select(a => a.Id));
+            Assert.Equal(new[] { "APP-2" }, result.RegistrationFile.Software.Applications.Select(a => a.Id));
+        }
+
+        [Fact]
+        public void PlatformRegistrationSubmitsTheRegistrationFile()
+        {
+            _fixture.Platform("APP-1", "1.0");
+
+            var result = _fixture.Execute<DoPlatformRegistrationOrchestratorResult>(new DoPlatformRegistrationOrchestratorSpecifier
+            {
+                PlatformId = PlatformId,
+                Contents = new Content[0]
+            });
+
+            Succeeded(result);
+            Assert.True(File.Exists(Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial + ".xml")));
+        }
+
+        [Fact]
+        public void AFailedWorkItemStopsTheRunAndItsStatusIsTheResult()
+        {
+            _fixture.Platform("APP-1", "1.0");
+            var key = LicenseKey.GenerateKey(new LicenseParts
+            {
+                SerialNumber = "210187654321", AppId = Helper.ActivationDefaultAppId, StartDate = new DateTime(2026, 1, 5), DurationDays = 365
+            });
+
+            var result = _fixture.Execute<ActivatePlatformOfflineOrchestratorResult>(new ActivatePlatformOfflineOrchestratorSpecifier { PlatformId = Serial, ActivationKey = key });
+
+            Assert.False(result.Status.IsSuccessful);
+            Assert.Contains("[IPS-DORDANOR:20323]", result.Status.StatusData.ToString());
+            Assert.Null(result.RegistrationFile);
+            Assert.Contains("Failed: GeneratePlatformActivationKeyOffline - ActivatePlatformOffline", _fixture.Log.Entries[2]);
+            Assert.DoesNotContain(_fixture.Log.Entries, entry => entry.StartsWith("Executing: DownloadContent"));
+            Assert.False(_fixture.ReadPlatform().RegistrationFlag);
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using AutoMapper;
+using Velledex.InPlant.Common.DataTransferObjects;
+using Velledex.InPlant.InformationModel.Platform;
+using Velledex.InPlant.Common.DataTransferObjects.Types;
+using Velledex.InPlant.Services.IPS.CmsPackageSupport;
+using Velledex.InPlant.Services.IPS.DdImportService;
+using Velledex.InPlant.Services.IPS.DdImportService.Models;
+using Velledex.InPlant.Services.IPS.PackageBuilder;
+using Velledex.InPlant.Services.IPS.PackageTranscriberService;
+using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
+using Unity;
+using Xunit;
+using CmsContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
+
+namespace Velledex.Tests.Orchestrator
+{
+    /// <summary>
+    /// The package services Upgrade Studio registers beside the orchestrator: DD import, the PDF
+    /// package builder and the transcriber.
+    /// </summary>
+    [Collection("Orchestrator")]
+    public class PackageServicesTests
+    {
+        private readonly OrchestratorFixture _fixture;
+
+        public PackageServicesTests(OrchestratorFixture fixture)
+        {
+            _fixture = fixture;
+            _fixture.Clear();
+        }
+
+        private InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.CmsPackageBase Read(string package)
+        {
+            return new Reader().ReadCmsPackage(Path.GetDirectoryName(package), Path.GetFileName(package), _fixture.Folder("readTemp"));
+        }
+
+        private List<string> DeviceFiles(params string[] names)
+        {
+            var folder = Path.Combine(_fixture.Folder("dd"), "HART", "000026", "0001");
+            Directory.CreateDirectory(folder);
+            return names.Select(name =>
+            {
+                var file = Path.Combine(folder, name);
+                File.WriteAllText(file, "description " + name);
+                return file;
+            }).ToList();
+        }
+
+        [Fact]
+        public void DdImportPacksTheDeviceDescriptionFilesIntoADdContentPackage()
+        {
+            var ddImport = _fixture.Container.Resolve<IDdImportService>();
+            var deviceInfo = ddImport.GetDeviceInfo(DeviceFiles("0102.fm8", "0102.sym"));
+            Assert.Equal(new[] { "000026", "0001", "01", "02", Protocol.Hart, "Acme Instruments" },
+                new[] { deviceInfo.ManufacturerId, deviceInfo.DeviceType, deviceInfo.DeviceRevision, deviceInfo.DdRevision, deviceInfo.Protocol, deviceInfo.ManufacturerName });
+            deviceInfo.DeviceName = "Flow meter";
+            var output = _fixture.Folder("output");
+
+            var status = ddImport.ImportDd(deviceInfo, output, null);
+
+            Assert.True(status.IsSuccessful, status.StatusData?.ToString());
+            var package = Read(Directory.GetFiles(output).Single());
+            var content = package.Contents.Single();
+            Assert.Equal(CmsContentType.DD, content.ContentTypeDetail.ContentType);
+            Assert.Equal("HART_000026_0001_01_02", content.Id);
+            Assert.Equal("1.2", package.PackageInformation.Version);
+            // The DD import's maps join the orchestrator's instead of replacing them.
+            Assert.NotNull(Mapper.Configuration.FindTypeMapFor<RegistrationFile, RegistrationInformation>());
+        }
+
+        [Fact]
+        public void DdImportRefusesAnIncompleteSetOfFiles()
+        {
+            var ddImport = _fixture.Container.Resolve<IDdImportService>();
+            var deviceInfo = ddImport.GetDeviceInfo(DeviceFiles("0102.fm8"));
+            deviceInfo.DeviceName = "Flow meter";
+            var output = _fixture.Folder("output");
+
+            var status = ddImport.ImportDd(deviceInfo, output, null);
+
+            Assert.False(status.IsSuccessful);
+            Assert.Equal("23502", ((System.Exception)status.StatusData).Message);
+            Assert.Empty(Directory.GetFiles(output));
+        }
+
+        [Fact]
+        public void PackageBuilderPacksAPdfIntoACmsPackage()
+        {
+            var pdf = Path.Combine(_fixture.Folder("pdf"), "certificate.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4 certificate");
+            var output = _fixture.Folder("output");
+
+            new PackageBuilder().CreatePackage(ContentType.PdfFiles, new PdfInfo
+            {
+                Id = "CERT-1", Name = "certificate.pdf", Version = "1.2.3", Description = "Calibration certificate", Location = pdf, OutputPath = output
+            });
+
+            var package = Read(Directory.GetFiles(output).Single());
+            Assert.Equal("CERT-1_1_2_3", package.PackageInformation.PackageId);
+            Assert.Equal(CmsContentType.PdfFiles, package.Contents.Single().ContentTypeDetail.ContentType);
+        }
+
+        [Fact]
+        public void TranscriberUnpacksTheNestedArchivesForThePlatform()
+        {
+            var archive = Path.Combine(_fixture.Folder("delivery"), "delivery.zip");
+            using (var zip = ZipFile.Open(archive, ZipArchiveMode.Create))
+            {
+                zip.CreateEntry("inner.zip").Open().Close();
+                zip.CreateEntry("readme.txt").Open().Close();
+            }
+
+            var unpacked = new TranscriberService().Unpack(archive, "P1");
+
+            Assert.EndsWith("inner.zip", unpacked);
+            Assert.True(File.Exists(Path.Combine(_fixture.Folder("Transcribed"), "P1", "inner.zip")));
+            Assert.False(File.Exists(Path.Combine(_fixture.Folder("Transcribed"), "P1", "readme.txt")));
+        }
+
+        [Fact]
+        public void TranscriberRevisesACmsPackageIntoTheOutputFolder()
+        {
+            var package = _fixture.Package(_fixture.Folder("delivery"), "APP-1", "1.0");
+            var output = _fixture.Folder("revised");
+
+            var revised = _fixture.Container.Resolve<ITranscriberService>().Revise(package, output);
+
+            Assert.Equal(output, Path.GetDirectoryName(revised));
+            Assert.Equal("APP-1", Read(revised).Contents.Single().Id);
+        }
+    }
+}
