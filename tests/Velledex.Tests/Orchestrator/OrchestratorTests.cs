@@ -202,6 +202,8 @@ namespace Velledex.Tests.Orchestrator
 
             Succeeded(result);
             Assert.True(File.Exists(Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial + ".xml")));
+            // Submitted: held for DORDANOR until the next synchronization.
+            Assert.True(File.Exists(Path.Combine(_fixture.Folder("DordanorInstallBase"), "RegistrationFiles", Serial + ".xml")));
         }
 
         [Fact]

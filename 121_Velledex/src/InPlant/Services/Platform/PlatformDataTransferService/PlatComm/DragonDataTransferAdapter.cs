@@ -126,8 +126,8 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
                     {
                         op.StateChanged += (sender, args) =>
                         {
-                            // State types not listed below are reported as Ready.
-                            DataTransferState progressState = DataTransferState.Ready;
+                            // State types not listed below are reported as Initial.
+                            DataTransferState progressState = DataTransferState.Initial;
                             switch (args.State.Type)
                             {
                                 case AsyncOperationStateType.Paused:
@@ -137,7 +137,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
                                     progressState = DataTransferState.Cancelled;
                                     break;
                                 case AsyncOperationStateType.Running:
-                                    progressState = DataTransferState.Running;
+                                    progressState = DataTransferState.Transferring;
                                     break;
                                 case AsyncOperationStateType.Completed:
                                     progressState = DataTransferState.Completed;
