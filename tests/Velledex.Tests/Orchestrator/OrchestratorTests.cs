@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Helpers;
 using Dordanor.License.Business;
 using Dordanor.License.Entities;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.Orchestrator;
+using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Xunit;
 using ContentType = Velledex.InPlant.Common.DataTransferObjects.Types.ContentType;
 
@@ -48,10 +51,48 @@ namespace Velledex.Tests.Orchestrator
             _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
             _fixture.Package(IpsPlatformFolder, "APP-3", "1.0");
 
+            var events = new List<string>();
+            Action<Guid, List<string>> started = (id, workflow) => events.Add("started " + string.Join(",", workflow));
+            Action<Guid> completed = id => events.Add("completed");
+            _fixture.Manager.OnExecuteRequestStarted += started;
+            _fixture.Manager.OnExecuteRequestCompleted += completed;
+
             var result = _fixture.Execute<CheckPlatformUpdateOrchestratorResult>(new CheckPlatformUpdateOrchestratorSpecifier { PlatformId = PlatformId });
+            _fixture.Manager.OnExecuteRequestStarted -= started;
+            _fixture.Manager.OnExecuteRequestCompleted -= completed;
 
             Succeeded(result);
             Assert.Equal(new[] { "APP-1" }, result.Contents.Select(c => c.Id));
+            Assert.Equal(new[] { "started GetPlatformRegistrationFileWorkItem,CheckUpdatesWorkItem", "completed" }, events);
+        }
+
+        [Fact]
+        public void ACancelledRequestReportsTheCancellationAndHasNoResult()
+        {
+            var reports = new List<OrchestratorProgressInfo>();
+            var cancelled = new CancellationTokenSource();
+            cancelled.Cancel();
+
+            var result = _fixture.Manager.ExecuteAsync(new ViewLocalContentsOrchestratorSpecifier { PlatformId = Serial }, null, cancelled.Token, new Reports(reports)).Result;
+
+            Assert.Null(result);
+            Assert.Equal(OrchestratorWorkItemState.Cancelled, reports.Single().WorkItemState);
+            Assert.Equal(OrchestratorState.Errored, reports.Single().OrchestratorState);
+        }
+
+        private sealed class Reports : IProgress<OrchestratorProgressInfo>
+        {
+            private readonly List<OrchestratorProgressInfo> _reports;
+
+            public Reports(List<OrchestratorProgressInfo> reports)
+            {
+                _reports = reports;
+            }
+
+            public void Report(OrchestratorProgressInfo value)
+            {
+                _reports.Add(value);
+            }
         }
 
         [Fact]

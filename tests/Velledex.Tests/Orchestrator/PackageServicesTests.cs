@@ -88,6 +88,33 @@ namespace Velledex.Tests.Orchestrator
         }
 
         [Fact]
+        public void AnFdiPackageGivesTheDeviceAndItsExtractedFiles()
+        {
+            var fdi = Path.Combine(_fixture.Folder("fdi"), "device.fdix");
+            using (var zip = ZipFile.Open(fdi, ZipArchiveMode.Create))
+            {
+                using (var writer = new StreamWriter(zip.CreateEntry("Catalog.xml").Open()))
+                {
+                    writer.Write("<Catalog><Manufacturer>0x001A2B</Manufacturer><DeviceModel>0x0007</DeviceModel>" +
+                                 "<Name><value>Level gauge</value></Name><CommunicationProfile>foundation_h1</CommunicationProfile></Catalog>");
+                }
+
+                zip.CreateEntry("EDD/0203.ffo").Open().Close();
+                zip.CreateEntry("EDD/0203.sym").Open().Close();
+                zip.CreateEntry("Attachments/020301.cff").Open().Close();
+            }
+
+            var status = _fixture.Container.Resolve<IDdImportService>().GetInfoFromFdi(fdi);
+
+            Assert.True(status.IsSuccessful, status.StatusData?.ToString());
+            var deviceInfo = (DeviceInfo)status.StatusData;
+            Assert.Equal(new[] { "001A2B", "Fieldbus Works", "0007", "Level gauge", "02", "03", Protocol.FF },
+                new[] { deviceInfo.ManufacturerId, deviceInfo.ManufacturerName, deviceInfo.DeviceType, deviceInfo.DeviceName, deviceInfo.DeviceRevision, deviceInfo.DdRevision, deviceInfo.Protocol });
+            Assert.Equal(new[] { "0203.ffo", "0203.sym", "020301.cff" }, deviceInfo.DdFiles.Select(Path.GetFileName));
+            Assert.True(deviceInfo.DdFiles.All(File.Exists));
+        }
+
+        [Fact]
         public void PackageBuilderPacksAPdfIntoACmsPackage()
         {
             var pdf = Path.Combine(_fixture.Folder("pdf"), "certificate.pdf");
