@@ -46,7 +46,7 @@ namespace Velledex.Dragon.FileTransferUtility.App.Api.Workflows
             {
                 Message = string.Format("The workflow '{0}' is started", profile.ProfileUserFriendlyName),
                 TotalProgress = 0, //percent
-                State = State.Opened
+                State = State.Initial
             });
             _log.Info(string.Format("The workflow '{0}' is started", profile.ProfileUserFriendlyName));
 
@@ -60,14 +60,14 @@ namespace Velledex.Dragon.FileTransferUtility.App.Api.Workflows
             }
             catch (OperationCanceledException)
             {
-                // Cancellation is not a failure: progress is reset to 0 with State.Opened and
+                // Cancellation is not a failure: progress is reset to 0 with State.Initial and
                 // Cancelled is returned.
                 _log.Warn(string.Format("The workflow '{0}' is canceled", profile.ProfileUserFriendlyName));
                 _progressNotifier(new ProgressResult
                 {
                     Message = string.Format("The workflow '{0}' is canceled", profile.ProfileUserFriendlyName),
                     TotalProgress = 0, //percent
-                    State = State.Opened
+                    State = State.Initial
                 });
                 return WorkflowResult.Cancelled;
             }
@@ -106,7 +106,7 @@ namespace Velledex.Dragon.FileTransferUtility.App.Api.Workflows
             {
                 Message = string.Format("The workflow '{0}' is finished", profile.ProfileUserFriendlyName),
                 TotalProgress = 100, //percent
-                State = State.Closed
+                State = State.Completed
             });
             _log.Info(string.Format("The workflow '{0}' is finished", profile.ProfileUserFriendlyName));
             return WorkflowResult.Completed;

@@ -54,9 +54,9 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api.Operations
                 // Add the progress event handler, same as adding any other event handler
                 EventHandler<TransferProgressResult> progressChanged = (s, r) =>
                 {
-                    // Only Active updates are forwarded, so other transfer states never move the
+                    // Only Transferring updates are forwarded, so other transfer states never move the
                     // overall progress bar.
-                    if (r.TransferState == DataTransferState.Active)
+                    if (r.TransferState == DataTransferState.Transferring)
                     {
                         // NOTE: Calculate progress always as max value of 100 which is equal to 100%
                         var transferProgress = counter * progressStep + progressStep * r.PercentCompleted / 100;

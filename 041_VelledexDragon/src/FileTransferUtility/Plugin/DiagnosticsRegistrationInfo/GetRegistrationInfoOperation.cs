@@ -62,10 +62,10 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.DiagnosticsRegistrationInfo
                 new Progress<Velledex.InPlant.Services.Platform.PlatformRegistrationService.RegistrationProgressResult>(r =>
                     {
                         // Progress from other service states is dropped, so the caller only sees
-                        // updates while the file is being transferred.
-                        if (r.State == Velledex.InPlant.Services.Platform.PlatformRegistrationService.PlatformRegistrationServiceState.TransferingFile)
+                        // updates while the service runs (transfers the file).
+                        if (r.State == Velledex.InPlant.Services.Platform.PlatformRegistrationService.PlatformRegistrationServiceState.Running)
                         {
-                            progress.Report(new ProgressResult() { TotalProgress = r.PercentCompletedValue, State = State.Loading, Message = "Registration file is transferring...", AdditionalInformation = $"{context.Platform.Id}.xml" });
+                            progress.Report(new ProgressResult() { TotalProgress = r.PercentCompletedValue, State = State.InProgress, Message = "Registration file is transferring...", AdditionalInformation = $"{context.Platform.Id}.xml" });
                         }
                     });
 

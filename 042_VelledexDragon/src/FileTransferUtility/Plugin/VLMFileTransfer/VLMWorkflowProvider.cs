@@ -177,7 +177,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
                 {
                     Message = "Post operation executing...",
                     TotalProgress = currentProgress,
-                    State = State.Executing
+                    State = State.InProgress
                 });
             }
 
@@ -234,7 +234,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
                 {
                     Message = "Post operation executing...",
                     TotalProgress = currentProgress,
-                    State = State.Executing
+                    State = State.InProgress
                 });
             }
 
@@ -265,8 +265,8 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
             context.Profile.Patterns.Clear();
             // The device paths, patterns and destination subfolders fixed here are the same
             // patterns the post operation tests for.
-            context.Profile.Patterns.Add(new PatternItem {DirectoryPath = "\\SDMemory\\ValveLink Mobile\\Export\\", Pattern = "*.exp", TransferType = TransferType.Download, Destination = context.Profile.GetAbsoluteDestination("Export\\"), });
-            context.Profile.Patterns.Add(new PatternItem { DirectoryPath = "\\SDMemory\\ValveLink Mobile\\Log\\", Pattern = "*.txt", TransferType = TransferType.Download, Destination = context.Profile.GetAbsoluteDestination("Log\\"), });
+            context.Profile.Patterns.Add(new PatternItem {DirectoryPath = "\\SDMemory\\ValveLink Mobile\\Export\\", Pattern = "*.exp", TransferType = TransferType.Copy, Destination = context.Profile.GetAbsoluteDestination("Export\\"), });
+            context.Profile.Patterns.Add(new PatternItem { DirectoryPath = "\\SDMemory\\ValveLink Mobile\\Log\\", Pattern = "*.txt", TransferType = TransferType.Copy, Destination = context.Profile.GetAbsoluteDestination("Log\\"), });
             var progressStep = 100d / context.Profile.Patterns.Count;
 
             // The index is advanced inside the progress report, so it counts finished patterns.
@@ -299,12 +299,12 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
                 {
                     Message = "Preparing destination folder",
                     TotalProgress = ++i * progressStep,
-                    State = State.Executing
+                    State = State.InProgress
                 });
 
             }
 
-            progress.Report(new ProgressResult { Message = "Pre operation is completed", State = State.Success, TotalProgress = 100 });
+            progress.Report(new ProgressResult { Message = "Pre operation is completed", State = State.Completed, TotalProgress = 100 });
         }
     }
 }

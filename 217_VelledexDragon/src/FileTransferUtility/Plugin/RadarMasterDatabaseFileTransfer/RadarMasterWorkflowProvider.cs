@@ -60,7 +60,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.RadarMasterDatabaseFileTran
             {
                 DirectoryPath = @"\SDMemory\RosemountRadarMaster\Export\",
                 Pattern = @"*.*",//AddAllFilesPatternItem
-                TransferType = TransferType.Binary,
+                TransferType = TransferType.Copy,
                 Destination = context.Profile.Destination,
             });
 

@@ -238,11 +238,11 @@ namespace FileTransferUtility.App.Console
             // input loop then exits on the next line read.
             switch (result)
             {
-                case Velledex.Dragon.FileTransferUtility.App.Api.Workflows.WorkflowResult.Canceled:
+                case Velledex.Dragon.FileTransferUtility.App.Api.Workflows.WorkflowResult.Cancelled:
                     Exit(ExitCode.Canceled);
                     break;
 
-                case Velledex.Dragon.FileTransferUtility.App.Api.Workflows.WorkflowResult.Success:
+                case Velledex.Dragon.FileTransferUtility.App.Api.Workflows.WorkflowResult.Completed:
                     if (hasPause)
                     {
                         WriteLine();
@@ -255,7 +255,7 @@ namespace FileTransferUtility.App.Console
 
                     break;
 
-                case Velledex.Dragon.FileTransferUtility.App.Api.Workflows.WorkflowResult.ApplicationError:
+                case Velledex.Dragon.FileTransferUtility.App.Api.Workflows.WorkflowResult.Failed:
                     Exit(ExitCode.ApplicationError);
                     break;
             }
@@ -331,7 +331,16 @@ namespace FileTransferUtility.App.Console
 
         private static void SusbcribeToExit()
         {
-            SetConsoleCtrlHandler(ConsoleCtrlHandler, true);
+            try
+            {
+                SetConsoleCtrlHandler(ConsoleCtrlHandler, true);
+            }
+            catch (DllNotFoundException)
+            {
+                // No Kernel32 off Windows (Mono): Ctrl+C reaches the same handler through the
+                // runtime's own console event.
+                Console.CancelKeyPress += (sender, args) => ConsoleCtrlHandler(CtrlType.CTRL_C_EVENT);
+            }
             AppDomain.CurrentDomain.ProcessExit += (sender, args) => { DisposeBootstrapper(); };
         }
 
