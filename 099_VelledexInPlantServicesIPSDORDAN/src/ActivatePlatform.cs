@@ -4,10 +4,11 @@ using System.Threading.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Messages;
 using System.Threading;
+using VelledexCloudServices = Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 {
