@@ -91,8 +91,9 @@ namespace Velledex.Dragon.FileTransferUtility.App.Api.Plugins
         private static Profile LoadProfileInternal(string profilePath)
         {
             // A missing file decrypts to null, so the XML conversion below receives null rather
-            // than a file-not-found error.
-            var decryptString = DecryptProfile(profilePath).Result;
+            // than a file-not-found error. A file that fails to decrypt throws its own (system)
+            // exception, not one wrapped in an AggregateException, so the callers can skip it.
+            var decryptString = DecryptProfile(profilePath).GetAwaiter().GetResult();
             var profile = XmlToolkit.ConvertXmlToObject<Profile>(decryptString);
             // Destinations are stored relative in the file and made absolute on load, so a profile
             // written back holds absolute paths.

@@ -110,8 +110,8 @@ namespace Velledex.InPlant.Services.IPS.FtuAdapter
 				return new InPlant.Common.Status.Status(e.Message, StatusType.Error, false);
 			}
 
-			// Only NewFile sets the flag; any other result is passed back with false.
-			if (result == WorkflowResult.NewFile)
+			// Only Completed sets the flag; any other result is passed back with false.
+			if (result == WorkflowResult.Completed)
 			{
 				return new InPlant.Common.Status.Status(null, StatusType.Error, true);
 			}
