@@ -4,7 +4,7 @@ using ConfigurationManagementApp.Interfaces;
 
 using Velledex.PlatformComm.Interfaces;
 using Velledex.PlatformComm.Interfaces.Enrollment;
-using Velledex.PlatformComm.Interfaces.RequestResponse;
+using Velledex.PlatformComm.Interfaces.Requests;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.LargeDataTransfer;
 using Velledex.PlatformComm.Enrollment.Local;

@@ -16,6 +16,7 @@ using ConfigurationManagementApp.Properties;
 
 using System.Runtime.Remoting;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
+using Platform = Velledex.PlatformComm.Interfaces.Enrollment.Platform;
 
 
 
@@ -125,6 +126,28 @@ namespace ConfigurationManagementApp.BaseClasses
         }
 
         /// <summary>
+        /// Reads a configuration file staged on the PC, such as one fetched from a unit.
+        /// </summary>
+        /// <param name="configName">Path of the file.</param>
+        /// <returns>Its content, or an empty string when it does not exist.</returns>
+        public string ReadConfig(string configName)
+        {
+            return File.Exists(configName) ? File.ReadAllText(configName) : string.Empty;
+        }
+
+        /// <summary>
+        /// Writes a configuration file to stage it on the PC, for a transfer to a unit.
+        /// </summary>
+        /// <param name="configName">Path of the file.</param>
+        /// <param name="configData">Its content.</param>
+        /// <returns>True when written.</returns>
+        public bool WriteConfig(string configName, string configData)
+        {
+            File.WriteAllText(configName, configData);
+            return true;
+        }
+
+        /// <summary>
         /// Gets the list of all connected devices.
         /// </summary>
         /// <returns>The list of connected devices</returns>
@@ -190,7 +213,7 @@ namespace ConfigurationManagementApp.BaseClasses
                     specifier.VerificationType = RequestDeliveryVerificationType.FullAck;
 
                     //Make request
-                    var operation = _fileSystemRequestSender.BeginRequest(specifier, ao => { });
+                    var operation = _fileSystemRequestSender.BeginRequest(specifier, ao => { }, null);
 
                     // Read the result                
                     var resultOfOperation = _fileSystemRequestSender.EndRequest(operation);
@@ -234,7 +257,7 @@ namespace ConfigurationManagementApp.BaseClasses
                     specifier.VerificationType = RequestDeliveryVerificationType.FullAck;
                     specifier.DeliveryType = RequestDeliveryType.Reliable;
                     //Make request
-                    var operation = _fileSystemRequestSender.BeginRequest(specifier, ao => { });
+                    var operation = _fileSystemRequestSender.BeginRequest(specifier, ao => { }, null);
 
                     // Read the result
                     var resultOfOperation = _fileSystemRequestSender.EndRequest(operation);
@@ -282,7 +305,7 @@ namespace ConfigurationManagementApp.BaseClasses
                         // mid-transfer.
                         var requestSpecifier = LargeDataTransferSpecifierBuilder.Build(tocSourcePath, platformId, PlatformManager.LocalPlatformName, _localTrexTocDestination);
                         requestSpecifier.VerificationType = RequestDeliveryVerificationType.FullAck;
-                        var ldt = _transferRequestSender.BeginTransfer(requestSpecifier);
+                        var ldt = _transferRequestSender.BeginTransfer(requestSpecifier, null, null);
                         var result = _transferRequestSender.EndTransfer(ldt);
                         // If the TOC transfer fails, an empty list is returned rather than stale
                         // local entries.
@@ -292,7 +315,7 @@ namespace ConfigurationManagementApp.BaseClasses
                             specifier.VerificationType = RequestDeliveryVerificationType.FullAck;
                             specifier.DeliveryType = RequestDeliveryType.Reliable;
 
-                            var operation = _fileSystemRequestSender.BeginRequest(specifier);
+                            var operation = _fileSystemRequestSender.BeginRequest(specifier, null, null);
                             var resultOfOperation = _fileSystemRequestSender.EndRequest(operation);
 
                             //find out names of all the .hcf files uploaded on the trex device
@@ -387,7 +410,7 @@ namespace ConfigurationManagementApp.BaseClasses
                         _fileSystemRequestSender.BeginRequest(specifier, ao =>
                         {
                             _fileSystemRequestSender.EndRequest(ao); 
-                        });
+                        }, null);
                     }
                 }
             }
@@ -497,7 +520,7 @@ namespace ConfigurationManagementApp.BaseClasses
                 requestSpecifier.VerificationType = RequestDeliveryVerificationType.FullAck;
                 // Unlike the other public methods, exceptions from the transfer are not caught
                 // here and reach the caller.
-                var ldt = _transferRequestSender.BeginTransfer(requestSpecifier);
+                var ldt = _transferRequestSender.BeginTransfer(requestSpecifier, null, null);
                 var result = _transferRequestSender.EndTransfer(ldt);
                 retVal = result.Status.IsSuccessful;
                 if (!result.Status.IsSuccessful)
@@ -537,7 +560,7 @@ namespace ConfigurationManagementApp.BaseClasses
                 var requestSpecifier = LargeDataTransferSpecifierBuilder.Build(fileName, PlatformManager.LocalPlatformName, platformId, ConfigFilePath);
                 requestSpecifier.VerificationType = RequestDeliveryVerificationType.FullAck;
                 requestSpecifier.DeliveryType = RequestDeliveryType.Reliable;
-                var ldt = _transferRequestSender.BeginTransfer(requestSpecifier);
+                var ldt = _transferRequestSender.BeginTransfer(requestSpecifier, null, null);
                 var result = _transferRequestSender.EndTransfer(ldt);
                 if (!result.Status.IsSuccessful)
                 {

@@ -73,6 +73,14 @@ namespace ConfigurationManagementApp.BaseClasses
             return retVal;
         }
 
+        /// <summary>
+        /// The size of a PC file in bytes, or 0 when it does not exist.
+        /// </summary>
+        public ulong GetFileSize(string fileName)
+        {
+            return File.Exists(fileName) ? (ulong)new FileInfo(fileName).Length : 0;
+        }
+
         public bool DeleteConfig(string completeFileName)
         {
             bool isConfigDeleted = false;
@@ -90,7 +98,7 @@ namespace ConfigurationManagementApp.BaseClasses
             List<IConfigTocEntry> retVal = null;
             // Opens a fresh read-only TOC for the folder and replaces the one used by later
             // UpdateTocForAdd and UpdateTocForDelete calls.
-            _configToc = new ConfigToc(pcDirPath, isOpenReadOnly: true);
+            _configToc = new ConfigToc(pcDirPath, syncFiles: true);
             if (_configToc != null)
             {
                 retVal = _configToc.Get();
@@ -146,7 +154,7 @@ namespace ConfigurationManagementApp.BaseClasses
                     {
                         // Without a file name, the existing entry is overwritten in place with the
                         // new data.
-                        _configToc.Update(existingEntry.Name, tocEntry, isTocSavedInNativeCodec: false);
+                        _configToc.Update(existingEntry.Name, tocEntry, sync: false);
                     }
                 }
             }

@@ -8,7 +8,7 @@ namespace ConfigurationManagementApp.BaseClasses
 
     using ConfigurationManagementApp.Properties;
 
-    using Velledex.Dragon.Application.DeviceConfigToc.Toc;
+    using Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc;
 
     /// <summary>
     /// View model for a tree view item.
