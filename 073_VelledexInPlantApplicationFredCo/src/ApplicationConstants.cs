@@ -65,6 +65,23 @@ namespace Velledex.InPlant.Application.Fred.Common.Helpers
         }
 
         /// <summary>
+        /// Keys of the service contract data in a content's details.
+        /// </summary>
+        public static class ConstantNames
+        {
+            public const string AppId = "AppId";
+            public const string CoverageName = "CoverageName";
+            public const string ContractNumber = "ContractNumber";
+            public const string StartDate = "StartDate";
+            public const string EndDate = "EndDate";
+            public const string DurationDays = "DurationDays";
+            public const string ScsCode = "ScsCode";
+            public const string ServiceDescription = "ServiceDescription";
+            public const string ServiceName = "ServiceName";
+            public const string SerialNumber = "SerialNumber";
+        }
+
+        /// <summary>
         /// Class implementing ProcessNames
         /// </summary>
         public static class ProcessNames

@@ -1,5 +1,5 @@
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Velledex.InPlant.Application.Fred.Common.Helpers
 {

@@ -10,6 +10,19 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls
         Success,
         Timeout,
         Failed,
-        Partial
+        Partial,
+        // The other names the screens give these states.
+        Pending = NotStarted,
+        Queued = NotStarted,
+        InProcess = Started,
+        InProgress = Started,
+        Downloading = Started,
+        Completed = Success,
+        Succeeded = Success,
+        OperationSuccess = Success,
+        TimedOut = Timeout,
+        Error = Failed,
+        OperationFailed = Failed,
+        CannotComplete = Failed
     }
 }

@@ -5,6 +5,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
     using Common.Interfaces;
     using Common.Interfaces.Types;
     using Velledex.InPlant.Common.DataTransferObjects;
+    using Content = Common.Interfaces.Types.Content;
 
     /// <summary>
     ///     The Dragon content.

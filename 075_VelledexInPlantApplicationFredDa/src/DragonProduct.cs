@@ -87,6 +87,11 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
         public List<PlatformConnectionType> AvailableConnectionTypes { get; set; }
 
         /// <summary>
+        /// Gets or sets the connection type.
+        /// </summary>
+        public PlatformConnectionType ConnectionType { get; set; }
+
+        /// <summary>
         /// Gets or sets the Connection State.
         /// </summary>
         /// <value>

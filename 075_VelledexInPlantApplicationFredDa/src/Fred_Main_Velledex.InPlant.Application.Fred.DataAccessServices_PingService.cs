@@ -7,7 +7,7 @@ using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
 using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Services.IPS.DORDANOR.Service;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using IPAddress = System.Net.IPAddress;
 

@@ -150,22 +150,22 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                     case ConnectionType.Usb:
                         retValue.Add(PlatformConnectionType.Usb);
                         break;
-                    case ConnectionType.Ethernet:
+                    case ConnectionType.TcpEthernet:
                         retValue.Add(PlatformConnectionType.Ethernet);
                         break;
                     case ConnectionType.Serial:
                         retValue.Add(PlatformConnectionType.Serial);
                         break;
-                    case ConnectionType.Wifi:
+                    case ConnectionType.TcpWiFi:
                         retValue.Add(PlatformConnectionType.Wifi);
                         break;
-                    case ConnectionType.Bluetooth:
+                    case ConnectionType.TcpBluetooth:
                         retValue.Add(PlatformConnectionType.Bluetooth);
                         break;
-                    case ConnectionType.Socket:
+                    case ConnectionType.TcpCellular:
                         retValue.Add(PlatformConnectionType.Socket);
                         break;
-                    case ConnectionType.All:
+                    case ConnectionType.Any:
                         retValue.Add(PlatformConnectionType.All);
                         break;
                     default:

@@ -11,7 +11,6 @@ using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
-using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DordanorContents;
 using Types = Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 

@@ -2282,7 +2282,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                 // "NotTargeted".
                                 if (resultContent.ContentType
                                     != Velledex.InPlant.Common.DataTransferObjects.Types
-                                             .ContentType.OperatingSystem)
+                                             .ContentType.OS)
                                 {
                                     resultContent.TargetedPlatformId =
                                         IpsDataResolver.IsLocationTargetSerialNumber(resultContent.TargetedPlatformId)
@@ -3004,7 +3004,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                             foreach (var dataContent in dataContents)
                             {
-                                if (dataContent.ContentType != Velledex.InPlant.Common.DataTransferObjects.Types.ContentType.OperatingSystem)
+                                if (dataContent.ContentType != Velledex.InPlant.Common.DataTransferObjects.Types.ContentType.OS)
                                 {
                                     dataContent.TargetedPlatformId =
                                         IpsDataResolver.IsLocationTargetSerialNumber(dataContent.TargetedPlatformId)

@@ -15,12 +15,12 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
     {
         public event Action<string> PlatformSecurityChanged;
 
-        private ILogger _logger;
+        private Velledex.InPlant.Common.Logging.Interfaces.ILogger _logger;
         private IPlatformSecurityService _security;
 
         public IpsPlatformSecurityManager(IPlatformSecurityService security)
         {
-            _logger = new Common.Logging.Log4Net.Log4NetLogger(typeof(IpsPlatformSecurityManager));
+            _logger = new Velledex.InPlant.Common.Logging.Log4Net.Log4NetLogger(typeof(IpsPlatformSecurityManager));
 
             _security = security;
         }
@@ -137,7 +137,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
         void Log(string logMessage)
         {
-            _logger.Log(new Common.Logging.Interfaces.LogEntry(logMessage));
+            _logger.Log(new Velledex.InPlant.Common.Logging.Interfaces.LogEntry(logMessage));
         }
     }
 }

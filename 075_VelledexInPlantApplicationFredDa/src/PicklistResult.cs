@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
-using Velledex.InPlant.Application.Fred.Common.Interfaces.DataSources;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Common.Configurations;

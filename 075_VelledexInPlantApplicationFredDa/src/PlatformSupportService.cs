@@ -7,7 +7,6 @@ using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.Services.IPS.DORDANOR.Service;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
-using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Types.Extensions;
 using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;

@@ -3,6 +3,7 @@ using Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
 using System;
 using System.Xml.Serialization;
 using Velledex.InPlant.Common.DataTransferObjects;
+using Content = Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content;
 
 namespace Velledex.InPlant.Application.Fred.DataAccessServices
 {

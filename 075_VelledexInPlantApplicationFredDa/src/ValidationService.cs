@@ -1,7 +1,7 @@
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
 using IValidationService = Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces.IValidationService;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,6 +2,7 @@ using System;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
 using Velledex.InPlant.Common.DataTransferObjects;
+using Content = Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content;
 
 namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
 {

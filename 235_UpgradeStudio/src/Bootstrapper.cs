@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using Velledex.Dragon.Utility.Settings.RegistrySettings;
+using Velledex.Dragon.Utility.Settings;
 using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
@@ -34,7 +34,9 @@ using UpgradeStudio.HostedProcesses;
 using UpgradeStudio.Managers;
 using UpgradeStudio.Model;
 using UpgradeStudio.ViewModel;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Velledex.InPlant.Services.Platform.PlatformSecurityService.Interface;
 using Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
@@ -132,7 +134,7 @@ namespace UpgradeStudio
                 orchestratorBootstrapper.RegisterDordanorMappings();
 
                 //UPGRADE STUDIO BOOTSTRAP - BEGIN
-                RegistrySetting registrySetting;
+                RegistrySettings registrySetting;
                 Container.RegisterInstance(new UpgradeBootstrapper());
                 // The receiver returned here is the only input to UpgradeServiceManager, so the
                 // upgrade bootstrap must run before the host process manager is registered.

@@ -7,7 +7,6 @@ using System.Threading;
 using System.IO;
 using DataAccessInterface = Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using PlatformServiceManager = Velledex.InPlant.Services.Platform.PlatformServiceManager;
-using Velledex.InPlant.Application.Fred.Common.Factories;
 using UpgradeStudio.Model;
 
 namespace UpgradeStudio

@@ -1,5 +1,5 @@
 using System;
-using Velledex.Dragon.Infrastructure.Messaging;
+using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using CommonLibraries.Types;
 
 namespace CommonLibraries.DataTransferObjects

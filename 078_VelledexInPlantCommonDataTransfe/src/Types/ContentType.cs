@@ -47,5 +47,13 @@ namespace Velledex.InPlant.Common.DataTransferObjects.Types
         Knowledgebase,
         LicenseFile,
         ActivationFile,
+        // The kinds of registered applications and contents the Upgrade Studio data services
+        // (075) tell apart.
+        Package,
+        DigitalDevice,
+        Driver,
+        Firmware_Module,
+        Hardware,
+        Function,
     }
 }

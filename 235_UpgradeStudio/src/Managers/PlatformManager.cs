@@ -9,6 +9,7 @@ using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Common.Configurations;
+using ISettings = Velledex.InPlant.Common.Configurations.ISettings;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -22,11 +22,10 @@ using System.Windows.Controls;
 using Velledex.InPlant.Application.Fred.CustomUserControls;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
-using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Attributes;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
 using System.IO;
-using Velledex.InPlant.Common.Status.Status;
+using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.Services;
 
 

@@ -23,6 +23,7 @@ using Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels;
 using Velledex.InPlant.Application.Fred.CustomUserControls;
 using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Common.Configurations;
+using ISettings = Velledex.InPlant.Common.Configurations.ISettings;
 using Velledex.InPlant.Common.Helpers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

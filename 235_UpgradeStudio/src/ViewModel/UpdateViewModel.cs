@@ -12,6 +12,7 @@ using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Common.Configurations;
+using ISettings = Velledex.InPlant.Common.Configurations.ISettings;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;

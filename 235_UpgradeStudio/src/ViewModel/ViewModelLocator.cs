@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Windows;
 using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using UpgradeStudio.Properties;
 
 namespace UpgradeStudio.ViewModel

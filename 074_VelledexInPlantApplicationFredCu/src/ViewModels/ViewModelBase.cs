@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
+{
+    /// <summary>
+    /// MVVM Light's ViewModelBase with the property-changing notification (INotifyPropertyChanging,
+    /// RaisePropertyChanging) that MVVM Light 4 had and the served 5.4 no longer has; the view
+    /// models of this namespace take it under the same name.
+    /// </summary>
+    public class ViewModelBase : GalaSoft.MvvmLight.ViewModelBase, INotifyPropertyChanging
+    {
+        public event PropertyChangingEventHandler PropertyChanging;
+
+        protected virtual void RaisePropertyChanging(string propertyName)
+        {
+            var handler = PropertyChanging;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangingEventArgs(propertyName));
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Velledex.InPlant.Application.Fred.Common.Interfaces;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
+
+namespace Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces
+{
+    /// <summary>
+    /// Checks this PC's own components for updates.
+    /// </summary>
+    public interface IComponentUpdateService
+    {
+        Task<ComponentUpdateServiceResult> CheckForUpdatesAsync(CancellationToken cts, IProgress<ServiceRequestProgressResult> progress);
+    }
+}

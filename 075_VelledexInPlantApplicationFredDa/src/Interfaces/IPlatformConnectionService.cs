@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Velledex.InPlant.Application.Fred.Common.Interfaces;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
+
+namespace Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces
+{
+    /// <summary>
+    /// The platforms connected to this PC now.
+    /// </summary>
+    public interface IPlatformConnectionService
+    {
+        event EventHandler<List<IPlatform>> ConnectedPlatformsListChanged;
+
+        Task<List<IPlatform>> GetConnectedPlatformsAsync(CancellationToken cancellationToken, IProgress<ConnectionProgressResult> progress);
+    }
+}
