@@ -42,7 +42,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             {
                 return new ServiceRequestResult
                 {
-                    RequestState = ServiceRequestState.Complete
+                    RequestState = ServiceRequestState.Completed
                 };
             }
             else
@@ -118,7 +118,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                 return new ServiceRequestResult
                 {
-                    RequestState = ServiceRequestState.Complete,
+                    RequestState = ServiceRequestState.Completed,
                     ResultContainer = dt
                 };
             }

@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using Velledex.Dragon.Utility.Settings;
+using RegistrySettings = Velledex.Dragon.Utility.Settings.RegistrySettings;
 using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;

@@ -188,7 +188,7 @@ namespace UpgradeStudio.Managers
                 ServiceRequestResult serviceRequestResult = await _orchestratorService.ExecuteOrchestratorAsync(serviceRequestSpecifier, tokenSource.Token,
                 new Progress<ServiceRequestProgressResult>(ReportOrchestratorProgress)).ConfigureAwait(false);
 
-                if (serviceRequestResult.RequestState == Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States.ServiceRequestState.OrchestratorComplete)
+                if (serviceRequestResult.RequestState == Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States.ServiceRequestState.Completed)
                 {
                     Contents = (List<IContent>)serviceRequestResult.ResultContainer;
                     // Null entries from the result are dropped so that later filters can read

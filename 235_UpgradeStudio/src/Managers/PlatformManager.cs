@@ -697,7 +697,7 @@ namespace UpgradeStudio.Managers
 
                 ServiceRequestResult result = await _orchestratorService.ExecuteOrchestratorAsync(serviceRequestSpecifier, cts.Token, progress).ConfigureAwait(false);
 
-                if (result.RequestState == ServiceRequestState.Success)
+                if (result.RequestState == ServiceRequestState.Completed)
                 {
                     // A successful request with a null container makes RemoveAll throw. The catch
                     // logs it and the logging in finally then throws again, so the caller gets

@@ -73,7 +73,7 @@ namespace UpgradeStudio.Model
                 var serviceRequestResult = await _orchestratorService.ExecuteOrchestratorAsync(serviceRequestMessage, cancellationTokenSource.Token,
                     new Progress<ServiceRequestProgressResult>(ReportOrchestratorProgress));
 
-                if (serviceRequestResult.RequestState == ServiceRequestState.RequestSucceeded)
+                if (serviceRequestResult.RequestState == ServiceRequestState.Completed)
                 {
                     // ResultContainer must be a List<IPlatform> on success, otherwise the cast
                     // throws InvalidCastException.
@@ -92,17 +92,17 @@ namespace UpgradeStudio.Model
                             hostInstalledContents = platform.InstalledContents;
                         }
 
-                        if (platform.Id == Platform.Orchestrator.ToString())
+                        if (platform.Id == ((int)Platform.Orchestrator).ToString())
                         {
                             orchestratorContents = platform.EntitledContents;
                         }
                     }
 
-                    // A host reporting no installed contents always yields noUpdates, even if
+                    // A host reporting no installed contents always yields UpdatesUnavailable, even if
                     // entitlements exist on either side.
                     if (hostInstalledContents.Count == 0)
                     {
-                        _updateStatus = UpdateStatus.noUpdates;
+                        _updateStatus = UpdateStatus.UpdatesUnavailable;
 
                         return _updateStatus;
                     }
@@ -181,19 +181,19 @@ namespace UpgradeStudio.Model
                         }
                     }
 
-                    // Unfinished tasks take precedence, so one remained item gives taskNotFinished
+                    // Unfinished tasks take precedence, so one remained item gives UpdatingStarted
                     // even when newer downloads are also queued.
                     if (_remainedContents.Any())
                     {
-                        _updateStatus = UpdateStatus.taskNotFinished;
+                        _updateStatus = UpdateStatus.UpdatingStarted;
                     }
                     else if (_downloadedContents.Any())
                     {
-                        _updateStatus = UpdateStatus.readyToUpdatePC;
+                        _updateStatus = UpdateStatus.UpdatesAvailable;
                     }
                     else
                     {
-                        _updateStatus = UpdateStatus.noUpdates;
+                        _updateStatus = UpdateStatus.UpdatesUnavailable;
                     }
 
                     return _updateStatus;
@@ -228,7 +228,7 @@ namespace UpgradeStudio.Model
                 var cancellationTokenSource = new CancellationTokenSource();
                 var serviceRequestMessage = new ServiceRequestSpecifier();
 
-                if (_updateStatus == UpdateStatus.readyToUpdatePC)
+                if (_updateStatus == UpdateStatus.UpdatesAvailable)
                 {
                     serviceRequestMessage = new ServiceRequestSpecifier()
                     {
@@ -242,7 +242,7 @@ namespace UpgradeStudio.Model
 
                 // With unfinished tasks, the earlier host contents are returned without contacting
                 // the orchestrator, so the caller installs those instead of downloading.
-                if (_updateStatus == UpdateStatus.taskNotFinished)
+                if (_updateStatus == UpdateStatus.UpdatingStarted)
                 {
                     return _remainedContents;
                 }
@@ -252,7 +252,7 @@ namespace UpgradeStudio.Model
 
                 // A non-success download result returns an empty list rather than throwing, unlike
                 // the check and install steps.
-                if (serviceRequestResult.RequestState == ServiceRequestState.RequestSucceeded)
+                if (serviceRequestResult.RequestState == ServiceRequestState.Completed)
                 {
                     var downloadedKmds = (List<IContent>)serviceRequestResult.ResultContainer;
 
@@ -294,7 +294,7 @@ namespace UpgradeStudio.Model
                 // A failed install surfaces as an exception: the returned exception if the
                 // container holds one, otherwise an ApplicationException carrying the container's
                 // text.
-                if (serviceRequestResult.RequestState != ServiceRequestState.RequestSucceeded)
+                if (serviceRequestResult.RequestState != ServiceRequestState.Completed)
                 {
                     if (serviceRequestResult.ResultContainer is Exception)
                     {

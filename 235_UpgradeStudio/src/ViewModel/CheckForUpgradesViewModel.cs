@@ -20,6 +20,7 @@ using UpgradeStudio.Model;
 using UpgradeStudio.View;
 using System.Windows.Controls;
 using Velledex.InPlant.Application.Fred.CustomUserControls;
+using CustomUserControls;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
@@ -31,7 +32,7 @@ using Velledex.InPlant.Services;
 
 namespace UpgradeStudio.ViewModel
 {
-    public class CheckForUpgradesViewModel : GalaSoft.MvvmLight.ViewModelBase
+    public class CheckForUpgradesViewModel : ViewModelBase
     {
         private object _lockAsyncDownloadCount = new object();
         private bool _allowDownloadSelection = true;
@@ -584,7 +585,7 @@ namespace UpgradeStudio.ViewModel
                 IsCheckingUpdates = true; // to prevent double click on  downoad again
                 getUpdatesTask = await _orchestratorService.ExecuteOrchestratorAsync(serviceSpec, cts.Token, new Progress<ServiceRequestProgressResult>(ReportOrchestratorProgress)).ConfigureAwait(false);
                 IsCheckingUpdates = false;
-                if (getUpdatesTask.RequestState == ServiceRequestState.Success)
+                if (getUpdatesTask.RequestState == ServiceRequestState.Completed)
                 {
                     // On success the result container is expected to be a List<IContent>. Any
                     // other type throws here, and the catch shows the generic failure.
@@ -1123,7 +1124,7 @@ namespace UpgradeStudio.ViewModel
             if (_progressDialogVm != null && serviceRequestId != Guid.Empty)
             {
                 ProgressStatus status = ProgressStatus.OperationSuccess;
-                if (state != ServiceRequestState.Success)
+                if (state != ServiceRequestState.Completed)
                 {
                     status = ProgressStatus.OperationFailed;
                 }

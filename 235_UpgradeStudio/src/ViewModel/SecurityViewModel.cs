@@ -27,7 +27,7 @@ using Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks;
 
 namespace UpgradeStudio.ViewModel
 {
-    public class SecurityViewModel : GalaSoft.MvvmLight.ViewModelBase
+    public class SecurityViewModel : ViewModelBase
     {
         [System.Diagnostics.CodeAnalysis.SuppressMessage(
             "StyleCop.CSharp.MaintainabilityRules",

@@ -18,7 +18,7 @@ using UpgradeStudio.View;
 
 namespace UpgradeStudio.ViewModel
 {
-	public class TrexListParentViewModel : GalaSoft.MvvmLight.ViewModelBase
+	public class TrexListParentViewModel : ViewModelBase
 	{
 		#region Variables
 		private static readonly object SyncLock = new object();

@@ -16,7 +16,7 @@ using UpgradeStudio.Properties;
 
 namespace UpgradeStudio.ViewModel
 {
-    public class TrexViewModel : GalaSoft.MvvmLight.ViewModelBase
+    public class TrexViewModel : ViewModelBase
 	{
 	    private readonly ILogger _logger;
 		private readonly IPlatformManager _platformManager;

@@ -7,6 +7,7 @@ using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObj
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
 using Velledex.InPlant.Application.Fred.CustomUserControls;
+using CustomUserControls;
 using Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels;
 using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
@@ -24,6 +25,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using ValidationResult = Velledex.InPlant.Application.Fred.Common.Interfaces.Models.ValidationResult;
 using UpgradeStudio.Managers;
 using UpgradeStudio.Model;
 #endregion
@@ -611,14 +613,14 @@ namespace UpgradeStudio.ViewModel
 
                 if (continueInstall)
                 {
-                    bool needsRestart = contents.Any(x => x.InstallType == Velledex.InPlant.Common.DataTransferObjects.InstallType.Force);
+                    bool needsRestart = contents.Any(x => x.InstallType == Velledex.InPlant.Common.DataTransferObjects.InstallType.Reboot);
 
                     _isInstalling = true;
                     // One countdown step per unit. SyncProgressReportAndRefresh releases the
                     // completion wait when this count reaches zero.
                     _installUninstallProcessCount = categorizedContentList.Count;
 
-                    // A single content with InstallType.Force makes every unit in this run take
+                    // A single content with InstallType.Reboot makes every unit in this run take
                     // the restart path.
                     if (needsRestart)
                     {
@@ -893,7 +895,7 @@ namespace UpgradeStudio.ViewModel
                 {
                     // This task completed within the timeout.
 
-                    if (executeInstallPhase1Task.Result.RequestState == ServiceRequestState.Success)
+                    if (executeInstallPhase1Task.Result.RequestState == ServiceRequestState.Completed)
                     {
                         installProgressResult.NotifyTrexInstallationState = OperationState.Success;
                         installProgressResult.InstallCompletionPercentage = 100;
@@ -1318,7 +1320,7 @@ namespace UpgradeStudio.ViewModel
 
                 if (await Task.WhenAny(executeInstallPhase1Task, Task.Delay(timeout, cts.Token)) == executeInstallPhase1Task)
                 {
-                    if (executeInstallPhase1Task.Result.RequestState == ServiceRequestState.Success)
+                    if (executeInstallPhase1Task.Result.RequestState == ServiceRequestState.Completed)
                     {
                         List<IPlatform> platformList = (List<IPlatform>)executeInstallPhase1Task.Result.ResultContainer;
                         foreach (var platform in platformList)
@@ -1926,7 +1928,7 @@ namespace UpgradeStudio.ViewModel
                             // succeeded and registration has started. The registration request id
                             // is then swapped for the install id, so that the item keyed by the
                             // install id is the one completed.
-                            if ((state == ServiceRequestState.Success || state == ServiceRequestState.Failed || state == ServiceRequestState.Aborted))
+                            if ((state == ServiceRequestState.Completed || state == ServiceRequestState.Error || state == ServiceRequestState.Aborted))
                             {
                                 if (x.NotifyTrexInstallationState != OperationState.Success ||
                                     x.ContentRegistrationState != OperationState.Started)
@@ -1939,7 +1941,7 @@ namespace UpgradeStudio.ViewModel
 
                     switch (state)
                     {
-                        case ServiceRequestState.Success:
+                        case ServiceRequestState.Completed:
                             if(canSetCompleted)
                                 _progressDialogVm.SetReportItemToComplete(reportId, ProgressStatus.Success);
                             break;
