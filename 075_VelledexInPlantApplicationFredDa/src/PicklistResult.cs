@@ -6,7 +6,6 @@ using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.DataTransferObjects.Types;
-using Velledex.InPlant.Services.IPS.FTUAdapter.Interface;
 using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
 
 namespace Velledex.InPlant.Application.Fred.DataAccessServices
