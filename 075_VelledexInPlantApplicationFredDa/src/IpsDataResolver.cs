@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
+using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
+using Velledex.InPlant.Application.Fred.LanguageResources;
+using Velledex.InPlant.Services.IPS.ConnectionService.Common;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Status;
 using Content = Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content;
@@ -30,6 +34,13 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
         /// Targeted platform id of contents meant for no platform in particular.
         /// </summary>
         private const string NotTargeted = "NotTargeted";
+
+        /// <summary>
+        /// Publisher and id of the operating system entry made from a registration file.
+        /// </summary>
+        private const string Epm = "Velledex Process Management";
+
+        private const string OsId = "TREX_ARM_OS";
 
         private static readonly Dictionary<ContentType, Content> LocalTypes = new Dictionary<ContentType, Content>
         {
@@ -136,6 +147,141 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
             var serialNumber = targetedPlatformId.ResolveToSerialNumber();
             return serialNumber.StartsWith(TrexSerialPrefix, StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// The connection type an orchestrator request goes over, for the application's one.
+        /// </summary>
+        public static ConnectionType GetIpsConnectionType(PlatformConnectionType connectionType)
+        {
+            switch (connectionType)
+            {
+                case PlatformConnectionType.Usb:
+                    return ConnectionType.Usb;
+                case PlatformConnectionType.Serial:
+                    return ConnectionType.Serial;
+                case PlatformConnectionType.Ethernet:
+                    return ConnectionType.TcpEthernet;
+                case PlatformConnectionType.Wifi:
+                    return ConnectionType.TcpWiFi;
+                case PlatformConnectionType.Bluetooth:
+                    return ConnectionType.TcpBluetooth;
+                case PlatformConnectionType.Socket:
+                    return ConnectionType.TcpCellular;
+                case PlatformConnectionType.All:
+                    return ConnectionType.Any;
+                default:
+                    return ConnectionType.None;
+            }
+        }
+
+        /// <summary>
+        /// A platform as its registration file describes it: its system attributes, activation,
+        /// and as installed contents its applications (drivers, firmware and hardware aside), its
+        /// operating system and its swappables' firmware. A file without an installed operating
+        /// system is a platform that could not be reached, with no contents.
+        /// </summary>
+        public static DragonProduct MapRegistrationFileToDragonProduct(RegistrationFile registrationFile)
+        {
+            var fileToolkit = new FileToolkit();
+            var attributes = registrationFile.SystemAttributes ?? new SystemAttribute();
+            var items = new List<IContent>();
+            var platform = new DragonProduct
+            {
+                Id = registrationFile.SystemId,
+                Name = attributes.Name,
+                Model = attributes.Model,
+                Processor = attributes.Processor,
+                DiskDrive = fileToolkit.GetHumanReadableFileSize(double.Parse(attributes.DiskDrive ?? "0", CultureInfo.InvariantCulture)),
+                MaxMemoryStorage = fileToolkit.GetHumanReadableFileSize(double.Parse(attributes.Memory ?? "0", CultureInfo.InvariantCulture)),
+                ActivationState = GetActivationState(registrationFile.RegistrationFlag),
+                ConnectionState = PlatformConnectionState.NotReachable,
+                InstalledContents = items,
+                Swappables = new List<ISwappable>(),
+                History = new List<Interfaces.Models.ChangeLog>()
+            };
+
+            var software = registrationFile.Software;
+            if (software == null || software.InstalledOs == null)
+            {
+                return platform;
+            }
+
+            platform.ConnectionState = PlatformConnectionState.Reachable;
+            platform.OsName = software.InstalledOs.OsName;
+            platform.OsBuild = software.InstalledOs.Build;
+
+            foreach (var application in software.Applications ?? new List<Application>())
+            {
+                if (application.Type == ContentType.Driver || application.Type == ContentType.Firmware
+                    || application.Type == ContentType.Firmware_Module || application.Type == ContentType.Hardware
+                    || string.Equals(application.Id, OsId, StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+
+                var content = new DragonContent
+                {
+                    Id = application.Id,
+                    Name = application.Name,
+                    ContentType = GetLocalType(application.Type),
+                    Manufacturer = application.Publisher,
+                    Protocol = CommunicationProtocol.FTP,
+                    TargetPlatform = attributes.SerialNumber,
+                    InstalledDate = string.IsNullOrEmpty(application.InstalledDate) ? application.InstalledDate : ParseToDateTime(application.InstalledDate).ToShortDateString(),
+                    Version = GetVersion(application.Version, application.Type, false)
+                };
+
+                if (application.Type == ContentType.Function)
+                {
+                    content.ExpirationDate = GetExpirationDate(attributes.SerialNumber + application.Id, software.Applications);
+                }
+
+                items.Add(content);
+            }
+
+            items.Add(new DragonContent
+            {
+                Id = OsId,
+                Name = software.InstalledOs.OsName,
+                ContentType = Content.OperatingSystem,
+                Version = software.InstalledOs.Build,
+                Manufacturer = Epm,
+                TargetPlatform = attributes.SerialNumber,
+                InstalledDate = MainResources.NotAvailable
+            });
+
+            foreach (var swappable in registrationFile.Swappables ?? new List<Swappable>())
+            {
+                foreach (var firmware in swappable.Applications ?? new List<Application>())
+                {
+                    var content = GetFirmware(new DragonContent
+                    {
+                        Id = firmware.Id,
+                        Name = firmware.Name,
+                        ContentType = Content.Firmware,
+                        Version = GetVersion(firmware.Version, ContentType.Firmware, false),
+                        Manufacturer = Epm,
+                        TargetPlatform = attributes.SerialNumber,
+                        InstalledDate = string.IsNullOrEmpty(firmware.InstalledDate) ? firmware.InstalledDate : ParseToDateTime(firmware.InstalledDate).ToShortDateString()
+                    }, swappable.ModelType);
+
+                    if (content.Id != null)
+                    {
+                        items.Add(content);
+                    }
+                }
+
+                platform.Swappables.Add(new DragonSwappable
+                {
+                    SerialNumber = swappable.SerialNumber,
+                    ModelName = swappable.ModelName,
+                    ModelRevision = swappable.ModelRevision,
+                    ModuleType = GetFirmwareModuleType(swappable.ModuleType.ToString())
+                });
+            }
+
+            return platform;
         }
 
         public static Content GetLocalType(ContentType contentType)

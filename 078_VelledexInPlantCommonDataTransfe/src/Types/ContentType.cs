@@ -55,5 +55,6 @@ namespace Velledex.InPlant.Common.DataTransferObjects.Types
         Firmware_Module,
         Hardware,
         Function,
+        PackageConsolidation,
     }
 }

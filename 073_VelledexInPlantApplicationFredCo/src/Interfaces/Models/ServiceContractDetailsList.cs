@@ -7,5 +7,6 @@ namespace Velledex.InPlant.Application.Fred.Common.Interfaces.Models
     {
         public ServiceContractDetails ServiceContract { get; set; }
         public bool IsPackageCreated { get; set; }
+        public bool IsInstalled { get; set; }
     }
 }

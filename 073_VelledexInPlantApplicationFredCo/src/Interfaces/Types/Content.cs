@@ -41,6 +41,8 @@ namespace Velledex.InPlant.Application.Fred.Common.Interfaces.Types
         Kba,
         Manual,
         License,
+        MasterLicense,
+        MasterLicense2,
         ServiceContract,
         ServiceContractUpdate,
         Security,
