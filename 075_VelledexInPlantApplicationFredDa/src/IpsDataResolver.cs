@@ -198,7 +198,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                 ConnectionState = PlatformConnectionState.NotReachable,
                 InstalledContents = items,
                 Swappables = new List<ISwappable>(),
-                History = new List<Interfaces.Models.ChangeLog>()
+                History = new List<Velledex.InPlant.Application.Fred.Common.Interfaces.Models.ChangeLog>()
             };
 
             var software = registrationFile.Software;
@@ -211,7 +211,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             platform.OsName = software.InstalledOs.OsName;
             platform.OsBuild = software.InstalledOs.Build;
 
-            foreach (var application in software.Applications ?? new List<Application>())
+            foreach (var application in software.Applications ?? new List<Velledex.InPlant.Common.DataTransferObjects.Application>())
             {
                 if (application.Type == ContentType.Driver || application.Type == ContentType.Firmware
                     || application.Type == ContentType.Firmware_Module || application.Type == ContentType.Hardware
@@ -253,7 +253,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
             foreach (var swappable in registrationFile.Swappables ?? new List<Swappable>())
             {
-                foreach (var firmware in swappable.Applications ?? new List<Application>())
+                foreach (var firmware in swappable.Applications ?? new List<Velledex.InPlant.Common.DataTransferObjects.Application>())
                 {
                     var content = GetFirmware(new DragonContent
                     {
