@@ -66,8 +66,8 @@ namespace UpgradeStudio
             DispatcherUnhandledExceptionEventArgs e)
         {
             MessageBoxResult messageBoxResult = MessageBox.Show(
-                Properties.UpgradeStudioResources.GeneralCatchErrorMessage,
-                Properties.UpgradeStudioResources.GeneralCatchErrorMessageBoxTitle, MessageBoxButton.OK,
+                UpgradeStudioResources.GeneralCatchErrorMessage,
+                UpgradeStudioResources.GeneralCatchErrorMessageBoxTitle, MessageBoxButton.OK,
                 MessageBoxImage.Hand);
             _logger.Exception(e.Exception);
             // Marking the error handled stops WPF from ending the process itself, so the shutdown
