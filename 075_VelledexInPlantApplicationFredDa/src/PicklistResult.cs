@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
-using Velledex.InPlant.Application.Fred.Common.Interfaces.DataSources;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.DataTransferObjects.Types;
-using Velledex.InPlant.Services.IPS.FTUAdapter.Interface;
 using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
 
 namespace Velledex.InPlant.Application.Fred.DataAccessServices

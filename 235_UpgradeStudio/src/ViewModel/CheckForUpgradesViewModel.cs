@@ -20,19 +20,19 @@ using UpgradeStudio.Model;
 using UpgradeStudio.View;
 using System.Windows.Controls;
 using Velledex.InPlant.Application.Fred.CustomUserControls;
+using CustomUserControls;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
-using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Attributes;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
 using System.IO;
-using Velledex.InPlant.Common.Status.Status;
+using Velledex.InPlant.Common.Status;
 using Velledex.InPlant.Services;
 
 
 namespace UpgradeStudio.ViewModel
 {
-    public class CheckForUpgradesViewModel : GalaSoft.MvvmLight.ViewModelBase
+    public class CheckForUpgradesViewModel : ViewModelBase
     {
         private object _lockAsyncDownloadCount = new object();
         private bool _allowDownloadSelection = true;
@@ -585,7 +585,7 @@ namespace UpgradeStudio.ViewModel
                 IsCheckingUpdates = true; // to prevent double click on  downoad again
                 getUpdatesTask = await _orchestratorService.ExecuteOrchestratorAsync(serviceSpec, cts.Token, new Progress<ServiceRequestProgressResult>(ReportOrchestratorProgress)).ConfigureAwait(false);
                 IsCheckingUpdates = false;
-                if (getUpdatesTask.RequestState == ServiceRequestState.Success)
+                if (getUpdatesTask.RequestState == ServiceRequestState.Completed)
                 {
                     // On success the result container is expected to be a List<IContent>. Any
                     // other type throws here, and the catch shows the generic failure.
@@ -1124,7 +1124,7 @@ namespace UpgradeStudio.ViewModel
             if (_progressDialogVm != null && serviceRequestId != Guid.Empty)
             {
                 ProgressStatus status = ProgressStatus.OperationSuccess;
-                if (state != ServiceRequestState.Success)
+                if (state != ServiceRequestState.Completed)
                 {
                     status = ProgressStatus.OperationFailed;
                 }
