@@ -4,7 +4,7 @@ using System.Text;
 namespace Velledex.Dragon.Utility
 {
     /// <summary>
-    /// The whole-file writes that the device framework lacks, called on the file's path.
+    /// The whole-file reads and writes that the device framework lacks, called on the file's path.
     /// </summary>
     public static class FileExtensions
     {
@@ -38,6 +38,17 @@ namespace Velledex.Dragon.Utility
             using (var writer = new StreamWriter(path, true, new UTF8Encoding(false)))
             {
                 writer.Write(text);
+            }
+        }
+
+        /// <summary>
+        /// The whole text of the file, read as UTF-8 unless it starts with another byte order mark.
+        /// </summary>
+        public static string ReadAllText(this string path)
+        {
+            using (var reader = new StreamReader(path, Encoding.UTF8, true))
+            {
+                return reader.ReadToEnd();
             }
         }
     }

@@ -27,6 +27,9 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         Modem = TcpCellular,
         Rndis = Usb,
         Cdc = Usb,
+        // The local link a request sender prefers before the TCP ones.
+        Transport = Usb,
+        Local = Usb,
         Network = Usb | TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,
         // A TCP connection, whichever side opened it, runs over one of the TCP links.
         LAN_TCP_OUTGOING = TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,

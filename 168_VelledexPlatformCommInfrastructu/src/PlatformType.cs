@@ -16,6 +16,11 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
         WindowsCe = Trex,
         App = Trex,
         InPlantEndpoint = Trex,
-        NetworkDevice = Trex
+        NetworkDevice = Trex,
+        Sap35eThinClient = Trex,
+        DragonOnRws = Pc,
+
+        // A platform type no connection of this build reports.
+        MeshConnect100Data = 3
     }
 }

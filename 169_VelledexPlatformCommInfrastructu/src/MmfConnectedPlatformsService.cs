@@ -11,7 +11,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
     /// <summary>
     /// Supports platform reporting using MMF transport.
     /// </summary>
-    public class MmfConnectedPlatformsService : DisposableResourceBase, IConnectedPlatformsService
+    public class MmfConnectedPlatformsService : DisposableResourceBase, IConnectedPlatformsService, IConnectedPlatformsClient
     {
         /// <summary>
         /// Occurs when one of clients subscribes/unsubscribes to announcements.

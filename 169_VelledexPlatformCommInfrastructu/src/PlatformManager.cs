@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Channels;
@@ -53,6 +54,22 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
         public static string LocalFriendlyPlatformName
         {
             get { return LocalName.Value; }
+        }
+
+        /// <summary>
+        /// The id the DORDANOR system knows this platform by: its platform name.
+        /// </summary>
+        public static string DordanorSystemId
+        {
+            get { return LocalName.Value; }
+        }
+
+        /// <summary>
+        /// The DNS domain this machine belongs to; empty when it belongs to none.
+        /// </summary>
+        public static string DomainName
+        {
+            get { return IPGlobalProperties.GetIPGlobalProperties().DomainName; }
         }
 
         public event EventHandler<PlatformEventArgs> PlatformCreated;

@@ -17,6 +17,15 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer
         InProgress = ProgressChanged,
         Canceled = Cancelled,
         Failed = Error,
-        Failures = Error
+        Failures = Error,
+
+        // The names the status request receiver uses for the same changes.
+        Added = Initiated,
+        SendingInitiated = Created,
+        SendingInitiationWaiting = Reserved,
+        SendingInProgress = ProgressChanged,
+        SendingInitiatedFailed = Cancelled,
+        SendingOk = Completed,
+        SendingFailed = Error
     }
 }

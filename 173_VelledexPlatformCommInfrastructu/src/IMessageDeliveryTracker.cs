@@ -14,7 +14,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         TimeoutExpired,
         Success = Delivered,
         Failed = NotDelivered,
-        Fail = NotDelivered
+        Fail = NotDelivered,
+        Ok = Delivered
     }
 
     /// <summary>

@@ -38,7 +38,15 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         /// <summary>
         /// Sent to every platform; such messages are not kept over a restart.
         /// </summary>
-        Broadcast
+        Broadcast,
+
+        // Other names the request handlers use for the same delivery types.
+        Reliable = Guaranteed,
+        AnyAttempts = Guaranteed,
+        Queued = NotGuaranteed,
+        Repeat = NotGuaranteed,
+        LimitedAttempts = NotGuaranteed,
+        AtMostOnce = NotGuaranteed
     }
 
     public enum MessageDeliveryVerificationType
@@ -52,6 +60,15 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         /// <summary>
         /// The message carries no checksum.
         /// </summary>
-        Negative = None
+        Negative = None,
+
+        // Other names the request handlers use: a checked delivery carries the checksum.
+        Remote = Crc,
+        SourceApplication = Crc,
+        OneToOne = Crc,
+        DeliveryConfirmed = Crc,
+        AllReceivers = None,
+        NoVerification = None,
+        NoDeliveryConfirmation = None
     }
 }

@@ -16,6 +16,13 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         Response,
         Informational,
         Control,
-        ControlRequest = Control
+        ControlRequest = Control,
+
+        // Other names the request handlers use: the pause, cancel and resume commands travel as
+        // control messages, and the older sender's begin request as a request.
+        Command = Control,
+        Management = Control,
+        Immediate = Control,
+        Inform = Request
     }
 }

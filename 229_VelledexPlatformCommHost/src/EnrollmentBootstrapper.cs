@@ -69,7 +69,7 @@ namespace Velledex.PlatformComm.Host {
                 if (_localEnrollmentRequestReceiver == null) {
                     var enrollmentInfoProvider = BuildEnrollmentInfoProvider();
                     _localEnrollmentRequestReceiver = new LocalEnrollmentRequestReceiver(
-                        BuildEnrollmentStorage(), enrollmentInfoProvider);
+                        BuildEnrollmentStorage(), enrollmentInfoProvider, false);
                     Thread.Sleep(0);
                 }
                 return _localEnrollmentRequestReceiver;
@@ -84,7 +84,7 @@ namespace Velledex.PlatformComm.Host {
             lock (SyncObject) {
                 if (_serverEnrollmentRequestReceiver == null) {
                     _serverEnrollmentRequestReceiver =
-                        new ServerEnrollmentRequestReceiver(BuildEnrollmentStorage());
+                        new ServerEnrollmentRequestReceiver(BuildEnrollmentStorage(), false);
                     Thread.Sleep(0);
                 }
                 return _serverEnrollmentRequestReceiver;

@@ -15,6 +15,7 @@ using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
 namespace Velledex.PlatformComm.Host
 {

@@ -9,6 +9,7 @@ using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage;
 using Velledex.PlatformComm.Infrastructure.Messaging.Transfer;
 using Velledex.PlatformComm.Requests;
+using Velledex.InPlant.Common.Configurations;
 
 namespace Velledex.PlatformComm.Host {
     public static class MessagingBootstrapper {

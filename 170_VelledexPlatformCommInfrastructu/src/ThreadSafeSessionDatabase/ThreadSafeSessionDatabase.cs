@@ -13,7 +13,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.ThreadSafeSessio
     /// Base for session databases that hand out exclusive access to sessions; it wraps the given
     /// database and owns its disposal.
     /// </summary>
-    public abstract class ThreadSafeSessionDatabase : IThreadSafeSessionDatabase
+    public abstract class ThreadSafeSessionDatabase : IThreadSafeSessionDatabase, IDataTransferSessionProvider
     {
         protected readonly ILog Log = LogManager.Logger;
         protected readonly string IncomingFolder;

@@ -9,7 +9,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.TransferProtocol
     /// Sends descriptor and block requests over the message broker and raises events when replies
     /// or remote exceptions arrive, each on a thread-pool thread.
     /// </summary>
-    public class MessagingBasedTransferProtocolSubsystem : ITransferProtocolSubsystem
+    public class MessagingBasedTransferProtocolSubsystem : ITransferProtocolSubsystem, ITransferProtocolEvents
     {
         private const string DataDescriptorResponseTaskName = "DataDescriptor";
         private const string DataBlockResponseTaskName = "Data";

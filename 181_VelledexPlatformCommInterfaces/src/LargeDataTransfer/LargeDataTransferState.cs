@@ -41,6 +41,8 @@ namespace Velledex.PlatformComm.Interfaces.LargeDataTransfer
         /// The completed state, i.e. the state after the
         /// Begin method has returned.
         /// </summary>
-        Completed
+        Completed,
+
+        Succeeded = Completed
     }
 }

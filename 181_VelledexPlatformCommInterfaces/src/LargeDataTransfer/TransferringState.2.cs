@@ -43,6 +43,23 @@ namespace Velledex.PlatformComm.Interfaces.LargeDataTransfer
         /// <summary>
         /// File transfer is completed. 
         /// </summary>
-        Completed
+        Completed,
+
+        /// <summary>
+        /// File transfer is added to the ones the status receiver reports.
+        /// </summary>
+        Added,
+
+        /// <summary>
+        /// File transfer has failed.
+        /// </summary>
+        SendingFailed,
+
+        // The status receiver's names for the states above.
+        SendingInitiated = Created,
+        SendingInitiationWaiting = Reserved,
+        SendingInProgress = InProgress,
+        SendingInitiatedFailed = Cancelled,
+        SendingOk = Completed
     }
 }

@@ -31,6 +31,17 @@ namespace Velledex.PlatformComm.Interfaces.Requests
         /// <summary>
         /// The Canceled: The asynchronous request is cancelled.
         /// </summary>
-        Canceled
+        Canceled,
+
+        Failed,
+
+        // Other names the senders and receivers use for the same states.
+        Unknown = None,
+        Running = InProgress,
+        Normal = InProgress,
+        Packaging = InProgress,
+        Completing = InProgress,
+        Succeeded = Completed,
+        Cancelled = Canceled
     }
 }

@@ -51,7 +51,11 @@ namespace Velledex.PlatformComm.Interfaces.Requests
         /// <summary>
         /// Any connection type.
         /// </summary>
-        UseBestFit = TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth | Usb | Serial | TrexUsb
+        UseBestFit = TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth | Usb | Serial | TrexUsb,
+
+        // Other names the callers use for any connection type.
+        All = UseBestFit,
+        AllConnectionTypes = UseBestFit
     }
 
 }

@@ -18,6 +18,20 @@ namespace Velledex.PlatformComm.Interfaces.Requests
         /// <summary>
         /// Not guaranteed acknowledgment of request
         /// </summary>
-        NotGuaranteed = 2
+        NotGuaranteed = 2,
+
+        // Other names the callers use: requests that must reach their receiver, and requests that
+        // may be dropped when no route is there.
+        Reliable = Guaranteed,
+        AtLeastOnce = Guaranteed,
+        Verified = Guaranteed,
+        GuaranteedP2 = Guaranteed,
+        ObjectPerPlatform = Guaranteed,
+        AnyAttempts = Guaranteed,
+        Queued = NotGuaranteed,
+        Unicast = NotGuaranteed,
+        PublishSubscribe = NotGuaranteed,
+        MultiPlatform = NotGuaranteed,
+        LimitedAttempts = NotGuaranteed
     }
 }

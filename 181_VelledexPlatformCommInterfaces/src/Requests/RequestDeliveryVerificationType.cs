@@ -14,5 +14,13 @@ namespace     Velledex.PlatformComm.Interfaces.Requests
         /// Full CRC check should be performed
         /// </summary>
         Crc = 1,
+
+        // Other names the callers use: each asks for the checked delivery, Immediate for none.
+        FullAck = Crc,
+        Remote = Crc,
+        SourceApplication = Crc,
+        OneToOne = Crc,
+        DeliveryConfirmed = Crc,
+        Immediate = None
     }
 }

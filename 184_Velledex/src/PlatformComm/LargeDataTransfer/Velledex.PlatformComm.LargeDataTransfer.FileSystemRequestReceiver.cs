@@ -6,6 +6,7 @@ using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.Requests;
 
 namespace Velledex.PlatformComm.LargeDataTransfer
@@ -148,7 +149,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
             var directories = Directory.GetDirectories(targetDirectory, searchPattern);
             foreach (var directory in directories)
             {
-                result.Add(new LdtItem(LdtItemType.Directory, directory, 0));
+                result.Add(new LdtItem(LdtItemType.Folder, directory, 0));
             }
 
             var files = Directory.GetFiles(targetDirectory, searchPattern);

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 
 using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
+using Velledex.PlatformComm.Interfaces;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.Requests;
 
 namespace Velledex.PlatformComm.LargeDataTransfer
@@ -33,7 +35,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
         public IAsyncOperation BeginGetLdtItems(
             RequestSpecifier<LdtItem> specifier,
             AsyncOperationCallback callback,
-            object state)
+            object state = null)
         {
             if (specifier == null)
             {
@@ -55,7 +57,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
             return
                 BuildSpecifier(
                     platform,
-                    new LdtItem(LdtItemType.Directory, path, browsePattern),
+                    new LdtItem(LdtItemType.Folder, path, browsePattern),
                     "LDT_BROWSE");
         }
 

@@ -4,12 +4,12 @@ using System.IO;
 using System.Linq;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
-using Velledex.Dragon.Utility.Utils;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Enrollment;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.LargeMessage;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.LargeDataTransfer;
 using Velledex.PlatformComm.Enrollment.Local;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
-using Velledex.Dragon.Utility.Utils;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Enrollment;
 using Velledex.PlatformComm.Interfaces.LargeMessage;

@@ -5,6 +5,7 @@ using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.LargeMessage;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.LargeDataTransfer;
 
 namespace Velledex.PlatformComm.Requests

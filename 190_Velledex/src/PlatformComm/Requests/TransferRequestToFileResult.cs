@@ -8,15 +8,4 @@ namespace Velledex.PlatformComm.Requests
         public int Status { get; set; }
         public LargeMessageFileHeader LargeMessageFileHeader { get; set; }
     }
-
-    /// <summary>
-    /// Describes where a moved request file can be found on the target platform.
-    /// </summary>
-    public class LargeMessageFileHeader
-    {
-        public string SourcePlatformId { get; set; }
-        public string SourceApplicationId { get; set; }
-        public string DestinationDirectory { get; set; }
-        public string LargeMessageFilename { get; set; }
-    }
 }

@@ -82,27 +82,27 @@ namespace Velledex.PlatformComm.Requests
         protected static MessageDeliveryConnectionType SelectConnectionType(RequestDeliveryConnectionType connectionType)
         {
             // Each request flag is copied to its matching message flag one by one, so no numeric
-            // values are assumed to match. Example: Stream | Local maps to Stream | Local, and no
+            // values are assumed to match. Example: Usb | TcpWiFi maps to Usb | TcpWiFi, and no
             // flags give 0.
             MessageDeliveryConnectionType result = 0;
 
-            if ((connectionType & RequestDeliveryConnectionType.Stream) != 0)
-                result |= MessageDeliveryConnectionType.Stream;
+            if ((connectionType & RequestDeliveryConnectionType.Usb) != 0)
+                result |= MessageDeliveryConnectionType.Usb;
 
-            if ((connectionType & RequestDeliveryConnectionType.Remote) != 0)
-                result |= MessageDeliveryConnectionType.Remote;
+            if ((connectionType & RequestDeliveryConnectionType.Serial) != 0)
+                result |= MessageDeliveryConnectionType.Serial;
 
-            if ((connectionType & RequestDeliveryConnectionType.HMI) != 0)
-                result |= MessageDeliveryConnectionType.HMI;
+            if ((connectionType & RequestDeliveryConnectionType.TcpEthernet) != 0)
+                result |= MessageDeliveryConnectionType.TcpEthernet;
 
-            if ((connectionType & RequestDeliveryConnectionType.AMS) != 0)
-                result |= MessageDeliveryConnectionType.AMS;
+            if ((connectionType & RequestDeliveryConnectionType.TcpWiFi) != 0)
+                result |= MessageDeliveryConnectionType.TcpWiFi;
 
-            if ((connectionType & RequestDeliveryConnectionType.PocketPC) != 0)
-                result |= MessageDeliveryConnectionType.PocketPC;
+            if ((connectionType & RequestDeliveryConnectionType.TcpCellular) != 0)
+                result |= MessageDeliveryConnectionType.TcpCellular;
 
-            if ((connectionType & RequestDeliveryConnectionType.Local) != 0)
-                result |= MessageDeliveryConnectionType.Local;
+            if ((connectionType & RequestDeliveryConnectionType.TcpBluetooth) != 0)
+                result |= MessageDeliveryConnectionType.TcpBluetooth;
 
             return result;
         }

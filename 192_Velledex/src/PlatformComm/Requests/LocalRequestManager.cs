@@ -5,6 +5,7 @@ using Velledex.Dragon.Utility;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
 namespace Velledex.PlatformComm.Requests
 {
@@ -66,7 +67,7 @@ namespace Velledex.PlatformComm.Requests
             // tag means no topic filter.
             List<Topic<string>> topics = (from te in topicsEndPoints
                                              where te.Topic != null
-                                             select te.Topic).Distinct(new Comparer<Topic<string>>((t1, t2) => t1.Tag.CmpCase(t2.Tag))).ToList();
+                                             select te.Topic).Distinct(new Velledex.Dragon.Utility.Comparer<Topic<string>>((t1, t2) => t1.Tag.CmpCase(t2.Tag))).ToList();
             if (topics.Count == 1 && string.IsNullOrEmpty(topics[0].Tag))
                 topics.Clear();
 

@@ -7,6 +7,7 @@ using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
 namespace Velledex.PlatformComm.Requests
 {

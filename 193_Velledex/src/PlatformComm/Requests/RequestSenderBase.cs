@@ -16,6 +16,7 @@ namespace Velledex.PlatformComm.Requests
 
     using Interfaces.Enrollment;
     using Interfaces.Requests;
+    using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
     public abstract class RequestSenderBase<TTopicData, TTopicResult> : RequestHandlerBase, IRequestSender<TTopicData, TTopicResult>
     {
@@ -36,7 +37,7 @@ namespace Velledex.PlatformComm.Requests
         /// The request is saved before Begin runs, because SendBeginRequest looks up the saved
         /// delivery to start its timeout.
         /// </summary>
-        public IAsyncOperation BeginRequest(RequestSpecifier<TTopicData> specifier, AsyncOperationCallback callback, object state)
+        public IAsyncOperation BeginRequest(RequestSpecifier<TTopicData> specifier, AsyncOperationCallback callback = null, object state = null)
         {
             if (null == specifier)
             {

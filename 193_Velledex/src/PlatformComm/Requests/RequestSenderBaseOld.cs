@@ -10,6 +10,7 @@ namespace Velledex.PlatformComm.Requests
     using Velledex.PlatformComm.Enrollment.Local.Storage;
     using Velledex.PlatformComm.Infrastructure.Messaging.Common;
     using Velledex.PlatformComm.Interfaces.Requests;
+    using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
     /// <summary>
     /// The request sender base implementation.

@@ -7,6 +7,7 @@ using Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatComm;
 using Velledex.InPlant.Services.Platform.PlatformDataTransferService.Interface;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.LargeDataTransfer;
 
 namespace PlatformServiceManager.Dragon

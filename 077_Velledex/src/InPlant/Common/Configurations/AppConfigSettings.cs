@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 
 namespace Velledex.InPlant.Common.Configurations
@@ -15,6 +16,7 @@ namespace Velledex.InPlant.Common.Configurations
         private const string Region = "appSettings";
         private KeyValueConfigurationCollection _settings;
         private readonly string _configFileName;
+        private readonly string _serviceId;
         /// <summary>
         /// Initializes a new instance of the <see cref="AppConfigSettings"/> class, and
         /// refreshes the application settings.
@@ -26,6 +28,31 @@ namespace Velledex.InPlant.Common.Configurations
             // Loading in the constructor means a missing file or section throws here, at
             // construction time.
             Refresh();
+        }
+
+        /// <summary>
+        /// Reads the settings of one service, laid out in the appSettings keys as the registry
+        /// settings lay them out: "{serviceId}\{section}\{key}".
+        /// </summary>
+        public AppConfigSettings(string configFileName, string serviceId)
+            : this(configFileName)
+        {
+            _serviceId = serviceId;
+        }
+
+        /// <summary>
+        /// Reads a value of the service's section; a missing key throws.
+        /// </summary>
+        public T ReadValue<T>(string section, string key)
+        {
+            var name = string.Join("\\", _serviceId, section, key);
+            var value = GetValue(name);
+            if (value == null)
+            {
+                throw new ArgumentException(string.Format("The setting {0} does not exist", name));
+            }
+
+            return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
         /// <summary>

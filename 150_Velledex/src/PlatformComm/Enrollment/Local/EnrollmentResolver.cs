@@ -10,6 +10,7 @@ namespace Velledex.PlatformComm.Enrollment.Local
     using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
     using Velledex.PlatformComm.Interfaces.Enrollment;
     using Velledex.PlatformComm.Interfaces.Requests;
+    using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
     /// <summary>
     /// Local resolver of IP address

@@ -4,6 +4,7 @@ using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Settings;
 using Velledex.PlatformComm.Interfaces;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
 namespace Velledex.InPlant.Services.Platform.Upgrade
 {

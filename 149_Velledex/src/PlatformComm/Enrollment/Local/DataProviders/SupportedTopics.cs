@@ -1,5 +1,6 @@
 using Velledex.PlatformComm.Interfaces.Enrollment;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.Enrollment.Shared;
 using log = Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;

@@ -11,6 +11,7 @@ using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Enrollment;
 using Velledex.PlatformComm.Interfaces.Requests;
+using Platform = Velledex.PlatformComm.Interfaces.Enrollment.Platform;
 
 namespace Velledex.PlatformComm.Enrollment.Local.Management
 {

@@ -8,6 +8,7 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
     using Velledex.PlatformComm.Enrollment.Shared;
     using Velledex.PlatformComm.Enrollment.Local.Storage;
     using Velledex.PlatformComm.Interfaces.Requests;
+    using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
     using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
     using StringExtensions = Velledex.Dragon.Utility.StringExtensions;
 

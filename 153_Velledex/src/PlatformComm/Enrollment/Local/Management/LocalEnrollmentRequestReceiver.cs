@@ -7,6 +7,7 @@ using Velledex.PlatformComm.Enrollment.Local.Storage;
 using Velledex.PlatformComm.Enrollment.Shared;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.Requests;
 
 namespace Velledex.PlatformComm.Enrollment.Local.Management
@@ -39,7 +40,7 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
                        new Topic<string>("ENROLLMENT_LOCAL"),
                        new Topic<string>("ENROLLMENT_LOCAL_DATA_REQUEST")
                    },
-                   launchPlatComm)
+                   launchPlatComm, false)
         {
             if (enrollmentStorage == null)
             {
@@ -149,7 +150,7 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
                 // Reached only when the topic branch completed; every rejected or failed request
                 // leaves through the catch instead of being answered here.
                 SendResponse(requestSpecifier.Id,
-                             new Status(statusCode: true),
+                             new Status(isSuccessful: true),
                              new TopicData<EnrollmentRequestData>(enrollmentData));
             }
             catch (Exception exception)

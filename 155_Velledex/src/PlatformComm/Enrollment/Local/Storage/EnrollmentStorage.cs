@@ -6,7 +6,6 @@ using System.Linq;
 using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Log;
 using Velledex.Dragon.Utility.Settings;
-using Velledex.PlatformComm.Enrollment.Local.Storage.Interfaces;
 using Velledex.PlatformComm.Enrollment.Shared;
 using Velledex.PlatformComm.Interfaces.Requests;
 

@@ -3,6 +3,7 @@ using Velledex.Dragon.Utility;
 using Velledex.Dragon.Utility.Settings;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Requests;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using Velledex.PlatformComm.Requests;
 using Velledex.PlatformComm.Enrollment.Shared;
 using Velledex.PlatformComm.Enrollment.Local.Storage;

@@ -20,6 +20,18 @@ namespace Velledex.PlatformComm.Enrollment.Shared
         /// <summary>
         /// Deleted
         /// </summary>
-        Deleted
+        Deleted,
+        /// <summary>
+        /// The platform's server is no longer connected
+        /// </summary>
+        Disconnected,
+        /// <summary>
+        /// Added or unlocked, not enrolled
+        /// </summary>
+        Unpaired,
+        /// <summary>
+        /// Not known yet
+        /// </summary>
+        Unknown = None
     }
 }

@@ -119,15 +119,15 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
                     // task could run first and find nothing, making Single throw.
                     lock (_syncRoot)
                     {
-                        _taskToOperationMap.Add(task, op);
+                        _taskToOperationMap.Add(tcs.Task, op);
                     }
 
                     if (progress != null)
                     {
                         op.StateChanged += (sender, args) =>
                         {
-                            // State types not listed below are reported as Ready.
-                            DataTransferState progressState = DataTransferState.Ready;
+                            // State types not listed below are reported as Initial.
+                            DataTransferState progressState = DataTransferState.Initial;
                             switch (args.State.Type)
                             {
                                 case AsyncOperationStateType.Paused:
@@ -137,7 +137,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
                                     progressState = DataTransferState.Cancelled;
                                     break;
                                 case AsyncOperationStateType.Running:
-                                    progressState = DataTransferState.Running;
+                                    progressState = DataTransferState.Transferring;
                                     break;
                                 case AsyncOperationStateType.Completed:
                                     progressState = DataTransferState.Completed;
@@ -171,6 +171,39 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
             // The task is returned at once. Validation of serviceSpecifier above is the only
             // failure thrown synchronously.
             return tcs.Task;
+        }
+
+        /// <summary>
+        /// Pauses the transfer that the task returned by TransferAsync stands for; the same task
+        /// completes when the transfer ends.
+        /// </summary>
+        public Task<DataTransferServiceResult> PauseTransferAsync(Task<DataTransferServiceResult> task)
+        {
+            _requestSender.Pause(GetOperation(task));
+            return task;
+        }
+
+        /// <summary>
+        /// Resumes the paused transfer that the task returned by TransferAsync stands for.
+        /// </summary>
+        public Task<DataTransferServiceResult> ResumeTransferAsync(Task<DataTransferServiceResult> task)
+        {
+            _requestSender.Resume(GetOperation(task));
+            return task;
+        }
+
+        private IAsyncOperation GetOperation(Task task)
+        {
+            lock (_syncRoot)
+            {
+                IAsyncOperation op;
+                if (task == null || !_taskToOperationMap.TryGetValue(task, out op))
+                {
+                    throw new InvalidOperationException("The task is not a running transfer of this service");
+                }
+
+                return op;
+            }
         }
 
         public void Dispose()
