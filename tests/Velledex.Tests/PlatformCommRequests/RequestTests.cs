@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using PlatformServiceManager.Dragon;
+using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
+using Velledex.PlatformComm.Enrollment.Local.Management;
+using Velledex.PlatformComm.Enrollment.Shared;
+using Velledex.PlatformComm.Host;
+using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
+using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
+using Velledex.PlatformComm.Interfaces.Requests;
+using Velledex.PlatformComm.LargeDataTransfer;
+using Xunit;
+
+namespace Velledex.Tests.PlatformCommRequests
+{
+    /// <summary>
+    /// Requests sent by the request sender base through the host's broker to the receiver base,
+    /// which hands them to the receiver's handler and sends its answer back.
+    /// </summary>
+    [Collection("PlatformComm host")]
+    public class RequestTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "fs-receiver-" + Guid.NewGuid().ToString("N"));
+        private readonly FileSystemRequestReceiver _receiver;
+        private readonly DragonPlatformServiceManager _manager = new DragonPlatformServiceManager("RequestTests");
+
+        public RequestTests()
+        {
+            Directory.CreateDirectory(_folder);
+            _receiver = new FileSystemRequestReceiver(_folder);
+        }
+
+        public void Dispose()
+        {
+            _receiver.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheFileSystemServiceCreatesBrowsesAndDeletesOnThePlatformsFolder()
+        {
+            var fileSystem = _manager.ResolveFileSystemService();
+            var platform = _manager.GetLocalPlatformId();
+            var sub = Path.Combine(_folder, "Sub");
+
+            fileSystem.CreateDirectoryAsync(new FileSystemSpecifier { PlatformId = platform, Path = sub }).Wait();
+            Assert.True(Directory.Exists(sub));
+            File.WriteAllText(Path.Combine(sub, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(sub, "b.log"), "b");
+
+            Assert.Equal(new[] { sub }, fileSystem.BrowseDirectoryAsync(new FileSystemSpecifier { PlatformId = platform, Path = _folder }).Result);
+            Assert.Empty(fileSystem.BrowseFilesAsync(new FileSystemSpecifier { PlatformId = platform, Path = _folder }).Result);
+            // The additional parameter is the browse pattern.
+            Assert.Equal(new[] { Path.Combine(sub, "a.txt") },
+                fileSystem.BrowseFilesAsync(new FileSystemSpecifier { PlatformId = platform, Path = sub, AdditionalParameter = "*.txt" }).Result);
+
+            fileSystem.DeleteAsync(new FileSystemSpecifier { PlatformId = platform, Path = Path.Combine(sub, "a.txt") }).Wait();
+            Assert.Equal(new[] { Path.Combine(sub, "b.log") },
+                fileSystem.BrowseFilesAsync(new FileSystemSpecifier { PlatformId = platform, Path = sub }).Result);
+        }
+
+        [Fact]
+        public void AFailingHandlerAndAnUnsupportedTopicReachTheSender()
+        {
+            using (var sender = new FileSystemRequestSender("RequestTestsSender"))
+            {
+                var full = Path.Combine(_folder, "Full");
+                Directory.CreateDirectory(full);
+                File.WriteAllText(Path.Combine(full, "x"), "x");
+
+                // Removing a folder that is not empty fails in the receiver's handler.
+                var delete = FileSystemRequestSender.BuildDeleteItemSpecifier(PlatformManager.LocalPlatformName, new LdtItem(LdtItemType.Folder, full));
+                var operation = sender.BeginGetLdtItems(delete, null);
+                Assert.ThrowsAny<Exception>(() => sender.EndGetLdtItems(operation));
+                Assert.True(Directory.Exists(full));
+
+                // Browsing a folder that is gone answers with a failed status and no items.
+                var browse = sender.EndRequest(sender.BeginGetLdtItems(
+                    FileSystemRequestSender.BuildBrowseSpecifier(PlatformManager.LocalPlatformName, Path.Combine(_folder, "Gone")), null));
+                Assert.False(browse.Status.IsSuccessful);
+                Assert.Empty(browse.TopicResultData.Data.Items);
+
+                // A topic the sender does not handle is refused before anything is sent.
+                var other = new RequestSpecifier<LdtItem>(new Topic<string>("STATUS"), new TopicData<LdtItem>(new LdtItem()),
+                    delete.RequestEndPoint, new Velledex.PlatformComm.Interfaces.UserContext());
+                Assert.Throws<InvalidOperationException>(() => sender.BeginRequest(other));
+            }
+        }
+
+        [Fact]
+        public void TheEnrollmentSenderStoresAndReadsRecordsThroughTheHostsLocalReceiver()
+        {
+            EnrollmentBootstrapper.BuildLocalEnrollmentRequestReceiver();
+            var id = "P" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var sender = new EnrollmentRequestSender(false, "ENROLLMENT_REQUEST_SENDER_TESTS"))
+            {
+                var record = new EnrollmentRecord
+                {
+                    PlatformId = new PlatformId(id),
+                    State = EnrollmentState.Enrolled,
+                    TimeStamp = new DateTime(2021, 5, 6, 7, 8, 9),
+                    Data = new EnrollmentData()
+                };
+                record.Data.Values.Add("PLATFORM_ID", id);
+                record.Data.Values.Add("TOPICS", "App:Status;");
+                sender.SetEnrollmentRecord(record);
+
+                var stored = Assert.Single(sender.GetEnrollmentRecords("PLATFORM_ID", id));
+                Assert.Equal(EnrollmentState.Enrolled, stored.State);
+                Assert.Equal("App:Status;", stored.Data.Values["TOPICS"]);
+                Assert.Equal(id, Assert.Single(EnrollmentBootstrapper.BuildEnrollmentStorage().GetEnrollmentRecords("PLATFORM_ID", id)).PlatformId.Id);
+                // The sender filters by platform id alone.
+                Assert.Throws<NotSupportedException>(() => sender.GetEnrollmentRecords("TOPICS", "App:Status;"));
+            }
+        }
+    }
+}
