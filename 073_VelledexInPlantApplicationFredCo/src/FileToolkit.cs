@@ -6,10 +6,10 @@ using System.IO;
 namespace Velledex.InPlant.Application.Fred.Common.Helpers
 {
     /// <summary>
-    /// The file helpers of the common libraries, with the sizes and package listings the Fred
+    /// The common file helpers (Velledex.InPlant.Common.Helpers), with the sizes and package listings the Fred
     /// services show.
     /// </summary>
-    public class FileToolkit : CommonLibraries.Helpers.FileToolkit
+    public class FileToolkit : Velledex.InPlant.Common.Helpers.FileToolkit
     {
         private static readonly string[] SizeUnits = { "B", "KB", "MB", "GB", "TB" };
 

@@ -686,7 +686,7 @@ namespace UpgradeStudio.ViewModel
                     if (getUpdatesTask.ResultContainer is Exception && ((Exception)getUpdatesTask.ResultContainer).Message.StartsWith("[IPS-DORDANOR"))
                     {
                         inform = true;
-                        message = ResourceMessageMapper.GetDORDANORMessage(((Exception)getUpdatesTask.ResultContainer).Message, ref inform);
+                        message = ResourceMessageMapper.GetDORDANORMessage(((Exception)getUpdatesTask.ResultContainer).Message, out inform);
                     }
                     DisplayViewGeneralError(message);
                     _logger.Info("Operation failed.");

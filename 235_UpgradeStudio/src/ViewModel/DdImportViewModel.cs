@@ -24,6 +24,8 @@ using Velledex.InPlant.Application.Fred.CustomUserControls;
 using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Common.Configurations;
 using ISettings = Velledex.InPlant.Common.Configurations.ISettings;
+using FileToolkit = Velledex.InPlant.Application.Fred.Common.Helpers.FileToolkit;
+using DdProtocol = Velledex.InPlant.Services.IPS.DdImportService.Models.Protocol;
 using Velledex.InPlant.Common.Helpers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

@@ -13,6 +13,7 @@ using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Common.Configurations;
+using Velledex.InPlant.Common.Status.Fred;
 using ISettings = Velledex.InPlant.Common.Configurations.ISettings;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
