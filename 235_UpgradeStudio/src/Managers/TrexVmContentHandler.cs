@@ -47,7 +47,7 @@ namespace UpgradeStudio.Managers
         /// <param name="processRunning">The method to execute when a process is running.</param>
         /// <param name="processCompleted">The method to execute when a process is completed.</param>
         /// <returns>A list of content categories.</returns>
-        public List<ContentCategoryViewModel> SetContentCategories(List<Content> contentTypes, Action<ContentCategoryViewModel> processStarted, Action<double> processRunning, Action<Guid, ServiceRequestState> processCompleted)
+        public List<ContentCategoryViewModel> SetContentCategories(List<Content> contentTypes, Action<ContentCategoryViewModel> processStarted = null, Action<double> processRunning = null, Action<Guid, ServiceRequestState> processCompleted = null)
         {
             // One view model is built for each entry in contentTypes, in the same order, so
             // callers that look up categories by position depend on the order they pass in; an
