@@ -14,8 +14,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Velledex.InPlant.Common.Status;
 using System.IO;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
+using Content = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Content;
 
 namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 {

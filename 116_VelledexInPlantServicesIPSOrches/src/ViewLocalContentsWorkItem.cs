@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using System.IO;
@@ -51,7 +51,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 var header = new DordanorRequestHeader()
                 {
                     RequestId = Guid.NewGuid(),
-                    RequestType = DordanorRequestType.CheckUpdates,
+                    RequestType = DordanorRequestType.CheckLocalContents,
                     AuthenticationCredentials = OrchestratorMapper.MapUserContextToDordanorAuthenticationCredentials(userContext),
                     IsResposeRequired = true,
                     TimeStamp = DateTime.Now

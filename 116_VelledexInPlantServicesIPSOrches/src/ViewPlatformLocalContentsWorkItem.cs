@@ -11,7 +11,7 @@ using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Velledex.InPlant.Services.IPS.OrchestratorWorkItem.Interfaces;
 using Velledex.InPlant.Common.Logging.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
@@ -47,7 +47,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             req.Header = new DordanorRequestHeader()
             {
                 RequestId = Guid.NewGuid(),
-                RequestType = DordanorRequestType.CheckUpdates,
+                RequestType = DordanorRequestType.CheckLocalContents,
                 AuthenticationCredentials = OrchestratorMapper.MapUserContextToDordanorAuthenticationCredentials(userContext),
                 IsResposeRequired = true,
                 TimeStamp = DateTime.Now

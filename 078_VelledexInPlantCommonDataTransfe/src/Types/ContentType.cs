@@ -40,5 +40,21 @@ namespace Velledex.InPlant.Common.DataTransferObjects.Types
         PayloadImage,
         FirmwareBundle,
         PlatformContent,
+        DD,
+        OS,
+        Media,
+        Documentation,
+        Knowledgebase,
+        LicenseFile,
+        ActivationFile,
+        // The kinds of registered applications and contents the Upgrade Studio data services
+        // (075) tell apart.
+        Package,
+        DigitalDevice,
+        Driver,
+        Firmware_Module,
+        Hardware,
+        Function,
+        PackageConsolidation,
     }
 }
