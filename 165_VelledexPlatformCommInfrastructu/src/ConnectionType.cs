@@ -43,5 +43,9 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         SMS = 0x40,
         SMSRelay = 0x80,
         SMSWIS = 0x100,
+
+        // A platform on this PC, which the configuration application reaches through the shared
+        // memory rather than over a link.
+        Local_MMF = 0x200,
     }
 }
