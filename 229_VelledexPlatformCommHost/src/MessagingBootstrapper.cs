@@ -82,8 +82,8 @@ namespace Velledex.PlatformComm.Host {
 
         public static int GetExchangePort() {
             // The config path is just the entry assembly's file name plus ".config", with no
-            // directory. It is resolved against the current working directory, not the
-            // executable's folder.
+            // directory. AppConfigSettings resolves it against the application's base directory,
+            // the executable's folder.
             string appConfigPath = Path.GetFileName(Assembly.GetEntryAssembly().Location) + ".config";
             var settings =
                 new AppConfigSettings(

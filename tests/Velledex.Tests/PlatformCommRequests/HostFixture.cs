@@ -58,6 +58,12 @@ namespace Velledex.Tests.PlatformCommRequests
             if (value != null)
             {
                 Registry.SetValue(key, name, value);
+                return;
+            }
+
+            using (var subKey = Registry.LocalMachine.OpenSubKey(key.Substring(@"HKEY_LOCAL_MACHINE\".Length), true))
+            {
+                subKey.DeleteValue(name, false);
             }
         }
     }
