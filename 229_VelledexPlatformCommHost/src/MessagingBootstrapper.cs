@@ -9,6 +9,7 @@ using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage;
 using Velledex.PlatformComm.Infrastructure.Messaging.Transfer;
 using Velledex.PlatformComm.Requests;
+using Velledex.InPlant.Common.Configurations;
 
 namespace Velledex.PlatformComm.Host {
     public static class MessagingBootstrapper {
@@ -81,8 +82,8 @@ namespace Velledex.PlatformComm.Host {
 
         public static int GetExchangePort() {
             // The config path is just the entry assembly's file name plus ".config", with no
-            // directory. It is resolved against the current working directory, not the
-            // executable's folder.
+            // directory. AppConfigSettings resolves it against the application's base directory,
+            // the executable's folder.
             string appConfigPath = Path.GetFileName(Assembly.GetEntryAssembly().Location) + ".config";
             var settings =
                 new AppConfigSettings(

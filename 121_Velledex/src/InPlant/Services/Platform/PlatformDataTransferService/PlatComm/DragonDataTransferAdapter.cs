@@ -119,7 +119,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
                     // task could run first and find nothing, making Single throw.
                     lock (_syncRoot)
                     {
-                        _taskToOperationMap.Add(task, op);
+                        _taskToOperationMap.Add(tcs.Task, op);
                     }
 
                     if (progress != null)
@@ -171,6 +171,39 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.PlatCom
             // The task is returned at once. Validation of serviceSpecifier above is the only
             // failure thrown synchronously.
             return tcs.Task;
+        }
+
+        /// <summary>
+        /// Pauses the transfer that the task returned by TransferAsync stands for; the same task
+        /// completes when the transfer ends.
+        /// </summary>
+        public Task<DataTransferServiceResult> PauseTransferAsync(Task<DataTransferServiceResult> task)
+        {
+            _requestSender.Pause(GetOperation(task));
+            return task;
+        }
+
+        /// <summary>
+        /// Resumes the paused transfer that the task returned by TransferAsync stands for.
+        /// </summary>
+        public Task<DataTransferServiceResult> ResumeTransferAsync(Task<DataTransferServiceResult> task)
+        {
+            _requestSender.Resume(GetOperation(task));
+            return task;
+        }
+
+        private IAsyncOperation GetOperation(Task task)
+        {
+            lock (_syncRoot)
+            {
+                IAsyncOperation op;
+                if (task == null || !_taskToOperationMap.TryGetValue(task, out op))
+                {
+                    throw new InvalidOperationException("The task is not a running transfer of this service");
+                }
+
+                return op;
+            }
         }
 
         public void Dispose()
