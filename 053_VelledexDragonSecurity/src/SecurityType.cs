@@ -18,6 +18,13 @@ namespace Velledex.Dragon.Security
         /// <summary>
         /// Accounts checked against the corporate domain.
         /// </summary>
-        Enterprise
+        Enterprise,
+
+        /// <summary>
+        /// The account levels the PC's platform security service reads and sets.
+        /// </summary>
+        Administrator,
+
+        Supervisor
     }
 }

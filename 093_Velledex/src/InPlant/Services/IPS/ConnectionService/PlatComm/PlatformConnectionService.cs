@@ -7,6 +7,7 @@ using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
 using Velledex.PlatformComm.Enrollment.Local;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Enrollment;
+using Platform = Velledex.PlatformComm.Interfaces.Enrollment.Platform;
 
 namespace Velledex.InPlant.Services.IPS.ConnectionService.PlatComm
 {

@@ -6,6 +6,7 @@ using Velledex.PlatformComm.Requests;
 using Velledex.Dragon.Security;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using System.Collections.Generic;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
 namespace Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom
 {
@@ -168,7 +169,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom
             var securityDataSender = new SecurityData { Sid = sid };
             var requestSpecifier = new RequestSpecifier<SecurityData>(topic,
                 new TopicData<SecurityData>(securityDataSender),
-                new EndPoint(requestPlatformId, new ApplicationId("SECURITY_MANAGER_REQUEST_RECEIVER")));
+                new EndPoint(requestPlatformId, new ApplicationId("SECURITY_MANAGER_REQUEST_RECEIVER")), new Velledex.PlatformComm.Interfaces.UserContext());
 
             requestSpecifier.DeliveryType = RequestDeliveryType.GuaranteedP2;
             requestSpecifier.DeliveryTimeout = timeout;
@@ -186,7 +187,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom
             var securityDataSender = new SecurityData { Sid = sid, SecurityType = securityType };
 			var requestSpecifier = new RequestSpecifier<SecurityData>(topic,
 				new TopicData<SecurityData>(securityDataSender),
-				new EndPoint(requestPlatformId, new ApplicationId("SECURITY_MANAGER_REQUEST_RECEIVER")));
+				new EndPoint(requestPlatformId, new ApplicationId("SECURITY_MANAGER_REQUEST_RECEIVER")), new Velledex.PlatformComm.Interfaces.UserContext());
 
 			requestSpecifier.DeliveryType = RequestDeliveryType.GuaranteedP2;
 			requestSpecifier.DeliveryTimeout = timeout;
