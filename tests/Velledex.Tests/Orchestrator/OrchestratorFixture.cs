@@ -252,7 +252,6 @@ namespace Velledex.Tests.Orchestrator
             {
                 Entries.Add(entry.Message.ToString());
             }
-            System.Console.WriteLine(entry.Message);
         }
 
         public void LogFormat(LogEntry entry, string format, params object[] args)
