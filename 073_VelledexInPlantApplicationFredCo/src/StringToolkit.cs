@@ -37,9 +37,12 @@ namespace Velledex.InPlant.Application.Fred.Common.Helpers
             }
             finally
             {
-                // Runs on every path, including the early null return, and wipes the unmanaged
-                // copy before freeing it.
-                Marshal.ZeroFreeGlobalAllocUnicode(ptr);
+                // Wipes the unmanaged copy before freeing it; there is none after the early null
+                // return (Mono's ZeroFreeGlobalAllocUnicode does not take a null pointer).
+                if (ptr != IntPtr.Zero)
+                {
+                    Marshal.ZeroFreeGlobalAllocUnicode(ptr);
+                }
             }
         }
 

@@ -997,14 +997,19 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping
         #region PrivateMethods
 
         /// <summary>
-        /// Translates the package content-type enum into the DTO enum. Any value not listed in the
-        /// switch keeps the Unknown default. For example, FirmwarePackage becomes Firmware, and
-        /// EamLinkDefinitions becomes EAM.
+        /// Translates the package content-type enum into the DTO enum. A value not listed in the
+        /// switch maps to the DTO member of the same name, else to Unknown. For example,
+        /// FirmwarePackage becomes Firmware, EamLinkDefinitions becomes EAM and DD stays DD.
         /// </summary>
         private ContentType GetContentType(Package.Content.ContentType contentType)
         {
-            // Unknown is the fallback for any value the switch does not cover.
-            ContentType tempContentType = ContentType.Unknown;
+            // A kind the switch does not cover keeps its name (Application, DD, OS, PdfFiles...);
+            // Unknown is the fallback for a name the transfer objects do not have.
+            ContentType tempContentType;
+            if (!Enum.TryParse(contentType.ToString(), out tempContentType))
+            {
+                tempContentType = ContentType.Unknown;
+            }
 
             switch (contentType)
             {
