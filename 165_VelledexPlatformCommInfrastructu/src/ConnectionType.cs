@@ -27,6 +27,9 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         Modem = TcpCellular,
         Rndis = Usb,
         Cdc = Usb,
+        // The local link a request sender prefers before the TCP ones.
+        Transport = Usb,
+        Local = Usb,
         Network = Usb | TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,
         // A TCP connection, whichever side opened it, runs over one of the TCP links.
         LAN_TCP_OUTGOING = TcpEthernet | TcpWiFi | TcpCellular | TcpBluetooth,
@@ -40,5 +43,9 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         SMS = 0x40,
         SMSRelay = 0x80,
         SMSWIS = 0x100,
+
+        // A platform on this PC, which the configuration application reaches through the shared
+        // memory rather than over a link.
+        Local_MMF = 0x200,
     }
 }
