@@ -178,7 +178,7 @@ namespace Velledex.Tests.FileTransferUtility
         /// files under a local folder. Failure, when set, makes transfers and registration fail
         /// with that exception type.
         /// </summary>
-        private sealed class Device : IPlatform, ILog, IPlatformServiceManager, IPlatformDataTransferService, IFileSystemService, IPlatformRegistrationService
+        internal sealed class Device : IPlatform, ILog, IPlatformServiceManager, IPlatformDataTransferService, IFileSystemService, IPlatformRegistrationService
         {
             private readonly string _root;
 
