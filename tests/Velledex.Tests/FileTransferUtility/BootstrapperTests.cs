@@ -11,6 +11,8 @@ using Velledex.Dragon.FileTransferUtility.Plugin.Api;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api.Operations;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api.Workflows;
 using Velledex.InPlant.Common.Crypthography.RijndaelCrypthograpy;
+using Velledex.InPlant.Common.Status;
+using Velledex.InPlant.Services.IPS.FtuAdapter;
 using Xunit;
 
 namespace Velledex.Tests.FileTransferUtility
@@ -72,6 +74,24 @@ namespace Velledex.Tests.FileTransferUtility
             _bootstrapper.UpdateProfile(profile);
             Assert.Equal(@"\SDMemory\new.csv", _bootstrapper.GetProfile("Reports").Files.Single().FilePath);
             Assert.Equal(@"\SDMemory\report.csv", _bootstrapper.GetProfile("Other").Files.Single().FilePath);
+        }
+
+        [Fact]
+        public async Task AdapterOffersEachProfileAsAnOperatorAndRefusesAnUnknownOne()
+        {
+            var profile = NewProfile("Daily reports");
+            profile.Destination = Path.Combine(_folder, "out", "reports");
+            ProfilesFolder.Write(_folder, "Reports", profile);
+
+            var adapter = new FTUAdapter();
+
+            var op = adapter.GetOperators().Single();
+            Assert.Equal("Daily reports", op.DisplayName);
+            Assert.Equal(profile.ProfileGuid, op.Id);
+            Assert.True(Directory.Exists(profile.Destination));
+            var status = await adapter.Process(new Operator { Id = Guid.NewGuid().ToString() }, "Trex-1");
+            Assert.False(status.IsSuccessful);
+            Assert.Equal(StatusType.Error, status.StatusType);
         }
 
         [Fact]
