@@ -35,19 +35,28 @@ namespace Velledex.Tests.Upgrade
 
         public UpdateShellTests()
         {
+            WriteSection(_work);
+        }
+
+        /// <summary>
+        /// Makes the folders under the work folder and writes UpdateShell's registry section naming
+        /// them into a registry of its own, which the child processes read (MONO_REGISTRY_PATH).
+        /// </summary>
+        internal static void WriteSection(string work)
+        {
             // UpdateShellLogic's child processes inherit this process's environment.
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(_work, "registry"));
-            var section = Path.Combine(_work, "registry", "LocalMachine", "software", "classes", "hcp",
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(work, "registry"));
+            var section = Path.Combine(work, "registry", "LocalMachine", "software", "classes", "hcp",
                 "velledex_process_management", "platformcommunications", PcId.ToLowerInvariant());
             Directory.CreateDirectory(section);
             var values = new[] { "Incoming", "Temp", "Contents", "Audit", "UnloadFiles" }.Select(key =>
             {
-                Directory.CreateDirectory(Path.Combine(_work, key));
-                return string.Format("<value name=\"{0}Folder\" type=\"string\">{1}{2}</value>", key, Path.Combine(_work, key), Path.DirectorySeparatorChar);
+                Directory.CreateDirectory(Path.Combine(work, key));
+                return string.Format("<value name=\"{0}Folder\" type=\"string\">{1}{2}</value>", key, Path.Combine(work, key), Path.DirectorySeparatorChar);
             });
             File.WriteAllText(Path.Combine(section, "values.xml"),
                 "<values>" + string.Concat(values) + "<value name=\"OverrideMode\" type=\"string\">False</value></values>");
-            File.WriteAllText(AuditFile, string.Empty);
+            File.WriteAllText(Path.Combine(work, "Audit", "AuditRepository.txt"), string.Empty);
         }
 
         public void Dispose()
@@ -89,18 +98,27 @@ namespace Velledex.Tests.Upgrade
         /// </summary>
         private string WritePackage(string packageId, string contentId, ContentType contentType, InstallType installType, params Data[] details)
         {
-            var source = Path.Combine(_work, "source");
+            return WritePackage(_work, packageId, ToolContent(_work, contentId, contentType, installType, details));
+        }
+
+        internal static Content ToolContent(string work, string contentId, ContentType contentType, InstallType installType, params Data[] details)
+        {
+            var source = Path.Combine(work, "source");
             Directory.CreateDirectory(source);
             File.WriteAllText(Path.Combine(source, "tool.exe"), "tool bytes");
-            var content = new Content
+            return new Content
             {
                 Id = contentId, FileName = "tool.exe", Version = "3.2", Description = "Tool", Publisher = "Maker",
                 Location = Path.Combine(source, "tool.exe"), InstallType = installType, ContentDependency = new ContentDependency(),
                 ContentTypeDetail = new ContentTypeDetail(contentType, details.Length > 0 ? details : new[] { new Data("CreationDate", "2024-05-01") })
             };
-            var package = new CmsPackageVersion1(new[] { content }, new PackageInformation(packageId + ".zip", packageId, "5.0"));
-            var fileName = new Writer().CreatePackage(package, Path.Combine(_work, "Incoming"), Path.Combine(_work, "writeTemp"));
-            return new Uri(Path.Combine(_work, "Incoming", fileName)).AbsoluteUri;
+        }
+
+        internal static string WritePackage(string work, string packageId, params Content[] contents)
+        {
+            var package = new CmsPackageVersion1(contents, new PackageInformation(packageId + ".zip", packageId, "5.0"));
+            var fileName = new Writer().CreatePackage(package, Path.Combine(work, "Incoming"), Path.Combine(work, "writeTemp"));
+            return new Uri(Path.Combine(work, "Incoming", fileName)).AbsoluteUri;
         }
 
         private bool Update(string uri)
@@ -129,6 +147,18 @@ namespace Velledex.Tests.Upgrade
 
             Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-1.xml")));
             Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-2.xml")));
+        }
+
+        [Fact]
+        public void EveryContentOfAPackageIsInstalled()
+        {
+            Update(WritePackage(_work, "ToolSuite", ToolContent(_work, "APP-7", ContentType.Application, InstallType.None),
+                ToolContent(_work, "KBA-1", ContentType.KBA, InstallType.None)));
+
+            Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7", "tool.exe")));
+            Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-1.xml")));
+            Assert.Contains("KBA-1 Install Success", File.ReadAllText(AuditFile));
+            Assert.False(File.Exists(Path.Combine(_work, "Incoming", "ToolSuite.cmspkg")));
         }
 
         [Fact]

@@ -22,6 +22,11 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
         /// </summary>
         private readonly int _diskSpaceLimit;
 
+        /// <summary>
+        /// The archive path of each install package this service has unpacked, and so deleted.
+        /// </summary>
+        private readonly Dictionary<string, string> _unpackedArchivePaths = new Dictionary<string, string>();
+
         #endregion
 
         #region Constructors
@@ -89,6 +94,15 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                 throw new ArgumentException("The install package ID is empty", "installPackageId");
             }
 
+            // An update installs a package one content at a time, each install unpacking it: the
+            // first unpack deleted the archive and left every content in the extraction folder.
+            string unpackedArchivePath;
+            if (_unpackedArchivePaths.TryGetValue(installPackageId, out unpackedArchivePath) &&
+                !System.IO.File.Exists(unpackedArchivePath))
+            {
+                return;
+            }
+
             string archivePath = _temporaryFileRepository.GetArchivePath(installPackageId);
 
             if (string.IsNullOrEmpty(archivePath))
@@ -138,6 +152,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
             try
             {
                 System.IO.File.Delete(archivePath);
+                _unpackedArchivePaths[installPackageId] = archivePath;
             }
             catch (Exception e)
             {
