@@ -122,9 +122,10 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             // yields an empty string and falls to the default case.
             if (position > 0)
             {
-                // Throws if fewer than 13 characters follow the prefix; the exception propagates
-                // to the caller.
-                dordanorCode = dordanorMessage.Substring(position, 13);
+                // The code is the prefix and its five digits ("IPS-DORDANOR:20317"); throws if
+                // fewer than five characters follow the prefix, and the exception propagates to
+                // the caller.
+                dordanorCode = dordanorMessage.Substring(position, 18);
             }
             // With an empty character array, TrimStart and TrimEnd strip whitespace from both
             // ends.

@@ -45,8 +45,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
         }
 
         /// <summary>
-        /// The contents of every package in the platform's folder (every platform's when the id is
-        /// empty); each content's location is its package.
+        /// The contents of every package in the platform's folder (when the id is empty, the
+        /// folder's own and every platform's: the caller may name one platform's folder as the
+        /// location); each content's location is its package.
         /// </summary>
         public async Task<IQueryable<Content>> GetAll(string platformId, CancellationToken cancellationToken, IProgress<DordanorRequestProgress> progress)
         {
@@ -60,7 +61,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
         public async Task<IQueryable<Content>> GetContents(string platformId, List<string> fileNamePatterns, CancellationToken cancellationToken, IProgress<DordanorRequestProgress> progress)
         {
             var folders = string.IsNullOrEmpty(platformId)
-                ? Directory.GetDirectories(ConnectionString)
+                ? new[] { ConnectionString }.Concat(Directory.GetDirectories(ConnectionString))
                 : new[] { Path.Combine(ConnectionString, platformId) };
             var contents = new List<Content>();
             foreach (var file in folders.Where(Directory.Exists)

@@ -311,6 +311,17 @@ namespace UpgradeStudio
             Container.RegisterType<UpdateViewModel>();
 
             Container.RegisterInstance<INavigationManager>(new NavigationManager());
+
+            // The settings screen lists the settings file that SettingsManager writes into the
+            // roaming application data folder, when there is one.
+            var settingsManager = new SettingsManager(new UpgradeStudioSettings());
+            var settingsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UpgradeStudio", "UpgradeStudio.xml");
+            if (File.Exists(settingsFile))
+            {
+                settingsManager.LoadSettings(settingsFile);
+            }
+
+            Container.RegisterInstance<ISettingsManager>(settingsManager);
             #endregion
         }
         

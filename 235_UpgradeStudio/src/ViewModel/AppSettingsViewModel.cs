@@ -11,6 +11,15 @@ namespace UpgradeStudio.ViewModel
     /// </summary>
     public class AppSettingsViewModel : ViewModelBase
     {
+        /// <summary>
+        /// Shows the settings the settings manager holds (those of the settings file).
+        /// </summary>
+        public AppSettingsViewModel(ISettingsManager settingsManager)
+        {
+            _settingsMgr = settingsManager;
+            AppSettingList = new ObservableCollection<Setting>(_settingsMgr.RetreiveSettings().SettingsList);
+        }
+
         #region _appSettings
 
         /// <summary>

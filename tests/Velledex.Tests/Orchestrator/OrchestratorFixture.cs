@@ -85,7 +85,7 @@ namespace Velledex.Tests.Orchestrator
             // Nothing listens on the endpoint: a request of a signed-in user would find DORDANOR
             // unreachable.
             Write("Dordanor.config", "DordanorServiceEndpoint", "http://127.0.0.1:9/DordanorService", "DordanorDefaultTimeout", "5");
-            Write("Application.config", "InstallBaseRequestTimeout", "20000");
+            Write("Application.config", "InstallBaseRequestTimeout", "20000", "DefaultLanguage", "en-US");
             Configuration.User = Path.Combine(Root, "User.config");
             Configuration.Dordanor = Path.Combine(Root, "Dordanor.config");
             Configuration.Application = Path.Combine(Root, "Application.config");

@@ -2,75 +2,629 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using UpgradeStudio.HostedProcesses;
 using UpgradeStudio.Managers;
 using UpgradeStudio.Model;
+using UpgradeStudio.ViewModel;
+using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Types;
 using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
+using Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks;
+using Velledex.InPlant.Application.Fred.LanguageResources;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
+using Velledex.InPlant.Common.Configurations;
+using Velledex.InPlant.Services.Platform.PlatformSecurityService.Interface;
 using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
+using Velledex.InPlant.Services.IPS.DdImportService;
 using Velledex.InPlant.Services.IPS.EnrollmentService.Interface;
+using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
+using Velledex.Dragon.FileTransferUtility.Plugin.Api;
+using Velledex.InPlant.Services.IPS.FtuAdapter;
+using Velledex.Tests.FileTransferUtility;
 using Velledex.Tests.Orchestrator;
 using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Xunit;
 
 namespace Velledex.Tests.UpgradeStudio
 {
     /// <summary>
-    /// Upgrade Studio's jobs through the services its screens call, over the orchestrator as its
-    /// mock bootstrap joins it (the orchestrator fixture's container).
+    /// Upgrade Studio's jobs, each through the call its screen's command makes, down to the
+    /// services of the orchestrator fixture (MockConnectionService over the registration files of
+    /// its Platforms folder, the file enrollment and platform services, the DORDANOR request sender
+    /// working on the local repositories), checking what the screen shows.
     /// </summary>
     [Collection("Orchestrator")]
     public class UpgradeStudioTests
     {
+        private const string PlatformId = OrchestratorFixture.PlatformId;
+        private const string Serial = OrchestratorFixture.Serial;
         private readonly OrchestratorFixture _fixture;
-        private readonly IpsOrchestratorService _orchestratorService;
+        private readonly IUnityContainer _container;
 
         public UpgradeStudioTests(OrchestratorFixture fixture)
         {
             _fixture = fixture;
             _fixture.Clear();
-            _orchestratorService = new IpsOrchestratorService(_fixture.Manager);
+            _container = MockServices(fixture.Container.CreateChildContainer());
         }
 
-        private PlatformManager NewPlatformManager(IContentManager contentManager)
+        /// <summary>
+        /// The services as the Bootstrapper registers them for FredBootstrapSetting "mock", over the
+        /// fixture's connection, enrollment, platform and orchestrator services. Left out: the
+        /// PlatComm security service, which starts the PlatformComm host, and the unit list
+        /// manager, which is WPF's.
+        /// </summary>
+        private static IUnityContainer MockServices(IUnityContainer container)
         {
-            var connection = new IpsConnectionService(_fixture.Container.Resolve<IConnectionService>());
-            var enrollment = new IpsEnrollmentService(_fixture.Container.Resolve<IEnrollmentService>());
-            return new PlatformManager(connection, enrollment, _orchestratorService,
-                new PlatformSupportService(_orchestratorService, connection), contentManager);
+            container.RegisterInstance<IValidationService>(new ValidationService((UnityContainer)container));
+            container.RegisterInstance<IPlatformConnectionService>(new IpsConnectionService(container.Resolve<IConnectionService>()));
+            container.RegisterInstance<IPackageBuilder>(new IpsPackageBuilder());
+            container.RegisterInstance<IPlatformDdImportService>(new IpsDdImportService(container.Resolve<IDdImportService>()));
+            container.RegisterInstance<IPlatformEnrollmentService>(new IpsEnrollmentService(container.Resolve<IEnrollmentService>()));
+            container.RegisterInstance<IOrchestratorService>(new IpsOrchestratorService(container.Resolve<IOrchestratorManager>()));
+            container.RegisterInstance<IAuthenticationService>(new IpsAuthenticationService());
+            container.RegisterInstance<IPlatformLicenseManager>(new PlatformLicenseManager());
+            container.RegisterInstance(new HostsManager());
+            container.RegisterInstance(new PcUpdateManager(container.Resolve<IOrchestratorService>(), container.Resolve<HostsManager>()));
+            container.RegisterType<IContentManager, ContentManager>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IPlatformSupportService, PlatformSupportService>(new ContainerControlledLifetimeManager(),
+                new InjectionConstructor(container.Resolve<IOrchestratorService>(), container.Resolve<IPlatformConnectionService>()));
+            container.RegisterType<IPlatformManager, PlatformManager>(new ContainerControlledLifetimeManager());
+            return container;
+        }
+
+        /// <summary>
+        /// The unit's registration file, its applications installed on a date, as a unit
+        /// registers them.
+        /// </summary>
+        private void Unit(params string[] applications)
+        {
+            var registrationFile = _fixture.Platform(applications);
+            registrationFile.Software.Applications.ForEach(a => a.InstalledDate = "2024-01-05T10:00:00");
+            registrationFile.SystemAttributes.DiskDrive = "1073741824";
+            registrationFile.SystemAttributes.Memory = "268435456";
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(registrationFile, Path.Combine(_fixture.Folder("Platforms"), Serial + ".xml"));
+        }
+
+        private string IpsPlatformFolder => Path.Combine(_fixture.Folder("IpsContent"), Serial);
+
+        private ServiceRequestResult Execute(string useCase, object payload = null, string platformId = null, IUserAccount user = null)
+        {
+            return _container.Resolve<IOrchestratorService>().ExecuteOrchestratorAsync(new ServiceRequestSpecifier
+            {
+                ServiceRequestId = Guid.NewGuid(),
+                UseCaseWorkItem = useCase,
+                PlatformId = platformId,
+                UserAccount = user,
+                ServiceRequestPayload = payload
+            }, CancellationToken.None, new Progress<ServiceRequestProgressResult>()).Result;
+        }
+
+        private static T Completed<T>(ServiceRequestResult result)
+        {
+            Assert.True(result.RequestState == ServiceRequestState.Completed, Convert.ToString(result.ResultContainer));
+            return (T)result.ResultContainer;
+        }
+
+        /// <summary>
+        /// The DORDANOR web service's stand-in on a free port of this machine, with Dordanor.config
+        /// pointing at it until disposed. Requests of a signed-in user go there; it refuses them.
+        /// </summary>
+        private IDisposable DordanorStandIn()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var endpoint = string.Format("http://127.0.0.1:{0}/DordanorService", ((IPEndPoint)listener.LocalEndpoint).Port);
+            listener.Stop();
+            var configuration = Path.Combine(_fixture.Folder("standin"), "Dordanor.config");
+            File.WriteAllText(configuration, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"DordanorServiceEndpoint\" value=\"" + endpoint
+                + "\" /><add key=\"DordanorDefaultTimeout\" value=\"20\" /></appSettings></configuration>");
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DordanorService.exe");
+            var onMono = Type.GetType("Mono.Runtime") != null;
+            var process = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? "\"" + exe + "\" " : string.Empty) + endpoint)
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
+            });
+            for (var i = 0; i < 100; i++)
+            {
+                try
+                {
+                    new WebClient().DownloadString(endpoint);
+                    break;
+                }
+                catch (WebException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+
+            var previous = Configuration.Dordanor;
+            Configuration.Dordanor = configuration;
+            return new StandIn(() =>
+            {
+                Configuration.Dordanor = previous;
+                process.Kill();
+                process.WaitForExit();
+                process.Dispose();
+            });
+        }
+
+        private sealed class StandIn : IDisposable
+        {
+            private readonly Action _stop;
+
+            public StandIn(Action stop)
+            {
+                _stop = stop;
+            }
+
+            public void Dispose()
+            {
+                _stop();
+            }
+        }
+
+        /// <summary>
+        /// The unit list (TrexVmListManager.GetFreshTrexViewList): the platform manager's list once
+        /// it has been rebuilt.
+        /// </summary>
+        private List<IPlatform> RefreshedPlatforms()
+        {
+            var platformManager = _container.Resolve<IPlatformManager>();
+            var refreshed = new ManualResetEventSlim();
+            ((IPlatformCollectionChangedNotifier)platformManager).PlatformsListRefreshed += platforms => refreshed.Set();
+            platformManager.RefreshPlatformsAsync().Wait();
+            Assert.True(refreshed.Wait(TimeSpan.FromSeconds(30)));
+            return platformManager.GetPlatforms();
         }
 
         [Fact]
-        public void LocalRepositoryContentsAreListedForTheirPlatform()
+        public void LocalRepositoryContentsAreListedForTheirPlatformInTheirCategory()
         {
             _fixture.Platform("App1", "1.0");
-            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), OrchestratorFixture.Serial), "AppX", "2.0");
-            var contentManager = new ContentManager(_orchestratorService);
+            _fixture.Package(IpsPlatformFolder, "AppX", "2.0");
+            var contentManager = _container.Resolve<IContentManager>();
 
             contentManager.RefreshPlatformContentsAsync().Wait();
 
-            var contents = contentManager.GetContents(OrchestratorFixture.PlatformId);
-            var content = Assert.Single(contents, c => c.Id == "AppX");
+            var content = Assert.Single(contentManager.GetContents(PlatformId), c => c.Id == "AppX");
             Assert.Equal("2.0", content.Version);
-            Assert.Equal(OrchestratorFixture.Serial, content.TargetPlatform);
+            Assert.Equal(Serial, content.TargetPlatform);
+            Assert.Equal(Content.Application, content.ContentType);
         }
 
         [Fact]
         public void ConnectedMockPlatformIsLiveOverUsb()
         {
             _fixture.Platform("App1", "1.0");
-            var connection = new IpsConnectionService(_fixture.Container.Resolve<IConnectionService>());
 
-            var platforms = connection.GetConnectedPlatformsAsync(CancellationToken.None, null).Result;
+            var platforms = _container.Resolve<IPlatformConnectionService>().GetConnectedPlatformsAsync(CancellationToken.None, null).Result;
 
             var platform = Assert.Single(platforms);
-            Assert.Equal(OrchestratorFixture.PlatformId, platform.Id);
+            Assert.Equal(PlatformId, platform.Id);
             Assert.Equal(PlatformConnectionState.Connected, platform.ConnectionState);
             Assert.Contains(PlatformConnectionType.Live, platform.AvailableConnectionTypes);
         }
 
+        [Fact]
+        public void UnitListHoldsTheConnectedUnitThenTheCachedOnes()
+        {
+            _fixture.Platform("App1", "1.0");
+            var cached = _fixture.Platform("App1", "0.9");
+            cached.SystemId = cached.SystemAttributes.Name = "Trex87654321";
+            cached.SystemAttributes.SerialNumber = "210187654321";
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(cached, Path.Combine(_fixture.Folder("IpsRegistrationFiles"), "210187654321.xml"));
+
+            var platforms = RefreshedPlatforms();
+
+            Assert.Equal(new[] { PlatformId, "Trex87654321" }, platforms.Select(p => p.Id));
+            Assert.Equal(new[] { PlatformConnectionState.Connected, PlatformConnectionState.None }, platforms.Select(p => p.ConnectionState).ToArray());
+        }
+
+        [Fact]
+        public void UnitInformationListsTheInstalledContentsAndTheUnitsLocalContents()
+        {
+            Unit("App1", "1.0");
+            _fixture.Package(IpsPlatformFolder, "App1", "1.1");
+            var platformManager = _container.Resolve<IPlatformManager>();
+            _container.Resolve<IContentManager>().RefreshPlatformContentsAsync().Wait();
+            RefreshedPlatforms();
+
+            platformManager.RefreshPlatformByIdAsync(PlatformId).Wait();
+
+            var platform = platformManager.GetPlatformById(PlatformId);
+            Assert.Equal("TREX OS", platform.OsName);
+            Assert.Contains(platform.InstalledContents, c => c.Id == "App1" && c.Version == "1.0");
+            Assert.Contains(platform.EntitledContents, c => c.Id == "App1" && c.Version == "1.1");
+        }
+
+        /// <summary>
+        /// The splash screen's check (PcUpdateViewModel through PcUpdateManager). Its install goes
+        /// to the platform install service as a unit's does (see the unit install below); the file
+        /// install service finds a registration file by the platform id less its first four
+        /// characters, which a short host name does not have.
+        /// </summary>
+        [Fact]
+        public void PcUpdateCheckFindsTheDownloadedPcComponentToInstall()
+        {
+            var host = PlatformConstants.HostName;
+            var pc = _fixture.Platform("PC-1", "0.9");
+            File.Delete(Path.Combine(_fixture.Folder("Platforms"), Serial + ".xml"));
+            pc.SystemId = pc.SystemAttributes.Name = pc.SystemAttributes.SerialNumber = host;
+            pc.Software.Applications[0].InstalledDate = "2024-01-05T10:00:00";
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(pc, Path.Combine(_fixture.Folder("Platforms"), host + ".xml"));
+            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), host), "PC-1", "1.0");
+            var pcUpdateManager = _container.Resolve<PcUpdateManager>();
+            pcUpdateManager.Initialize().Wait();
+
+            // The package is in the local repository already: the update was started, its
+            // download is what is left to install.
+            Assert.Equal(UpdateStatus.UpdatingStarted, pcUpdateManager.HasPcUpdates().Result);
+            Assert.Equal(new[] { "1.0" }, pcUpdateManager.DownloadPcUpdates().Result.Select(c => c.Version));
+        }
+
+        /// <summary>
+        /// The update screen's install (UpdateViewModel): the unit's local contents go to the unit,
+        /// then its information is read again and the install is registered.
+        /// </summary>
+        [Fact]
+        public void InstallPutsTheLocalContentOnTheUnitAndRegistersIt()
+        {
+            Unit("APP-1", "1.0");
+            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+            var contentManager = _container.Resolve<IContentManager>();
+            var platformManager = _container.Resolve<IPlatformManager>();
+            contentManager.RefreshPlatformContentsAsync().Wait();
+            RefreshedPlatforms();
+            var contents = contentManager.GetContents(PlatformId);
+
+            Completed<object>(Execute("EuDoPlatformInstallation", contents, PlatformId.ResolveToPlatformId()));
+            platformManager.RefreshPlatformByIdAsync(PlatformId).Wait();
+            var platform = platformManager.GetPlatformById(PlatformId);
+            Completed<object>(Execute("EuRegisterPlatformInstall", new object[] { platform.InstalledContents, contents }, PlatformId));
+
+            var installed = Assert.Single(platform.InstalledContents, c => c.Id == "APP-1");
+            Assert.Equal("1.1", installed.Version);
+            Assert.Equal(Content.Application, installed.ContentType);
+        }
+
+        [Fact]
+        public void UninstallTakesTheContentOffTheUnit()
+        {
+            Unit("APP-1", "1.0", "APP-2", "1.0");
+            var platformManager = _container.Resolve<IPlatformManager>();
+            RefreshedPlatforms();
+            platformManager.RefreshPlatformByIdAsync(PlatformId).Wait();
+            var installed = platformManager.GetPlatformById(PlatformId).InstalledContents;
+
+            Completed<object>(Execute("EuDoPlatformUninstallation", installed.Where(c => c.Id == "APP-1").ToList(), PlatformId));
+
+            platformManager.RefreshPlatformByIdAsync(PlatformId).Wait();
+            Assert.DoesNotContain(platformManager.GetPlatformById(PlatformId).InstalledContents, c => c.Id == "APP-1");
+            Assert.Contains(platformManager.GetPlatformById(PlatformId).InstalledContents, c => c.Id == "APP-2");
+        }
+
+        /// <summary>
+        /// The export (ExportUpdatesViewModel): the local repository's contents and registration
+        /// files, as listed, copied to the chosen folder.
+        /// </summary>
+        [Fact]
+        public void ExportCopiesTheListedContentsAndRegistrationFiles()
+        {
+            _fixture.Platform("APP-1", "1.0");
+            var package = _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+            var registrationFile = _fixture.Platform("APP-1", "1.0");
+            var registrationFolder = Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial);
+            Directory.CreateDirectory(registrationFolder);
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(registrationFile, Path.Combine(registrationFolder, Serial + ".xml"));
+            var listed = Completed<List<IContent>>(Execute("EuCheckLocalRepo", platformId: string.Empty));
+            var target = _fixture.Folder("export");
+
+            Completed<object>(Execute("EuExportContents", new object[] { target, listed }));
+
+            Assert.True(File.Exists(Path.Combine(target, Serial, Path.GetFileName(package))));
+            Assert.True(File.Exists(Path.Combine(target, Serial, Serial + ".xml")));
+        }
+
+        /// <summary>
+        /// The import (ImportViewModel): the contents of an exported folder join the local
+        /// repository and the content list.
+        /// </summary>
+        [Fact]
+        public void ImportTakesTheContentsOfAnExportedFolder()
+        {
+            _fixture.Platform("APP-1", "1.0");
+            var medium = _fixture.Folder("medium");
+            var package = _fixture.Package(Path.Combine(medium, Serial), "APP-1", "1.1");
+            var viewModel = _container.Resolve<ImportViewModel>();
+            viewModel.SourceFolder = medium;
+
+            Assert.True(viewModel.ImportAsync().Result, viewModel.Message);
+
+            Assert.Equal(MainResources.ImportCompleted, viewModel.Message);
+            Assert.True(File.Exists(Path.Combine(IpsPlatformFolder, Path.GetFileName(package))));
+            Assert.Contains(_container.Resolve<IContentManager>().GetContents(PlatformId), c => c.Id == "APP-1" && c.Version == "1.1");
+        }
+
+        /// <summary>
+        /// The sign-in of the main window (LoginViewModel), refused by the service.
+        /// </summary>
+        [Fact]
+        public void SignInShowsTheServicesRefusal()
+        {
+            var viewModel = _container.Resolve<LoginViewModel>();
+            viewModel.UserName = "field.engineer";
+            viewModel.SetPasswordCommand.Execute(null);
+
+            using (DordanorStandIn())
+            {
+                viewModel.SignInAsync().Wait();
+            }
+
+            Assert.Equal(MainResources.DordanorLoginInvalidCredential, viewModel.AuthenticationMessage);
+            Assert.False(viewModel.IsLoggedIn);
+        }
+
+        /// <summary>
+        /// The start's connectivity check (PingService.PingDordanor, run by the Bootstrapper).
+        /// </summary>
+        [Fact]
+        public void PingFindsTheServiceReachable()
+        {
+            DordanorConnectionInfo.IsConnectedToDordanor = false;
+            using (DordanorStandIn())
+            {
+                PingService.PingDordanor(_container);
+                for (var i = 0; i < 100 && !DordanorConnectionInfo.IsConnectedToDordanor; i++)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+
+            Assert.True(DordanorConnectionInfo.IsConnectedToDordanor);
+        }
+
+        /// <summary>
+        /// The upgrade check (CheckForUpgradesViewModel) asks DORDANOR for the updates of the cached
+        /// units for the signed-in user. A unit the service refuses adds none, and the check still
+        /// completes: the screen shows that no updates are available.
+        /// </summary>
+        [Fact]
+        public void CheckForUpgradesRefusedByTheServiceListsNoUpdates()
+        {
+            Unit("APP-1", "1.0");
+            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+            var platforms = RefreshedPlatforms();
+            _container.Resolve<IPlatformManager>().RefreshPlatformByIdAsync(PlatformId).Wait();
+
+            List<IContent> updates;
+            using (DordanorStandIn())
+            {
+                updates = Completed<List<IContent>>(Execute("EuCheckMultiplePlatformUpdates", platforms, user: new UpgradeStudioUser { UserName = "field.engineer" }));
+            }
+
+            Assert.Empty(updates);
+        }
+
+        /// <summary>
+        /// Online activation (ActivateViewModel.ActivateOnline) for the signed-in user: the service
+        /// refuses it and the unit stays not activated.
+        /// </summary>
+        [Fact]
+        public void OnlineActivationRefusedLeavesTheUnitNotActivated()
+        {
+            Unit("APP-1", "1.0");
+
+            ServiceRequestResult result;
+            using (DordanorStandIn())
+            {
+                result = Execute("EuActivatePlatform", platformId: PlatformId, user: new UpgradeStudioUser { UserName = "field.engineer" });
+            }
+
+            Assert.NotEqual(ServiceRequestState.Completed, result.RequestState);
+            Assert.False(_fixture.ReadPlatform().RegistrationFlag);
+        }
+
+        /// <summary>
+        /// Offline activation (ActivateViewModel.ActivateDisconnected): the key the user typed is
+        /// checked by the licence manager, then by the activation itself, which refuses a key that
+        /// is not the unit's.
+        /// </summary>
+        [Fact]
+        public void OfflineActivationRefusesAKeyThatIsNotTheUnits()
+        {
+            Unit("APP-1", "1.0");
+            const string typed = "ABCDE-FGHIJ-KLMNO-PQRST-UVWXY";
+            var verified = _container.Resolve<IPlatformLicenseManager>().VerifyLicenseAsync(new ServiceRequestSpecifier
+            {
+                ServiceRequestId = Guid.NewGuid(), PlatformId = PlatformId, ServiceRequestPayload = typed
+            }, CancellationToken.None, new Progress<ServiceRequestProgressResult>()).Result;
+            Assert.True((bool)verified.ResultContainer);
+
+            var result = Execute("EuActivatePlatformOffline", typed.Replace("-", string.Empty), Serial, new UpgradeStudioUser());
+
+            Assert.Equal(ServiceRequestState.Error, result.RequestState);
+            Assert.False(_fixture.ReadPlatform().RegistrationFlag);
+        }
+
+        /// <summary>
+        /// The DD import (DdImportViewModel): the device's files, read for their device and
+        /// packed for the unit into a folder of its own, then listed from there and moved into the
+        /// unit's folder of the local repository, where the unit's contents show them as a DD.
+        /// </summary>
+        [Fact]
+        public void DdImportPacksTheDeviceFilesForTheUnit()
+        {
+            Unit("APP-1", "1.0");
+            var folder = Path.Combine(_fixture.Folder("dd"), "HART", "000026", "0001");
+            Directory.CreateDirectory(folder);
+            var files = new[] { "0102.fm8", "0102.sym" }.Select(name => Path.Combine(folder, name)).ToList();
+            files.ForEach(file => File.WriteAllText(file, "description " + Path.GetFileName(file)));
+            var ddImport = _container.Resolve<IPlatformDdImportService>();
+            var deviceInfo = ddImport.GetDeviceInfo(files);
+            deviceInfo.DeviceName = "Flow meter";
+            var output = Path.Combine(_fixture.Root, "_" + Guid.NewGuid());
+
+            Assert.Equal(ServiceRequestState.Completed, ddImport.ImportDd(deviceInfo, output, new List<string> { Serial }).RequestState);
+
+            var imported = Completed<List<IContent>>(Execute("EuCheckLocalRepo", output, string.Empty));
+            var package = Assert.Single(imported);
+            File.Move(package.Location, Path.Combine(Directory.CreateDirectory(IpsPlatformFolder).FullName, Path.GetFileName(package.Location)));
+            var contentManager = _container.Resolve<IContentManager>();
+            contentManager.RefreshPlatformContentsAsync().Wait();
+            var content = Assert.Single(contentManager.GetContents(PlatformId));
+            Assert.Equal("HART_000026_0001_01_02", content.Id);
+            Assert.Equal(Content.DD, content.ContentType);
+        }
+
+        [Fact]
+        public void PdfImportPacksTheDocumentIntoTheLocalRepositoryAsAManual()
+        {
+            var pdf = Path.Combine(_fixture.Folder("documents"), "Guide.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4 guide");
+            var viewModel = _container.Resolve<PdfImportViewModel>();
+            viewModel.FilePath = pdf;
+
+            viewModel.ImportCommand.Execute(null);
+
+            Assert.Equal(MainResources.PdfImportComplete, viewModel.Message);
+            var contentManager = _container.Resolve<IContentManager>();
+            contentManager.RefreshPlatformContentsAsync().Wait();
+            var content = Assert.Single(contentManager.GetContents(), c => c.Id == "Guide");
+            Assert.Equal(Content.Manual, content.ContentType);
+        }
+
+        /// <summary>
+        /// The security screen (SecurityViewModel) sets and reads a unit's security type through
+        /// the platform security manager. The request itself goes over PlatformComm to the
+        /// handheld's security manager, which is not here: the unit answers as UnitSecurity.
+        /// </summary>
+        [Fact]
+        public void SecurityTypeIsSetOnTheUnitAndReadBack()
+        {
+            var unit = new UnitSecurity();
+            var securityManager = new IpsPlatformSecurityManager(unit);
+            var securityType = TrexSecurityType.Ssl;
+
+            Assert.True(securityManager.SetPlatformSecurityType(PlatformId, ref securityType));
+
+            Assert.Equal(PlatformSecurityType.Ssl, unit.Types[PlatformId]);
+            Assert.Equal(TrexSecurityType.Ssl, securityManager.GetPlatformSecurity(PlatformId).Result);
+        }
+
+        private sealed class UnitSecurity : IPlatformSecurityService
+        {
+            public Dictionary<string, PlatformSecurityType> Types { get; } = new Dictionary<string, PlatformSecurityType>();
+
+            public GetPlatformSecurityResult GetPlatformSecurity(string platformId)
+            {
+                return new GetPlatformSecurityResult { PlatformId = platformId, CurrentSecurityType = Types[platformId] };
+            }
+
+            public SetPlatformSecurityResult SetPlatformSecurity(string platformId, PlatformSecurityType newPlatformSecurityType)
+            {
+                Types[platformId] = newPlatformSecurityType;
+                return new SetPlatformSecurityResult { PlatformId = platformId, NewSecurityType = newPlatformSecurityType };
+            }
+        }
+
+        /// <summary>
+        /// The settings screen (AppSettingsViewModel) lists the settings file the settings manager
+        /// loaded.
+        /// </summary>
+        [Fact]
+        public void SettingsScreenListsTheSettingsFile()
+        {
+            var saved = new UpgradeStudioSettings();
+            saved.SettingsList.Add(new Setting { Key = "ExportFolder", Value = @"D:\Exports" });
+            var file = Path.Combine(_fixture.Folder("settings"), "UpgradeStudio.xml");
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(saved, file);
+            var settingsManager = (ISettingsManager)Activator.CreateInstance(typeof(AboutViewModel).Assembly.GetType("UpgradeStudio.SettingsManager"), new UpgradeStudioSettings());
+            settingsManager.LoadSettings(file);
+
+            var viewModel = new AppSettingsViewModel(settingsManager);
+
+            var setting = Assert.Single(viewModel.AppSettingList);
+            Assert.Equal(new[] { "ExportFolder", @"D:\Exports" }, new[] { setting.Key, setting.Value });
+        }
+
+        /// <summary>
+        /// The language choice (LanguagesViewModel) is kept in the user settings, where the next
+        /// start (App) takes its culture from. The settings provider keeps them in the running
+        /// program's user profile; the test puts the previous choice back.
+        /// </summary>
+        [Fact]
+        public void ChosenLanguageIsKeptForTheNextStart()
+        {
+            var settings = global::UpgradeStudio.Properties.Settings.Default;
+            var previous = settings.SavedCulture;
+            var viewModel = new LanguagesViewModel();
+            viewModel.SelectedLanguage = viewModel.Languages.Single(c => c.Name == "de-DE");
+            try
+            {
+                viewModel.SaveCommand.Execute(null);
+                settings.Reload();
+
+                Assert.Equal("de-DE", settings.SavedCulture);
+                Assert.Equal("de-DE", new LanguagesViewModel().SelectedLanguage.Name);
+            }
+            finally
+            {
+                settings.SavedCulture = previous;
+                settings.Save();
+            }
+        }
+
+        /// <summary>
+        /// The transfer screen (TransferViewModel.DoRefreshOperators) offers the FTU profiles as
+        /// its operators, through the FTU adapter. Running one starts its plug-in over the
+        /// PlatformComm services, whose host is not here.
+        /// </summary>
+        [Fact]
+        public void TransferOffersTheFtuProfilesAsOperators()
+        {
+            var folder = Path.Combine(_fixture.Root, "ftu");
+            var oldDirectory = Environment.CurrentDirectory;
+            ProfilesFolder.Create(folder);
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                var profile = new Profile
+                {
+                    ProfileUserFriendlyName = "Daily reports", ProfileGuid = Guid.NewGuid().ToString(), Destination = Path.Combine(folder, "reports"),
+                    AssemblyName = "Velledex.Dragon.FileTransferUtility.Plugin.RadarMasterDatabaseFileTransfer"
+                };
+                ProfilesFolder.Write(folder, "Reports", profile);
+                var transfer = new FileTransferService(new FTUAdapter());
+
+                var op = Assert.Single(transfer.GetOperators());
+                Assert.Equal(new[] { "Daily reports", profile.ProfileGuid, profile.Destination }, new[] { op.DisplayName, op.Id, op.Destination });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = oldDirectory;
+                ProfilesFolder.Delete(folder);
+            }
+        }
+
+        [Fact]
+        public void AboutShowsTheProgramsVersionAndCopyrightYear()
+        {
+            var viewModel = new AboutViewModel();
+
+            Assert.Equal(typeof(AboutViewModel).Assembly.GetName().Version.ToString(), viewModel.AssemblyVersion);
+            Assert.Contains("2018", viewModel.CopyrightText);
+        }
     }
 }
