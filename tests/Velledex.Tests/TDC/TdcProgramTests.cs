@@ -98,9 +98,15 @@ namespace Velledex.Tests.TDC
         }
 
         [Fact]
-        public void OutputGoesNextToTheExecutableWhenItsDriveHasRoom()
+        public void OutputGoesNextToTheExecutableOnlyWhenItsDriveHasRoom()
         {
-            Assert.Equal(Path.GetDirectoryName(Tdc.Location), Call(HelperType, "GetZipOutputDirectory"));
+            string exeFolder = Path.GetDirectoryName(Tdc.Location);
+            bool room = new DriveInfo(Path.GetPathRoot(exeFolder)).AvailableFreeSpace >= 8 * Math.Pow(1024, 3);
+
+            object output = Call(HelperType, "GetZipOutputDirectory");
+
+            if (room) Assert.Equal(exeFolder, output);
+            else Assert.NotEqual(exeFolder, output);
         }
 
         [Fact]
