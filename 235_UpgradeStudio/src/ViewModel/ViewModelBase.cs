@@ -1,40 +1,17 @@
-using System.ComponentModel;
-
 namespace UpgradeStudio.ViewModel
 {
     /// <summary>
-    /// MVVM Light's ViewModelBase with the property-changing notification (INotifyPropertyChanging,
-    /// RaisePropertyChanging) that MVVM Light 4 had and the served 5.4 no longer has; the view
-    /// models of this namespace take it under the same name.
+    /// MVVM Light's ViewModelBase with RaisePropertyChanging (MVVM Light 4 had it, the served 5.4 has
+    /// not), from the custom user controls (074), under the name the view models of this namespace use.
     /// </summary>
-    public class ViewModelBase : GalaSoft.MvvmLight.ViewModelBase, INotifyPropertyChanging
+    public class ViewModelBase : Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels.ViewModelBase
     {
-        public event PropertyChangingEventHandler PropertyChanging;
-
-        protected virtual void RaisePropertyChanging(string propertyName)
-        {
-            var handler = PropertyChanging;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangingEventArgs(propertyName));
-            }
-        }
     }
 
     /// <summary>
-    /// MVVM Light's ObservableObject with RaisePropertyChanging, as ViewModelBase above.
+    /// MVVM Light's ObservableObject with RaisePropertyChanging, from the common controls (072).
     /// </summary>
-    public class ObservableObject : GalaSoft.MvvmLight.ObservableObject, INotifyPropertyChanging
+    public class ObservableObject : Velledex.InPlant.Application.Fred.Common.Controls.ViewModels.ObservableObject
     {
-        public event PropertyChangingEventHandler PropertyChanging;
-
-        protected virtual void RaisePropertyChanging(string propertyName)
-        {
-            var handler = PropertyChanging;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangingEventArgs(propertyName));
-            }
-        }
     }
 }
