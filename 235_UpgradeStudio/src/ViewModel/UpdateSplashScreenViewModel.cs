@@ -84,6 +84,8 @@ namespace UpgradeStudio.ViewModel
             // it, closing the splash would run the exit path and shut the application down.
             _isClosing = true;
 
+            // The application shuts down only when told to (ShutdownMode in App.xaml), so closing
+            // the splash, for a moment the only window, does not end it.
             WindowCollection windows = Application.Current.Windows;
             foreach (Window window in windows)
             {
@@ -98,6 +100,7 @@ namespace UpgradeStudio.ViewModel
             MainWindow mainWindow = new MainWindow();
             mainWindow.Show();
             ApplicationHandler.ParentWindow = mainWindow;
+            ((MainViewModel)mainWindow.DataContext).ShowMainPage();
 
         }
 
