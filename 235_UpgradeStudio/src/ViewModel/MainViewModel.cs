@@ -38,7 +38,7 @@ namespace UpgradeStudio.ViewModel
             ShowPdfImportCommand = new RelayCommand(() => ShowWindow(new PdfImportView { DataContext = _container.Resolve<PdfImportViewModel>() }));
             ShowDdImportCommand = new RelayCommand(() => ShowDialog(_container.Resolve<DdImportViewModel>()));
             ShowImportCommand = new RelayCommand(() => ShowDialog(_container.Resolve<ImportViewModel>()));
-            ShowExportCommand = new RelayCommand(() => ShowDialog(_container.Resolve<ExportUpdatesViewModel>()));
+            ShowExportCommand = new RelayCommand(ShowExport);
             ShowLanguagesCommand = new RelayCommand(() => ShowDialog(_container.Resolve<LanguagesViewModel>()));
             ShowSettingsCommand = new RelayCommand(() => ShowDialog(_container.Resolve<AppSettingsViewModel>()));
         }
@@ -99,6 +99,7 @@ namespace UpgradeStudio.ViewModel
                     break;
                 case ViewType.AddContent:
                     Body = _checkForUpgradesView ?? (_checkForUpgradesView = new CheckForUpgradesView());
+                    ((CheckForUpgradesViewModel)_checkForUpgradesView.DataContext).Refresh();
                     break;
                 default:
                     _trexListParent.ParentType = viewType == ViewType.DeviceManager ? ViewType.Landing : viewType;
@@ -117,6 +118,13 @@ namespace UpgradeStudio.ViewModel
             {
                 viewModel.Initialize(this);
             }
+        }
+
+        private void ShowExport()
+        {
+            var viewModel = _container.Resolve<ExportUpdatesViewModel>();
+            viewModel.Refresh();
+            ShowDialog(viewModel);
         }
 
         private void ShowWindow(Window window)
