@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using UpgradeStudio.ViewModel;
 
 namespace UpgradeStudio.View
 {
@@ -12,6 +13,19 @@ namespace UpgradeStudio.View
         {
             // Named elements declared in the XAML exist only after this call.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Tells the view model whether a unit's key is entered (a plain text box has no mask to
+        /// complete; the licence manager verifies the key itself), so that its Activate button and
+        /// Activate All follow.
+        /// </summary>
+        private void ActivationKeyTextBox_OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            var keyTextBox = (TextBox)sender;
+            var viewModel = (ActivateViewModel)DataContext;
+            viewModel.ChangeTextCommand.Execute(new object[] { !string.IsNullOrWhiteSpace(keyTextBox.Text), keyTextBox.DataContext });
+            viewModel.ActivateCommand.RaiseCanExecuteChanged();
         }
     }
 }
