@@ -27,5 +27,14 @@ namespace UpgradeStudio.View
             viewModel.ChangeTextCommand.Execute(new object[] { !string.IsNullOrWhiteSpace(keyTextBox.Text), keyTextBox.DataContext });
             viewModel.ActivateCommand.RaiseCanExecuteChanged();
         }
+
+        /// <summary>
+        /// The Activate command does not follow WPF's requery, so each unit's button asks it again
+        /// once its unit (the command parameter) is bound.
+        /// </summary>
+        private void ActivateButton_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            ((ActivateViewModel)DataContext).ActivateCommand.RaiseCanExecuteChanged();
+        }
     }
 }
