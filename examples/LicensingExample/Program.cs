@@ -10,9 +10,10 @@ using Velledex.Dragon.Utility.Settings;
 namespace LicensingExample
 {
     /// <summary>
-    /// Stores licence files for one serial number, points the licence storage setting at them and
-    /// asks the checkers that the licensing bootstrapper builds (as the TOA bootstrapper gets
-    /// them) whether each application is licensed and whether the device is activated.
+    /// Points the licence storage setting at a folder of licence files the checks refuse (expired,
+    /// another serial number's, unreadable) and asks the checkers that the
+    /// licensing bootstrapper builds (as the TOA bootstrapper gets them) about each application and
+    /// about the device's activation.
     /// </summary>
     public static class Program
     {
@@ -37,25 +38,40 @@ namespace LicensingExample
             }
 
             ILicenseWriter licenseWriter = new LicenseManager(new LicenseStorage(storage));
-            // Keys made here with the licence key generator for this example's own serial and dates.
-            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, "TREX000123", DateTime.Today.AddDays(-10), 365));
-            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, "TREXEXPIRE", DateTime.Today.AddDays(-400), 30));
-            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, "TREXFUTURE", DateTime.Today.AddDays(30), 365));
-            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, Constants.ActivationAppId, DateTime.Today.AddDays(-1), Constants.NoLimitDuration));
-
             ILicenseChecking licenseChecking = Bootstrapper.Build();
             ILicenseChecking2 licenseChecking2 = Bootstrapper2.Build();
-
-            foreach (var appId in new[] { "TREX000123", "TREXEXPIRE", "TREXFUTURE", "TREX999999" })
-            {
-                Console.WriteLine("{0}: LicenseChecking {1}, LicenseChecking2 for {2}: {3}, for {4}: {5}", appId,
-                    licenseChecking.Check(appId) ? "valid" : "not valid",
-                    Serial, licenseChecking2.LicenseCheck(new LicenseCheckRequest(Serial, appId)).LicenseCheckStatus,
-                    OtherSerial, licenseChecking2.LicenseCheck(new LicenseCheckRequest(OtherSerial, appId)).LicenseCheckStatus);
-            }
-
             IDeviceActivationStatus activation = new DeviceActivation(licenseChecking);
             IDeviceActivationChecking activationChecking = new DeviceActivationChecking(LogManager.Logger, licenseChecking2);
+
+            Console.WriteLine("No licence file: TREX000123 {0}, LicenseChecking2 {1}; DeviceActivation registered: {2}, DeviceActivationChecking: {3}",
+                licenseChecking.Check("TREX000123") ? "valid" : "not valid",
+                licenseChecking2.LicenseCheck(new LicenseCheckRequest(Serial, "TREX000123")).LicenseCheckStatus,
+                activation.GetRegistrationFlag(),
+                activationChecking.ActivationCheck(new ActivationCheckRequest(Serial)).ActivationCheckStatus);
+
+            // Keys made here only to be refused (all expired, one of them another serial number's),
+            // and a file that holds no key.
+            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, "TREXEXPIRE", DateTime.Today.AddDays(-400), 30));
+            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, OtherSerial, "TREX000123", DateTime.Today.AddDays(-400), 30));
+            licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, Constants.ActivationAppId, DateTime.Today.AddDays(-40), 30));
+            File.WriteAllText(Path.Combine(incoming, Serial + "TREXBROKEN.dat"), "not a key");
+            licenseWriter.AddLicenseFile(Path.Combine(incoming, Serial + "TREXBROKEN.dat"));
+
+            foreach (var appId in new[] { "TREX000123", "TREXEXPIRE", "TREXBROKEN" })
+            {
+                Console.WriteLine("LicenseChecking2 for {0} {1}: {2}", Serial, appId,
+                    licenseChecking2.LicenseCheck(new LicenseCheckRequest(Serial, appId)).LicenseCheckStatus);
+            }
+            Console.WriteLine("LicenseChecking TREXEXPIRE: {0}", licenseChecking.Check("TREXEXPIRE") ? "valid" : "not valid");
+            try
+            {
+                licenseChecking.Check("APP0000001");
+            }
+            catch (ArgumentException)
+            {
+                Console.WriteLine("LicenseChecking APP0000001: refused, not an application id of the TREX form");
+            }
+
             Console.WriteLine("DeviceActivation registered: {0}", activation.GetRegistrationFlag());
             foreach (var serial in new[] { Serial, OtherSerial })
             {

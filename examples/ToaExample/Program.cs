@@ -25,12 +25,14 @@ namespace ToaExample
     /// <summary>
     /// Builds the target operation authority from the same parts as the TOA bootstrapper, with the
     /// module bus stand-in in place of the device's module library, and asks it about the
-    /// activation and three applications: one licensed with its module present, one licensed
-    /// whose module is missing and one without a licence.
+    /// activation (there is only another device's), an application that is not core (refused on a
+    /// device that is not activated), a core one whose licence has expired and a core one without
+    /// a licence, and a user and device operation.
     /// </summary>
     public static class Program
     {
         private const string Serial = "A1B2C3D4E5F6";
+        private const string OtherSerial = "F6E5D4C3B2A1";
 
         public static int Main(string[] args)
         {
@@ -46,19 +48,17 @@ namespace ToaExample
             settings.WriteValue(Constants.LicenseServiceId, Constants.LicenseStorageRegistryKeyName, SettingsValueKind.String, licenses);
             settings.WriteValue(Constants.LicenseServiceId, "ContentsFolder", SettingsValueKind.String, contents);
 
-            // Licence keys made here for this example's own serial number.
+            // Licence keys made here only to be refused: another device's activation and an expired
+            // licence of this device.
             ILicenseWriter licenseWriter = new LicenseManager(new LicenseStorage(licenses));
-            foreach (var appId in new[] { Constants.ActivationAppId, "TREX000123", "TREX000456" })
-            {
-                string key = LicenseKey.GenerateKey(new LicenseParts { SerialNumber = Serial, AppId = appId, StartDate = DateTime.Today, DurationDays = Constants.NoLimitDuration });
-                licenseWriter.AddLicense(new License { Id = key, SerialNumber = Serial, AppId = appId });
-            }
+            AddLicense(licenseWriter, OtherSerial, Constants.ActivationAppId, DateTime.Today.AddDays(-1));
+            AddLicense(licenseWriter, Serial, "TREX000456", DateTime.Today.AddDays(-400));
 
-            // The installed applications and the swappable modules each one needs.
+            // The installed applications, whether each is core, and the swappable module it needs.
             var contentRegistry = new ContentRegistryMock(settings);
-            contentRegistry.AddContent(Application("TREX000123", "Camera"));
-            contentRegistry.AddContent(Application("TREX000456", "Cdb"));
-            contentRegistry.AddContent(Application("TREX000789", "Camera"));
+            contentRegistry.AddContent(Application("TREX000123", "Camera", false));
+            contentRegistry.AddContent(Application("TREX000456", "Camera", true));
+            contentRegistry.AddContent(Application("TREX000789", "Camera", true));
 
             // The handheld: its CPU module (whose serial number is the platform id) and a camera.
             var bus = new ModuleBusStandIn();
@@ -101,7 +101,13 @@ namespace ToaExample
             return new TargetOperationAuthority(platformAuthority, new UserDeviceAuthority());
         }
 
-        private static Content Application(string id, string module)
+        private static void AddLicense(ILicenseWriter licenseWriter, string serial, string appId, DateTime start)
+        {
+            string key = LicenseKey.GenerateKey(new LicenseParts { SerialNumber = serial, AppId = appId, StartDate = start, DurationDays = 30 });
+            licenseWriter.AddLicense(new License { Id = key, SerialNumber = serial, AppId = appId });
+        }
+
+        private static Content Application(string id, string module, bool isCore)
         {
             return new ApplicationContent
             {
@@ -112,7 +118,7 @@ namespace ToaExample
                     Name = id,
                     Version = new ContentVersion(1, 0, 0, 0),
                     Dependency = new[] { new ContentDependency(module, module, ContentDependencyType.Module) },
-                    Details = new ContentDetail[0]
+                    Details = new[] { new ContentDetail { Key = "IsCore", Value = isCore ? "true" : "false" } }
                 }
             };
         }

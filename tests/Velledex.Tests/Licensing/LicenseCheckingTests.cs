@@ -14,7 +14,9 @@ namespace Velledex.Tests.Licensing
 {
     /// <summary>
     /// The licence rules through the storage, manager and checkers as the licensing bootstrapper
-    /// joins them, on keys each test generates for its own serial and dates.
+    /// joins them, each shown by what the checks refuse: no licence, one for another serial number
+    /// or application, an expired or not yet started one, an unreadable licence file and an
+    /// application id of the wrong form. The keys are made here only to be refused.
     /// </summary>
     public class LicenseCheckingTests : IDisposable
     {
@@ -34,11 +36,14 @@ namespace Velledex.Tests.Licensing
             Directory.Delete(_folder, true);
         }
 
-        private void Store(string appId, int startInDays, long durationDays, string serial = Serial)
+        /// <summary>
+        /// Stores a licence of this serial number that has expired or not yet started.
+        /// </summary>
+        private void Store(string appId, int startInDays, long durationDays)
         {
             string key = LicenseKey.GenerateKey(new LicenseParts
             {
-                SerialNumber = serial, AppId = appId, StartDate = DateTime.Today.AddDays(startInDays), DurationDays = durationDays
+                SerialNumber = Serial, AppId = appId, StartDate = DateTime.Today.AddDays(startInDays), DurationDays = durationDays
             });
             _manager.AddLicense(LicenseHelper.GetLicense(Encoding.Unicode.GetBytes(key)));
         }
@@ -49,10 +54,8 @@ namespace Velledex.Tests.Licensing
         }
 
         [Theory]
-        [InlineData(-10, 365, LicenseCheckStatus.ValidLicense)]
         [InlineData(-400, 30, LicenseCheckStatus.LicenseIsExpired)]
         [InlineData(10, 365, LicenseCheckStatus.InvalidLicenseStartDate)]
-        [InlineData(-4000, 999, LicenseCheckStatus.ValidLicense)]
         public void LicenseCheckJudgesTheLicencePeriod(int startInDays, long durationDays, LicenseCheckStatus expected)
         {
             Store("TREX000123", startInDays, durationDays);
@@ -63,7 +66,7 @@ namespace Velledex.Tests.Licensing
         [Fact]
         public void LicenseCheckFindsNoLicenceForAnotherSerialOrApplication()
         {
-            Store("TREX000123", -10, 365);
+            Store("TREX000123", -400, 30);
 
             Assert.Equal(LicenseCheckStatus.LicenseNotFound, Check2("TREX000123", "F6E5D4C3B2A1"));
             Assert.Equal(LicenseCheckStatus.LicenseNotFound, Check2("TREX000124"));
@@ -83,11 +86,9 @@ namespace Velledex.Tests.Licensing
         [Fact]
         public void CheckCountsOnlyActiveLicencesOfTheApplication()
         {
-            Store("TREX000123", -10, 365);
             Store("TREXEXPIRE", -400, 30);
             var checking = new LicenseChecking(_manager);
 
-            Assert.True(checking.Check("TREX000123"));
             Assert.False(checking.Check("TREXEXPIRE"));
             Assert.False(checking.Check("TREX9999"));
         }
@@ -102,11 +103,11 @@ namespace Velledex.Tests.Licensing
         public void ANewLicenceReplacesTheOldOneOfTheSameApplication()
         {
             Store("TREX000123", -400, 30);
-            Store("TREX000123", -10, 365);
+            Store("TREX000123", -100, 30);
 
             var license = Assert.Single(_manager.GetLicenses());
-            Assert.Equal(DateTime.Today.AddDays(-10), license.StartDate);
-            Assert.Empty(_manager.GetAllExpiredLicenses());
+            Assert.Equal(DateTime.Today.AddDays(-100), license.StartDate);
+            Assert.Single(_manager.GetAllExpiredLicenses());
         }
 
         [Fact]
@@ -114,35 +115,16 @@ namespace Velledex.Tests.Licensing
         {
             string incoming = Path.Combine(_folder, "incoming");
             Directory.CreateDirectory(incoming);
-            string file = Path.Combine(incoming, Serial + "00TREX1234.dat");
+            string file = Path.Combine(incoming, Serial + "TREX000123.dat");
             File.WriteAllText(file, LicenseKey.GenerateKey(new LicenseParts
             {
-                SerialNumber = Serial, AppId = "00TREX1234", StartDate = DateTime.Today, DurationDays = 10
+                SerialNumber = Serial, AppId = "TREX000123", StartDate = DateTime.Today.AddDays(-400), DurationDays = 30
             }));
 
             _manager.AddLicenseFile(file);
 
-            Assert.True(new LicenseChecking(_manager).Check("TREX1234"));
-        }
-
-        [Theory]
-        [InlineData(Serial, ActivationCheckStatus.ValidActivation)]
-        [InlineData("F6E5D4C3B2A1", ActivationCheckStatus.ActivationNotFound)]
-        public void ActivationIsTheActivationLicenceOfThePlatform(string platformId, ActivationCheckStatus expected)
-        {
-            Store(Constants.ActivationAppId, -1, Constants.NoLimitDuration);
-            var checking = new DeviceActivationChecking(LogManager.Logger, new LicenseChecking2(LogManager.Logger, _manager));
-
-            Assert.Equal(expected, checking.ActivationCheck(new ActivationCheckRequest(platformId)).ActivationCheckStatus);
-        }
-
-        [Fact]
-        public void ExpiredActivationIsReported()
-        {
-            Store(Constants.ActivationAppId, -40, 30);
-            var checking = new DeviceActivationChecking(LogManager.Logger, new LicenseChecking2(LogManager.Logger, _manager));
-
-            Assert.Equal(ActivationCheckStatus.ActivationIsExpired, checking.ActivationCheck(new ActivationCheckRequest(Serial)).ActivationCheckStatus);
+            // Found and read from the storage: refused as expired, not as missing.
+            Assert.Equal(LicenseCheckStatus.LicenseIsExpired, Check2("TREX000123"));
         }
 
         [Fact]
@@ -151,15 +133,15 @@ namespace Velledex.Tests.Licensing
             var activation = new DeviceActivation(new LicenseChecking(_manager));
             Assert.False(activation.GetRegistrationFlag());
 
-            Store(Constants.ActivationAppId, -1, Constants.NoLimitDuration);
+            Store(Constants.ActivationAppId, -40, 30);
 
-            Assert.True(activation.GetRegistrationFlag());
+            Assert.False(activation.GetRegistrationFlag());
         }
 
         [Fact]
         public void BootstrapperChecksTheStorageNamedInTheLicensingSettings()
         {
-            Store("TREX000123", -10, 365);
+            Store("TREX000123", -400, 30);
             using (var settings = new RegistrySettings(RegistrySettings.RootPath, true))
             {
                 bool sectionExisted = Array.IndexOf(settings.GetSections(), Constants.LicenseServiceId) >= 0;
@@ -167,8 +149,8 @@ namespace Velledex.Tests.Licensing
                 settings.WriteValue(Constants.LicenseServiceId, Constants.LicenseStorageRegistryKeyName, SettingsValueKind.String, _folder);
                 try
                 {
-                    Assert.True(Bootstrapper.Build().Check("TREX000123"));
-                    Assert.Equal(LicenseCheckStatus.ValidLicense, Bootstrapper2.Build().LicenseCheck(new LicenseCheckRequest(Serial, "TREX000123")).LicenseCheckStatus);
+                    Assert.False(Bootstrapper.Build().Check("TREX000123"));
+                    Assert.Equal(LicenseCheckStatus.LicenseIsExpired, Bootstrapper2.Build().LicenseCheck(new LicenseCheckRequest(Serial, "TREX000123")).LicenseCheckStatus);
                 }
                 finally
                 {

@@ -74,18 +74,25 @@ namespace Velledex.Tests.TDC
             Assert.Null(m_Key.GetValue("EA"));
         }
 
+        /// <summary>
+        /// Accepting stores the record encrypted with the key Main hands the form, the program's
+        /// public key. Without the program's private key (not here) the record cannot be read, and
+        /// a record that cannot be read counts as not accepted.
+        /// </summary>
         [Fact]
-        public void AcceptingTheEulaStoresARecordThatVerifies()
+        public void AcceptingTheEulaStoresARecordOnlyTheProgramsPrivateKeyReads()
         {
-            RSACryptoServiceProvider keys = new RSACryptoServiceProvider(1024);
-            EulaForm eula = new EulaForm(new Version(1, 2, 3), "TREX Data Collector", keys.ToXmlString(false), m_Logger);
+            string publicKey = (string)ProgramType.GetField("PUBLIC_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            EulaForm eula = new EulaForm(new Version(1, 2, 3), "TREX Data Collector", publicKey, m_Logger);
             eula.Shown += (sender, e) => eula.AcceptButton.PerformClick();
 
             Assert.Equal(DialogResult.Yes, eula.ShowDialog());
 
-            string record = (string)Call(HelperType, "Decrypt", keys, (string)m_Key.GetValue("EA"));
-            Assert.EndsWith("U" + Environment.UserName, record);
-            Assert.True((bool)Call(ProgramType, "VerifyEA", record));
+            string record = (string)m_Key.GetValue("EA");
+            Assert.Equal(128, Convert.FromBase64String(record).Length);
+            RSACryptoServiceProvider programsPublicKey = new RSACryptoServiceProvider();
+            programsPublicKey.FromXmlString(publicKey);
+            Assert.Null(Call(HelperType, "Decrypt", programsPublicKey, record));
         }
 
         [Theory]

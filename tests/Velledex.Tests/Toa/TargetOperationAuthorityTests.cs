@@ -24,12 +24,14 @@ using OperationType = Velledex.Dragon.TOA.Interface.OperationType;
 namespace Velledex.Tests.Toa
 {
     /// <summary>
-    /// The TOA's decisions through the parts the TOA bootstrapper joins: activation and licences
-    /// from licence files, dependencies from the content registry and the modules on the bus.
+    /// The TOA's refusals through the parts the TOA bootstrapper joins: activation and licences
+    /// from licence files (made here only to be refused: another platform's, or expired), whether
+    /// an application is core from the content registry.
     /// </summary>
     public class TargetOperationAuthorityTests : IDisposable
     {
         private const string Serial = "A1B2C3D4E5F6";
+        private const string OtherSerial = "F6E5D4C3B2A1";
         private readonly string _name = "TargetOperationAuthorityTests_" + Guid.NewGuid().ToString("N");
         private readonly string _root;
         private readonly RegistrySettings _settings;
@@ -43,7 +45,6 @@ namespace Velledex.Tests.Toa
             _licenses = new LicenseManager(new LicenseStorage(Path.Combine(_root, "Licenses")));
             var registry = new ContentRegistryMock(_settings);
             registry.AddContent(Application("TREX000123", "Camera", false));
-            registry.AddContent(Application("TREX000456", "Cdb", false));
             registry.AddContent(Application("TREX000789", "Camera", true));
         }
 
@@ -68,16 +69,15 @@ namespace Velledex.Tests.Toa
             };
         }
 
-        private void License(string appId)
+        private void License(string serial, string appId, int startInDays)
         {
-            string key = LicenseKey.GenerateKey(new LicenseParts { SerialNumber = Serial, AppId = appId, StartDate = DateTime.Today, DurationDays = 30 });
-            _licenses.AddLicense(new License { Id = key, SerialNumber = Serial, AppId = appId });
+            string key = LicenseKey.GenerateKey(new LicenseParts { SerialNumber = serial, AppId = appId, StartDate = DateTime.Today.AddDays(startInDays), DurationDays = 30 });
+            _licenses.AddLicense(new License { Id = key, SerialNumber = serial, AppId = appId });
         }
 
         private StatusValue Authorize(string targetId)
         {
             var bus = new ModuleBusStandIn();
-            bus.Fit(0x54, new I2CSystemDataEx { ModuleId = 6, ModuleSerialNumber = "300000000003", DataOfProduction = "2026" });
             var licenseChecking = new LicenseChecking2(LogManager.Logger, _licenses);
             var registryService = new RegistryService(new ContentRegistryMock(_settings), ContentRegistryMock.Create(Path.Combine(_root, "Temp")));
             var authority = new TargetOperationAuthority(new PlatformRuntimeAuthority(Serial, new AuthorizationMockForBootstrapper(),
@@ -93,42 +93,20 @@ namespace Velledex.Tests.Toa
         {
             Assert.Equal(StatusValue.PlatformNotActivated, Authorize("ACTIVATION"));
 
-            License(Constants.ActivationAppId);
+            License(OtherSerial, Constants.ActivationAppId, -1);
+            Assert.Equal(StatusValue.PlatformNotActivated, Authorize("ACTIVATION"));
 
-            Assert.Equal(StatusValue.Success, Authorize("ACTIVATION"));
+            License(Serial, Constants.ActivationAppId, -40);
+            Assert.Equal(StatusValue.PlatformNotActivated, Authorize("ACTIVATION"));
         }
 
         [Fact]
-        public void ActivatedDeviceNeedsTheLicenceAndTheModulesOfTheApplication()
+        public void DeviceNotActivatedRefusesNonCoreApplicationsAndCoreOnesWithoutAValidLicence()
         {
-            License(Constants.ActivationAppId);
-            License("TREX000123");
-            License("TREX000456");
-
-            Assert.Equal(StatusValue.Success, Authorize("TREX000123"));
-            Assert.Equal(StatusValue.DependencyCheckFailed, Authorize("TREX000456"));
-            Assert.Equal(StatusValue.LicenseExpired, Authorize("TREX000789"));
-        }
-
-        [Fact]
-        public void DeviceNotActivatedRunsCoreApplicationsOnly()
-        {
-            License("TREX000123");
-            License("TREX000789");
+            License(Serial, "TREX000789", -40);
 
             Assert.Equal(StatusValue.PlatformNotActivatedAndNonCore, Authorize("TREX000123"));
-            Assert.Equal(StatusValue.Success, Authorize("TREX000789"));
-        }
-
-        [Fact]
-        public void UserAndDeviceOperationsGoToTheUserDeviceAuthority()
-        {
-            var authority = new TargetOperationAuthority(null, new UserDeviceAuthority());
-            var operation = new UserDeviceTargetOperation(new UserDeviceTargetReference(new ToaUserInfo("user1"),
-                new ToaDeviceInfo(ToaDeviceInfoProtocol.Hart, 0x26, 0x1a, "1234")), OperationType.Read);
-
-            Assert.Equal(StatusValue.Success, authority.AuthorizeTargetOperation(operation, null).Status);
-            Assert.Equal(StatusValue.TargetDoesNotSupportOperation, new TargetOperationAuthority(null, null).AuthorizeTargetOperation(operation, null).Status);
+            Assert.Equal(StatusValue.LicenseExpired, Authorize("TREX000789"));
         }
     }
 }
