@@ -29,7 +29,7 @@ namespace Velledex.Tests.ConfigurationManagement
         }
 
         [Fact]
-        public void ADeviceFindsConfigurationsUpToItsRevisionAndFromProtocol7ThoseUnderItsShortType()
+        public void ADeviceFindsConfigurationsUpToItsRevisionAndFromProtocol7ThoseUnderItsShortTypeAndANameHasOneEntry()
         {
             var toc = new ConfigToc(_store, false);
             toc.Add(Entry("Rev2", devRev: "2"));
@@ -37,25 +37,19 @@ namespace Velledex.Tests.ConfigurationManagement
             toc.Add(Entry("NoRev", devRev: "x"));
             toc.Add(Entry("Short", devTypeNum: "163", devRev: "1"));
             toc.Add(Entry("OtherMaker", mfgIdNum: "17", devRev: "1"));
-
-            Assert.Equal(new[] { "Rev2" }, toc.Get(38, 57507, 3, 6).Select(e => e.Name));
-            Assert.Equal(new[] { "Rev2", "Short" }, toc.Get(38, 57507, 3, 7).Select(e => e.Name));
-        }
-
-        [Fact]
-        public void NamesAreFoundWithoutCaseAndNamesWithBothQuotesCanBeReplacedAndDeleted()
-        {
-            var toc = new ConfigToc(_store, false);
             const string quoted = "Say \"it's\"";
-            Assert.True(toc.Add(Entry(quoted, tag: "first")));
-            Assert.True(toc.Add(Entry(quoted, tag: "second")));
+            Assert.True(toc.Add(Entry(quoted, mfgIdNum: "17", tag: "first")));
+            Assert.True(toc.Add(Entry(quoted, mfgIdNum: "17", tag: "second")));
 
             var reread = new ConfigToc(_store, false);
-            Assert.Single(reread.Get());
+            Assert.Equal(new[] { "Rev2" }, reread.Get(38, 57507, 3, 6).Select(e => e.Name));
+            Assert.Equal(new[] { "Rev2", "Short" }, reread.Get(38, 57507, 3, 7).Select(e => e.Name));
+            Assert.Equal(new[] { "Rev2", "Rev5", "NoRev" }, reread.Get("38", "57507").Select(e => e.Name));
+            Assert.Equal(6, reread.Get().Count);
             Assert.Equal("second", reread.Get(quoted.ToUpperInvariant()).Tag);
             Assert.True(reread.Delete(quoted));
             Assert.False(reread.Delete(quoted));
-            Assert.Empty(new ConfigToc(_store, false).Get());
+            Assert.Null(new ConfigToc(_store, false).Get(quoted));
         }
 
         [Fact]

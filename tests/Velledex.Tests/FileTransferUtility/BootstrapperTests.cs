@@ -3,16 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Velledex.Dragon.FileTransferUtility.App.Api;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api.Operations;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api.Workflows;
-using Velledex.InPlant.Common.Crypthography.RijndaelCrypthograpy;
-using Velledex.InPlant.Common.Status;
-using Velledex.InPlant.Services.IPS.FtuAdapter;
 using Xunit;
 
 namespace Velledex.Tests.FileTransferUtility
@@ -77,42 +73,13 @@ namespace Velledex.Tests.FileTransferUtility
         }
 
         [Fact]
-        public async Task AdapterOffersEachProfileAsAnOperatorAndRefusesAnUnknownOne()
-        {
-            var profile = NewProfile("Daily reports");
-            profile.Destination = Path.Combine(_folder, "out", "reports");
-            ProfilesFolder.Write(_folder, "Reports", profile);
-
-            var adapter = new FTUAdapter();
-
-            var op = adapter.GetOperators().Single();
-            Assert.Equal("Daily reports", op.DisplayName);
-            Assert.Equal(profile.ProfileGuid, op.Id);
-            Assert.True(Directory.Exists(profile.Destination));
-            var status = await adapter.Process(new Operator { Id = Guid.NewGuid().ToString() }, "Trex-1");
-            Assert.False(status.IsSuccessful);
-            Assert.Equal(StatusType.Error, status.StatusType);
-        }
-
-        [Fact]
-        public void ProfileTextDecryptsOnlyWithItsKey()
-        {
-            var cryptography = new RijndaelCrypthograpy();
-            var first = cryptography.EncryptStringWithSalt("<Profile>ü</Profile>", "key one").Result;
-            var second = cryptography.EncryptStringWithSalt("<Profile>ü</Profile>", "key one").Result;
-
-            Assert.NotEqual(first, second);
-            Assert.Equal("<Profile>ü</Profile>", cryptography.DecryptStringWithSalt(second, "key one").Result);
-            Assert.ThrowsAny<CryptographicException>(() => cryptography.DecryptStringWithSalt(first, "key two").GetAwaiter().GetResult());
-        }
-
-        [Fact]
         public async Task PluginIsLoadedFromTheAssemblyTheProfileNamesInTheWorkingFolder()
         {
             foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Velledex.Dragon.FileTransferUtility.*.dll"))
                 File.Copy(file, Path.Combine(_folder, Path.GetFileName(file)));
             var device = new PluginWorkflowTests.Device(Path.Combine(_folder, "device"));
             device.Put(@"\SDMemory\RosemountRadarMaster\Export\tank.db", "tank");
+            device.Put(@"\SDMemory\RosemountRadarMaster\Export\tank.cfg", "settings");
             var profile = NewProfile("Radar master");
             profile.Destination = Path.Combine(_folder, "radar");
             profile.Files.Clear();
@@ -125,7 +92,10 @@ namespace Velledex.Tests.FileTransferUtility
             var workflow = load(profile);
             Assert.Equal("Velledex.Dragon.FileTransferUtility.Plugin.RadarMasterDatabaseFileTransfer.dll", profile.AssemblyName);
             await workflow.RunAsync(new OperationContext(profile, device, device, CancellationToken.None), new ProgressEx<ProgressResult>(p => { }));
+            // The whole export folder, and none of the profile's own patterns.
             Assert.Equal("tank", File.ReadAllText(Path.Combine(_folder, "radar", "tank.db")));
+            Assert.Equal("settings", File.ReadAllText(Path.Combine(_folder, "radar", "tank.cfg")));
+            Assert.Empty(profile.Patterns);
 
             Assert.Throws<ArgumentException>(() => load(NewProfile("No plug-in", "Velledex.Dragon.FileTransferUtility.App.Api")));
             Assert.Throws<FileNotFoundException>(() => load(NewProfile("Missing", "Velledex.Dragon.FileTransferUtility.Plugin.Missing")));

@@ -140,25 +140,6 @@ namespace Velledex.Tests.FileTransferUtility
         }
 
         [Fact]
-        public async Task RadarMasterTransfersTheWholeExportFolderToTheProfileDestination()
-        {
-            _device.Put(@"\SDMemory\RosemountRadarMaster\Export\tank1.db", "tank1");
-            _device.Put(@"\SDMemory\RosemountRadarMaster\Export\tank2.cfg", "tank2");
-            _device.Put(@"\SDMemory\RosemountRadarMaster\Other\skip.db", "skip");
-            var profile = new Profile
-            {
-                Destination = Output("radar"),
-                Patterns = { new PatternItem { DirectoryPath = @"\SDMemory\RosemountRadarMaster\Other", Pattern = "*.*", Destination = Output("other") } }
-            };
-
-            await Run(new RadarMasterWorkflowProvider(), profile);
-
-            Assert.Equal(new[] { "tank1.db", "tank2.cfg" }, Directory.GetFiles(Output("radar")).Select(Path.GetFileName).OrderBy(n => n));
-            Assert.False(Directory.Exists(Output("other")));
-            Assert.Empty(profile.Patterns);
-        }
-
-        [Fact]
         public async Task RegistrationInfoIsSavedAsThePlatformsXmlFile()
         {
             var profile = new Profile { Files = { new FileItem { Destination = Output("registration") } } };

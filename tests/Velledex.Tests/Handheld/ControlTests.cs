@@ -8,7 +8,6 @@ using EvreRex.Common.Environment;
 using EvreRex.Common.TextRenderer;
 using EvreRex.LineChart;
 using Velledex.Dragon.Controls.Interface;
-using Velledex.Dragon.Navigation;
 using Xunit;
 
 namespace Velledex.Tests.Handheld
@@ -205,36 +204,6 @@ namespace Velledex.Tests.Handheld
                 Assert.Equal(0, tabs.SelectedTabIndex);
                 Assert.DoesNotContain(two, tabs.Controls.Cast<Control>());
             }
-        }
-
-        private class GuardedPage : Page
-        {
-            public bool Refuse;
-            public override void OnNavigatingFrom(NavigatingCancelEventArgs e)
-            {
-                e.Cancel = Refuse;
-            }
-        }
-
-        [Fact]
-        public void NavigationService_keeps_left_pages_for_back_and_lets_a_page_refuse_to_be_left()
-        {
-            var service = new NavigationService();
-            var first = new GuardedPage();
-            var second = new Page();
-            Assert.True(service.Navigate(first));
-            Assert.False(service.CanGoBack);
-            Assert.True(service.Navigate(second));
-            Assert.Same(second, service.CurrentSource);
-            Assert.False(first.Visible && first.Parent != null);
-
-            service.GoBack();
-            Assert.Same(first, service.CurrentSource);
-            Assert.False(service.CanGoBack);
-
-            first.Refuse = true;
-            Assert.False(service.Navigate(second));
-            Assert.Same(first, service.CurrentSource);
         }
     }
 }

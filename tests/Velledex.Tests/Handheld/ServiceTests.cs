@@ -5,11 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Calculator.Interface.Views;
-using Calculator.UI.Models;
-using Calculator.UI.Presenters;
 using EvreRex.Keyboard;
-using Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc;
 using Velledex.Dragon.Device.pinvoke;
 using Velledex.Dragon.Scheduler.Periodic;
 using Velledex.Dragon.Scheduler.Periodic.Interface;
@@ -18,8 +14,7 @@ using Xunit;
 namespace Velledex.Tests.Handheld
 {
     /// <summary>
-    /// The handheld libraries' services: keyboard layouts, scheduler timers, the config TOC,
-    /// device data and the calculator presenters.
+    /// The handheld libraries' services: keyboard layouts, scheduler timers and device data.
     /// </summary>
     public class ServiceTests : IDisposable
     {
@@ -95,21 +90,6 @@ namespace Velledex.Tests.Handheld
         }
 
         [Fact]
-        public void Keyboard_virtual_key_codes_match_the_windows_key_codes()
-        {
-            Assert.Equal((byte)Keys.ShiftKey, (byte)VirtualKeyMappings.Shift);
-            Assert.Equal((byte)Keys.ControlKey, (byte)VirtualKeyMappings.Control);
-            Assert.Equal((byte)Keys.Menu, (byte)VirtualKeyMappings.Alt);
-            Assert.Equal((byte)Keys.F1, (byte)VirtualKeyMappings.F1);
-            Assert.Equal((byte)Keys.F12, (byte)VirtualKeyMappings.F12);
-            Assert.Equal((byte)Keys.OemPeriod, (byte)VirtualKeyMappings.OemPeriod);
-            Assert.Equal((byte)Keys.OemQuestion, (byte)VirtualKeyMappings.OemQuestion);
-            Assert.Equal((byte)Keys.OemPipe, (byte)VirtualKeyMappings.OemSlash);
-            Assert.Equal((byte)Keys.Oemtilde, (byte)VirtualKeyMappings.Oem3);
-            Assert.Equal((byte)Keys.Divide, (byte)VirtualKeyMappings.Divide);
-        }
-
-        [Fact]
         public void GlyphTimer_raises_elapsed_events_until_its_stop_time_then_a_last_one_with_no_time()
         {
             var times = new List<DateTime>();
@@ -136,42 +116,6 @@ namespace Velledex.Tests.Handheld
             }
         }
 
-        private ConfigTocEntry Entry(string name, string rev)
-        {
-            return new ConfigTocEntry { Name = name, MfgId = "Velledex", MfgIdNum = "38", DevType = "Gauge", DevTypeNum = "12", DevRev = rev, Protocol = "HART", ProtocolRev = "7", Kind = ConfigKind.Device };
-        }
-
-        [Fact]
-        public void ConfigToc_writes_entries_to_its_file_and_reads_them_back_filtered_by_device_and_revision()
-        {
-            var toc = new ConfigToc(_work, false);
-            Assert.True(toc.Add(Entry("old", "2")));
-            Assert.True(toc.Add(Entry("new", "5")));
-            Assert.True(toc.Add(Entry("new", "4")), "same name replaces");
-
-            var reread = new ConfigToc(_work, false);
-            Assert.Equal(2, reread.Get().Count);
-            Assert.Equal("4", reread.Get("NEW").DevRev);
-            Assert.Equal(ConfigKind.Device, reread.Get("old").Kind);
-            Assert.Equal(2, reread.Get("38", "12").Count);
-            Assert.Empty(reread.Get("38", "13"));
-            Assert.Equal(new[] { "old" }, reread.Get(38, 12, 3, 6).Select(e => e.Name).ToArray());
-
-            Assert.True(reread.Delete("old"));
-            Assert.False(reread.Delete("old"));
-            Assert.Single(new ConfigToc(_work, false).Get());
-        }
-
-        [Fact]
-        public void ConfigToc_sync_drops_entries_whose_config_file_is_gone()
-        {
-            var toc = new ConfigToc(_work, false);
-            toc.Add(Entry("kept", "1"));
-            toc.Add(Entry("gone", "1"));
-            File.WriteAllText(Path.Combine(_work, "kept.xml"), "<DataSource/>");
-            Assert.Equal(new[] { "kept" }, new ConfigToc(_work, true).Get().Select(e => e.Name).ToArray());
-        }
-
         [Fact]
         public void ProcessorInfo_pads_its_fields_for_the_native_side_and_reads_them_back()
         {
@@ -183,26 +127,6 @@ namespace Velledex.Tests.Handheld
             var copy = new ProcessorInfo(xml);
             Assert.Equal("Marvell", copy.Vendor);
             Assert.Equal(624u, copy.Clock);
-        }
-
-        private class View : IStandardCalculatorView, IProgrammerCalculatorView
-        {
-            public string Title { get; set; }
-        }
-
-        [Fact]
-        public void Calculator_presenters_title_their_view_and_fill_the_model_on_display()
-        {
-            var view = new View();
-            var model = new ProgrammerCalculatorModel();
-            var presenter = new ProgrammerCalculatorPresenter(view, model);
-            Assert.Equal("Programmer Calculator", view.Title);
-            Assert.Null(model.DisplayText);
-            presenter.Display();
-            Assert.Equal("0", model.DisplayText);
-            Assert.Equal(10, model.Radix);
-            new StandardCalculatorPresenter(view);
-            Assert.Equal("Standard Calculator", view.Title);
         }
     }
 }

@@ -98,12 +98,19 @@ namespace Velledex.Tests.Orchestrator
         [Fact]
         public void CheckPcComponentUpdateListsWhatThePcLacks()
         {
-            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), "PC"), "PC-1", "1.0");
+            var pc = _fixture.Platform("PC-1", "1.0", "PC-3", "1.0");
+            File.Delete(Path.Combine(_fixture.Folder("Platforms"), Serial + ".xml"));
+            pc.SystemId = pc.SystemAttributes.Name = pc.SystemAttributes.SerialNumber = "PC";
+            pc.ConvertObjectToXmlAndSaveToFile(Path.Combine(_fixture.Folder("Platforms"), "PC.xml"));
+            var repository = Path.Combine(_fixture.Folder("IpsContent"), "PC");
+            _fixture.Package(repository, "PC-1", "1.1");
+            _fixture.Package(repository, "PC-2", "1.0");
+            _fixture.Package(repository, "PC-3", "1.0");
 
             var result = _fixture.Execute<CheckPcComponentUpdateOrchestratorResult>(new CheckPcComponentUpdateOrchestratorSpecifier { PlatformId = "PC" });
 
             Succeeded(result);
-            Assert.Equal(new[] { "PC-1" }, result.Contents.Select(c => c.Id));
+            Assert.Equal(new[] { "PC-1", "PC-2" }, result.Contents.Select(c => c.Id).OrderBy(i => i));
         }
 
         [Fact]
@@ -135,62 +142,6 @@ namespace Velledex.Tests.Orchestrator
             var stored = Path.Combine(IpsPlatformFolder, Path.GetFileName(package));
             Assert.Equal(stored, result.Contents.Single().Location);
             Assert.True(File.Exists(stored));
-        }
-
-        [Fact]
-        public void ExportContentsCopiesThePackagesAndRegistrationFilesToTheTarget()
-        {
-            var package = _fixture.Package(IpsPlatformFolder, "APP-1", "1.0");
-            var registrationFile = _fixture.Platform("APP-1", "0.9");
-            registrationFile.Location = Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial, Serial + ".xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(registrationFile.Location));
-            registrationFile.ConvertObjectToXmlAndSaveToFile(registrationFile.Location);
-            var target = _fixture.Folder("export");
-
-            var result = _fixture.Execute<ExportContentsOrchestratorResult>(new ExportContentsOrchestratorSpecifier
-            {
-                Contents = new[] { Content("APP-1", "1.0", package) },
-                RegistrationFiles = new[] { registrationFile },
-                ContentTargetLocation = target
-            });
-
-            Succeeded(result);
-            Assert.True(File.Exists(Path.Combine(target, Serial, Path.GetFileName(package))));
-            Assert.True(File.Exists(Path.Combine(target, Serial, Serial + ".xml")));
-        }
-
-        [Fact]
-        public void ImportContentsTakesThePackagesOfAMedium()
-        {
-            var medium = _fixture.Folder("medium");
-            var package = _fixture.Package(Path.Combine(medium, Serial), "APP-1", "1.0");
-
-            var result = _fixture.Execute<ImportContentsOrchestratorResult>(new ImportContentsOrchestratorSpecifier
-            {
-                Contents = new[] { Content("APP-1", "1.0", package) },
-                RegistrationFiles = new RegistrationFile[0]
-            });
-
-            Succeeded(result);
-            Assert.Equal(new[] { "APP-1" }, result.Contents.Select(c => c.Id));
-            Assert.True(File.Exists(Path.Combine(IpsPlatformFolder, Path.GetFileName(package))));
-        }
-
-        [Fact]
-        public void OfflineActivationInstallsTheKeyAndRegistersThePlatformActivated()
-        {
-            _fixture.Platform("APP-1", "1.0");
-            var key = LicenseKey.GenerateKey(new LicenseParts
-            {
-                SerialNumber = Serial, AppId = Helper.ActivationDefaultAppId, StartDate = new DateTime(2026, 1, 5), DurationDays = 365
-            });
-
-            // Activation keys name the platform by its serial number.
-            var result = _fixture.Execute<ActivatePlatformOfflineOrchestratorResult>(new ActivatePlatformOfflineOrchestratorSpecifier { PlatformId = Serial, ActivationKey = key });
-
-            Succeeded(result);
-            Assert.True(result.RegistrationFile.RegistrationFlag);
-            Assert.True(_fixture.ReadPlatform().RegistrationFlag);
         }
 
         [Fact]

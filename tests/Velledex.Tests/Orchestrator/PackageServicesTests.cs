@@ -51,28 +51,6 @@ namespace Velledex.Tests.Orchestrator
         }
 
         [Fact]
-        public void DdImportPacksTheDeviceDescriptionFilesIntoADdContentPackage()
-        {
-            var ddImport = _fixture.Container.Resolve<IDdImportService>();
-            var deviceInfo = ddImport.GetDeviceInfo(DeviceFiles("0102.fm8", "0102.sym"));
-            Assert.Equal(new[] { "000026", "0001", "01", "02", Protocol.Hart, "Acme Instruments" },
-                new[] { deviceInfo.ManufacturerId, deviceInfo.DeviceType, deviceInfo.DeviceRevision, deviceInfo.DdRevision, deviceInfo.Protocol, deviceInfo.ManufacturerName });
-            deviceInfo.DeviceName = "Flow meter";
-            var output = _fixture.Folder("output");
-
-            var status = ddImport.ImportDd(deviceInfo, output, null);
-
-            Assert.True(status.IsSuccessful, status.StatusData?.ToString());
-            var package = Read(Directory.GetFiles(output).Single());
-            var content = package.Contents.Single();
-            Assert.Equal(CmsContentType.DD, content.ContentTypeDetail.ContentType);
-            Assert.Equal("HART_000026_0001_01_02", content.Id);
-            Assert.Equal("1.2", package.PackageInformation.Version);
-            // The DD import's maps join the orchestrator's instead of replacing them.
-            Assert.NotNull(Mapper.Configuration.FindTypeMapFor<RegistrationFile, RegistrationInformation>());
-        }
-
-        [Fact]
         public void DdImportRefusesAnIncompleteSetOfFiles()
         {
             var ddImport = _fixture.Container.Resolve<IDdImportService>();
@@ -112,23 +90,6 @@ namespace Velledex.Tests.Orchestrator
                 new[] { deviceInfo.ManufacturerId, deviceInfo.ManufacturerName, deviceInfo.DeviceType, deviceInfo.DeviceName, deviceInfo.DeviceRevision, deviceInfo.DdRevision, deviceInfo.Protocol });
             Assert.Equal(new[] { "0203.ffo", "0203.sym", "020301.cff" }, deviceInfo.DdFiles.Select(Path.GetFileName));
             Assert.True(deviceInfo.DdFiles.All(File.Exists));
-        }
-
-        [Fact]
-        public void PackageBuilderPacksAPdfIntoACmsPackage()
-        {
-            var pdf = Path.Combine(_fixture.Folder("pdf"), "certificate.pdf");
-            File.WriteAllText(pdf, "%PDF-1.4 certificate");
-            var output = _fixture.Folder("output");
-
-            new PackageBuilder().CreatePackage(ContentType.PdfFiles, new PdfInfo
-            {
-                Id = "CERT-1", Name = "certificate.pdf", Version = "1.2.3", Description = "Calibration certificate", Location = pdf, OutputPath = output
-            });
-
-            var package = Read(Directory.GetFiles(output).Single());
-            Assert.Equal("CERT-1_1_2_3", package.PackageInformation.PackageId);
-            Assert.Equal(CmsContentType.PdfFiles, package.Contents.Single().ContentTypeDetail.ContentType);
         }
 
         [Fact]

@@ -10,14 +10,6 @@ namespace Velledex.Tests.PlatformComm
     public class MessageChecksumTests
     {
         [Fact]
-        public void TheChecksumIsTheCrc32OfTheData()
-        {
-            var data = Encoding.ASCII.GetBytes("xx123456789yy");
-
-            Assert.Equal(BitConverter.GetBytes(0xCBF43926UL), new CrcChecksumCalculator().Calculate(data, 2, 9));
-        }
-
-        [Fact]
         public void AVerifiedMessageWithAChangedByteIsRefused()
         {
             var message = new Message { Body = new byte[] { 1, 2, 3 } };

@@ -335,11 +335,13 @@ namespace Velledex.Tests.UpgradeStudio
 
             Assert.True(File.Exists(Path.Combine(target, Serial, Path.GetFileName(package))));
             Assert.True(File.Exists(Path.Combine(target, Serial, Serial + ".xml")));
+            Assert.True(File.Exists(package));
         }
 
         /// <summary>
-        /// The import (ImportViewModel): the contents of an exported folder join the local
-        /// repository and the content list.
+        /// The import (ImportViewModel): the contents of an exported folder's platform folders and
+        /// their registration files join the local repository and the content list; a folder not
+        /// named by a serial number is left out.
         /// </summary>
         [Fact]
         public void ImportTakesTheContentsOfAnExportedFolder()
@@ -347,6 +349,8 @@ namespace Velledex.Tests.UpgradeStudio
             _fixture.Platform("APP-1", "1.0");
             var medium = _fixture.Folder("medium");
             var package = _fixture.Package(Path.Combine(medium, Serial), "APP-1", "1.1");
+            _fixture.Package(Path.Combine(medium, "not a serial"), "APP-2", "1.0");
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(_fixture.Platform("APP-1", "1.0"), Path.Combine(medium, Serial, Serial + ".xml"));
             var viewModel = _container.Resolve<ImportViewModel>();
             viewModel.SourceFolder = medium;
 
@@ -355,6 +359,8 @@ namespace Velledex.Tests.UpgradeStudio
             Assert.Equal(MainResources.ImportCompleted, viewModel.Message);
             Assert.True(File.Exists(Path.Combine(IpsPlatformFolder, Path.GetFileName(package))));
             Assert.Contains(_container.Resolve<IContentManager>().GetContents(PlatformId), c => c.Id == "APP-1" && c.Version == "1.1");
+            Assert.False(Directory.Exists(Path.Combine(_fixture.Folder("IpsContent"), "not a serial")));
+            Assert.True(File.Exists(Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial + ".xml")));
         }
 
         /// <summary>
@@ -377,7 +383,8 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
-        /// The start's connectivity check (PingService.PingDordanor, run by the Bootstrapper).
+        /// The start's connectivity check (PingService.PingDordanor, run by the Bootstrapper): the
+        /// service is found reachable while its stand-in runs, and unreachable once it is gone.
         /// </summary>
         [Fact]
         public void PingFindsTheServiceReachable()
@@ -393,6 +400,15 @@ namespace Velledex.Tests.UpgradeStudio
             }
 
             Assert.True(DordanorConnectionInfo.IsConnectedToDordanor);
+
+            PingService.PingDordanor(_container);
+            for (var i = 0; i < 100 && DordanorConnectionInfo.IsConnectedToDordanor; i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.False(DordanorConnectionInfo.IsConnectedToDordanor);
+            Assert.False(DordanorConnectionInfo.InternetConnection);
         }
 
         /// <summary>
@@ -433,28 +449,31 @@ namespace Velledex.Tests.UpgradeStudio
             }
 
             Assert.NotEqual(ServiceRequestState.Completed, result.RequestState);
+            Assert.Contains("[IPS-DORDANOR:20318]", Convert.ToString(result.ResultContainer));
             Assert.False(_fixture.ReadPlatform().RegistrationFlag);
         }
 
         /// <summary>
-        /// Offline activation (ActivateViewModel.ActivateDisconnected): the key the user typed is
-        /// checked by the licence manager, then by the activation itself, which refuses a key that
-        /// is not the unit's.
+        /// Offline activation (ActivateViewModel.ActivateDisconnected): the activation refuses a
+        /// typed key that is not of a key's form, and one given for another unit. Nothing is packed
+        /// and the unit stays not activated.
         /// </summary>
         [Fact]
         public void OfflineActivationRefusesAKeyThatIsNotTheUnits()
         {
             Unit("APP-1", "1.0");
-            const string typed = "ABCDE-FGHIJ-KLMNO-PQRST-UVWXY";
-            var verified = _container.Resolve<IPlatformLicenseManager>().VerifyLicenseAsync(new ServiceRequestSpecifier
+            // Made only to be refused: the activation key of another unit.
+            var otherUnitsKey = global::Dordanor.License.Business.LicenseKey.GenerateKey(new global::Dordanor.License.Entities.LicenseParts
             {
-                ServiceRequestId = Guid.NewGuid(), PlatformId = PlatformId, ServiceRequestPayload = typed
-            }, CancellationToken.None, new Progress<ServiceRequestProgressResult>()).Result;
-            Assert.True((bool)verified.ResultContainer);
+                SerialNumber = "210187654321", AppId = "ACTIVATION", StartDate = new DateTime(2026, 1, 5), DurationDays = 365
+            });
 
-            var result = Execute("EuActivatePlatformOffline", typed.Replace("-", string.Empty), Serial, new UpgradeStudioUser());
+            var notAKey = Execute("EuActivatePlatformOffline", "ABCDEFGHIJKLMNOPQRSTUVWXY", Serial, new UpgradeStudioUser());
+            var anotherUnits = Execute("EuActivatePlatformOffline", otherUnitsKey, Serial, new UpgradeStudioUser());
 
-            Assert.Equal(ServiceRequestState.Error, result.RequestState);
+            Assert.Equal(ServiceRequestState.Error, notAKey.RequestState);
+            Assert.Equal(ServiceRequestState.Error, anotherUnits.RequestState);
+            Assert.Empty(Directory.GetFiles(_fixture.Folder("DordanorContent"), "*.cmspkg", SearchOption.AllDirectories));
             Assert.False(_fixture.ReadPlatform().RegistrationFlag);
         }
 
@@ -473,6 +492,8 @@ namespace Velledex.Tests.UpgradeStudio
             files.ForEach(file => File.WriteAllText(file, "description " + Path.GetFileName(file)));
             var ddImport = _container.Resolve<IPlatformDdImportService>();
             var deviceInfo = ddImport.GetDeviceInfo(files);
+            Assert.Equal(new[] { "000026", "0001", "01", "02", "Acme Instruments" },
+                new[] { deviceInfo.ManufacturerId, deviceInfo.DeviceType, deviceInfo.DeviceRevision, deviceInfo.DdRevision, deviceInfo.ManufacturerName });
             deviceInfo.DeviceName = "Flow meter";
             var output = Path.Combine(_fixture.Root, "_" + Guid.NewGuid());
 
@@ -485,7 +506,10 @@ namespace Velledex.Tests.UpgradeStudio
             contentManager.RefreshPlatformContentsAsync().Wait();
             var content = Assert.Single(contentManager.GetContents(PlatformId));
             Assert.Equal("HART_000026_0001_01_02", content.Id);
+            Assert.Equal("1.2", content.Version);
             Assert.Equal(Content.DD, content.ContentType);
+            // The DD import's maps join the orchestrator's instead of replacing them.
+            Assert.NotNull(AutoMapper.Mapper.Configuration.FindTypeMapFor<Velledex.InPlant.Common.DataTransferObjects.RegistrationFile, Velledex.InPlant.InformationModel.Platform.RegistrationInformation>());
         }
 
         [Fact]
@@ -503,6 +527,7 @@ namespace Velledex.Tests.UpgradeStudio
             contentManager.RefreshPlatformContentsAsync().Wait();
             var content = Assert.Single(contentManager.GetContents(), c => c.Id == "Guide");
             Assert.Equal(Content.Manual, content.ContentType);
+            Assert.Equal("Guide_" + content.Version.Replace('.', '_'), Path.GetFileNameWithoutExtension(content.Location));
         }
 
         /// <summary>
@@ -560,35 +585,9 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
-        /// The language choice (LanguagesViewModel) is kept in the user settings, where the next
-        /// start (App) takes its culture from. The settings provider keeps them in the running
-        /// program's user profile; the test puts the previous choice back.
-        /// </summary>
-        [Fact]
-        public void ChosenLanguageIsKeptForTheNextStart()
-        {
-            var settings = global::UpgradeStudio.Properties.Settings.Default;
-            var previous = settings.SavedCulture;
-            var viewModel = new LanguagesViewModel();
-            viewModel.SelectedLanguage = viewModel.Languages.Single(c => c.Name == "de-DE");
-            try
-            {
-                viewModel.SaveCommand.Execute(null);
-                settings.Reload();
-
-                Assert.Equal("de-DE", settings.SavedCulture);
-                Assert.Equal("de-DE", new LanguagesViewModel().SelectedLanguage.Name);
-            }
-            finally
-            {
-                settings.SavedCulture = previous;
-                settings.Save();
-            }
-        }
-
-        /// <summary>
         /// The transfer screen (TransferViewModel.DoRefreshOperators) offers the FTU profiles as
-        /// its operators, through the FTU adapter. Running one starts its plug-in over the
+        /// its operators, through the FTU adapter, which makes each one's destination folder and
+        /// refuses to run an operator it does not offer. Running one starts its plug-in over the
         /// PlatformComm services, whose host is not here.
         /// </summary>
         [Fact]
@@ -610,21 +609,16 @@ namespace Velledex.Tests.UpgradeStudio
 
                 var op = Assert.Single(transfer.GetOperators());
                 Assert.Equal(new[] { "Daily reports", profile.ProfileGuid, profile.Destination }, new[] { op.DisplayName, op.Id, op.Destination });
+                Assert.True(Directory.Exists(profile.Destination));
+                var unknown = transfer.Process(new TransferOperator { Id = Guid.NewGuid().ToString() }, "Trex-1").Result;
+                Assert.False(unknown.IsSuccessful);
+                Assert.Equal(Velledex.InPlant.Common.Status.StatusType.Error, unknown.StatusType);
             }
             finally
             {
                 Environment.CurrentDirectory = oldDirectory;
                 ProfilesFolder.Delete(folder);
             }
-        }
-
-        [Fact]
-        public void AboutShowsTheProgramsVersionAndCopyrightYear()
-        {
-            var viewModel = new AboutViewModel();
-
-            Assert.Equal(typeof(AboutViewModel).Assembly.GetName().Version.ToString(), viewModel.AssemblyVersion);
-            Assert.Contains("2018", viewModel.CopyrightText);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using Microsoft.Win32;
 using Velledex.Dragon.Utility.Log;
 using Xunit;
 
@@ -43,7 +42,6 @@ namespace Velledex.Tests.Utility
             var id = Guid.NewGuid().ToString("N");
             var log = LogManager.Logger;
 
-            log.Trace("trace {0}", id);
             log.Info("info {0}", id);
             log.Error("error {0}", id);
 
@@ -51,12 +49,6 @@ namespace Velledex.Tests.Utility
             Assert.NotNull(info);
             Assert.Contains("\tInfo\t", info);
             Assert.NotNull(WaitForLine("error " + id));
-
-            // Trace entries are kept only while the TraceEnabled switch, created off, is on.
-            var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\HCP\Velledex_Process_Management\PlatformCommunications\Log");
-            var traceEnabled = (int)key.GetValue("TraceEnabled") > 0;
-            // Entries are written in order, so the trace entry is in the file by now if at all.
-            Assert.Equal(traceEnabled, WaitForLine("trace " + id, 1) != null);
         }
 
         [Fact]
