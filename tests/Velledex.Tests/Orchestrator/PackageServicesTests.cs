@@ -2,25 +2,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using AutoMapper;
-using Velledex.InPlant.Common.DataTransferObjects;
-using Velledex.InPlant.InformationModel.Platform;
-using Velledex.InPlant.Common.DataTransferObjects.Types;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport;
 using Velledex.InPlant.Services.IPS.DdImportService;
 using Velledex.InPlant.Services.IPS.DdImportService.Models;
-using Velledex.InPlant.Services.IPS.PackageBuilder;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
 using Unity;
 using Xunit;
-using CmsContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
 
 namespace Velledex.Tests.Orchestrator
 {
     /// <summary>
-    /// The package services Upgrade Studio registers beside the orchestrator: DD import, the PDF
-    /// package builder and the transcriber.
+    /// The package services Upgrade Studio registers beside the orchestrator: the DD import's
+    /// refusal and FDI reading (its packing runs in Upgrade Studio's DD import test) and the
+    /// transcriber.
     /// </summary>
     [Collection("Orchestrator")]
     public class PackageServicesTests
