@@ -56,11 +56,14 @@ namespace TDC.Common
 
         private void Write(LOG_LEVEL logLevel, string message)
         {
-            // Writes after Close are skipped quietly instead of throwing.
-            if (m_LogWriter != null && m_LogWriter.BaseStream != null)
+            lock (this)
             {
-                m_LogWriter.Write(string.Format(LOG_FORMAT, DateTime.Now, logLevel, Thread.CurrentThread.ManagedThreadId , message));
-                m_LogWriter.Flush();
+                // Writes after Close are skipped quietly instead of throwing.
+                if (m_LogWriter != null && m_LogWriter.BaseStream != null)
+                {
+                    m_LogWriter.Write(string.Format(LOG_FORMAT, DateTime.Now, logLevel, Thread.CurrentThread.ManagedThreadId , message));
+                    m_LogWriter.Flush();
+                }
             }
         }
 
