@@ -111,7 +111,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
         }
 
         /// <summary>
-        /// Extracts a 13-character code such as "IPS-DORDANOR:20317" (8-character prefix plus 5 digits)
+        /// Extracts an 18-character code such as "IPS-DORDANOR:20317" (13-character prefix plus 5 digits)
         /// from anywhere in the message after its first character.
         /// </summary>
         private static string GetDordanorCode(string dordanorMessage)

@@ -98,7 +98,7 @@ namespace ConfigurationManagementApp.BaseClasses
             List<IConfigTocEntry> retVal = null;
             // Opens a fresh read-only TOC for the folder and replaces the one used by later
             // UpdateTocForAdd and UpdateTocForDelete calls.
-            _configToc = new ConfigToc(pcDirPath, syncFiles: true);
+            _configToc = new ConfigToc(pcDirPath, syncFiles: false);
             if (_configToc != null)
             {
                 retVal = _configToc.Get();
