@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using Calculator.Interface.Views;
-using Calculator.UI.Models;
 using Calculator.UI.Presenters;
 using Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc;
 using Velledex.Dragon.Device.pinvoke;
@@ -54,9 +53,8 @@ namespace HandheldLibraries
                     return 0;
                 case "calculator":
                     var view = new ConsoleView();
-                    var model = new StandardCalculatorModel();
-                    new StandardCalculatorPresenter(view, model).Display();
-                    Console.WriteLine("{0}: {1}", view.Title, model.DisplayText);
+                    new StandardCalculatorPresenter(view).Display();
+                    Console.WriteLine("view title: {0}", view.Title);
                     return 0;
                 case "device":
                     var info = new ProcessorInfo("<ProcessorInfo><Clock>624</Clock><Name>PXA270</Name><Vendor>Marvell</Vendor></ProcessorInfo>");

@@ -1,12 +1,10 @@
 namespace Calculator.UI.Models
 {
     /// <summary>
-    /// The calculator's state: the number shown. Fill sets the starting state.
+    /// The calculator's model, which the presenters fill when they are displayed.
     /// </summary>
     public interface ICalculatorModel
     {
-        string DisplayText { get; }
-
         void Fill();
     }
 
@@ -14,34 +12,21 @@ namespace Calculator.UI.Models
     {
     }
 
-    /// <summary>
-    /// The programmer calculator also shows the number base it works in.
-    /// </summary>
     public interface IProgrammerCalculatorModel : ICalculatorModel
     {
-        int Radix { get; }
     }
 
     public class StandardCalculatorModel : IStandardCalculatorModel
     {
-        public string DisplayText { get; private set; }
-
         public void Fill()
         {
-            DisplayText = "0";
         }
     }
 
     public class ProgrammerCalculatorModel : IProgrammerCalculatorModel
     {
-        public string DisplayText { get; private set; }
-
-        public int Radix { get; private set; }
-
         public void Fill()
         {
-            DisplayText = "0";
-            Radix = 10;
         }
     }
 }
