@@ -18,6 +18,10 @@ namespace UpgradeDeviceExample
         public static int Main(string[] args)
         {
             string work = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            if (Directory.Exists(work))
+            {
+                Directory.Delete(work, true);
+            }
             string source = Path.Combine(work, "package");
             string updates = Path.Combine(work, "CoreAppUpdates");
             Directory.CreateDirectory(source);
