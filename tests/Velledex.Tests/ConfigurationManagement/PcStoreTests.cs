@@ -44,7 +44,7 @@ namespace Velledex.Tests.ConfigurationManagement
         }
 
         [Fact]
-        public void TheListHoldsTheStoreIndexEntriesThatHaveTheirFile()
+        public void TheListHoldsTheStoreIndexEntriesAndLeavesTheIndexAsItIs()
         {
             var toc = new ConfigToc(_store, false);
             toc.Add(ConfigTocTests.Entry("Pump1"));
@@ -53,11 +53,13 @@ namespace Velledex.Tests.ConfigurationManagement
             StoreConfig("Pump1");
             StoreConfig("Valve2");
 
+            var index = File.ReadAllText(Path.Combine(_store, TocConstants.ConfigTocFile));
+
             _pc.Init();
 
-            Assert.Equal(new[] { "Pump1", "Valve2" }, _pc.GetConfigList().Select(e => e.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Gone", "Pump1", "Valve2" }, _pc.GetConfigList().Select(e => e.Name).OrderBy(n => n));
             Assert.Equal("FV-2", _pc.GetTocEntry("Valve2.xml").Tag);
-            Assert.Null(_pc.GetTocEntry("Gone.xml"));
+            Assert.Equal(index, File.ReadAllText(Path.Combine(_store, TocConstants.ConfigTocFile)));
             Assert.True(_pc.DoesFileExist(_store, "Pump1.xml"));
             Assert.False(_pc.DoesFileExist(_store, "Gone.xml"));
         }

@@ -585,6 +585,33 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The language choice (LanguagesViewModel) is kept in the user settings, where the next
+        /// start (App) takes its culture from. The settings provider keeps them in the running
+        /// program's user profile; the test puts the previous choice back.
+        /// </summary>
+        [Fact]
+        public void ChosenLanguageIsKeptForTheNextStart()
+        {
+            var settings = global::UpgradeStudio.Properties.Settings.Default;
+            var previous = settings.SavedCulture;
+            var viewModel = new LanguagesViewModel();
+            viewModel.SelectedLanguage = viewModel.Languages.Single(c => c.Name == "de-DE");
+            try
+            {
+                viewModel.SaveCommand.Execute(null);
+                settings.Reload();
+
+                Assert.Equal("de-DE", settings.SavedCulture);
+                Assert.Equal("de-DE", new LanguagesViewModel().SelectedLanguage.Name);
+            }
+            finally
+            {
+                settings.SavedCulture = previous;
+                settings.Save();
+            }
+        }
+
+        /// <summary>
         /// The transfer screen (TransferViewModel.DoRefreshOperators) offers the FTU profiles as
         /// its operators, through the FTU adapter, which makes each one's destination folder and
         /// refuses to run an operator it does not offer. Running one starts its plug-in over the
