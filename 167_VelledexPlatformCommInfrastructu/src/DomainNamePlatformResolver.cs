@@ -9,8 +9,8 @@ using OpenNETCF.Net.NetworkInformation;
 namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 {
     /// <summary>
-    /// Resolves a host name or IPv4 literal to exchange-port endpoints, excluding loopback
-    /// addresses.
+    /// Resolves a host name or IPv4 literal to exchange-port endpoints; a literal loopback address
+    /// is left out.
     /// </summary>
     public class DomainNamePlatformResolver : IPlatformResolver
     {
@@ -60,8 +60,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
                 try
                 {
                     addresses.AddRange(Dns.GetHostEntry(hostNameOrAddress).AddressList
-                                         .Where(ip => ip.AddressFamily == AddressFamily.InterNetwork &&
-                                                      !IPAddress.IsLoopback(ip)));
+                                         .Where(ip => ip.AddressFamily == AddressFamily.InterNetwork));
                 }
                 catch (SocketException)
                 {

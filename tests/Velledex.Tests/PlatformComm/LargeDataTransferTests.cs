@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Server;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.TransferProtocolSubsystem;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
@@ -32,7 +31,7 @@ namespace Velledex.Tests.PlatformComm
             var content = Enumerable.Range(0, 100).Select(i => (byte)i).ToArray();
             File.WriteAllBytes(Path.Combine(outgoing, "file.bin"), content);
             var host = new MessagingTests.Host(Path.Combine(_folder, "messages.db"),
-                new MessageTransferTests.Side("A", new IncomingTcpConnectionManager(MessageTransferTests.FreePort())));
+                new MessageTransferTests.Side("A", MessageTransferTests.FreePort()));
             var server = new ServerFactory().BuidServer(outgoing, "LDT_FILE_SERVER", host.Broker, 0);
             var protocol = new MessagingBasedTransferProtocolSubsystem(host.Broker, "A", "LDT");
             var events = new List<EventArgs>();

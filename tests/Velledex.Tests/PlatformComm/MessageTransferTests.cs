@@ -14,34 +14,35 @@ using Xunit;
 namespace Velledex.Tests.PlatformComm
 {
     /// <summary>
-    /// Two platforms in one process, joined over TCP on 127.0.0.1 as the PlatformComm host joins
-    /// them: connection managers, channel managers with their name pings, platform managers and
-    /// message transfer services.
+    /// Two platforms in one process, joined over TCP on this machine as the PlatformComm host joins
+    /// them (MessagingBootstrapper): each listens on its exchange port, and the one that connects
+    /// asks its platform manager for the other by name, which the host's outgoing connection
+    /// controller resolves to "localhost" on the exchange port.
     /// </summary>
     public class MessageTransferTests
     {
         [Fact]
         public void AMessageSentByOnePlatformArrivesAtTheOther()
         {
-            int port = FreePort();
             var received = new List<MessageReceivedEventArgs>();
-            var listening = new Side("A", new IncomingTcpConnectionManager(port));
-            var connecting = new Side("B", new OutgoingTcpConnectionManager(new NetworkState(), "127.0.0.1", port));
+            var connecting = new Side("B", FreePort());
+            var listening = new Side(Side.Localhost, FreePort());
             try
             {
                 listening.Transfer.MessageReceived += (s, e) => { lock (received) received.Add(e); };
                 listening.Transfer.StartMessageManagement();
                 connecting.Transfer.StartMessageManagement();
+                connecting.Transfer.RequestForConnection(Side.Localhost);
 
-                Assert.True(WaitFor(() => connecting.Platforms.Platforms.Any(p => p.Name == "A")
+                Assert.True(WaitFor(() => connecting.Platforms.Platforms.Any(p => p.Name == Side.Localhost)
                     && listening.Platforms.Platforms.Any(p => p.Name == "B")));
-                Assert.True(WaitFor(() => connecting.Service.Has("A")));
+                Assert.True(WaitFor(() => connecting.Service.Has(Side.Localhost)));
 
                 var message = new Message { Body = "hello" };
                 message.Header.Type = MessageType.Request;
                 message.Header.Task = "Greeting";
                 message.Header.SourceAddress = new Address { Server = "B", Application = "SENDER" };
-                message.Header.DestinationAddress = new Address { Server = "A", Application = "RECEIVER" };
+                message.Header.DestinationAddress = new Address { Server = Side.Localhost, Application = "RECEIVER" };
                 message.Header.EnsureIdExist();
                 Assert.NotNull(connecting.Transfer.Send(message));
 
@@ -58,7 +59,7 @@ namespace Velledex.Tests.PlatformComm
                 Assert.True(WaitFor(() => { lock (confirmations) return confirmations.Count == 1; }));
                 Assert.Equal(message.Header.Id, confirmations[0].MessageId);
                 Assert.Equal(ConfirmationType.Delivered, confirmations[0].ConfirmationType);
-                Assert.Equal("A", confirmations[0].PlatformName);
+                Assert.Equal(Side.Localhost, confirmations[0].PlatformName);
             }
             finally
             {
@@ -70,7 +71,7 @@ namespace Velledex.Tests.PlatformComm
         [Fact]
         public void AMessageToAnUnknownPlatformIsNotSent()
         {
-            var side = new Side("A", new IncomingTcpConnectionManager(FreePort()));
+            var side = new Side("A", FreePort());
             try
             {
                 var message = new Message { Body = "hello" };
@@ -106,14 +107,40 @@ namespace Velledex.Tests.PlatformComm
             return condition();
         }
 
+        /// <summary>
+        /// One platform's network side as MessagingBootstrapper.BuildMessageStorageManagerInner
+        /// builds it, with its listener on the given port set as the exchange port (the last side
+        /// built sets the port the others connect to); only the shared-memory connected-platforms
+        /// service, which needs Windows, is replaced.
+        /// </summary>
         internal sealed class Side
         {
-            public Side(string name, IConnectionManager connectionManager)
+            /// <summary>
+            /// The name the host's resolver finds on this machine.
+            /// </summary>
+            public const string Localhost = "localhost";
+
+            public Side(string name, int port)
             {
                 Name = name;
+                var networkState = new NetworkState();
+                NetworkManager.ExchangePort = port;
+                var connectionManager = new CompositeConnectionManager();
+                var tcpConnectionManager = new CompositeTcpConnectionManager(networkState);
+                connectionManager.AddManager(tcpConnectionManager);
+                tcpConnectionManager.AddManager(new AsyncIncomingTcpConnectionListiner(networkState));
+                var uploader = new PlatCommUploader();
+                var usbConnectionManager = new EventDrivenUsbConnectionManager(uploader, new DeviceMonitor());
+                uploader.UsbLinkStopList = usbConnectionManager;
+                connectionManager.AddManager(usbConnectionManager);
+                var connectionEstablisher = new CompositeConnectionEstablisher();
                 Service = new ReportedPlatforms();
-                Platforms = new PlatformManager(new ChannelManager(name, connectionManager, 5),
-                    new CompositeConnectionEstablisher(), Service);
+                Platforms = new PlatformManager(new ChannelManager(name, connectionManager, 50), connectionEstablisher, Service);
+                var tcpConManagersController = new OutTcpConManagersController(networkState, new DomainNamePlatformResolver(), tcpConnectionManager);
+                connectionEstablisher.AddEstablisher(tcpConManagersController);
+                var topologyReporter = new AsyncEventBasedTopologyReporter(Platforms, tcpConManagersController);
+                connectionEstablisher.AddEstablisher(topologyReporter);
+                Platforms.SetTopologyReporter(topologyReporter);
                 Transfer = new MessageTransferService(Platforms, new TopologyAnalyzer(Platforms));
             }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage;
 using Velledex.PlatformComm.Infrastructure.Messaging.Transfer;
@@ -12,7 +11,8 @@ namespace Velledex.Tests.PlatformComm
 {
     /// <summary>
     /// Two hosts as the PlatformComm host builds them: SQLite storage, delivery tracker, message
-    /// broker and the storage manager over the transfer service, joined over TCP on 127.0.0.1.
+    /// broker and the storage manager over the transfer service, joined over TCP on this machine
+    /// by the host's own listener and outgoing connections (MessageTransferTests.Side).
     /// </summary>
     public class MessagingTests : IDisposable
     {
@@ -27,17 +27,18 @@ namespace Velledex.Tests.PlatformComm
         [Fact]
         public void AnApplicationMessageIsDeliveredToTheOtherHostAndReported()
         {
-            int port = MessageTransferTests.FreePort();
-            var hostA = new Host(Path.Combine(_folder, "a.db"), new MessageTransferTests.Side("A", new IncomingTcpConnectionManager(port)));
-            var hostB = new Host(Path.Combine(_folder, "b.db"), new MessageTransferTests.Side("B", new OutgoingTcpConnectionManager(new NetworkState(), "127.0.0.1", port)));
+            var sideA = new MessageTransferTests.Side("A", MessageTransferTests.FreePort());
+            var hostB = new Host(Path.Combine(_folder, "b.db"), new MessageTransferTests.Side(MessageTransferTests.Side.Localhost, MessageTransferTests.FreePort()));
+            var hostA = new Host(Path.Combine(_folder, "a.db"), sideA);
             try
             {
+                sideA.Transfer.RequestForConnection(MessageTransferTests.Side.Localhost);
                 var received = new List<IMessage>();
                 var results = new List<MessageDeliveryResult>();
                 hostB.Broker.RegisterForMessageReceiving("RECEIVER", m => { lock (received) received.Add(m); });
                 hostA.Broker.RegisterForMessageDelivering("SENDER", (id, result) => { lock (results) results.Add(result); });
 
-                var message = MessageStorageTests.NewMessage("A", "B", "hello");
+                var message = MessageStorageTests.NewMessage("A", MessageTransferTests.Side.Localhost, "hello");
                 hostA.Broker.Send(message);
 
                 Assert.True(MessageTransferTests.WaitFor(() => { lock (received) return received.Count == 1; }));
