@@ -5,7 +5,8 @@ namespace Velledex.Dragon.Utility.Log
 {
     /// <summary>
     /// Queues entries and appends them in batches on the base processor, so callers don't wait for
-    /// file I/O.
+    /// file I/O. Its worker is a foreground thread: a program that ends keeps running until the
+    /// entries it logged last are in the file.
     /// </summary>
     class LogStorageFileAsync : QueueBatchProcessor<LogEntry>, ILogStorageWriter
     {
@@ -17,6 +18,7 @@ namespace Velledex.Dragon.Utility.Log
         readonly string _fileName;
 
         internal LogStorageFileAsync(string fileName)
+            : base(false)
         {
             _fileName = fileName;
             _lockObject = new object();
