@@ -16,8 +16,8 @@ namespace Velledex.Tests.PlatformComm
     /// <summary>
     /// Two platforms in one process, joined over TCP on this machine as the PlatformComm host joins
     /// them (MessagingBootstrapper): each listens on its exchange port, and the one that connects
-    /// asks its platform manager for the other by name, which the host's outgoing connection
-    /// controller resolves to "localhost" on the exchange port.
+    /// asks its platform manager for the other by its name, "localhost", which the host's outgoing
+    /// connection controller resolves to this machine on the exchange port.
     /// </summary>
     public class MessageTransferTests
     {
