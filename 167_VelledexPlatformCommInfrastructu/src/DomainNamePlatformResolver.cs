@@ -9,8 +9,8 @@ using OpenNETCF.Net.NetworkInformation;
 namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 {
     /// <summary>
-    /// Resolves a host name or IPv4 literal to exchange-port endpoints; a literal loopback address
-    /// is left out.
+    /// Resolves a host name or IPv4 literal to exchange-port endpoints, excluding loopback
+    /// addresses.
     /// </summary>
     public class DomainNamePlatformResolver : IPlatformResolver
     {
@@ -60,7 +60,8 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
                 try
                 {
                     addresses.AddRange(Dns.GetHostEntry(hostNameOrAddress).AddressList
-                                         .Where(ip => ip.AddressFamily == AddressFamily.InterNetwork));
+                                         .Where(ip => ip.AddressFamily == AddressFamily.InterNetwork &&
+                                                      !IPAddress.IsLoopback(ip)));
                 }
                 catch (SocketException)
                 {

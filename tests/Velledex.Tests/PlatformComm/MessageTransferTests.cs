@@ -110,13 +110,14 @@ namespace Velledex.Tests.PlatformComm
         /// <summary>
         /// One platform's network side as MessagingBootstrapper.BuildMessageStorageManagerInner
         /// builds it, with its listener on the given port set as the exchange port (the last side
-        /// built sets the port the others connect to); only the shared-memory connected-platforms
-        /// service, which needs Windows, is replaced.
+        /// built sets the port the others connect to). Replaced: the shared-memory
+        /// connected-platforms service, which needs Windows, and the name resolver, as the host's
+        /// DomainNamePlatformResolver leaves out the loopback addresses that are all a test may reach.
         /// </summary>
         internal sealed class Side
         {
             /// <summary>
-            /// The name the host's resolver finds on this machine.
+            /// The platform name that LoopbackResolver finds on this machine.
             /// </summary>
             public const string Localhost = "localhost";
 
@@ -136,7 +137,7 @@ namespace Velledex.Tests.PlatformComm
                 var connectionEstablisher = new CompositeConnectionEstablisher();
                 Service = new ReportedPlatforms();
                 Platforms = new PlatformManager(new ChannelManager(name, connectionManager, 50), connectionEstablisher, Service);
-                var tcpConManagersController = new OutTcpConManagersController(networkState, new DomainNamePlatformResolver(), tcpConnectionManager);
+                var tcpConManagersController = new OutTcpConManagersController(networkState, new LoopbackResolver(), tcpConnectionManager);
                 connectionEstablisher.AddEstablisher(tcpConManagersController);
                 var topologyReporter = new AsyncEventBasedTopologyReporter(Platforms, tcpConManagersController);
                 connectionEstablisher.AddEstablisher(topologyReporter);
@@ -151,6 +152,17 @@ namespace Velledex.Tests.PlatformComm
             public PlatformManager Platforms { get; private set; }
 
             public MessageTransferService Transfer { get; private set; }
+        }
+
+        /// <summary>
+        /// Resolves every platform name to this machine's loopback address on the exchange port.
+        /// </summary>
+        internal sealed class LoopbackResolver : IPlatformResolver
+        {
+            public IEnumerable<IpEndPoint> ResolvePlatformIp(string platformName)
+            {
+                return new[] { new IpEndPoint("127.0.0.1", NetworkManager.ExchangePort) };
+            }
         }
 
         /// <summary>
