@@ -222,8 +222,8 @@ namespace UpgradeStudio
             Container.RegisterInstance<IEnrollmentService>(new FileEnrollmentService(new Log4NetLogger()));
             Container.RegisterInstance<IPlatformEnrollmentService>(new IpsEnrollmentService(Container.Resolve<IEnrollmentService>()));
 
-            // This registration is transient. The line further down that passes only the interface
-            // is what gives IPlatformServiceManager a singleton lifetime.
+            // This registration is transient. The line further down registers the same mapping again
+            // with a container-controlled lifetime, which makes IPlatformServiceManager a singleton.
             Container.RegisterType<IPlatformServiceManager, FilePlatformServiceManager>();
 
             Container.RegisterType<IDordanorRequestSender, DordanorRequestSender>(new ContainerControlledLifetimeManager());
@@ -254,7 +254,7 @@ namespace UpgradeStudio
             Container.RegisterType<IContentManager, ContentManager>(new ContainerControlledLifetimeManager());
             Container.Resolve(typeof(IContentManager));
 
-            Container.RegisterType<IPlatformServiceManager>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<IPlatformServiceManager, FilePlatformServiceManager>(new ContainerControlledLifetimeManager());
             Container.Resolve(typeof(IContentManager));
 
             Container.RegisterType<IPlatformSupportService, PlatformSupportService>(new ContainerControlledLifetimeManager(),
