@@ -219,7 +219,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom
                     new Topic<string>("SECURITY_ACCOUNT_DATA"),
                     new Topic<string>("SECURITY_GET_TYPE")    
                 },
-                launchPlatComm)
+                launchPlatComm, false)
         {
             Start();
         }
