@@ -5,6 +5,8 @@ using System.Linq;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using UpgradeStudio.HostedProcesses;
 using UpgradeStudio.Managers;
@@ -23,6 +25,8 @@ using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Services.Platform.PlatformSecurityService.Interface;
+using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
+using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
 using Velledex.InPlant.Services.IPS.DdImportService;
 using Velledex.InPlant.Services.IPS.EnrollmentService.Interface;
@@ -31,57 +35,92 @@ using Velledex.Dragon.FileTransferUtility.Plugin.Api;
 using Velledex.InPlant.Services.IPS.FtuAdapter;
 using Velledex.Tests.FileTransferUtility;
 using Velledex.Tests.Orchestrator;
+using Velledex.Tests.PlatformCommRequests;
+using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Unity;
-using Unity.Injection;
-using Unity.Lifetime;
 using Xunit;
 
 namespace Velledex.Tests.UpgradeStudio
 {
     /// <summary>
+    /// Upgrade Studio's services as its Bootstrapper registers them for FredBootstrapSetting
+    /// "mock": the constructor's two registration steps, its validation rules and its mock
+    /// registration (ConfigureContainerUsingMocks), run once as the program runs them at its start,
+    /// over the folders of the orchestrator fixture's User.config. The constructor itself first asks
+    /// WPF whether a designer runs it (PresentationFramework, which Mono does not have).
+    /// </summary>
+    public sealed class MockBootstrapperFixture
+    {
+        public MockBootstrapperFixture()
+        {
+            // The PlatComm security service of the mock registration reaches the PlatformComm host's
+            // broker. Outside the host it waits for the host's initialization lock, then talks to
+            // the broker over shared memory, which needs a 32-bit Windows process; so this process
+            // becomes the host, as in the PlatformComm host tests, unless one of them made it so
+            // already. The broker is kept in static fields: it and its storage stay until the
+            // runner unloads the tests' application domain.
+            if (!MessageBrokerBootstrapper.PlatCommHost)
+            {
+                var host = new HostFixture();
+                AppDomain.CurrentDomain.DomainUnload += (sender, e) => host.Dispose();
+            }
+
+            var bootstrapper = (global::UpgradeStudio.Bootstrapper)FormatterServices.GetUninitializedObject(typeof(global::UpgradeStudio.Bootstrapper));
+            bootstrapper.Container = new UnityContainer();
+            try
+            {
+                foreach (var step in new[] { "RegisterValidationRules", "ConfigureContainerUsingMocks" })
+                {
+                    bootstrapper.GetType().GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bootstrapper, null);
+                }
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is FileNotFoundException && ((FileNotFoundException)ex.InnerException).FileName.StartsWith("PresentationFramework"))
+            {
+                // Its last step, the unit list manager, makes its list for WPF's bindings; every
+                // service before it is registered.
+            }
+
+            Container = bootstrapper.Container;
+        }
+
+        public UnityContainer Container { get; }
+    }
+
+    /// <summary>
     /// Upgrade Studio's jobs, each through the call its screen's command makes, down to the
-    /// services of the orchestrator fixture (MockConnectionService over the registration files of
-    /// its Platforms folder, the file enrollment and platform services, the DORDANOR request sender
-    /// working on the local repositories), checking what the screen shows.
+    /// services of its Bootstrapper's "mock" registration (MockConnectionService over the
+    /// registration files of the orchestrator fixture's Platforms folder, the file enrollment and
+    /// platform services, the DORDANOR request sender working on the local repositories), checking
+    /// what the screen shows.
     /// </summary>
     [Collection("Orchestrator")]
-    public class UpgradeStudioTests
+    public class UpgradeStudioTests : IClassFixture<MockBootstrapperFixture>
     {
         private const string PlatformId = OrchestratorFixture.PlatformId;
         private const string Serial = OrchestratorFixture.Serial;
         private readonly OrchestratorFixture _fixture;
         private readonly IUnityContainer _container;
 
-        public UpgradeStudioTests(OrchestratorFixture fixture)
+        public UpgradeStudioTests(OrchestratorFixture fixture, MockBootstrapperFixture bootstrapper)
         {
             _fixture = fixture;
             _fixture.Clear();
-            _container = MockServices(fixture.Container.CreateChildContainer());
+            _container = bootstrapper.Container;
         }
 
         /// <summary>
-        /// The services as the Bootstrapper registers them for FredBootstrapSetting "mock", over the
-        /// fixture's connection, enrollment, platform and orchestrator services. Left out: the
-        /// PlatComm security service, which starts the PlatformComm host, and the unit list
-        /// manager, which is WPF's.
+        /// The services the mock registration makes singletons, the platform service manager that
+        /// the unit information, install, uninstall and PC update jobs resolve among them: one
+        /// instance each.
         /// </summary>
-        private static IUnityContainer MockServices(IUnityContainer container)
+        [Fact]
+        public void MockServicesResolveToOneInstanceEach()
         {
-            container.RegisterInstance<IValidationService>(new ValidationService((UnityContainer)container));
-            container.RegisterInstance<IPlatformConnectionService>(new IpsConnectionService(container.Resolve<IConnectionService>()));
-            container.RegisterInstance<IPackageBuilder>(new IpsPackageBuilder());
-            container.RegisterInstance<IPlatformDdImportService>(new IpsDdImportService(container.Resolve<IDdImportService>()));
-            container.RegisterInstance<IPlatformEnrollmentService>(new IpsEnrollmentService(container.Resolve<IEnrollmentService>()));
-            container.RegisterInstance<IOrchestratorService>(new IpsOrchestratorService(container.Resolve<IOrchestratorManager>()));
-            container.RegisterInstance<IAuthenticationService>(new IpsAuthenticationService());
-            container.RegisterInstance<IPlatformLicenseManager>(new PlatformLicenseManager());
-            container.RegisterInstance(new HostsManager());
-            container.RegisterInstance(new PcUpdateManager(container.Resolve<IOrchestratorService>(), container.Resolve<HostsManager>()));
-            container.RegisterType<IContentManager, ContentManager>(new ContainerControlledLifetimeManager());
-            container.RegisterType<IPlatformSupportService, PlatformSupportService>(new ContainerControlledLifetimeManager(),
-                new InjectionConstructor(container.Resolve<IOrchestratorService>(), container.Resolve<IPlatformConnectionService>()));
-            container.RegisterType<IPlatformManager, PlatformManager>(new ContainerControlledLifetimeManager());
-            return container;
+            foreach (var service in new[] { typeof(IPlatformServiceManager), typeof(IDordanorRequestSender), typeof(IContentManager),
+                typeof(IPlatformSupportService), typeof(IPlatformSecurityService), typeof(IPlatformSecurityManager), typeof(IPlatformManager) })
+            {
+                Assert.Same(_container.Resolve(service), _container.Resolve(service));
+            }
         }
 
         /// <summary>
