@@ -16,8 +16,8 @@ namespace Velledex.Tests.PlatformComm
     /// <summary>
     /// Two platforms in one process, joined over TCP on this machine as the PlatformComm host joins
     /// them (MessagingBootstrapper): each listens on its exchange port, and the one that connects
-    /// asks its platform manager for the other by its name, "localhost", which the host's outgoing
-    /// connection controller resolves to this machine on the exchange port.
+    /// asks for the other by its name, which its outgoing connection controller resolves
+    /// (LoopbackResolver) to this machine on the exchange port.
     /// </summary>
     public class MessageTransferTests
     {
@@ -26,23 +26,23 @@ namespace Velledex.Tests.PlatformComm
         {
             var received = new List<MessageReceivedEventArgs>();
             var connecting = new Side("B", FreePort());
-            var listening = new Side(Side.Localhost, FreePort());
+            var listening = new Side("A", FreePort());
             try
             {
                 listening.Transfer.MessageReceived += (s, e) => { lock (received) received.Add(e); };
                 listening.Transfer.StartMessageManagement();
                 connecting.Transfer.StartMessageManagement();
-                connecting.Transfer.RequestForConnection(Side.Localhost);
+                connecting.Transfer.RequestForConnection("A");
 
-                Assert.True(WaitFor(() => connecting.Platforms.Platforms.Any(p => p.Name == Side.Localhost)
+                Assert.True(WaitFor(() => connecting.Platforms.Platforms.Any(p => p.Name == "A")
                     && listening.Platforms.Platforms.Any(p => p.Name == "B")));
-                Assert.True(WaitFor(() => connecting.Service.Has(Side.Localhost)));
+                Assert.True(WaitFor(() => connecting.Service.Has("A")));
 
                 var message = new Message { Body = "hello" };
                 message.Header.Type = MessageType.Request;
                 message.Header.Task = "Greeting";
                 message.Header.SourceAddress = new Address { Server = "B", Application = "SENDER" };
-                message.Header.DestinationAddress = new Address { Server = Side.Localhost, Application = "RECEIVER" };
+                message.Header.DestinationAddress = new Address { Server = "A", Application = "RECEIVER" };
                 message.Header.EnsureIdExist();
                 Assert.NotNull(connecting.Transfer.Send(message));
 
@@ -59,7 +59,7 @@ namespace Velledex.Tests.PlatformComm
                 Assert.True(WaitFor(() => { lock (confirmations) return confirmations.Count == 1; }));
                 Assert.Equal(message.Header.Id, confirmations[0].MessageId);
                 Assert.Equal(ConfirmationType.Delivered, confirmations[0].ConfirmationType);
-                Assert.Equal(Side.Localhost, confirmations[0].PlatformName);
+                Assert.Equal("A", confirmations[0].PlatformName);
             }
             finally
             {
@@ -116,11 +116,6 @@ namespace Velledex.Tests.PlatformComm
         /// </summary>
         internal sealed class Side
         {
-            /// <summary>
-            /// The platform name that LoopbackResolver finds on this machine.
-            /// </summary>
-            public const string Localhost = "localhost";
-
             public Side(string name, int port)
             {
                 Name = name;

@@ -28,17 +28,17 @@ namespace Velledex.Tests.PlatformComm
         public void AnApplicationMessageIsDeliveredToTheOtherHostAndReported()
         {
             var sideA = new MessageTransferTests.Side("A", MessageTransferTests.FreePort());
-            var hostB = new Host(Path.Combine(_folder, "b.db"), new MessageTransferTests.Side(MessageTransferTests.Side.Localhost, MessageTransferTests.FreePort()));
+            var hostB = new Host(Path.Combine(_folder, "b.db"), new MessageTransferTests.Side("B", MessageTransferTests.FreePort()));
             var hostA = new Host(Path.Combine(_folder, "a.db"), sideA);
             try
             {
-                sideA.Transfer.RequestForConnection(MessageTransferTests.Side.Localhost);
+                sideA.Transfer.RequestForConnection("B");
                 var received = new List<IMessage>();
                 var results = new List<MessageDeliveryResult>();
                 hostB.Broker.RegisterForMessageReceiving("RECEIVER", m => { lock (received) received.Add(m); });
                 hostA.Broker.RegisterForMessageDelivering("SENDER", (id, result) => { lock (results) results.Add(result); });
 
-                var message = MessageStorageTests.NewMessage("A", MessageTransferTests.Side.Localhost, "hello");
+                var message = MessageStorageTests.NewMessage("A", "B", "hello");
                 hostA.Broker.Send(message);
 
                 Assert.True(MessageTransferTests.WaitFor(() => { lock (received) return received.Count == 1; }));
