@@ -54,8 +54,9 @@ namespace LicensingExample
             licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, "TREXEXPIRE", DateTime.Today.AddDays(-400), 30));
             licenseWriter.AddLicenseFile(WriteKeyFile(incoming, OtherSerial, "TREX000123", DateTime.Today.AddDays(-400), 30));
             licenseWriter.AddLicenseFile(WriteKeyFile(incoming, Serial, Constants.ActivationAppId, DateTime.Today.AddDays(-40), 30));
-            File.WriteAllText(Path.Combine(incoming, Serial + "TREXBROKEN.dat"), "not a key");
-            licenseWriter.AddLicenseFile(Path.Combine(incoming, Serial + "TREXBROKEN.dat"));
+            string brokenFile = Path.Combine(incoming, Serial + "TREXBROKEN.dat");
+            File.WriteAllText(brokenFile, "not a key");
+            licenseWriter.AddLicenseFile(brokenFile);
 
             foreach (var appId in new[] { "TREX000123", "TREXEXPIRE", "TREXBROKEN" })
             {

@@ -35,6 +35,7 @@ using Velledex.Dragon.FileTransferUtility.Plugin.Api;
 using Velledex.InPlant.Services.IPS.FtuAdapter;
 using Velledex.Tests.FileTransferUtility;
 using Velledex.Tests.Orchestrator;
+using Velledex.Tests.PlatformComm;
 using Velledex.Tests.PlatformCommRequests;
 using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Unity;
@@ -432,19 +433,13 @@ namespace Velledex.Tests.UpgradeStudio
             using (DordanorStandIn())
             {
                 PingService.PingDordanor(_container);
-                for (var i = 0; i < 100 && !DordanorConnectionInfo.IsConnectedToDordanor; i++)
-                {
-                    Thread.Sleep(100);
-                }
+                MessageTransferTests.WaitFor(() => DordanorConnectionInfo.IsConnectedToDordanor);
             }
 
             Assert.True(DordanorConnectionInfo.IsConnectedToDordanor);
 
             PingService.PingDordanor(_container);
-            for (var i = 0; i < 100 && DordanorConnectionInfo.IsConnectedToDordanor; i++)
-            {
-                Thread.Sleep(100);
-            }
+            MessageTransferTests.WaitFor(() => !DordanorConnectionInfo.IsConnectedToDordanor);
 
             Assert.False(DordanorConnectionInfo.IsConnectedToDordanor);
             Assert.False(DordanorConnectionInfo.InternetConnection);
