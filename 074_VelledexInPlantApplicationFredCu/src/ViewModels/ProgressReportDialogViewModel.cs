@@ -746,6 +746,8 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
             {
                 this.OnDialogClosed();
             }
+
+            this.RunCloseHandler();
         }
 
         /// <summary>
@@ -942,10 +944,20 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
                 this.OnOkButtonClicked();
             }
 
-            if (CloseHandler != null)
+            this.RunCloseHandler();
+        }
+
+        /// <summary>
+        /// OK and the dialog's own closing (CloseCommand) both end here. The close handler runs
+        /// once: it is sent to the UI thread and queued after the handlers above have returned, and
+        /// the closing of the dialog that it makes finds it gone.
+        /// </summary>
+        private void RunCloseHandler()
+        {
+            var closeHandler = System.Threading.Interlocked.Exchange(ref CloseHandler, null);
+            if (closeHandler != null)
             {
-                // Closing is sent to the UI thread and queued after the OK handlers have returned.
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(CloseHandler);
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(closeHandler);
             }
         }
 

@@ -1,4 +1,6 @@
+using System;
 using System.Windows;
+using Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels;
 
 namespace CustomUserControls
 {
@@ -10,6 +12,16 @@ namespace CustomUserControls
         public ProgressReportDialog2()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// However the dialog is closed (OK, or its title bar's close button), its view model's own
+        /// close runs: the job's close handler lifts the main window's overlay and ends the job's
+        /// dialog. The view model runs that handler once, so the close it makes itself ends here.
+        /// </summary>
+        private void ProgressReportDialog2_OnClosed(object sender, EventArgs e)
+        {
+            ((ProgressReportDialogViewModel)DataContext).CloseCommand.Execute(null);
         }
     }
 }
