@@ -286,7 +286,8 @@ namespace UpgradeStudio
 
         /// <summary>
         /// View models are registered with the default transient lifetime, so each Resolve creates
-        /// a fresh instance. NavigationManager is the only shared instance in this group.
+        /// a fresh instance. The sign-in and the status line are shared, so the main window shows
+        /// the instances MainViewModel joins; NavigationManager is shared too.
         /// </summary>
         private void RegisterUiComponents()
         {
@@ -300,10 +301,10 @@ namespace UpgradeStudio
             Container.RegisterType<AppSettingsViewModel>();
             Container.RegisterType<AboutViewModel>();
             Container.RegisterType<PcUpdateViewModel>();
-            Container.RegisterType<LoginViewModel>();
+            Container.RegisterType<LoginViewModel>(new ContainerControlledLifetimeManager());
             Container.RegisterType<UpdateSplashScreenViewModel>();
             Container.RegisterType<LandingPageViewModel>();
-            Container.RegisterType<MainViewStatusBarModel>();
+            Container.RegisterType<MainViewStatusBarModel>(new ContainerControlledLifetimeManager());
             Container.RegisterType<SecurityViewModel>();
             Container.RegisterType<TrexListParentViewModel>();
             Container.RegisterType<TransferViewModel>();

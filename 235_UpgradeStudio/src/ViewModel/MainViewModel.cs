@@ -25,12 +25,20 @@ namespace UpgradeStudio.ViewModel
         private LandingPageView _landingPageView;
         private CheckForUpgradesView _checkForUpgradesView;
 
-        public MainViewModel(INavigationManager navigationManager, TrexListParentViewModel trexListParent, IUnityContainer container)
+        public MainViewModel(INavigationManager navigationManager, TrexListParentViewModel trexListParent, IUnityContainer container,
+            LoginViewModel loginScreen, MainViewStatusBarModel statusBar)
         {
             _navigationManager = navigationManager;
             _trexListParent = trexListParent;
             _container = container;
             _navigationManager.ViewChanged += ShowView;
+
+            // Signing in or out reloads the unit list for the user and shows the user in the status line.
+            loginScreen.LoginStateChanged += () =>
+            {
+                _trexListParent.RefreshViewFromLogin();
+                statusBar.Refresh();
+            };
 
             GotoViewCommand = new RelayCommand<ViewType>(_navigationManager.GotoView);
             CheckPcUpdateCommand = new RelayCommand(ShowPcUpdate);
