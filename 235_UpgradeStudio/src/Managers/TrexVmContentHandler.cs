@@ -197,16 +197,16 @@ namespace UpgradeStudio.Managers
             #region Get the Content type indexes
             // These fallback positions assume the categories follow the order FDTCatalog, DD,
             // Application, Firmware, OperatingSystem, Kba, Manual; when a type has no category in
-            // the list, its content goes to whatever category sits at that fallback position, and
-            // a list shorter than seven entries makes such an Add throw
-            // ArgumentOutOfRangeException.
+            // the list, its content goes to whatever category sits at that fallback position.
+            // Manuals and picklists go to the last category, so the six categories of the Update
+            // and Check for Upgrades pages take every type.
             int tagIndex = 0;
             int ddIndex = 1;
             int appIndex = 2;
             int firmwareIndex = 3;
             int osIndex = 4;
             int kbaIndex = 5;
-            int manualIndex = 6;
+            int manualIndex = contentCategories.Count - 1;
             // The scan does not stop at the first hit, so if two categories share a type the last
             // one wins and the earlier one receives nothing.
             for (int index = 0; index < contentCategories.Count; index++)
@@ -308,14 +308,14 @@ namespace UpgradeStudio.Managers
         {
             #region Get the Content type indexes
             // Same fallback order as in SortContents; a missing category type sends its items to
-            // the category at that position, and fewer than seven categories can throw on Add.
+            // the category at that position, manuals and picklists to the last category.
             int tagIndex = 0;
             int ddIndex = 1;
             int appIndex = 2;
             int firmwareIndex = 3;
             int osIndex = 4;
             int kbaIndex = 5;
-            int manualIndex = 6;
+            int manualIndex = contentCategories.Count - 1;
             // Last match wins here too when categories repeat a type.
             for (int index = 0; index < contentCategories.Count; index++)
             {
