@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
 
 namespace UpgradeStudio.Model
@@ -5,10 +6,13 @@ namespace UpgradeStudio.Model
     /// <summary>
     /// A transfer operation as the transfer screen lists it. An operation whose destination is a
     /// path on the handheld (starting with a backslash) sends a file the user picks (Text); one
-    /// whose destination is a folder of this PC collects into that folder.
+    /// whose destination is a folder of this PC collects into that folder. A browsed file shows
+    /// in the screen's box as soon as Text is set.
     /// </summary>
-    public class TransferOperatorModel
+    public class TransferOperatorModel : ObservableObject
     {
+        private string _text;
+
         public TransferOperatorModel(TransferOperator transferOperator)
         {
             Id = transferOperator.Id;
@@ -20,7 +24,11 @@ namespace UpgradeStudio.Model
         public string Id { get; set; }
         public string Destination { get; set; }
         public string DisplayName { get; set; }
-        public string Text { get; set; }
+        public string Text
+        {
+            get { return _text; }
+            set { _text = value; RaisePropertyChanged("Text"); }
+        }
 
         public bool HasUserInput
         {
