@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
@@ -50,8 +49,6 @@ namespace UpgradeStudio.ViewModel
             set { _message = value; RaisePropertyChanged("Message"); }
         }
 
-        public List<IContent> ImportedContents { get; private set; }
-
         public async Task<bool> ImportAsync()
         {
             var contents = await _importServices.DistributeUntargettedContents(SourceFolder);
@@ -78,7 +75,6 @@ namespace UpgradeStudio.ViewModel
                 return false;
             }
 
-            ImportedContents = result.ResultContainer as List<IContent>;
             await _contentManager.RefreshPlatformContentsAsync();
             Message = MainResources.ImportCompleted;
             return true;

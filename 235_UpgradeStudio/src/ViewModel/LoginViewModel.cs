@@ -26,7 +26,6 @@ namespace UpgradeStudio.ViewModel
         private string _userName;
         private SecureString _password = new SecureString();
         private string _authenticationMessage;
-        private bool _isBusy;
 
         public LoginViewModel(IAuthenticationService authenticationService)
         {
@@ -64,20 +63,9 @@ namespace UpgradeStudio.ViewModel
             set { _authenticationMessage = value; RaisePropertyChanged("AuthenticationMessage"); }
         }
 
-        public bool IsBusy
-        {
-            get { return _isBusy; }
-            set { _isBusy = value; RaisePropertyChanged("IsBusy"); }
-        }
-
         public bool IsLoggedIn
         {
             get { return DordanorConnectionInfo.DORDANORUserIsLoggedIn; }
-        }
-
-        public bool IsConnectedToDordanor
-        {
-            get { return DordanorConnectionInfo.IsConnectedToDordanor; }
         }
 
         public async Task SignInAsync()
@@ -88,7 +76,6 @@ namespace UpgradeStudio.ViewModel
                 return;
             }
 
-            IsBusy = true;
             AuthenticationMessage = string.Empty;
             try
             {
@@ -116,7 +103,6 @@ namespace UpgradeStudio.ViewModel
             }
             finally
             {
-                IsBusy = false;
                 RaisePropertyChanged("IsLoggedIn");
                 OnLoginStateChanged();
             }

@@ -3,7 +3,7 @@ using Velledex.InPlant.Application.Fred.Common.Helpers;
 namespace UpgradeStudio.ViewModel
 {
     /// <summary>
-    /// The main window's status bar: the signed-in DORDANOR user and whether DORDANOR is reached.
+    /// The main window's status line: the signed-in DORDANOR user.
     /// </summary>
     public class MainViewStatusBarModel : ViewModelBase
     {
@@ -12,15 +12,9 @@ namespace UpgradeStudio.ViewModel
             get { return DordanorConnectionInfo.DORDANORUserIsLoggedIn && DordanorConnectionInfo.DORDANORUser != null ? DordanorConnectionInfo.DORDANORUser.UserName : string.Empty; }
         }
 
-        public bool IsConnectedToDordanor
-        {
-            get { return DordanorConnectionInfo.IsConnectedToDordanor; }
-        }
-
         public void Refresh()
         {
             RaisePropertyChanged("UserName");
-            RaisePropertyChanged("IsConnectedToDordanor");
         }
     }
 }
