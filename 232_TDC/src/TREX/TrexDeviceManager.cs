@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 
 using TDC.Common;
+using TrexLink;
 
 namespace TDC.TREX
 {
@@ -12,8 +14,8 @@ namespace TDC.TREX
     /// Collects the data of attached TREX handhelds: one background worker per model (TREX3,
     /// TREX4). When the last worker has finished, or has been cancelled, it calls the form's
     /// CompletedTrexDataAsyncCalls on the UI thread, which packages the output or closes.
-    /// The link to a handheld is not in this code base: on this side each worker finds no
-    /// attached device of its model, says so in the log and finishes.
+    /// Each worker asks the device link for the attached devices of its model and copies each
+    /// device's files into &lt;output&gt;\&lt;model&gt;\&lt;serial number&gt;.
     /// </summary>
     class TrexDeviceManager
     {
@@ -22,6 +24,7 @@ namespace TDC.TREX
         private MainForm m_Form;
         private LogManager m_Logger;
         private string m_OutputDir;
+        private DeviceLink m_Link = new DeviceLink();
         private List<BackgroundWorker> m_Workers = new List<BackgroundWorker>();
         private int m_Running;
 
@@ -74,13 +77,45 @@ namespace TDC.TREX
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
             string model = (string)e.Argument;
-            if (((BackgroundWorker)sender).CancellationPending)
+            BackgroundWorker worker = (BackgroundWorker)sender;
+            if (worker.CancellationPending)
             {
                 e.Cancel = true;
                 return;
             }
             m_Logger.Info(String.Format("Looking for an attached {0} device...", model));
-            m_Logger.Info(String.Format("  -> No {0} device is attached.", model));
+            IList<AttachedDevice> devices = m_Link.GetAttachedDevices(model);
+            if (devices.Count == 0)
+            {
+                m_Logger.Info(String.Format("  -> No {0} device is attached.", model));
+                return;
+            }
+            foreach (AttachedDevice device in devices)
+            {
+                string deviceDir = Path.Combine(Path.Combine(m_OutputDir, model), device.SerialNumber);
+                m_Logger.Info(String.Format("Getting {0} {1} files...", model, device.SerialNumber));
+                foreach (string file in device.GetFiles())
+                {
+                    // Checked between files, so a cancel stops the copy after the current file.
+                    if (worker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                    string destination = Path.Combine(deviceDir, file);
+                    try
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                        device.CopyFile(file, destination);
+                        m_Logger.Info(file + " was successfully copied to " + destination);
+                    }
+                    catch (Exception exc)
+                    {
+                        m_Logger.Error("  -> Failed! " + exc.Message);
+                        m_Logger.Error("  -> Exception: " + exc.GetBaseException().ToString());
+                    }
+                }
+            }
         }
 
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

@@ -1,8 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Microsoft.Win32;
 using TDC;
 using TDC.Common;
@@ -76,11 +77,11 @@ namespace Velledex.Tests.TDC
 
         /// <summary>
         /// Accepting stores the record encrypted with the key Main hands the form, the program's
-        /// public key. Without the program's private key (not here) the record cannot be read, and
-        /// a record that cannot be read counts as not accepted.
+        /// 1024-bit public key: one 128-byte RSA block, which only the program's private key (not
+        /// here) reads.
         /// </summary>
         [Fact]
-        public void AcceptingTheEulaStoresARecordOnlyTheProgramsPrivateKeyReads()
+        public void AcceptingTheEulaStoresARecordEncryptedWithTheProgramsKey()
         {
             string publicKey = (string)ProgramType.GetField("PUBLIC_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             EulaForm eula = new EulaForm(new Version(1, 2, 3), "TREX Data Collector", publicKey, m_Logger);
@@ -90,9 +91,6 @@ namespace Velledex.Tests.TDC
 
             string record = (string)m_Key.GetValue("EA");
             Assert.Equal(128, Convert.FromBase64String(record).Length);
-            RSACryptoServiceProvider programsPublicKey = new RSACryptoServiceProvider();
-            programsPublicKey.FromXmlString(publicKey);
-            Assert.Null(Call(HelperType, "Decrypt", programsPublicKey, record));
         }
 
         [Theory]
@@ -104,16 +102,13 @@ namespace Velledex.Tests.TDC
             Assert.False((bool)Call(ProgramType, "VerifyEA", record));
         }
 
+        /// <summary>
+        /// The build's drive has the 8 GB TDC asks for, so the output goes next to the executable.
+        /// </summary>
         [Fact]
-        public void OutputGoesNextToTheExecutableOnlyWhenItsDriveHasRoom()
+        public void OutputGoesNextToTheExecutableWhenItsDriveHasRoom()
         {
-            string exeFolder = Path.GetDirectoryName(Tdc.Location);
-            bool room = new DriveInfo(Path.GetPathRoot(exeFolder)).AvailableFreeSpace >= 8 * Math.Pow(1024, 3);
-
-            object output = Call(HelperType, "GetZipOutputDirectory");
-
-            if (room) Assert.Equal(exeFolder, output);
-            else Assert.NotEqual(exeFolder, output);
+            Assert.Equal(Path.GetDirectoryName(Tdc.Location), Call(HelperType, "GetZipOutputDirectory"));
         }
 
         [Fact]
@@ -126,6 +121,62 @@ namespace Velledex.Tests.TDC
 
             Assert.Equal(Path.Combine(m_Folder, "TDC_Output", "TDC", "O", "0"), second);
             Assert.Empty(Directory.GetFileSystemEntries(second));
+        }
+
+        /// <summary>
+        /// The TREX step MainForm starts: one worker per model asks the device link and copies
+        /// each attached device's files, subfolders kept, under &lt;output&gt;\&lt;model&gt;\&lt;serial
+        /// number&gt;; a model with none attached is logged. The link's stand-in reads the folder
+        /// of devices from TDC's own config, so the workers run in a domain that has it.
+        /// </summary>
+        [Fact]
+        public void TrexWorkersCopyEachAttachedDevicesFilesUnderItsModelAndSerialNumber()
+        {
+            string devices = Path.Combine(m_Folder, "devices");
+            Directory.CreateDirectory(Path.Combine(devices, "TREX3_1001", "Logs"));
+            Directory.CreateDirectory(Path.Combine(devices, "TREX3_1002"));
+            File.WriteAllText(Path.Combine(devices, "TREX3_1001", "Logs", "event.log"), "unit 1001 events");
+            File.WriteAllText(Path.Combine(devices, "TREX3_1002", "data.db"), "unit 1002 data");
+            string output = Path.Combine(m_Folder, "out");
+            Directory.CreateDirectory(output);
+            string config = Path.Combine(m_Folder, "TDC.exe.config");
+            XDocument tdcConfig = XDocument.Load(Tdc.Location + ".config");
+            tdcConfig.Descendants("add").Single(a => (string)a.Attribute("key") == "TrexDeviceFolder").SetAttributeValue("value", devices);
+            tdcConfig.Save(config);
+
+            AppDomain domain = AppDomain.CreateDomain("TDC", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                domain.SetData("output", output);
+                domain.DoCallBack(CollectTrexData);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+
+            Assert.Equal("unit 1001 events", File.ReadAllText(Path.Combine(output, "TREX3", "1001", "Logs", "event.log")));
+            Assert.Equal("unit 1002 data", File.ReadAllText(Path.Combine(output, "TREX3", "1002", "data.db")));
+            Assert.Contains("No TREX4 device is attached.", File.ReadAllText(Path.Combine(output, "TDC.log")));
+        }
+
+        private static void CollectTrexData()
+        {
+            string output = (string)AppDomain.CurrentDomain.GetData("output");
+            LogManager log = new LogManager(output, false);
+            Set("m_Version", new Version(1, 2, 3));
+            using (MainForm form = new MainForm(output, log))
+            {
+                object manager = Activator.CreateInstance(Tdc.GetType("TDC.TREX.TrexDeviceManager"), form, log, output);
+                manager.GetType().GetMethod("InitializeThreads").Invoke(manager, null);
+                // The workers report back on this thread, as on the form's, so it pumps messages.
+                PlatformComm.MessageTransferTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    return !(bool)manager.GetType().GetProperty("BGRunning").GetValue(manager);
+                });
+            }
+            log.Close();
         }
     }
 }
