@@ -1543,10 +1543,10 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                         {
                             var exception = new Exception();
 
-                            // Errors of type AvaException are returned as an Error result carrying
+                            // DORDANOR errors are returned as an Error result carrying
                             // the translated message. They are not thrown, so the caller sees them
                             // as data.
-                            if (result.Status.StatusType == StatusType.AvaException)
+                            if (result.Status.StatusType == StatusType.Dordanor)
                             {
                                 var dordanorStatus = result.Status;
 
@@ -1852,7 +1852,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                         {
                             var exception = new Exception();
 
-                            if (result.Status.StatusType == StatusType.AvaException)
+                            if (result.Status.StatusType == StatusType.Dordanor)
                             {
                                 var dordanorStatus = result.Status;
 
@@ -2027,7 +2027,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                         }
                         else
                         {
-                            if (result.Status.StatusType == StatusType.AvaException)
+                            if (result.Status.StatusType == StatusType.Dordanor)
                             {
                                 var messageString = IpsDataResolver.GetDordanorStatusMessage(result.Status);
 
@@ -2037,7 +2037,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                             }
                             else
                             {
-                                // Offline activation never throws. A non-Ava failure returns a
+                                // Offline activation never throws. A non-DORDANOR failure returns a
                                 // product marked NotActivated with Error state, so the caller can
                                 // show the platform as unactivated.
                                 var exception = (Exception)result.Status.StatusData;
@@ -2452,7 +2452,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                         {
                             var exception = new Exception();
 
-                            if (result.Status.StatusType == StatusType.AvaException)
+                            if (result.Status.StatusType == StatusType.Dordanor)
                             {
                                 var dordanorStatus = result.Status;
 
@@ -2613,7 +2613,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                         {
                             var exception = new Exception();
 
-                            if (result.Status.StatusType == StatusType.AvaException)
+                            if (result.Status.StatusType == StatusType.Dordanor)
                             {
                                 var dordanorStatus = result.Status;
 

@@ -489,8 +489,9 @@ namespace Velledex.Tests.UpgradeStudio
 
         /// <summary>
         /// Offline activation (ActivateViewModel.ActivateDisconnected): the activation refuses a
-        /// typed key that is not of a key's form, and one given for another unit. Nothing is packed
-        /// and the unit stays not activated.
+        /// typed key that is not of a key's form, and one given for another unit. The failed key
+        /// check stops the run and its reason is the result, by which the screen picks its
+        /// invalid-key message; nothing is packed and the unit stays not activated.
         /// </summary>
         [Fact]
         public void OfflineActivationRefusesAKeyThatIsNotTheUnits()
@@ -505,8 +506,12 @@ namespace Velledex.Tests.UpgradeStudio
             var notAKey = Execute("EuActivatePlatformOffline", "ABCDEFGHIJKLMNOPQRSTUVWXY", Serial, new UpgradeStudioUser());
             var anotherUnits = Execute("EuActivatePlatformOffline", otherUnitsKey, Serial, new UpgradeStudioUser());
 
-            Assert.Equal(ServiceRequestState.Error, notAKey.RequestState);
-            Assert.Equal(ServiceRequestState.Error, anotherUnits.RequestState);
+            foreach (var result in new[] { notAKey, anotherUnits })
+            {
+                Assert.Equal(ServiceRequestState.Error, result.RequestState);
+                Assert.Contains("[IPS-DORDANOR:20323] Invalid Activation Key.", Assert.IsType<string>(result.ResultContainer));
+            }
+
             Assert.Empty(Directory.GetFiles(_fixture.Folder("DordanorContent"), "*.cmspkg", SearchOption.AllDirectories));
             Assert.False(_fixture.ReadPlatform().RegistrationFlag);
         }

@@ -38,7 +38,6 @@ namespace Velledex.InPlant.Common.Status
         Error,
         Information,
         Failure,
-        AvaException,
         W,
         Connection,
         wsItemUpdated,
