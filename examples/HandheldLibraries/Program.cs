@@ -45,7 +45,6 @@ namespace HandheldLibraries
                             if (e.ElapsedTime == new DateTime())
                                 done.Set();
                         };
-                        glyph.Change(250);
                         glyph.Start(DateTime.Now);
                         glyph.StopAfter(TimeSpan.FromSeconds(1));
                         done.WaitOne(5000);
