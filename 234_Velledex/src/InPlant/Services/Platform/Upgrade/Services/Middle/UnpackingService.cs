@@ -94,8 +94,9 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                 throw new ArgumentException("The install package ID is empty", "installPackageId");
             }
 
-            // An update installs a package one content at a time, each install unpacking it: the
-            // first unpack deleted the archive and left every content in the extraction folder.
+            // An install package this service has unpacked is not unpacked again while the archive
+            // that the unpack deleted is still gone: each content's install finds its contents in
+            // the extraction folder.
             string unpackedArchivePath;
             if (_unpackedArchivePaths.TryGetValue(installPackageId, out unpackedArchivePath) &&
                 !System.IO.File.Exists(unpackedArchivePath))
