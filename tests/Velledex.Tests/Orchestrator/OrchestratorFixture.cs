@@ -5,7 +5,6 @@ using System.Threading;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Helpers;
-using Velledex.InPlant.Common.Logging.Interfaces;
 using Velledex.InPlant.Common.Logging.Log4Net;
 using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
 using Velledex.InPlant.Services.IPS.ConnectionService.Mock;
@@ -111,7 +110,7 @@ namespace Velledex.Tests.Orchestrator
             Container.RegisterType<IDordanorRequestSender, DordanorRequestSender>(new ContainerControlledLifetimeManager());
             Container.Resolve<IDordanorRequestSender>();
             Container.RegisterInstance<ITranscriberService>(new TranscriberService());
-            Container.RegisterInstance<IOrchestratorManager>(new OrchestratorManagerClass(Log, Container));
+            Container.RegisterInstance<IOrchestratorManager>(new OrchestratorManagerClass(new Log4NetLogger(), Container));
             var orchestratorBootstrapper = new OrchestratorBootstrapper(Container);
             orchestratorBootstrapper.RegisterTypes();
             orchestratorBootstrapper.RegisterDordanorMappings();
@@ -119,11 +118,6 @@ namespace Velledex.Tests.Orchestrator
         }
 
         public string Root { get; }
-
-        /// <summary>
-        /// What the orchestrator logged: each work item it ran, completed or saw fail.
-        /// </summary>
-        public RecordingLogger Log { get; } = new RecordingLogger();
 
         public IUnityContainer Container { get; }
 
@@ -204,8 +198,6 @@ namespace Velledex.Tests.Orchestrator
             {
                 Folder(repository);
             }
-
-            Log.Entries.Clear();
         }
 
         public void Dispose()
@@ -234,29 +226,6 @@ namespace Velledex.Tests.Orchestrator
 
             File.WriteAllText(Path.Combine(Root, fileName),
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" + settings + "</appSettings></configuration>");
-        }
-    }
-
-    public sealed class RecordingLogger : ILogger
-    {
-        public List<string> Entries { get; } = new List<string>();
-
-        public bool ShouldLog(LogEntry entry)
-        {
-            return true;
-        }
-
-        public void Log(LogEntry entry)
-        {
-            lock (Entries)
-            {
-                Entries.Add(entry.Message.ToString());
-            }
-        }
-
-        public void LogFormat(LogEntry entry, string format, params object[] args)
-        {
-            Log(new LogEntry(string.Format(format, args), entry.Severity));
         }
     }
 }

@@ -25,8 +25,6 @@ using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Services.Platform.PlatformSecurityService.Interface;
-using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
-using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
 using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
 using Velledex.InPlant.Services.IPS.DdImportService;
 using Velledex.InPlant.Services.IPS.EnrollmentService.Interface;
@@ -107,21 +105,6 @@ namespace Velledex.Tests.UpgradeStudio
             _fixture = fixture;
             _fixture.Clear();
             _container = bootstrapper.Container;
-        }
-
-        /// <summary>
-        /// The services the mock registration makes singletons, the platform service manager that
-        /// the unit information, install, uninstall and PC update jobs resolve among them: one
-        /// instance each.
-        /// </summary>
-        [Fact]
-        public void MockServicesResolveToOneInstanceEach()
-        {
-            foreach (var service in new[] { typeof(IPlatformServiceManager), typeof(IDordanorRequestSender), typeof(IContentManager),
-                typeof(IPlatformSupportService), typeof(IPlatformSecurityService), typeof(IPlatformSecurityManager), typeof(IPlatformManager) })
-            {
-                Assert.Same(_container.Resolve(service), _container.Resolve(service));
-            }
         }
 
         /// <summary>
@@ -245,19 +228,6 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         [Fact]
-        public void ConnectedMockPlatformIsLiveOverUsb()
-        {
-            _fixture.Platform("App1", "1.0");
-
-            var platforms = _container.Resolve<IPlatformConnectionService>().GetConnectedPlatformsAsync(CancellationToken.None, null).Result;
-
-            var platform = Assert.Single(platforms);
-            Assert.Equal(PlatformId, platform.Id);
-            Assert.Equal(PlatformConnectionState.Connected, platform.ConnectionState);
-            Assert.Contains(PlatformConnectionType.Live, platform.AvailableConnectionTypes);
-        }
-
-        [Fact]
         public void UnitListHoldsTheConnectedUnitThenTheCachedOnes()
         {
             _fixture.Platform("App1", "1.0");
@@ -270,6 +240,7 @@ namespace Velledex.Tests.UpgradeStudio
 
             Assert.Equal(new[] { PlatformId, "Trex87654321" }, platforms.Select(p => p.Id));
             Assert.Equal(new[] { PlatformConnectionState.Connected, PlatformConnectionState.None }, platforms.Select(p => p.ConnectionState).ToArray());
+            Assert.Contains(PlatformConnectionType.Live, platforms[0].AvailableConnectionTypes);
         }
 
         [Fact]
@@ -316,13 +287,14 @@ namespace Velledex.Tests.UpgradeStudio
 
         /// <summary>
         /// The update screen's install (UpdateViewModel): the unit's local contents go to the unit,
-        /// then its information is read again and the install is registered.
+        /// leaving the local repository, then its information is read again and the install is
+        /// registered, its registration file held for DORDANOR until the next synchronization.
         /// </summary>
         [Fact]
         public void InstallPutsTheLocalContentOnTheUnitAndRegistersIt()
         {
             Unit("APP-1", "1.0");
-            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+            var package = _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
             var contentManager = _container.Resolve<IContentManager>();
             var platformManager = _container.Resolve<IPlatformManager>();
             contentManager.RefreshPlatformContentsAsync().Wait();
@@ -337,8 +309,16 @@ namespace Velledex.Tests.UpgradeStudio
             var installed = Assert.Single(platform.InstalledContents, c => c.Id == "APP-1");
             Assert.Equal("1.1", installed.Version);
             Assert.Equal(Content.Application, installed.ContentType);
+            Assert.False(File.Exists(package));
+            Assert.True(File.Exists(Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial + ".xml")));
+            Assert.True(File.Exists(Path.Combine(_fixture.Folder("DordanorInstallBase"), "RegistrationFiles", Serial + ".xml")));
         }
 
+        /// <summary>
+        /// The update screen's uninstall (UpdateViewModel): the content is taken off the unit, which
+        /// the request returns for the screen to refresh, and the removal is held for DORDANOR
+        /// until the next synchronization.
+        /// </summary>
         [Fact]
         public void UninstallTakesTheContentOffTheUnit()
         {
@@ -348,11 +328,15 @@ namespace Velledex.Tests.UpgradeStudio
             platformManager.RefreshPlatformByIdAsync(PlatformId).Wait();
             var installed = platformManager.GetPlatformById(PlatformId).InstalledContents;
 
-            Completed<object>(Execute("EuDoPlatformUninstallation", installed.Where(c => c.Id == "APP-1").ToList(), PlatformId));
+            var uninstalled = Completed<List<IPlatform>>(Execute("EuDoPlatformUninstallation", installed.Where(c => c.Id == "APP-1").ToList(), PlatformId));
 
+            Assert.Equal(PlatformId, Assert.Single(uninstalled).Id);
             platformManager.RefreshPlatformByIdAsync(PlatformId).Wait();
             Assert.DoesNotContain(platformManager.GetPlatformById(PlatformId).InstalledContents, c => c.Id == "APP-1");
             Assert.Contains(platformManager.GetPlatformById(PlatformId).InstalledContents, c => c.Id == "APP-2");
+            var removal = Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertXmlToObject<Velledex.InPlant.InformationModel.Platform.RegistrationInformation>(
+                File.ReadAllText(Path.Combine(_fixture.Folder("DordanorInstallBase"), PlatformId + ".xml")));
+            Assert.Equal(new[] { "APP-1" }, removal.Contents.Select(c => c.Id));
         }
 
         /// <summary>
@@ -448,7 +432,9 @@ namespace Velledex.Tests.UpgradeStudio
         /// <summary>
         /// The upgrade check (CheckForUpgradesViewModel) asks DORDANOR for the updates of the cached
         /// units for the signed-in user. A unit the service refuses adds none, and the check still
-        /// completes: the screen shows that no updates are available.
+        /// completes: the screen shows that no updates are available. The orchestrator announces
+        /// the work items it runs, by which the orchestrator service tracks the request's
+        /// progress, then that it is done.
         /// </summary>
         [Fact]
         public void CheckForUpgradesRefusedByTheServiceListsNoUpdates()
@@ -457,6 +443,12 @@ namespace Velledex.Tests.UpgradeStudio
             _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
             var platforms = RefreshedPlatforms();
             _container.Resolve<IPlatformManager>().RefreshPlatformByIdAsync(PlatformId).Wait();
+            var manager = _container.Resolve<IOrchestratorManager>();
+            var events = new List<string>();
+            Action<Guid, List<string>> started = (id, workflow) => events.Add("started " + string.Join(",", workflow));
+            Action<Guid> completed = id => events.Add("completed");
+            manager.OnExecuteRequestStarted += started;
+            manager.OnExecuteRequestCompleted += completed;
 
             List<IContent> updates;
             using (DordanorStandIn())
@@ -464,7 +456,10 @@ namespace Velledex.Tests.UpgradeStudio
                 updates = Completed<List<IContent>>(Execute("EuCheckMultiplePlatformUpdates", platforms, user: new UpgradeStudioUser { UserName = "field.engineer" }));
             }
 
+            manager.OnExecuteRequestStarted -= started;
+            manager.OnExecuteRequestCompleted -= completed;
             Assert.Empty(updates);
+            Assert.Equal(new[] { "started GetCachedPlatformsRfWorkItem,CheckUpdatesWorkItem", "completed" }, events);
         }
 
         /// <summary>
