@@ -31,13 +31,11 @@ namespace EvreRex.Keyboard
     }
 
     /// <summary>
-    /// SizeOptimized stores each type name once and refers to it by number afterwards; Burst
-    /// stores it with every value.
+    /// SizeOptimized stores each type name once and refers to it by number afterwards.
     /// </summary>
     public enum BinarySerializationMode
     {
-        SizeOptimized,
-        Burst
+        SizeOptimized
     }
 
     public class AdvancedSharpSerializerSettings
@@ -373,7 +371,7 @@ namespace EvreRex.Keyboard
                 // -2: the declared type.
                 writer.Write(-2);
             }
-            else if (((SharpSerializerBinarySettings)m_Settings).Mode == BinarySerializationMode.SizeOptimized)
+            else
             {
                 // A known name is written as its number; a new one as -1 and the name.
                 int index;
@@ -387,11 +385,6 @@ namespace EvreRex.Keyboard
                     writer.Write(-1);
                     writer.Write(node.TypeName);
                 }
-            }
-            else
-            {
-                writer.Write(-1);
-                writer.Write(node.TypeName);
             }
             if (node.Kind == KindSimple)
             {

@@ -51,8 +51,7 @@ namespace Velledex.Tests.Handheld
             var files = new Dictionary<string, SharpSerializer>
             {
                 { "xml.bkd", new SharpSerializer(new SharpSerializerXmlSettings()) },
-                { "bin.bkd", new SharpSerializer(new SharpSerializerBinarySettings(BinarySerializationMode.SizeOptimized)) },
-                { "burst.bkd", new SharpSerializer(new SharpSerializerBinarySettings(BinarySerializationMode.Burst)) }
+                { "bin.bkd", new SharpSerializer(new SharpSerializerBinarySettings(BinarySerializationMode.SizeOptimized)) }
             };
             foreach (var file in files)
             {
