@@ -39,7 +39,7 @@ namespace EvreRex.TransparentControls
     private Alignment m_ImageAlignment = Alignment.MiddleCenter;
     private bool m_StretchImage;
     private bool m_PreventFocus;
-    private int m_TextMarginLeft, m_TextMarginTop, m_TextMarginRight, m_TextMarginBottom;
+    private int m_TextMarginLeft, m_TextMarginTop, m_TextMarginBottom;
 
     #endregion
 
@@ -108,12 +108,6 @@ namespace EvreRex.TransparentControls
     {
       get { return m_TextMarginTop; }
       set { if (m_TextMarginTop != value) { m_TextMarginTop = value; RedrawBackground(); } }
-    }
-
-    public int TextMarginRight
-    {
-      get { return m_TextMarginRight; }
-      set { if (m_TextMarginRight != value) { m_TextMarginRight = value; RedrawBackground(); } }
     }
 
     public int TextMarginBottom
@@ -312,7 +306,7 @@ namespace EvreRex.TransparentControls
       if (string.IsNullOrEmpty(Text) || ForeColor == Color.Transparent || Font == null)
         return;
       Rectangle bounds = new Rectangle(TextMarginLeft, TextMarginTop,
-        Width - TextMarginLeft - TextMarginRight, Height - TextMarginTop - TextMarginBottom);
+        Width - TextMarginLeft, Height - TextMarginTop - TextMarginBottom);
       TextWrapper.DrawText(gxOff, bounds, Text, Font, Enabled ? ForeColor : SystemColors.GrayText, TextAlignment, TextWrappingModes.Auto);
     }
 

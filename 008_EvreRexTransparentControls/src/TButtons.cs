@@ -179,18 +179,6 @@ namespace EvreRex.TransparentControls
       set { SetPngImageFromResxString(ref m_PngPressed, ref m_ImagePressed, value, Assembly.GetCallingAssembly()); }
     }
 
-    public string ImageFileNormal
-    {
-      get { return GetPngImageFromFileString(m_PngNormal); }
-      set { SetPngImageFromFileString(ref m_PngNormal, ref m_Image, value); }
-    }
-
-    public string ImageFilePressed
-    {
-      get { return GetPngImageFromFileString(m_PngPressed); }
-      set { SetPngImageFromFileString(ref m_PngPressed, ref m_ImagePressed, value); }
-    }
-
     /// <summary>
     /// The pressed picture while held down, if there is one; otherwise the normal picture.
     /// </summary>

@@ -8,9 +8,6 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 {
     public class EventDrivenUsbConnectionManager : DisposableResourceBase, IConnectionManager
     {
-        private readonly PlatCommUploader _uploader;
-        private readonly DeviceMonitor _deviceMonitor;
-
         public event EventHandler<ConnectionEventArgs> ConnectionAvailable;
 
         public EventDrivenUsbConnectionManager(PlatCommUploader uploader, DeviceMonitor deviceMonitor)
@@ -19,9 +16,6 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
                 throw new ArgumentNullException("uploader");
             if (deviceMonitor == null)
                 throw new ArgumentNullException("deviceMonitor");
-
-            _uploader = uploader;
-            _deviceMonitor = deviceMonitor;
             Sync.FinishInitialization();
         }
 

@@ -22,10 +22,6 @@ namespace Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress
 
         public int Received { get; private set; }
 
-        public IPStatus LastStatus { get; private set; }
-
-        public long LastRoundtripTime { get; private set; }
-
         public IList<PingReply> Replies
         {
             get { return _replies.AsReadOnly(); }
@@ -35,11 +31,9 @@ namespace Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress
         {
             _replies.Add(reply);
             Sent++;
-            LastStatus = reply.Status;
             if (reply.Status == IPStatus.Success)
             {
                 Received++;
-                LastRoundtripTime = reply.RoundtripTime;
             }
         }
     }

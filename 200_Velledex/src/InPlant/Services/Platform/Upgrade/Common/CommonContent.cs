@@ -18,11 +18,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Common
             : base(id, manifest)
         {
             FileNames = fileNames == null ? new string[0] : fileNames.ToArray();
-            TargetFolder = targetFolder;
         }
 
         public string[] FileNames { get; set; }
-
-        public string TargetFolder { get; set; }
     }
 }

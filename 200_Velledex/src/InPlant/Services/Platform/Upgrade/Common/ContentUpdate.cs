@@ -10,11 +10,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Common
     {
         public ContentUpdate(string installPackageId, string contentId)
         {
-            InstallPackageId = installPackageId;
             ContentId = contentId;
         }
-
-        public string InstallPackageId { get; private set; }
 
         public string ContentId { get; private set; }
     }
