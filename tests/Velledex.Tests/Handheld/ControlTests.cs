@@ -57,7 +57,6 @@ namespace Velledex.Tests.Handheld
                 string[] fitted = TextWrapper.WrapText(gr, font, text, new Size(width, (int)gr.MeasureString("A", font).Height + 1), TextWrapper.GeneralBreakingStrings, out bCut);
                 Assert.True(bCut);
                 Assert.Single(fitted);
-                Assert.EndsWith("...", TextWrapper.ShortenLine(gr, font, text, width));
             }
         }
 

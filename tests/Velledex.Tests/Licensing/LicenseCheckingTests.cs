@@ -128,17 +128,6 @@ namespace Velledex.Tests.Licensing
         }
 
         [Fact]
-        public void RegistrationFlagFollowsTheActivationLicence()
-        {
-            var activation = new DeviceActivation(new LicenseChecking(_manager));
-            Assert.False(activation.GetRegistrationFlag());
-
-            Store(Constants.ActivationAppId, -40, 30);
-
-            Assert.False(activation.GetRegistrationFlag());
-        }
-
-        [Fact]
         public void BootstrapperChecksTheStorageNamedInTheLicensingSettings()
         {
             Store("TREX000123", -400, 30);

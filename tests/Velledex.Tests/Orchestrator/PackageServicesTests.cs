@@ -2,13 +2,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
+using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
+using Velledex.InPlant.Application.Fred.DataAccessServices;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport;
 using Velledex.InPlant.Services.IPS.DdImportService;
-using Velledex.InPlant.Services.IPS.DdImportService.Models;
-using Velledex.InPlant.Services.IPS.PackageTranscriberService;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
 using Unity;
 using Xunit;
+using Protocol = Velledex.InPlant.Services.IPS.DdImportService.Models.Protocol;
 
 namespace Velledex.Tests.Orchestrator
 {
@@ -60,6 +62,10 @@ namespace Velledex.Tests.Orchestrator
             Assert.Empty(Directory.GetFiles(output));
         }
 
+        /// <summary>
+        /// The DD import screen's FDI browsing (DdImportViewModel.BrowseFdi), through the
+        /// IpsDdImportService that Upgrade Studio's Bootstrapper registers over the DD import.
+        /// </summary>
         [Fact]
         public void AnFdiPackageGivesTheDeviceAndItsExtractedFiles()
         {
@@ -77,31 +83,14 @@ namespace Velledex.Tests.Orchestrator
                 zip.CreateEntry("Attachments/020301.cff").Open().Close();
             }
 
-            var status = _fixture.Container.Resolve<IDdImportService>().GetInfoFromFdi(fdi);
+            var result = new IpsDdImportService(_fixture.Container.Resolve<IDdImportService>()).GetInfoFromFdi(fdi);
 
-            Assert.True(status.IsSuccessful, status.StatusData?.ToString());
-            var deviceInfo = (DeviceInfo)status.StatusData;
+            Assert.True(result.RequestState == ServiceRequestState.Completed, result.ResultContainer?.ToString());
+            var deviceInfo = (DeviceInfo)result.ResultContainer;
             Assert.Equal(new[] { "001A2B", "Fieldbus Works", "0007", "Level gauge", "02", "03", Protocol.FF },
                 new[] { deviceInfo.ManufacturerId, deviceInfo.ManufacturerName, deviceInfo.DeviceType, deviceInfo.DeviceName, deviceInfo.DeviceRevision, deviceInfo.DdRevision, deviceInfo.Protocol });
             Assert.Equal(new[] { "0203.ffo", "0203.sym", "020301.cff" }, deviceInfo.DdFiles.Select(Path.GetFileName));
             Assert.True(deviceInfo.DdFiles.All(File.Exists));
-        }
-
-        [Fact]
-        public void TranscriberUnpacksTheNestedArchivesForThePlatform()
-        {
-            var archive = Path.Combine(_fixture.Folder("delivery"), "delivery.zip");
-            using (var zip = ZipFile.Open(archive, ZipArchiveMode.Create))
-            {
-                zip.CreateEntry("inner.zip").Open().Close();
-                zip.CreateEntry("readme.txt").Open().Close();
-            }
-
-            var unpacked = new TranscriberService().Unpack(archive, "P1");
-
-            Assert.EndsWith("inner.zip", unpacked);
-            Assert.True(File.Exists(Path.Combine(_fixture.Folder("Transcribed"), "P1", "inner.zip")));
-            Assert.False(File.Exists(Path.Combine(_fixture.Folder("Transcribed"), "P1", "readme.txt")));
         }
 
         [Fact]

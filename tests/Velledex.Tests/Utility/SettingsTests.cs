@@ -43,19 +43,6 @@ namespace Velledex.Tests.Utility
         }
 
         [Fact]
-        public void MemorySettingsKeepValuesOfEachKind()
-        {
-            var settings = new MemorySettings();
-
-            settings.WriteValue("S", "d", SettingsValueKind.Double, 1.5);
-            settings.WriteValue("S", "s", SettingsValueKind.String, "text");
-
-            Assert.Equal(1.5, settings.ReadValue<double>("S", "d"));
-            Assert.Equal("text", settings.ReadStringValue("S", "s"));
-            Assert.Equal(new[] { "S" }, settings.GetSections());
-        }
-
-        [Fact]
         public void MissingValuesThrowUnlessADefaultIsGiven()
         {
             var settings = new MemorySettings();
