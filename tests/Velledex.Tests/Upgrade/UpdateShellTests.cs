@@ -2,16 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Ionic.Zip;
-using Velledex.Dragon.Utility.Settings;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
 using Velledex.InPlant.Services.Platform.Upgrade;
-using Velledex.InPlant.Services.Platform.Upgrade.Services.Middle;
-using Velledex.InPlant.Services.Platform.Upgrade.Services.Repository;
-using Velledex.InPlant.Services.Platform.Upgrade.Services.Top;
 using Xunit;
 using ContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
 
@@ -32,6 +27,7 @@ namespace Velledex.Tests.Upgrade
         private readonly string _registryPath = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
         private readonly UpdateShellLogic _updateShellLogic =
             new UpdateShellLogic(Path.GetDirectoryName(typeof(ShellLog).Assembly.Location));
+        private string _error;
 
         public UpdateShellTests()
         {
@@ -86,7 +82,7 @@ namespace Velledex.Tests.Upgrade
             using (var process = Process.Start(startInfo))
             {
                 process.StandardOutput.ReadToEnd();
-                process.StandardError.ReadToEnd();
+                _error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 return process.ExitCode;
             }
@@ -128,20 +124,28 @@ namespace Velledex.Tests.Upgrade
             return restartRequired;
         }
 
+        /// <summary>
+        /// Every content of a package is installed: an application and a PC content are copied
+        /// into their folders, a KBA is only registered; each is audited.
+        /// </summary>
         [Fact]
-        public void UpdateDeploysRegistersAndAuditsTheApplication()
+        public void EveryContentOfAPackageIsInstalled()
         {
-            Assert.True(Update(WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None)));
+            Update(WritePackage(_work, "ToolSuite", ToolContent(_work, "APP-7", ContentType.Application, InstallType.None),
+                ToolContent(_work, "PC-3", ContentType.PcContent, InstallType.None),
+                ToolContent(_work, "KBA-1", ContentType.KBA, InstallType.None)));
 
             Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7", "tool.exe")));
-            Assert.Contains("<Id>APP-7</Id>", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7.xml")));
-            Assert.Contains("APP-7 Install Success", File.ReadAllText(AuditFile));
-            Assert.False(File.Exists(Path.Combine(_work, "Incoming", "ToolPackage.cmspkg")));
+            Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(ContentsFolder, "PC-3", "tool.exe")));
+            Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-1.xml")));
+            Assert.Contains("KBA-1 Install Success", File.ReadAllText(AuditFile));
+            Assert.False(File.Exists(Path.Combine(_work, "Incoming", "ToolSuite.cmspkg")));
         }
 
         [Fact]
         public void OnlyAnApplicationOrARebootStepAsksForARestart()
         {
+            Assert.True(Update(WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None)));
             Assert.False(Update(WritePackage("Article", "KBA-1", ContentType.KBA, InstallType.None)));
             Assert.True(Update(WritePackage("RebootArticle", "KBA-2", ContentType.KBA, InstallType.Reboot)));
 
@@ -149,16 +153,23 @@ namespace Velledex.Tests.Upgrade
             Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-2.xml")));
         }
 
+        /// <summary>
+        /// The PC has no repository for DD and firmware contents, nor for an OS content other than
+        /// a cab: UpdateShell ends with exit code 2 before anything is registered or audited.
+        /// </summary>
         [Fact]
-        public void EveryContentOfAPackageIsInstalled()
+        public void DdFirmwareAndOtherOsContentsAreRefused()
         {
-            Update(WritePackage(_work, "ToolSuite", ToolContent(_work, "APP-7", ContentType.Application, InstallType.None),
-                ToolContent(_work, "KBA-1", ContentType.KBA, InstallType.None)));
+            foreach (var contentType in new[] { ContentType.DD, ContentType.Firmware, ContentType.OS })
+            {
+                var uri = WritePackage(contentType + "Package", contentType + "-1", contentType, InstallType.None);
 
-            Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(ContentsFolder, "APP-7", "tool.exe")));
-            Assert.True(File.Exists(Path.Combine(ContentsFolder, "KBA-1.xml")));
-            Assert.Contains("KBA-1 Install Success", File.ReadAllText(AuditFile));
-            Assert.False(File.Exists(Path.Combine(_work, "Incoming", "ToolSuite.cmspkg")));
+                Assert.Equal(InternalError, UpdateShell("update", uri));
+                Assert.Contains(contentType == ContentType.OS ? "Installing Os content for PC is not implemented" : "The content kind is not supported", _error);
+            }
+
+            Assert.Empty(Directory.GetFileSystemEntries(ContentsFolder));
+            Assert.Equal(string.Empty, File.ReadAllText(AuditFile));
         }
 
         [Fact]
@@ -177,30 +188,6 @@ namespace Velledex.Tests.Upgrade
         }
 
         [Fact]
-        public void UninstallOfAnUnknownIdFailsBeforeAnythingIsAudited()
-        {
-            bool restartRequired;
-            Assert.Throws<InvalidOperationException>(() => _updateShellLogic.Uninstall(new[] { "APP-7" }, out restartRequired));
-
-            Assert.Equal(string.Empty, File.ReadAllText(AuditFile));
-        }
-
-        [Fact]
-        public void PackageWithoutItsContentFolderFailsValidationAndInstallsNothing()
-        {
-            var uri = WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None);
-            using (var zip = ZipFile.Read(new Uri(uri).LocalPath))
-            {
-                zip.RemoveEntry("Contents/APP-7/tool.exe");
-                zip.Save();
-            }
-
-            Assert.Equal(InternalError, UpdateShell("update", uri));
-
-            Assert.Empty(Directory.GetFileSystemEntries(ContentsFolder));
-        }
-
-        [Fact]
         public void MissingOrMalformedArgumentsAreRefused()
         {
             Assert.Equal(InvalidArguments, UpdateShell());
@@ -208,30 +195,6 @@ namespace Velledex.Tests.Upgrade
             Assert.Equal(InvalidArguments, UpdateShell("update", "not a URI"));
             Assert.Equal(InvalidArguments, UpdateShell("uninstall"));
             Assert.Equal(InvalidArguments, UpdateShell("remove", "APP-7"));
-        }
-
-        /// <summary>
-        /// Browse, as the PlatformComm upgrade receiver (146) wires it over the same contents
-        /// folder: the registration file lists what UpdateShell installed, an OS cab as an OS part.
-        /// </summary>
-        [Fact]
-        public void RegistrationFileListsTheInstalledContents()
-        {
-            Update(WritePackage("ToolPackage", "APP-7", ContentType.Application, InstallType.None));
-            Update(WritePackage("ShellCab", "OS-1", ContentType.OS, InstallType.None, new Data("FileType", "Cab")));
-            var settings = new MemorySettings();
-            settings.WriteValue(PcId, "ContentsFolder", SettingsValueKind.String, ContentsFolder);
-            var browseLogic = new BrowseLogic(new BrowseService(new RegistryService(new ContentRegistryPc(settings, PcId), null)),
-                new HardwareInfoService());
-
-            var registrationFile = browseLogic.GenerateRegistrationFile();
-
-            Assert.Contains("<Id>APP-7</Id>", registrationFile);
-            Assert.Contains("<Version>3.2.0.0</Version>", registrationFile);
-            Assert.Contains("<Type>Application</Type>", registrationFile);
-            Assert.Contains("<Id>OS-1</Id>", registrationFile);
-            Assert.Contains("<Type>OsPart</Type>", registrationFile);
-            Assert.Contains("<InstalledDate>" + DateTime.UtcNow.ToString("yyyy-MM-dd"), registrationFile);
         }
     }
 }

@@ -131,7 +131,9 @@ namespace Velledex.Tests.Upgrade
             var updated = Update(WritePackage("ToolPackage", "APP-7"));
 
             Assert.True(updated.IsSuccessful, updated.ExceptionMessage);
-            Assert.Equal("APP-7", Assert.Single(updated.RegistrationFile.Software.Applications).Id);
+            var application = Assert.Single(updated.RegistrationFile.Software.Applications);
+            Assert.Equal(new[] { "APP-7", "3.2.0.0", "Application" }, new[] { application.Id, application.Version, application.Type.ToString() });
+            Assert.StartsWith(DateTime.UtcNow.ToString("yyyy-MM-dd"), application.InstalledDate);
             Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(_fixture.Work, "Contents", "APP-7", "tool.exe")));
 
             var browsed = _fixture.Manager.ResolvePlatformRegistrationService().GenerateRegistrationFileAsync(
@@ -166,6 +168,7 @@ namespace Velledex.Tests.Upgrade
             Assert.False(Directory.Exists(Path.Combine(_fixture.Work, "Contents", "APP-8")));
 
             Assert.Contains("ExitCode: 2", Uninstall("UNKNOWN-1").ExceptionMessage);
+            Assert.DoesNotContain("UNKNOWN-1", File.ReadAllText(Path.Combine(_fixture.Work, "Audit", "AuditRepository.txt")));
 
             using (var sender = new UpgradeRequestSender(new EndPoint(new PlatformId(_platform), new ApplicationId("UpgradeTestsSender"))))
             {
