@@ -63,11 +63,6 @@ namespace UpgradeStudio.ViewModel
             set { _authenticationMessage = value; RaisePropertyChanged("AuthenticationMessage"); }
         }
 
-        public bool IsLoggedIn
-        {
-            get { return DordanorConnectionInfo.DORDANORUserIsLoggedIn; }
-        }
-
         public async Task SignInAsync()
         {
             if (string.IsNullOrWhiteSpace(UserName))
@@ -103,7 +98,6 @@ namespace UpgradeStudio.ViewModel
             }
             finally
             {
-                RaisePropertyChanged("IsLoggedIn");
                 OnLoginStateChanged();
             }
         }
@@ -115,7 +109,6 @@ namespace UpgradeStudio.ViewModel
             _password = new SecureString();
             UserName = string.Empty;
             AuthenticationMessage = string.Empty;
-            RaisePropertyChanged("IsLoggedIn");
             OnLoginStateChanged();
         }
 

@@ -25,9 +25,6 @@ using Velledex.InPlant.Application.Fred.LanguageResources;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Services.Platform.PlatformSecurityService.Interface;
-using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
-using Velledex.InPlant.Services.IPS.DdImportService;
-using Velledex.InPlant.Services.IPS.EnrollmentService.Interface;
 using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api;
 using Velledex.InPlant.Services.IPS.FtuAdapter;
@@ -403,7 +400,7 @@ namespace Velledex.Tests.UpgradeStudio
             }
 
             Assert.Equal(MainResources.DordanorLoginInvalidCredential, viewModel.AuthenticationMessage);
-            Assert.False(viewModel.IsLoggedIn);
+            Assert.False(DordanorConnectionInfo.DORDANORUserIsLoggedIn);
         }
 
         /// <summary>
