@@ -35,16 +35,6 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
         /// </summary>
         License = 6,
         PdfFiles = 7,
-        Activation = 8,
-        /// <summary>
-        /// Device description package, as the browse logic reports it
-        /// </summary>
-        Dd = 9,
-        /// <summary>
-        /// Application that is part of the operating system
-        /// </summary>
-        OsPart = 10,
-        Kba = 11,
-        Help = 12
+        Activation = 8
     }
 }

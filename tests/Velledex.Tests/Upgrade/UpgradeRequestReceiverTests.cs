@@ -15,6 +15,7 @@ using Velledex.PlatformComm.Interfaces.Requests;
 using Xunit;
 using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 using ContentType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
+using Data = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.Data;
 using InstallType = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.InstallType;
 
 namespace Velledex.Tests.Upgrade
@@ -118,30 +119,35 @@ namespace Velledex.Tests.Upgrade
                 CancellationToken.None, null).Result;
         }
 
-        private UninstallServiceResult Uninstall(string contentId)
+        private UninstallServiceResult Uninstall(params string[] contentIds)
         {
             return _fixture.Manager.ResolvePlatformUninstallService().UninstallAsync(
-                new UninstallServiceSpecifier { PlatformId = _platform, Contents = new[] { new Content { Id = contentId } } },
+                new UninstallServiceSpecifier { PlatformId = _platform, Contents = contentIds.Select(id => new Content { Id = id }).ToArray() },
                 CancellationToken.None, null).Result;
         }
 
         [Fact]
         public void UpdateBrowseAndUninstallRequestsRunThroughUpdateShellAndAnswerWithTheRegistrationFile()
         {
-            var updated = Update(WritePackage("ToolPackage", "APP-7"));
+            var updated = Update(new Uri(UpdateShellTests.WritePackage(_fixture.Work, "ToolPackage",
+                UpdateShellTests.ToolContent(_fixture.Work, "APP-7", ContentType.Application, InstallType.None),
+                UpdateShellTests.ToolContent(_fixture.Work, "KBA-7", ContentType.KBA, InstallType.None),
+                UpdateShellTests.ToolContent(_fixture.Work, "OS-7", ContentType.OS, InstallType.None, new Data("FileType", "Cab")))).LocalPath);
 
             Assert.True(updated.IsSuccessful, updated.ExceptionMessage);
-            var application = Assert.Single(updated.RegistrationFile.Software.Applications);
-            Assert.Equal(new[] { "APP-7", "3.2.0.0", "Application" }, new[] { application.Id, application.Version, application.Type.ToString() });
+            var applications = updated.RegistrationFile.Software.Applications.OrderBy(a => a.Id).ToArray();
+            Assert.Equal(new[] { "APP-7 Application", "KBA-7 KBA", "OS-7 Os" }, applications.Select(a => a.Id + " " + a.Type));
+            var application = applications[0];
+            Assert.Equal("3.2.0.0", application.Version);
             Assert.StartsWith(DateTime.UtcNow.ToString("yyyy-MM-dd"), application.InstalledDate);
             Assert.Equal("tool bytes", File.ReadAllText(Path.Combine(_fixture.Work, "Contents", "APP-7", "tool.exe")));
 
             var browsed = _fixture.Manager.ResolvePlatformRegistrationService().GenerateRegistrationFileAsync(
                 new PlatformRegistrationServiceSpecifier { PlatformId = _platform }, CancellationToken.None, null).Result;
             Assert.True(browsed.IsSuccessful, browsed.ExceptionMessage);
-            Assert.Equal("APP-7", Assert.Single(browsed.RegistrationFile.Software.Applications).Id);
+            Assert.Equal(3, browsed.RegistrationFile.Software.Applications.Count);
 
-            var uninstalled = Uninstall("APP-7");
+            var uninstalled = Uninstall("APP-7", "KBA-7", "OS-7");
             Assert.True(uninstalled.IsSuccessful, uninstalled.ExceptionMessage);
             Assert.Empty(uninstalled.RegistrationFile.Software.Applications);
             Assert.False(Directory.Exists(Path.Combine(_fixture.Work, "Contents", "APP-7")));

@@ -93,11 +93,11 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
                 var appContent = content as ApplicationContent;
                 if (appContent != null)
                 {
-                    // An application flagged as part of the OS is reported as OsPart whatever its
+                    // An application flagged as part of the OS is reported as Os whatever its
                     // manifest type says.
                     if (appContent.IsOsPart)
                     {
-                        app.Type = ContentType.OsPart;
+                        app.Type = ContentType.Os;
                     }
                 }
 
@@ -166,13 +166,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
                     result = ContentType.Firmware;
                     break;
                 case "DD":
-                    result = ContentType.Dd;
+                    result = ContentType.DeviceDescription;
                     break;
                 case "OS":
-                    result = ContentType.OsPart;
+                    result = ContentType.Os;
                     break;
                 case "KBA":
-                    result = ContentType.Kba;
+                    result = ContentType.KBA;
                     break;
                 case "License":
                     result = ContentType.License;
@@ -181,7 +181,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
                     result = ContentType.Activation;
                     break;
                 case "Help":
-                    result = ContentType.Help;
+                    result = ContentType.Manuals;
                     break;
                 case "PdfFiles":
                     result = ContentType.PdfFiles;
@@ -219,7 +219,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
             {
                 Id = device.Id,
                 Name = device.Name,
-                Type = ContentType.Dd,
+                Type = ContentType.DeviceDescription,
                 Publisher = device.Publisher,
                 InstalledDate = device.InstalledDate,
                 Version = "1." + device.DdRev
