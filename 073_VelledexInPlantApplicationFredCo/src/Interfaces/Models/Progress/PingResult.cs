@@ -18,23 +18,9 @@ namespace Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress
 
         public IPAddress Address { get; private set; }
 
-        public int Sent { get; private set; }
-
-        public int Received { get; private set; }
-
-        public IList<PingReply> Replies
-        {
-            get { return _replies.AsReadOnly(); }
-        }
-
         public void AddResult(PingReply reply)
         {
             _replies.Add(reply);
-            Sent++;
-            if (reply.Status == IPStatus.Success)
-            {
-                Received++;
-            }
         }
     }
 }

@@ -10,9 +10,6 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Common
     {
         public ContentUpdate(string installPackageId, string contentId)
         {
-            ContentId = contentId;
         }
-
-        public string ContentId { get; private set; }
     }
 }
