@@ -3,7 +3,8 @@ using System;
 namespace Velledex.InPlant.Services.Platform.Upgrade.Common
 {
     /// <summary>
-    /// Names the install package that holds a newer version of a content.
+    /// The update UpdateNotificationService announces for a content of an install package. No
+    /// subscriber reads the ids it is made from, so it keeps none.
     /// </summary>
     [Serializable]
     public class ContentUpdate
