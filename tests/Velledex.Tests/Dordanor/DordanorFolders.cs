@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Velledex.InPlant.Common.Configurations;
@@ -26,9 +24,9 @@ namespace Velledex.Tests.Dordanor
         {
             Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Root);
-            Endpoint = new Uri(string.Format("http://127.0.0.1:{0}/DordanorService", FreePort()));
-            WriteConfiguration("Dordanor.config", "DordanorServiceEndpoint", Endpoint.ToString(), "DordanorDefaultTimeout", "20");
-            WriteConfiguration("User.config",
+            Endpoint = new Uri(string.Format("http://127.0.0.1:{0}/DordanorService", PlatformComm.MessageTransferTests.FreePort()));
+            WriteConfiguration(Root, "Dordanor.config", "DordanorServiceEndpoint", Endpoint.ToString(), "DordanorDefaultTimeout", "20");
+            WriteConfiguration(Root, "User.config",
                 "IpsContentRepository", Folder("IpsContent"),
                 "IpsRegistrationFileRepository", Folder("IpsRegistrationFiles"),
                 "IpsTranscribedPackagesRepository", Folder("Transcribed") + Path.DirectorySeparatorChar,
@@ -90,7 +88,10 @@ namespace Velledex.Tests.Dordanor
             return new DordanorRequestSender().ProcessRequest(specifier, CancellationToken.None, new Progress<DordanorRequestProgress>()).Result;
         }
 
-        private void WriteConfiguration(string fileName, params string[] keysAndValues)
+        /// <summary>
+        /// A configuration file of the folder, holding the appSettings given as key, value, ...
+        /// </summary>
+        internal static void WriteConfiguration(string root, string fileName, params string[] keysAndValues)
         {
             var settings = string.Empty;
             for (var i = 0; i < keysAndValues.Length; i += 2)
@@ -98,17 +99,8 @@ namespace Velledex.Tests.Dordanor
                 settings += string.Format("<add key=\"{0}\" value=\"{1}\" />", keysAndValues[i], keysAndValues[i + 1]);
             }
 
-            File.WriteAllText(Path.Combine(Root, fileName),
+            File.WriteAllText(Path.Combine(root, fileName),
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" + settings + "</appSettings></configuration>");
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -26,6 +26,7 @@ using Velledex.InPlant.Services.Platform.PlatformServiceManager.Test.Mock;
 using Unity;
 using Velledex.Dragon.Utility.Settings;
 using Unity.Lifetime;
+using Velledex.Tests.Dordanor;
 using Xunit;
 using CmsContent = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
 using OrchestratorManagerClass = Velledex.InPlant.Services.IPS.OrchestratorManager.OrchestratorManager;
@@ -68,7 +69,7 @@ namespace Velledex.Tests.Orchestrator
         {
             Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Root);
-            Write("User.config",
+            DordanorFolders.WriteConfiguration(Root, "User.config",
                 "PlatformRegistrationFileRepository", Folder("Platforms"),
                 "PlatformIncomingRepository", Folder("Incoming"),
                 "EnrolledPlatformRepository", Folder("Enrolled"),
@@ -83,8 +84,8 @@ namespace Velledex.Tests.Orchestrator
                 "ManufacturerIdTable", Path.Combine(Folder("Tables"), "ManufacturerIDTable.xml"));
             // Nothing listens on the endpoint: a request of a signed-in user would find DORDANOR
             // unreachable.
-            Write("Dordanor.config", "DordanorServiceEndpoint", "http://127.0.0.1:9/DordanorService", "DordanorDefaultTimeout", "5");
-            Write("Application.config", "InstallBaseRequestTimeout", "20000", "DefaultLanguage", "en-US");
+            DordanorFolders.WriteConfiguration(Root, "Dordanor.config", "DordanorServiceEndpoint", "http://127.0.0.1:9/DordanorService", "DordanorDefaultTimeout", "5");
+            DordanorFolders.WriteConfiguration(Root, "Application.config", "InstallBaseRequestTimeout", "20000", "DefaultLanguage", "en-US");
             Configuration.User = Path.Combine(Root, "User.config");
             Configuration.Dordanor = Path.Combine(Root, "Dordanor.config");
             Configuration.Application = Path.Combine(Root, "Application.config");
@@ -214,18 +215,6 @@ namespace Velledex.Tests.Orchestrator
             }
 
             Directory.Delete(Root, true);
-        }
-
-        private void Write(string fileName, params string[] keysAndValues)
-        {
-            var settings = string.Empty;
-            for (var i = 0; i < keysAndValues.Length; i += 2)
-            {
-                settings += string.Format("<add key=\"{0}\" value=\"{1}\" />", keysAndValues[i], keysAndValues[i + 1]);
-            }
-
-            File.WriteAllText(Path.Combine(Root, fileName),
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" + settings + "</appSettings></configuration>");
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Diagnostics;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -143,13 +142,10 @@ namespace Velledex.Tests.UpgradeStudio
         /// </summary>
         private IDisposable DordanorStandIn()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var endpoint = string.Format("http://127.0.0.1:{0}/DordanorService", ((IPEndPoint)listener.LocalEndpoint).Port);
-            listener.Stop();
+            var endpoint = string.Format("http://127.0.0.1:{0}/DordanorService", MessageTransferTests.FreePort());
             var configuration = Path.Combine(_fixture.Folder("standin"), "Dordanor.config");
-            File.WriteAllText(configuration, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"DordanorServiceEndpoint\" value=\"" + endpoint
-                + "\" /><add key=\"DordanorDefaultTimeout\" value=\"20\" /></appSettings></configuration>");
+            Dordanor.DordanorFolders.WriteConfiguration(_fixture.Folder("standin"), "Dordanor.config",
+                "DordanorServiceEndpoint", endpoint, "DordanorDefaultTimeout", "20");
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DordanorService.exe");
             var onMono = Type.GetType("Mono.Runtime") != null;
             var process = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? "\"" + exe + "\" " : string.Empty) + endpoint)
