@@ -746,8 +746,6 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
             {
                 this.OnDialogClosed();
             }
-
-            this.RunCloseHandler();
         }
 
         /// <summary>
@@ -944,19 +942,12 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
                 this.OnOkButtonClicked();
             }
 
-            this.RunCloseHandler();
-        }
-
-        /// <summary>
-        /// OK and the dialog's own closing (CloseCommand) both end here. The close handler runs
-        /// once: it is sent to the UI thread and queued after the handlers above have returned, and
-        /// the closing of the dialog that it makes finds it gone.
-        /// </summary>
-        private void RunCloseHandler()
-        {
+            // A title-bar close runs OK too once OK is enabled (the dialogs' Closing handler), and
+            // so does the close the handler makes: the handler is taken once, so it runs once.
             var closeHandler = System.Threading.Interlocked.Exchange(ref CloseHandler, null);
             if (closeHandler != null)
             {
+                // Closing is sent to the UI thread and queued after the OK handlers have returned.
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(closeHandler);
             }
         }

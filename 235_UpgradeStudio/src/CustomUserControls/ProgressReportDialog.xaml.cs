@@ -1,4 +1,4 @@
-using System;
+using System.ComponentModel;
 using System.Windows;
 using Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels;
 
@@ -15,13 +15,20 @@ namespace CustomUserControls
         }
 
         /// <summary>
-        /// However the dialog is closed (OK, or its title bar's close button), its view model's own
-        /// close runs: the job's close handler lifts the main window's overlay and ends the job's
-        /// dialog. The view model runs that handler once, so the close it makes itself ends here.
+        /// A close by the title bar (or Alt+F4) does what OK does once the job has enabled OK: the
+        /// job's close handler lifts the main window's overlay and ends the job's dialog. While OK
+        /// is disabled the job still runs on this dialog's view model, so the dialog stays open.
+        /// The view model takes that handler once, so the close the handler makes, which comes
+        /// here again, runs nothing more.
         /// </summary>
-        private void ProgressReportDialog_OnClosed(object sender, EventArgs e)
+        private void ProgressReportDialog_OnClosing(object sender, CancelEventArgs e)
         {
-            ((ProgressReportDialogViewModel)DataContext).CloseCommand.Execute(null);
+            var viewModel = (ProgressReportDialogViewModel)DataContext;
+            e.Cancel = !viewModel.IsOkEnabled;
+            if (viewModel.IsOkEnabled)
+            {
+                viewModel.OkCommand.Execute(null);
+            }
         }
     }
 }

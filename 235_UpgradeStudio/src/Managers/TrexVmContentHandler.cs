@@ -198,8 +198,9 @@ namespace UpgradeStudio.Managers
             // These fallback positions assume the categories follow the order FDTCatalog, DD,
             // Application, Firmware, OperatingSystem, Kba, Manual; when a type has no category in
             // the list, its content goes to whatever category sits at that fallback position.
-            // Manuals and picklists go to the last category, so the six categories of the Update
-            // and Check for Upgrades pages take every type.
+            // Manuals and picklists go to the last category. Only the types the switch below names
+            // are placed: any other (Update, CorePackage, ServerConfiguration, License, ...) is
+            // dropped, even where the page has a category of that type.
             int tagIndex = 0;
             int ddIndex = 1;
             int appIndex = 2;
@@ -308,7 +309,8 @@ namespace UpgradeStudio.Managers
         {
             #region Get the Content type indexes
             // Same fallback order as in SortContents; a missing category type sends its items to
-            // the category at that position, manuals and picklists to the last category.
+            // the category at that position, manuals and picklists to the last category, and the
+            // types the switch below does not name are dropped.
             int tagIndex = 0;
             int ddIndex = 1;
             int appIndex = 2;
