@@ -203,18 +203,18 @@ namespace UpgradeStudio.ViewModel
                 var srs = new ServiceRequestSpecifier();                
                 srs.ServiceRequestId = svcsTask.Key;
                 srs.PlatformId = svcsTask.Value.Model.Id;
-                // These activations are async void and return at their first await. Each one then
-                // blocks on the reset event on its own thread.
-                ExecuteActivation(srs, svcsTask.Value);
+                // Each activation runs on a task of its own, as a single activation does, so the UI
+                // thread is free to open the dialog that releases them.
+                Task.Factory.StartNew(() => ExecuteActivation(srs, svcsTask.Value));
             }
         }
 
         private async void ExecuteActivation(ServiceRequestSpecifier serviceReqSpec, TrexViewModel tvm)
         {
             // Blocks until LaunchProgressDialog has run on the UI thread, so _progressDialogVm
-            // exists before any failure below is reported to it. The event is auto-reset, so each
-            // Set releases one waiting activation only.
-            _launchProgDialogResetEvt.WaitOne();
+            // exists before any failure below is reported to it. The dialog releases one waiting
+            // activation for each of its rows.
+            _launchProgDialogSemaphore.Wait();
             // reset
             ClearActivationValRes(tvm);
             try
@@ -561,9 +561,10 @@ namespace UpgradeStudio.ViewModel
             ApplicationHandler.SetProgressBackgroundVisbility(Visibility.Visible);
             _progressDialog.Show();
             _progressCtr++;
-            // Releases one ExecuteActivation waiting on this event. When activating all, every
-            // unit's activation waits here, but this dialog launch sets the event only once.
-            _launchProgDialogResetEvt.Set();
+            // Releases one waiting ExecuteActivation for each unit's row: one for a single
+            // activation, every selected unit's when activating all.
+            foreach (var reportItem in reportItems)
+                _launchProgDialogSemaphore.Release();
         }
 
         private void OnProgressReportDialogClose()
@@ -875,7 +876,7 @@ namespace UpgradeStudio.ViewModel
 
         #region Props
 
-        private readonly AutoResetEvent _launchProgDialogResetEvt = new AutoResetEvent(false);
+        private readonly SemaphoreSlim _launchProgDialogSemaphore = new SemaphoreSlim(0);
         private readonly object _progressLock = new object();
         private ILogger _logger;
         private IOrchestratorService _orchestratorService;
