@@ -75,9 +75,9 @@ namespace Velledex.Tests.Dordanor
         [Fact]
         public void CheckUpdatesListsTheNewerAndTheNewContentsOfTheLocalRepository()
         {
-            _folders.Package(IpsPlatformFolder, "APP-1", "1.1");
-            _folders.Package(IpsPlatformFolder, "APP-2", "1.0");
-            _folders.Package(IpsPlatformFolder, "APP-3", "1.0");
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "APP-1", "1.1");
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "APP-2", "1.0");
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "APP-3", "1.0");
 
             var response = CheckUpdates(DordanorRequestType.CheckUpdate, InstallBase(Installed("APP-1", "1.0"), Installed("APP-3", "2.0")));
 
@@ -100,8 +100,8 @@ namespace Velledex.Tests.Dordanor
         [Fact]
         public void LocalContentsListThePlatformsPackagesAndRegistrationFiles()
         {
-            _folders.Package(IpsPlatformFolder, "APP-1", "1.0");
-            _folders.Package(Path.Combine(_folders.Folder("IpsContent"), "210187654321"), "APP-9", "1.0");
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "APP-1", "1.0");
+            DordanorFolders.Package(_folders.Root, Path.Combine(_folders.Folder("IpsContent"), "210187654321"), "APP-9", "1.0");
             RegistrationFile(_folders.Folder("IpsRegistrationFiles"), Serial);
 
             var response = CheckUpdates(DordanorRequestType.CheckLocalContents, InstallBase());
@@ -114,8 +114,8 @@ namespace Velledex.Tests.Dordanor
         [Fact]
         public void PlatformEntitlementListsEveryContentOfTheSubSerialsPlatform()
         {
-            _folders.Package(IpsPlatformFolder, "APP-1", "1.0");
-            _folders.Package(IpsPlatformFolder, "FW-1", "2.0", ContentType.Firmware);
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "APP-1", "1.0");
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "FW-1", "2.0", ContentType.Firmware);
             var installBase = InstallBase();
             installBase.PlatformInformation.SerialNumber = Serial + "_S";
 

@@ -24,8 +24,8 @@ namespace Velledex.Tests.Dordanor
         {
             Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Root);
-            Endpoint = new Uri(string.Format("http://127.0.0.1:{0}/DordanorService", PlatformComm.MessageTransferTests.FreePort()));
-            WriteConfiguration(Root, "Dordanor.config", "DordanorServiceEndpoint", Endpoint.ToString(), "DordanorDefaultTimeout", "20");
+            var endpoint = string.Format("http://127.0.0.1:{0}/DordanorService", PlatformComm.MessageTransferTests.FreePort());
+            WriteConfiguration(Root, "Dordanor.config", "DordanorServiceEndpoint", endpoint, "DordanorDefaultTimeout", "20");
             WriteConfiguration(Root, "User.config",
                 "IpsContentRepository", Folder("IpsContent"),
                 "IpsRegistrationFileRepository", Folder("IpsRegistrationFiles"),
@@ -40,8 +40,6 @@ namespace Velledex.Tests.Dordanor
 
         public string Root { get; }
 
-        public Uri Endpoint { get; }
-
         public string Folder(string name)
         {
             return Path.Combine(Root, name);
@@ -55,11 +53,12 @@ namespace Velledex.Tests.Dordanor
         }
 
         /// <summary>
-        /// A CMS package holding one content file, written into the folder.
+        /// A CMS package holding one content file, written into the folder; its source and the
+        /// packing's temp folder go under the root.
         /// </summary>
-        public string Package(string folder, string id, string version, ContentType contentType = ContentType.Application)
+        internal static string Package(string root, string folder, string id, string version, ContentType contentType = ContentType.Application)
         {
-            var source = Path.Combine(Root, "sources", id + "_" + version, id + ".bin");
+            var source = Path.Combine(root, "sources", id + "_" + version, id + ".bin");
             Directory.CreateDirectory(Path.GetDirectoryName(source));
             File.WriteAllText(source, id + " " + version);
             var content = new Content
@@ -67,17 +66,17 @@ namespace Velledex.Tests.Dordanor
                 Id = id, FileName = id + ".bin", Version = version, Location = source, Description = id,
                 ContentTypeDetail = new ContentTypeDetail(contentType, new Data[0])
             };
-            var name = Helper.CreateCmsPackage(content, null, folder, Path.Combine(Root, "writeTemp")).Result;
+            var name = Helper.CreateCmsPackage(content, null, folder, Path.Combine(root, "writeTemp")).Result;
             return Path.Combine(folder, name);
         }
 
-        public static DordanorRequestHeader Header(DordanorRequestType requestType, string userName = null)
+        public static DordanorRequestHeader Header(DordanorRequestType requestType)
         {
             return new DordanorRequestHeader
             {
                 RequestId = Guid.NewGuid(),
                 RequestType = requestType,
-                AuthenticationCredentials = new DordanorAuthenticationCredentials { UserName = userName, Password = userName == null ? null : "not-a-password" },
+                AuthenticationCredentials = new DordanorAuthenticationCredentials(),
                 IsResposeRequired = true,
                 TimeStamp = DateTime.Now
             };

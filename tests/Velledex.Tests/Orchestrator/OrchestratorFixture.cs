@@ -11,7 +11,6 @@ using Velledex.InPlant.Services.IPS.ConnectionService.Mock;
 using Velledex.InPlant.Services.IPS.DdImportService;
 using Velledex.InPlant.Services.IPS.DdImportService.Top;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Velledex.InPlant.Services.IPS.DORDANOR.Service;
 using Velledex.InPlant.Services.IPS.EnrollmentService.Interface;
 using Velledex.InPlant.Services.IPS.EnrollmentService.Mock;
@@ -28,7 +27,6 @@ using Velledex.Dragon.Utility.Settings;
 using Unity.Lifetime;
 using Velledex.Tests.Dordanor;
 using Xunit;
-using CmsContent = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
 using OrchestratorManagerClass = Velledex.InPlant.Services.IPS.OrchestratorManager.OrchestratorManager;
 
 namespace Velledex.Tests.Orchestrator
@@ -168,18 +166,9 @@ namespace Velledex.Tests.Orchestrator
         /// <summary>
         /// A CMS package holding one content file, written into the folder.
         /// </summary>
-        public string Package(string folder, string id, string version, CmsContent.ContentType contentType = CmsContent.ContentType.Application)
+        public string Package(string folder, string id, string version)
         {
-            var source = Path.Combine(Root, "sources", id + "_" + version, id + ".bin");
-            Directory.CreateDirectory(Path.GetDirectoryName(source));
-            File.WriteAllText(source, id + " " + version);
-            var content = new CmsContent.Content
-            {
-                Id = id, FileName = id + ".bin", Version = version, Location = source, Description = id,
-                ContentTypeDetail = new CmsContent.ContentTypeDetail(contentType, new CmsContent.Data[0])
-            };
-            Directory.CreateDirectory(folder);
-            return Path.Combine(folder, Helper.CreateCmsPackage(content, null, folder, Path.Combine(Root, "writeTemp")).Result);
+            return DordanorFolders.Package(Root, folder, id, version);
         }
 
         /// <summary>
