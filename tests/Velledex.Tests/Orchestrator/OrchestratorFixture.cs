@@ -5,29 +5,12 @@ using System.Threading;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Helpers;
-using Velledex.InPlant.Common.Logging.Log4Net;
-using Velledex.InPlant.Services.IPS.ConnectionService.Interface;
-using Velledex.InPlant.Services.IPS.ConnectionService.Mock;
-using Velledex.InPlant.Services.IPS.DdImportService;
-using Velledex.InPlant.Services.IPS.DdImportService.Top;
-using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces;
-using Velledex.InPlant.Services.IPS.DORDANOR.Service;
-using Velledex.InPlant.Services.IPS.EnrollmentService.Interface;
-using Velledex.InPlant.Services.IPS.EnrollmentService.Mock;
-using Velledex.InPlant.Services.IPS.Orchestrator;
-using Velledex.InPlant.Services.IPS.Orchestrator.Bootstrapping;
 using Velledex.InPlant.Services.IPS.Orchestrator.Interfaces;
 using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
-using Velledex.InPlant.Services.IPS.PackageTranscriberService;
-using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
-using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
-using Velledex.InPlant.Services.Platform.PlatformServiceManager.Test.Mock;
 using Unity;
 using Velledex.Dragon.Utility.Settings;
-using Unity.Lifetime;
 using Velledex.Tests.Dordanor;
 using Xunit;
-using OrchestratorManagerClass = Velledex.InPlant.Services.IPS.OrchestratorManager.OrchestratorManager;
 
 namespace Velledex.Tests.Orchestrator
 {
@@ -101,18 +84,7 @@ namespace Velledex.Tests.Orchestrator
                 }
             }
 
-            Container = new UnityContainer();
-            Container.RegisterInstance<IConnectionService>(new MockConnectionService());
-            Container.RegisterInstance<IDdImportService>(new DdImportService());
-            Container.RegisterInstance<IEnrollmentService>(new FileEnrollmentService(new Log4NetLogger()));
-            Container.RegisterType<IPlatformServiceManager, FilePlatformServiceManager>(new ContainerControlledLifetimeManager());
-            Container.RegisterType<IDordanorRequestSender, DordanorRequestSender>(new ContainerControlledLifetimeManager());
-            Container.Resolve<IDordanorRequestSender>();
-            Container.RegisterInstance<ITranscriberService>(new TranscriberService());
-            Container.RegisterInstance<IOrchestratorManager>(new OrchestratorManagerClass(new Log4NetLogger(), Container));
-            var orchestratorBootstrapper = new OrchestratorBootstrapper(Container);
-            orchestratorBootstrapper.RegisterTypes();
-            orchestratorBootstrapper.RegisterDordanorMappings();
+            Container = new UpgradeStudio.MockBootstrapperFixture().Container;
             Manager = Container.Resolve<IOrchestratorManager>();
         }
 

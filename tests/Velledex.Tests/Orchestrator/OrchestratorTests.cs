@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Velledex.InPlant.Common.DataTransferObjects;
-using Velledex.InPlant.Common.Helpers;
 using Velledex.InPlant.Services.IPS.Orchestrator;
 using Velledex.InPlant.Services.IPS.Orchestrator.Common;
 using Xunit;
@@ -13,8 +12,8 @@ using ContentType = Velledex.InPlant.Common.DataTransferObjects.Types.ContentTyp
 namespace Velledex.Tests.Orchestrator
 {
     /// <summary>
-    /// Orchestrator requests run through OrchestratorManager.ExecuteAsync with the program's
-    /// registrations.
+    /// Orchestrator requests run through OrchestratorManager.ExecuteAsync, the manager of Upgrade
+    /// Studio's Bootstrapper's "mock" registration.
     /// </summary>
     [Collection("Orchestrator")]
     public class OrchestratorTests
@@ -67,24 +66,6 @@ namespace Velledex.Tests.Orchestrator
             {
                 _reports.Add(value);
             }
-        }
-
-        [Fact]
-        public void CheckPcComponentUpdateListsWhatThePcLacks()
-        {
-            var pc = _fixture.Platform("PC-1", "1.0", "PC-3", "1.0");
-            File.Delete(Path.Combine(_fixture.Folder("Platforms"), Serial + ".xml"));
-            pc.SystemId = pc.SystemAttributes.Name = pc.SystemAttributes.SerialNumber = "PC";
-            pc.ConvertObjectToXmlAndSaveToFile(Path.Combine(_fixture.Folder("Platforms"), "PC.xml"));
-            var repository = Path.Combine(_fixture.Folder("IpsContent"), "PC");
-            _fixture.Package(repository, "PC-1", "1.1");
-            _fixture.Package(repository, "PC-2", "1.0");
-            _fixture.Package(repository, "PC-3", "1.0");
-
-            var result = _fixture.Execute<CheckPcComponentUpdateOrchestratorResult>(new CheckPcComponentUpdateOrchestratorSpecifier { PlatformId = "PC" });
-
-            Succeeded(result);
-            Assert.Equal(new[] { "PC-1", "PC-2" }, result.Contents.Select(c => c.Id).OrderBy(i => i));
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using System.IO.Compression;
 using System.Linq;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.States;
-using Velledex.InPlant.Application.Fred.DataAccessServices;
+using Velledex.InPlant.Application.Fred.DataAccessServices.Interfaces;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport;
 using Velledex.InPlant.Services.IPS.DdImportService;
 using Velledex.InPlant.Services.IPS.PackageTranscriberService.Interface;
@@ -64,7 +64,8 @@ namespace Velledex.Tests.Orchestrator
 
         /// <summary>
         /// The DD import screen's FDI browsing (DdImportViewModel.BrowseFdi), through the
-        /// IpsDdImportService that Upgrade Studio's Bootstrapper registers over the DD import.
+        /// IpsDdImportService that Upgrade Studio's Bootstrapper registers over the DD import as
+        /// IPlatformDdImportService.
         /// </summary>
         [Fact]
         public void AnFdiPackageGivesTheDeviceAndItsExtractedFiles()
@@ -83,7 +84,7 @@ namespace Velledex.Tests.Orchestrator
                 zip.CreateEntry("Attachments/020301.cff").Open().Close();
             }
 
-            var result = new IpsDdImportService(_fixture.Container.Resolve<IDdImportService>()).GetInfoFromFdi(fdi);
+            var result = _fixture.Container.Resolve<IPlatformDdImportService>().GetInfoFromFdi(fdi);
 
             Assert.True(result.RequestState == ServiceRequestState.Completed, result.ResultContainer?.ToString());
             var deviceInfo = (DeviceInfo)result.ResultContainer;

@@ -40,8 +40,9 @@ namespace Velledex.Tests.UpgradeStudio
     /// <summary>
     /// Upgrade Studio's services as its Bootstrapper registers them for FredBootstrapSetting
     /// "mock": the constructor's two registration steps, its validation rules and its mock
-    /// registration (ConfigureContainerUsingMocks), run once as the program runs them at its start,
-    /// over the folders of the orchestrator fixture's User.config. The constructor itself first asks
+    /// registration (ConfigureContainerUsingMocks), run as the program runs them at its start. The
+    /// orchestrator fixture builds it once, over the folders of its User.config, for the
+    /// orchestrator, package services and Upgrade Studio tests. The constructor itself first asks
     /// WPF whether a designer runs it (PresentationFramework, which Mono does not have).
     /// </summary>
     public sealed class MockBootstrapperFixture
@@ -89,18 +90,18 @@ namespace Velledex.Tests.UpgradeStudio
     /// what the screen shows.
     /// </summary>
     [Collection("Orchestrator")]
-    public class UpgradeStudioTests : IClassFixture<MockBootstrapperFixture>
+    public class UpgradeStudioTests
     {
         private const string PlatformId = OrchestratorFixture.PlatformId;
         private const string Serial = OrchestratorFixture.Serial;
         private readonly OrchestratorFixture _fixture;
         private readonly IUnityContainer _container;
 
-        public UpgradeStudioTests(OrchestratorFixture fixture, MockBootstrapperFixture bootstrapper)
+        public UpgradeStudioTests(OrchestratorFixture fixture)
         {
             _fixture = fixture;
             _fixture.Clear();
-            _container = bootstrapper.Container;
+            _container = fixture.Container;
         }
 
         /// <summary>
@@ -254,28 +255,31 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
-        /// The splash screen's check (PcUpdateViewModel through PcUpdateManager). Its install goes
-        /// to the platform install service as a unit's does (see the unit install below); the file
-        /// install service finds a registration file by the platform id less its first four
-        /// characters, which a short host name does not have.
+        /// The splash screen's check (PcUpdateViewModel through PcUpdateManager): a component the
+        /// PC lacks or has at a lower version is an update, one it has at the repository's version
+        /// is not. Its install goes to the platform install service as a unit's does (see the unit
+        /// install below); the file install service finds a registration file by the platform id
+        /// less its first four characters, which a short host name does not have.
         /// </summary>
         [Fact]
         public void PcUpdateCheckFindsTheDownloadedPcComponentToInstall()
         {
             var host = PlatformConstants.HostName;
-            var pc = _fixture.Platform("PC-1", "0.9");
+            var pc = _fixture.Platform("PC-1", "0.9", "PC-3", "1.0");
             File.Delete(Path.Combine(_fixture.Folder("Platforms"), Serial + ".xml"));
             pc.SystemId = pc.SystemAttributes.Name = pc.SystemAttributes.SerialNumber = host;
-            pc.Software.Applications[0].InstalledDate = "2024-01-05T10:00:00";
+            pc.Software.Applications.ForEach(a => a.InstalledDate = "2024-01-05T10:00:00");
             Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(pc, Path.Combine(_fixture.Folder("Platforms"), host + ".xml"));
             _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), host), "PC-1", "1.0");
+            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), host), "PC-2", "1.0");
+            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), host), "PC-3", "1.0");
             var pcUpdateManager = _container.Resolve<PcUpdateManager>();
             pcUpdateManager.Initialize().Wait();
 
-            // The package is in the local repository already: the update was started, its
+            // The packages are in the local repository already: the update was started, their
             // download is what is left to install.
             Assert.Equal(UpdateStatus.UpdatingStarted, pcUpdateManager.HasPcUpdates().Result);
-            Assert.Equal(new[] { "1.0" }, pcUpdateManager.DownloadPcUpdates().Result.Select(c => c.Version));
+            Assert.Equal(new[] { "PC-1 1.0", "PC-2 1.0" }, pcUpdateManager.DownloadPcUpdates().Result.Select(c => c.Id + " " + c.Version).OrderBy(c => c));
         }
 
         /// <summary>
