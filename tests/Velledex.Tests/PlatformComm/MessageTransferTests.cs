@@ -22,53 +22,6 @@ namespace Velledex.Tests.PlatformComm
     public class MessageTransferTests
     {
         [Fact]
-        public void AMessageSentByOnePlatformArrivesAtTheOther()
-        {
-            var received = new List<MessageReceivedEventArgs>();
-            var connecting = new Side("B", FreePort());
-            var listening = new Side("A", FreePort());
-            try
-            {
-                listening.Transfer.MessageReceived += (s, e) => { lock (received) received.Add(e); };
-                listening.Transfer.StartMessageManagement();
-                connecting.Transfer.StartMessageManagement();
-                connecting.Transfer.RequestForConnection("A");
-
-                Assert.True(WaitFor(() => connecting.Platforms.Platforms.Any(p => p.Name == "A")
-                    && listening.Platforms.Platforms.Any(p => p.Name == "B")));
-                Assert.True(WaitFor(() => connecting.Service.Has("A")));
-
-                var message = new Message { Body = "hello" };
-                message.Header.Type = MessageType.Request;
-                message.Header.Task = "Greeting";
-                message.Header.SourceAddress = new Address { Server = "B", Application = "SENDER" };
-                message.Header.DestinationAddress = new Address { Server = "A", Application = "RECEIVER" };
-                message.Header.EnsureIdExist();
-                Assert.NotNull(connecting.Transfer.Send(message));
-
-                Assert.True(WaitFor(() => { lock (received) return received.Count == 1; }));
-                var arrived = received[0];
-                Assert.Equal("B", arrived.PlatformName);
-                Assert.Equal("hello", arrived.Message.Body);
-                Assert.Equal(message.Header.Id, arrived.Message.Header.Id);
-                Assert.Equal("RECEIVER", arrived.Message.Header.DestinationAddress.Application);
-
-                var confirmations = new List<MessageConfirmationReceivedEventArgs>();
-                connecting.Transfer.MessageConfirmationReceived += (s, e) => { lock (confirmations) confirmations.Add(e); };
-                Assert.NotNull(listening.Transfer.ConfirmReceiving("B", message.Header.Id, ConfirmationType.Delivered));
-                Assert.True(WaitFor(() => { lock (confirmations) return confirmations.Count == 1; }));
-                Assert.Equal(message.Header.Id, confirmations[0].MessageId);
-                Assert.Equal(ConfirmationType.Delivered, confirmations[0].ConfirmationType);
-                Assert.Equal("A", confirmations[0].PlatformName);
-            }
-            finally
-            {
-                connecting.Transfer.Dispose();
-                listening.Transfer.Dispose();
-            }
-        }
-
-        [Fact]
         public void AMessageToAnUnknownPlatformIsNotSent()
         {
             var side = new Side("A", FreePort());

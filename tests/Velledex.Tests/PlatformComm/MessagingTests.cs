@@ -46,6 +46,7 @@ namespace Velledex.Tests.PlatformComm
                 Assert.Equal(message.Header.Id, received[0].Header.Id);
                 Assert.True(MessageTransferTests.WaitFor(() => { lock (results) return results.Count == 1; }));
                 Assert.Equal(MessageDeliveryResult.Delivered, results[0]);
+                Assert.True(MessageTransferTests.WaitFor(() => sideA.Service.Has("B")));
                 Assert.True(MessageTransferTests.WaitFor(() => !hostA.Storage.GetHeaders().Any() && !hostB.Storage.GetHeaders().Any()));
             }
             finally
