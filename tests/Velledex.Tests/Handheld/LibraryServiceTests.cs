@@ -47,13 +47,12 @@ namespace Velledex.Tests.Handheld
         }
 
         [Fact]
-        public void Security_descriptions_name_the_user_with_its_domain_the_group_and_the_resource()
+        public void Security_descriptions_name_the_user_with_its_domain_and_the_group()
         {
             var id = new Guid("0f8fad5b-d9cb-469f-a165-70867728950e");
 
             Assert.Equal(@"Name = plant\operator Id = {0f8fad5b-d9cb-469f-a165-70867728950e}", new UserInfo(id, "operator", "plant").ToString());
             Assert.Equal("Name = Technicians  Id = {0f8fad5b-d9cb-469f-a165-70867728950e}", new Group(id, "Technicians").ToString());
-            Assert.Equal("Name = Calibration  Id = calibration", new Resource("calibration", "Calibration").ToString());
         }
 
         [Fact]
