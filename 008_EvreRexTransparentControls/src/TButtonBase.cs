@@ -39,7 +39,7 @@ namespace EvreRex.TransparentControls
     private Alignment m_ImageAlignment = Alignment.MiddleCenter;
     private bool m_StretchImage;
     private bool m_PreventFocus;
-    private int m_TextMarginLeft, m_TextMarginTop, m_TextMarginBottom;
+    private int m_TextMarginLeft, m_TextMarginBottom;
 
     #endregion
 
@@ -102,12 +102,6 @@ namespace EvreRex.TransparentControls
     {
       get { return m_TextMarginLeft; }
       set { if (m_TextMarginLeft != value) { m_TextMarginLeft = value; RedrawBackground(); } }
-    }
-
-    public int TextMarginTop
-    {
-      get { return m_TextMarginTop; }
-      set { if (m_TextMarginTop != value) { m_TextMarginTop = value; RedrawBackground(); } }
     }
 
     public int TextMarginBottom
@@ -305,8 +299,8 @@ namespace EvreRex.TransparentControls
     {
       if (string.IsNullOrEmpty(Text) || ForeColor == Color.Transparent || Font == null)
         return;
-      Rectangle bounds = new Rectangle(TextMarginLeft, TextMarginTop,
-        Width - TextMarginLeft, Height - TextMarginTop - TextMarginBottom);
+      Rectangle bounds = new Rectangle(TextMarginLeft, 0,
+        Width - TextMarginLeft, Height - TextMarginBottom);
       TextWrapper.DrawText(gxOff, bounds, Text, Font, Enabled ? ForeColor : SystemColors.GrayText, TextAlignment, TextWrappingModes.Auto);
     }
 
