@@ -933,6 +933,21 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
         }
 
         /// <summary>
+        /// The dialog's own closing (its title bar, Alt+F4, or the close the job's handler makes):
+        /// once the job has enabled OK it does what OK does and answers true; while OK is disabled
+        /// the job still runs on this view model, so it answers false and the dialog stays open.
+        /// </summary>
+        public bool CloseAsOk()
+        {
+            if (IsOkEnabled)
+            {
+                OkCommand.Execute(null);
+            }
+
+            return IsOkEnabled;
+        }
+
+        /// <summary>
         /// Execute Ok command.
         /// </summary>
         private void ExecuteOkCommand()
@@ -942,8 +957,8 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
                 this.OnOkButtonClicked();
             }
 
-            // A title-bar close runs OK too once OK is enabled (the dialogs' Closing handler), and
-            // so does the close the handler makes: the handler is taken once, so it runs once.
+            // CloseAsOk runs OK too, also for the close the handler makes: the handler is taken
+            // once, so it runs once.
             var closeHandler = System.Threading.Interlocked.Exchange(ref CloseHandler, null);
             if (closeHandler != null)
             {

@@ -15,20 +15,11 @@ namespace CustomUserControls
         }
 
         /// <summary>
-        /// A close by the title bar (or Alt+F4) does what OK does once the job has enabled OK: the
-        /// job's close handler lifts the main window's overlay and ends the job's dialog. While OK
-        /// is disabled the job still runs on this dialog's view model, so the dialog stays open.
-        /// The view model takes that handler once, so the close the handler makes, which comes
-        /// here again, runs nothing more.
+        /// However the dialog is closed, it closes only as OK would (see the view model's CloseAsOk).
         /// </summary>
         private void ProgressReportDialog2_OnClosing(object sender, CancelEventArgs e)
         {
-            var viewModel = (ProgressReportDialogViewModel)DataContext;
-            e.Cancel = !viewModel.IsOkEnabled;
-            if (viewModel.IsOkEnabled)
-            {
-                viewModel.OkCommand.Execute(null);
-            }
+            e.Cancel = !((ProgressReportDialogViewModel)DataContext).CloseAsOk();
         }
     }
 }
