@@ -272,8 +272,8 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
                         int colIndex;
                         for (colIndex = 0; colIndex < Records.Count; colIndex++)
                         {
-                            // A set null bit gives null, which the row stores as DBNull.
-                            recRow[colIndex] = ((BitArray)NullBits[colIndex])[recordIndex] ? null : ((Array)Records[colIndex]).GetValue(recordIndex);
+                            // A set null bit gives DBNull, which the row stores as is.
+                            recRow[colIndex] = ((BitArray)NullBits[colIndex])[recordIndex] ? DBNull.Value : ((Array)Records[colIndex]).GetValue(recordIndex);
                         }
                         // Row states are kept per row, not per record, so the row counter i is
                         // used rather than recordIndex.
@@ -295,7 +295,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
                                 {
                                     if (!dt.Columns[iCol].ReadOnly) // Only setting the ReadOnly columns causes errors
                                     {
-                                        newRow[iCol] = ((BitArray)NullBits[iCol])[recordIndex] ? null : ((Array)Records[iCol]).GetValue(recordIndex);
+                                        newRow[iCol] = ((BitArray)NullBits[iCol])[recordIndex] ? DBNull.Value : ((Array)Records[iCol]).GetValue(recordIndex);
                                     }
                                 }
                                 newRow.EndEdit();
