@@ -24,7 +24,13 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
         {
             if (e.Type.IsGenericType)
             {
-                e.Result = e.Type.GetGenericTypeDefinition().IsSubclassOf(typeof(EqualityComparer<>));
+                for (Type baseType = e.Type.BaseType; baseType != null; baseType = baseType.BaseType)
+                {
+                    if (baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>))
+                    {
+                        e.Result = true;
+                    }
+                }
             }
         }
 
