@@ -147,7 +147,8 @@ namespace EvreRex.Charts
 				{
 					// A bad format string breaks into an attached debugger and otherwise leaves
 					// strLabel as the plain label text.
-					System.Diagnostics.Debugger.Break();
+					if (System.Diagnostics.Debugger.IsAttached)
+						System.Diagnostics.Debugger.Break();
 				}
 			}
 			else if (aDataValue.IsValueShownAsLabel)
@@ -377,14 +378,12 @@ namespace EvreRex.Charts
 				Point ptTo = new Point(iX, anOrigo.Y);
 				int length = MinorTickLength;
 				// Label ticks take precedence over major ticks when a value is a multiple of both.
-				// The exact float remainder test relies on value accumulating without rounding
-				// drift.
-				if (value % LabelTickInterval == 0.0)
+				if (IsTickMultiple(value, LabelTickInterval, MinorTickInterval))
 				{
 					tickType = TickTypes.Label;
 					length = LabelTickLength;
 				}
-				else if (value % MajorTickInterval == 0.0)
+				else if (IsTickMultiple(value, MajorTickInterval, MinorTickInterval))
 				{
 					tickType = TickTypes.Major;
 					length = MajorTickLength;
@@ -428,7 +427,7 @@ namespace EvreRex.Charts
 				}
 
 				sampleCount++;
-				value += MinorTickInterval;
+				value = MinValue + sampleCount * MinorTickInterval;
 				x += x_Dist;
 			}
 			pnLabelTics.Dispose();

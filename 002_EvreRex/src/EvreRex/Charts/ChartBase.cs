@@ -140,6 +140,15 @@ namespace EvreRex.Charts
 			base.Dispose(disposing);
 		}
 
+		/// <summary>
+		/// A tick value counts as a multiple of an interval when it lies within a thousandth of a
+		/// minor step of one, so float rounding does not drop label and major ticks.
+		/// </summary>
+		protected static bool IsTickMultiple(double aValue, double aInterval, double aStep)
+		{
+			return Math.Abs(Math.IEEERemainder(aValue, aInterval)) < Math.Abs(aStep) / 1000.0;
+		}
+
 		private void Set<T>(ref T field, T value)
 		{
 			if (!object.Equals(field, value))

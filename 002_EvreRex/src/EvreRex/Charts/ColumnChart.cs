@@ -172,8 +172,8 @@ namespace EvreRex.Charts
 				for (float y = m_Origin.Y; Math.Round(y) >= m_YAxisEnd.Y; y -= step, value += MinorTickInterval)
 				{
 					int iY = (int)Math.Round(y);
-					TickTypes type = (LabelTickInterval > 0 && value % LabelTickInterval == 0) ? TickTypes.Label
-						: (MajorTickInterval > 0 && value % MajorTickInterval == 0) ? TickTypes.Major : TickTypes.Minor;
+					TickTypes type = (LabelTickInterval > 0 && IsTickMultiple(value, LabelTickInterval, MinorTickInterval)) ? TickTypes.Label
+						: (MajorTickInterval > 0 && IsTickMultiple(value, MajorTickInterval, MinorTickInterval)) ? TickTypes.Major : TickTypes.Minor;
 					int length = type == TickTypes.Label ? LabelTickLength : type == TickTypes.Major ? MajorTickLength : MinorTickLength;
 					Pen pen = type == TickTypes.Label ? labelPen : type == TickTypes.Major ? majorPen : minorPen;
 					if (pen.Color != Color.Transparent)
