@@ -75,7 +75,13 @@ namespace EvreRex.Charts
 				// still raises "FillColor".
 				if(!object.ReferenceEquals(m_FillColor, value))
 				{
+					if(m_FillColor != null)
+						m_FillColor.PropertyChanged -= new PropertyChangedEventHandler(OnFillColor_PropertyChanged);
+
 					m_FillColor = value;
+
+					if(m_FillColor != null)
+						m_FillColor.PropertyChanged += new PropertyChangedEventHandler(OnFillColor_PropertyChanged);
 
 					OnPropertyChanged(new PropertyChangedEventArgs("FillColor"));
 				}
