@@ -119,6 +119,12 @@ namespace EvreRex.Charts
 					dataValue.PropertyChanged -= new PropertyChangedEventHandler(DataValue_PropertyChanged);
 			}
 
+		}
+
+		protected override void OnClearComplete()
+		{
+			base.OnClearComplete();
+
 			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
 		}
 
@@ -131,6 +137,21 @@ namespace EvreRex.Charts
 				dataValue.PropertyChanged += new PropertyChangedEventHandler(DataValue_PropertyChanged);
 
 			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+		}
+
+		protected override void OnSetComplete(int index, object oldValue, object newValue)
+		{
+			base.OnSetComplete(index, oldValue, newValue);
+
+			DataValue oldDataValue = oldValue as DataValue;
+			if(oldDataValue != null)
+				oldDataValue.PropertyChanged -= new PropertyChangedEventHandler(DataValue_PropertyChanged);
+
+			DataValue newDataValue = newValue as DataValue;
+			if(newDataValue != null)
+				newDataValue.PropertyChanged += new PropertyChangedEventHandler(DataValue_PropertyChanged);
+
+			OnPropertyChanged(new PropertyChangedEventArgs(string.Empty));
 		}
 
 		protected override void OnRemoveComplete(int index, object value)
