@@ -847,7 +847,7 @@ namespace EvreRex.Common
                         {
                             IntPtr hdc = gfx.GetHdc();
                             RECT rectDraw = new RECT(destinationRectangle);
-                            m_ImagingApiImage.Draw(hdc, ref rectDraw, IntPtr.Zero);
+                            m_ImagingApiImage.Draw(hdc, rectDraw, IntPtr.Zero);
                             gfx.ReleaseHdc(hdc);
                         }
                         catch (Exception e)

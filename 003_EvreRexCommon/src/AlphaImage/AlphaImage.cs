@@ -36,11 +36,11 @@ namespace EvreRex.Common.AlphaImage
 
     
     /// <summary>
-    /// A class with sequential layout, so an out parameter receives the native structure. Field
+    /// A structure with sequential layout, so an out parameter receives the native structure. Field
     /// order and types must match it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal class ImageInfo
+    internal struct ImageInfo
     {
         public Guid RawDataFormat;
         public Guid PixelFormat;
@@ -96,7 +96,7 @@ namespace EvreRex.Common.AlphaImage
         int SetImageFlags();
 
         [PreserveSig]
-        int Draw(IntPtr hdc, [In]ref RECT dstRect, IntPtr param);
+        int Draw(IntPtr hdc, [In] RECT dstRect, IntPtr param);
 
         [PreserveSig]
         int BeginFrame();
@@ -261,6 +261,11 @@ namespace EvreRex.Common.AlphaImage
 
             m_ByteBuffer = stream.GetBuffer();
             stream.Dispose();
+
+            IImage pIImage;
+
+            m_IImagingFactory.CreateImageFromBuffer( m_ByteBuffer, (uint)m_ByteBuffer.Length, BufferDisposalFlag.BufferDisposalFlagNone, out pIImage );
+            this.IImage = pIImage;
         }
 
         /// <summary>
@@ -356,7 +361,7 @@ namespace EvreRex.Common.AlphaImage
 
             RECT dstRect = new RECT(destination);
 
-            IImage.Draw( surfaceDC, ref dstRect, IntPtr.Zero );
+            IImage.Draw( surfaceDC, dstRect, IntPtr.Zero );
             
             surface.ReleaseHdc(surfaceDC);
         }
