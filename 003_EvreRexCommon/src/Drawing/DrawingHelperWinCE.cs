@@ -387,6 +387,8 @@ namespace EvreRex.Common.Drawing
 
 		    tBrush.Dispose();
 		    tBrush = null;
+            gr.Dispose();
+            bmp.Dispose();
         }
 
         /// <summary>
@@ -480,6 +482,8 @@ namespace EvreRex.Common.Drawing
 
             tBrush.Dispose();
             tBrush = null;
+            gr.Dispose();
+            bmp.Dispose();
         }
 
         private static void DrawBackgroundGradient(Graphics gr, Rectangle rc, InkColor aGradientTemplate, 
@@ -538,17 +542,17 @@ namespace EvreRex.Common.Drawing
             GradientFill.Fill(gr, bkground, aGradientTemplate.Color1, aGradientTemplate.Color2, aFillDirection);
 
             bkground.Offset(firstWidth, 0);
-            bkground.Height = secondWidth;
+            bkground.Width = secondWidth;
 
             GradientFill.Fill(gr, bkground, aGradientTemplate.Color3, aGradientTemplate.Color4, aFillDirection);
 
             bkground.Offset(secondWidth, 0);
-            bkground.Height = firstWidth;
+            bkground.Width = firstWidth;
 
             GradientFill.Fill(gr, bkground, aGradientTemplate.Color1, aGradientTemplate.Color2, aFillDirection);
 
             bkground.Offset(firstWidth, 0);
-            bkground.Height = secondWidth;
+            bkground.Width = secondWidth;
 
             GradientFill.Fill(gr, bkground, aGradientTemplate.Color3, aGradientTemplate.Color4, aFillDirection);
         }
@@ -715,6 +719,8 @@ namespace EvreRex.Common.Drawing
 
             tBrush.Dispose();
             tBrush = null;
+            gr.Dispose();
+            bmp.Dispose();
         }
 
         private static void DrawQuarterTL(Graphics gr, Rectangle rc, TextureBrush tBrush, Color aColor, float aPenWidth, bool aTransparentBody)
