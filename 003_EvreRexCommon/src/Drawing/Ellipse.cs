@@ -34,7 +34,7 @@ namespace EvreRex.Common.Drawing
                 FillGradientEllipse(bmpTemp, aColorCenter, aColorSurround);
                 using (Graphics g = Graphics.FromImage(aBmpDest))
                 {
-                    g.DrawImage(bmpTemp, 0, 0);
+                    g.DrawImage(bmpTemp, aRecDest);
                 }
             }
         }
