@@ -79,16 +79,11 @@ namespace EvreRex.Common.Drawing
 
         #region IList members
 
-        protected override void OnClearComplete()
+        protected override void OnClear()
         {
-            base.OnClear();
-
-
-            IGraphicsElement e;
-
             foreach (object obj in this.List)
             {
-                e = obj as IGraphicsElement;
+                IGraphicsElement e = obj as IGraphicsElement;
                 if (e != null)
                 {
                     e.Changed -= new EventHandler(OnGraphicsElementChanged);
@@ -96,9 +91,15 @@ namespace EvreRex.Common.Drawing
                     {
                         (e as IDisposable).Dispose();
                     }
-                    e = null;
                 }
             }
+            base.OnClear();
+        }
+
+        protected override void OnClearComplete()
+        {
+            base.OnClear();
+
             // Listeners receive the hook name as PropertyName, not a property of this class.
             PropertyChangedEventArgs evArgs = new PropertyChangedEventArgs("OnClearComplete");
             OnPropertyChanged(evArgs);
@@ -142,6 +143,15 @@ namespace EvreRex.Common.Drawing
                 OnPropertyChanged(evArgs);
             }
             base.OnRemoveComplete(index, value);
+        }
+
+        protected override void OnSetComplete(int index, object oldValue, object newValue)
+        {
+            if (oldValue != newValue)
+            {
+                OnRemoveComplete(index, oldValue);
+                OnInsertComplete(index, newValue);
+            }
         }
 
         #endregion
