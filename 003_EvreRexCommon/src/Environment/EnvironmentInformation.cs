@@ -27,7 +27,13 @@ namespace EvreRex.Common.Environment
                 // CodeBase is the location of the assembly holding this code, and the directory
                 // part is kept, so with a file "\Program Files\App\App.exe" the result is
                 // "\Program Files\App".
-                m_AppPath = Path.GetDirectoryName(exeAssembly.GetName().CodeBase);
+                string codeBase = exeAssembly.GetName().CodeBase;
+                // A code base given as a file URI is turned into a local path first.
+                if (codeBase.StartsWith("file:"))
+                {
+                    codeBase = new Uri(codeBase).LocalPath;
+                }
+                m_AppPath = Path.GetDirectoryName(codeBase);
             }
             return m_AppPath;
         }
