@@ -282,10 +282,10 @@ namespace EvreRex.Common.Layout
         {
             // Defaults are carried over so the copy serializes and resets against the same values.
             Margins aMargins = new Margins(this.m_nDefaultLeft, this.m_nDefaultTop, this.m_nDefaultRight, this.m_nDefaultBottom);
-            aMargins.Left = this.Left;
-            aMargins.Right = this.Right;
-            aMargins.Top = this.Top;
-            aMargins.Bottom = this.Bottom;
+            aMargins.Left = this.m_left;
+            aMargins.Right = this.m_right;
+            aMargins.Top = this.m_top;
+            aMargins.Bottom = this.m_bottom;
             return aMargins;
         }
         #endregion
