@@ -1067,7 +1067,7 @@ namespace EvreRex.Common
                 }
                 else if ((m_SourceAssembly != null) && !string.IsNullOrEmpty(m_SourceResource))
                 {
-                    if (!LoadFromResourceToUnmanagedByteArray(m_SourceAssembly, m_SourceResource))
+                    if (!LoadFromResourceToUnmanagedByteArray(m_SourceAssembly, SearchResource(m_SourceAssembly, m_SourceResource)))
                     {
                         string assemblyName = m_SourceAssembly.FullName;
                         string resourceName = m_SourceResource;
