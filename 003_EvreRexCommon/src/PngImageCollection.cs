@@ -77,7 +77,20 @@ namespace EvreRex.Common
             set
             {
                 if ((index >= 0) && (index < List.Count))
+                {
+                    PngImage old = List[index] as PngImage;
                     List[index] = value;
+                    if (!Object.ReferenceEquals(old, value))
+                    {
+                        if (old != null)
+                        {
+                            old.PropertyChanged -= new PropertyChangedEventHandler(OnPngImagePropertyChanged);
+                            old.Dispose();
+                        }
+                        if (value != null)
+                            value.PropertyChanged += new PropertyChangedEventHandler(OnPngImagePropertyChanged);
+                    }
+                }
                 else
                     throw new ArgumentOutOfRangeException();
             }
