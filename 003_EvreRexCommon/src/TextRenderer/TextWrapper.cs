@@ -55,7 +55,7 @@ namespace EvreRex.Common.TextRenderer
             string[] wrappedText = WrapText(gr, aFont, sText, aMaxSize.Width, breakingStrings);
             if (wrappedText.Length > 0)
             {
-                float lineHeight = gr.MeasureString(wrappedText[0], aFont).Height;
+                float lineHeight = gr.MeasureString(wrappedText[0].Length > 0 ? wrappedText[0] : " ", aFont).Height;
                 int linesCount = Math.Min((int)Math.Floor(aMaxSize.Height / lineHeight), wrappedText.Length);
                 if (linesCount < wrappedText.Length) bCut = true;
                 string[] finalText = new string[linesCount];

@@ -57,6 +57,12 @@ namespace Velledex.Tests.Handheld
                 string[] fitted = TextWrapper.WrapText(gr, font, text, new Size(width, (int)gr.MeasureString("A", font).Height + 1), TextWrapper.GeneralBreakingStrings, out bCut);
                 Assert.True(bCut);
                 Assert.Single(fitted);
+
+                // A text that starts with a line break has an empty first line; the line height
+                // still comes from the font.
+                string[] blankFirst = TextWrapper.WrapText(gr, font, "\nalpha", new Size(width, 100), TextWrapper.GeneralBreakingStrings, out bCut);
+                Assert.Equal(new[] { "", "alpha" }, blankFirst);
+                Assert.False(bCut);
             }
         }
 
