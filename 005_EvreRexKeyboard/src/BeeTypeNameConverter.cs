@@ -29,14 +29,15 @@ namespace EvreRex.Keyboard
             {
                 return null;
             }
-            // This check must stay before the Key check, because "EvreRex.Keyboard.Key" is a
-            // prefix of "EvreRex.Keyboard.Keyboard". Swapping the order would load every keyboard
-            // as a key.
-            if (typeName.IndexOf("EvreRex.Keyboard.Keyboard") > -1)
+            // Only the fixed names, with or without an assembly part, map to these two classes,
+            // so the order of the checks does not matter. Any other name is resolved as a runtime
+            // type name.
+            string fullName = typeName.Split(',')[0].Trim();
+            if (string.Equals(fullName, "EvreRex.Keyboard.Keyboard", StringComparison.Ordinal))
             {
                 return typeof(Keyboard);
             }
-            else if (typeName.IndexOf("EvreRex.Keyboard.Key") > -1)
+            else if (string.Equals(fullName, "EvreRex.Keyboard.Key", StringComparison.Ordinal))
             {
                 return typeof(Key);
             }
