@@ -182,6 +182,7 @@ namespace EvreRex.Keyboard
 			{
 				CurrentKey.Focussed = false;
 				m_iCurrentKey = iIndex;
+				m_iCurrentRow = CurrentKey.FirstNavigationRow;
 				CurrentKey.Focussed = true;
 			}
 			return true;
@@ -510,7 +511,7 @@ namespace EvreRex.Keyboard
 					}
 					else
 					{
-						if (iDistance < iMinDistance)
+						if (iDistance < iMinDistance || bBetterPosition)
 						{
 							iMinDistance = iDistance;
 							iBestAim = iNewKey;
