@@ -1228,7 +1228,7 @@ namespace EvreRex.Keyboard
                 keybd_event(VirtualKeyMappings.Shift, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if (strKeys.Contains("f1"))
+            if (strKeys.Contains("f1") && !strKeys.Contains("f10") && !strKeys.Contains("f11") && !strKeys.Contains("f12"))
             {
                 keybd_event(VirtualKeyMappings.F1, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
@@ -1468,7 +1468,7 @@ namespace EvreRex.Keyboard
 
         private void SendNonCharUp(string strKeys)
         {
-            if (strKeys.Contains("f1"))
+            if (strKeys.Contains("f1") && !strKeys.Contains("f10") && !strKeys.Contains("f11") && !strKeys.Contains("f12"))
             {
                 keybd_event(VirtualKeyMappings.F1, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
@@ -1836,8 +1836,8 @@ namespace EvreRex.Keyboard
         }
 
         /// <summary>
-        /// Called before a new layout is loaded at run time. Latched Alt and Shift and an active
-        /// caps lock are sent to the system, then the flags are cleared.
+        /// Called before a new layout is loaded at run time. Latched Alt, Shift and Ctrl and an
+        /// active caps lock are sent to the system, then the flags are cleared.
         /// </summary>
         private void ResetAndSendSpecialKeys()
         {
@@ -1853,16 +1853,16 @@ namespace EvreRex.Keyboard
                 SendSpecialKeyUp(SpecialKey.Shift, false);
             }
             
-            if (m_IsAlt == true)
+            if (m_IsCtrl == true)
             {
-                SendSpecialKeyDown(SpecialKey.Alt, false);
-                SendSpecialKeyUp(SpecialKey.Alt, false);
+                SendSpecialKeyDown(SpecialKey.Ctrl, false);
+                SendSpecialKeyUp(SpecialKey.Ctrl, false);
             }
 
             if ((m_IsCapsLock == true))
             {
                 SendSpecialKeyDown(SpecialKey.CapsLock, false);
-                SendSpecialKeyDown(SpecialKey.CapsLock, false);
+                SendSpecialKeyUp(SpecialKey.CapsLock, false);
                 m_IsCapsLock = false;
             }
 
@@ -2018,6 +2018,10 @@ namespace EvreRex.Keyboard
                 if (Directory.Exists(fileInfo.FullName) == true)
                 {
                     returnPI = GetCurrentPIFromPI(pi, anAssebmlyPath);
+                    if (returnPI != null)
+                    {
+                        return returnPI;
+                    }
                 }
             }
             return returnPI;
