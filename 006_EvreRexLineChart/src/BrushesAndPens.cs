@@ -15,7 +15,7 @@ namespace EvreRex.LineChart
         /// </summary>
         private static Hashtable m_htBrushes;
         /// <summary>
-        /// Pens keyed by an int built from the colour and the pen width.
+        /// Pens keyed by a long built from the colour and the pen width.
         /// </summary>
         private static Hashtable m_htPens;
 
@@ -68,9 +68,9 @@ namespace EvreRex.LineChart
             if (m_bDisposed)
                 throw new ObjectDisposedException("Static class BrushesAndPens is already disposed.");
 
-            // Key is the ARGB value shifted left 8 bits plus the width cast to int, which
+            // Key is the ARGB value shifted left 32 bits plus the width cast to int, which
             // truncates any fraction.
-            int anArgbColor = aColor.ToArgb() << 8;
+            long anArgbColor = (long)(uint)aColor.ToArgb() << 32;
             anArgbColor += (int)aPenWidth;
 
             if (m_htPens[anArgbColor] is Pen)
