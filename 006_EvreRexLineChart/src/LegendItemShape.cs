@@ -111,21 +111,21 @@ namespace EvreRex.LineChart
                 // name, size or style differ, and the replaced font is disposed.
                 if (m_Font == null)
                 {
-                    m_Font = value;
-                    Label.Font = value;
+                    m_Font = value == null ? null : (Font)value.Clone();
+                    Label.Font = m_Font;
                     OnPropertyChanged(new PropertyChangedEventArgs("Font"));
                 }
                 else { 
                     if (m_Font.Name != value.Name || m_Font.Size != value.Size || m_Font.Style != value.Style)
                     {
-                        // Disposing here also invalidates any other holder of the previous font
-                        // object.
+                        // The previous font is this item's own copy, so disposing it leaves the
+                        // caller's font untouched.
                         m_Font.Dispose();
                         m_Font = null;
-                        m_Font = value;
+                        m_Font = (Font)value.Clone();
                         // Label.Font receives the same instance, and the label's setter disposes
                         // its own previous font, so item and label end up sharing one font.
-                        Label.Font = value;
+                        Label.Font = m_Font;
                         OnPropertyChanged(new PropertyChangedEventArgs("Font"));
                     }
                 }
@@ -171,9 +171,9 @@ namespace EvreRex.LineChart
             {
                 if (value != m_Text)
                 {
-                    // Only the stored text changes; the drawn caption comes from Label.Text, which
-                    // is set only in the (Color, string) constructor.
+                    // The drawn caption comes from Label.Text, which is kept equal to the stored text.
                     m_Text = value;
+                    Label.Text = value;
                     OnPropertyChanged(new PropertyChangedEventArgs("Text"));
                 }
             }
@@ -198,7 +198,7 @@ namespace EvreRex.LineChart
         {
             Bullet.ShapeColor = aColor;
 
-            Label.Text = aText;
+            Text = aText;
         }
 
         public LegendItemShape()
