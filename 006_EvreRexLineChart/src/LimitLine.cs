@@ -14,8 +14,8 @@ namespace EvreRex.LineChart
 		/// </summary>
 		private int m_Width = 3;
 		private bool m_bDisplayLabel = true;
-		private Color m_LabelForegroundColor;
-		private Color m_LabelBackgroundColor;
+		private Color m_LabelForegroundColor = Color.Black;
+		private Color m_LabelBackgroundColor = Color.White;
 
 		///<summary>
 		/// Gets or sets label foreground color
