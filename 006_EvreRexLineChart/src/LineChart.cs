@@ -821,6 +821,18 @@ namespace EvreRex.LineChart
                                 
                             }
                         }//for
+                        if (yCoordPrev != Int32.MaxValue)
+                        {
+                            if (e.InterpolationMode == InterpolationMode.Point && (e.Bullet == null || !BulletsVisible))
+                                gx.FillRectangle(solidBrush, xCoordPrev, yCoordPrev, 1, 1);
+                            if (e.Bullet != null && BulletsVisible)
+                            {
+                                bullet.X = xCoordPrev;
+                                bullet.Y = yCoordPrev;
+                                e.Bullet.Center = bullet;
+                                e.Bullet.Draw(gx);
+                            }
+                        }
                         if (m_bVisibleDataChanged)
                         {
                             DataItem dataItem = dc[endingIndex];
@@ -1337,7 +1349,7 @@ namespace EvreRex.LineChart
                     long axisMin = ((DateTime)this.XAxis.Min(this.XAxis.ZoomStart, this.XAxis.ZoomEnd)).Ticks;
                     long axisMax = ((DateTime)this.XAxis.Max(this.XAxis.ZoomStart, this.XAxis.ZoomEnd)).Ticks;
 
-                    if (axisMax - axisMin > 1000000000000.0f || axisMax - axisMin < 1)//they're too close. we'll be losing data points when we zoom in that much.
+                    if (axisMax - axisMin > 2305843009213693951 || axisMax - axisMin < 1)//they're too close. we'll be losing data points when we zoom in that much.
                     {
                         m_Zooming = false;
                         return;
@@ -1661,6 +1673,7 @@ namespace EvreRex.LineChart
                 }
             }
             // If no visible series has cached points, vdForY stays null here.
+            if (vdForY == null) return -1;
             return vdForY.DataSeriesIndex;
         }
 
@@ -1668,9 +1681,9 @@ namespace EvreRex.LineChart
 
         private bool IsPointNearDataSeries(Point aPoint, int aiDataSeries)
         {
-            // Cached points are walked in dictionary enumeration order, and each consecutive pair
+            // Cached points are walked in ascending x order, and each consecutive pair
             // in one series is treated as a segment.
-            Dictionary<int, List<VisibleData>>.ValueCollection.Enumerator currentList = m_VisibleData.Values.GetEnumerator();
+            List<List<VisibleData>>.Enumerator currentList = GetValuesSortedByX(m_VisibleData).GetEnumerator();
             int V1x = 0;
             int nx;
             int Vn0 = 0;
@@ -1740,9 +1753,10 @@ namespace EvreRex.LineChart
 
             if (R == 0) return false;
 
-            // Acos gives an angle between 0 and pi only, so the rotation does not carry the sign
-            // of the segment's vertical direction.
+            // Acos gives an angle between 0 and pi only, so the sign is taken from the segment's
+            // vertical direction.
             double dAngle = Math.Acos((B.X - C_X) / R);//will return answer in radians
+            if (B.Y > A.Y) dAngle = -dAngle;
             Point tmp = GetRotatedPoint(new Point(P.X - C_X, P.Y - C_Y), dAngle);
             Point PRot = new Point(tmp.X + C_X, tmp.Y + C_Y);
 
@@ -1766,6 +1780,16 @@ namespace EvreRex.LineChart
             foreach (VisibleData curr in lvd)
                 if (curr.DataSeriesIndex == index) return lvd.IndexOf(curr);
             return -1;
+        }
+
+        private static List<List<VisibleData>> GetValuesSortedByX(Dictionary<int, List<VisibleData>> aData)
+        {
+            List<int> keys = new List<int>(aData.Keys);
+            keys.Sort();
+            List<List<VisibleData>> values = new List<List<VisibleData>>(keys.Count);
+            foreach (int key in keys)
+                values.Add(aData[key]);
+            return values;
         }
 
 
@@ -1800,6 +1824,7 @@ namespace EvreRex.LineChart
         private void OnMouseHighlightSeriesMode()
         {
             int dsIndex = GetNearestSeriesIndex(m_MouseMovePoint);
+            if (dsIndex < 0) return;
             if (IsPointNearDataSeries(m_MouseMovePoint, dsIndex))
                 ChartData[dsIndex].Highlight();
         }
@@ -1889,7 +1914,7 @@ namespace EvreRex.LineChart
         {
             if (m_SweepData == null) return;
 
-            Dictionary<int, List<VisibleData>>.ValueCollection.Enumerator currentList = m_SweepData.Values.GetEnumerator();
+            List<List<VisibleData>>.Enumerator currentList = GetValuesSortedByX(m_SweepData).GetEnumerator();
             int V1x = 0;
             int nx;
             int Vn0 = 0;
