@@ -551,7 +551,7 @@ namespace EvreRex.LineChart
 				return;
 			// The order follows the same rule as the long axis: the minimum is set first only when
 			// the new range lies wholly before the current minimum.
-			if (maxVal.CompareTo(DispMinValue) < 0)
+			if (maxVal.CompareTo(DispMinValue) <= 0)
 			{
 				DispMinValue = minVal;
 				DispMaxValue = maxVal;

@@ -443,7 +443,7 @@ namespace EvreRex.LineChart
                 return;
 
             //deny changing the minValue behind the current maxValue
-            if (maxValue < this.DispMinValue)
+            if (maxValue <= this.DispMinValue)
             {
                 // The setters reject a minimum at or above the current maximum, and a maximum at
                 // or below the current minimum, so the order matters. When the new range lies

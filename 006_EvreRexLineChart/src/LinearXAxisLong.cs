@@ -461,7 +461,7 @@ namespace EvreRex.LineChart
 			// lies wholly below the current minimum, the minimum is set first. Otherwise the
 			// maximum is set first. For example, moving 0 to 1000 to 2000 to 3000 must raise the
 			// maximum to 3000 before the minimum can become 2000.
-			if (maxVal < DispMinValue)
+			if (maxVal <= DispMinValue)
 			{
 				DispMinValue = minVal;
 				DispMaxValue = maxVal;

@@ -430,7 +430,7 @@ namespace EvreRex.LineChart
 			if (minValue == maxValue)
 				return;
 			else
-			if (maxValue < DispMinValue)
+			if (maxValue <= DispMinValue)
 			{
 				DispMinValue = minValue;
 				DispMaxValue = maxValue;

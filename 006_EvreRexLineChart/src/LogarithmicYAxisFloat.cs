@@ -405,7 +405,7 @@ namespace EvreRex.LineChart
 			// The order of assignment matters, because each setter rejects a value that would
 			// cross the other bound. When moving down, the minimum is set first, otherwise the
 			// maximum is.
-			if (aDispMax < DispMinValue)
+			if (aDispMax <= DispMinValue)
 			{
 				DispMinValue = aDispMin;
 				DispMaxValue = aDispMax;

@@ -174,6 +174,10 @@ namespace Velledex.Tests.Handheld
             Assert.True(axis.SelectRegion("band"));
             Assert.Equal(20f, (float)axis.MinValue);
             Assert.Equal(30f, (float)axis.MaxValue);
+            axis.Regions.Add(new RegionFloat("below") { RegionStart = 10f, RegionEnd = 20f });
+            Assert.True(axis.SelectRegion("below"));
+            Assert.Equal(10f, (float)axis.MinValue);
+            Assert.Equal(20f, (float)axis.MaxValue);
             Assert.False(axis.SelectRegion("none"));
         }
 
