@@ -307,9 +307,9 @@ namespace EvreRex.LineChart
                 // The current span is kept, and the view is recentred on the region's midpoint.
                 // With a span of 1000 and a region of 2000 to 2400, the midpoint is 2200 and the
                 // new range is 1700 to 2700.
-                float nCurLen = (long)MaxValue - (long)MinValue; 
+                long nCurLen = (long)MaxValue - (long)MinValue; 
                 long nMid = ((long)oneRegion.StartValue + (long)oneRegion.EndValue) / 2;
-                SetInterval((long)(nMid - nCurLen / 2f), (long)(nMid + nCurLen / 2f));
+                SetInterval(nMid - nCurLen / 2, nMid - nCurLen / 2 + nCurLen);
                 return true;
 			}
 		}
