@@ -46,14 +46,14 @@ namespace EvreRex.LineChart
             set
             {
                 // Strings, as from a designer or serialized value, are parsed with the current
-                // culture. Any other value must be a boxed float, or the unbox throws.
+                // culture. Any other number is converted.
                 if (value is string)
                 {
                     DispMinValue = (float) Convert.ToDouble(value);
                 }
                 else
                 {
-                    DispMinValue = (float)value;
+                    DispMinValue = (float)Convert.ToDouble(value);
                 }
 
             }
@@ -86,7 +86,7 @@ namespace EvreRex.LineChart
                 }
                 else
                 {
-                    DispMaxValue = (float)value;
+                    DispMaxValue = (float)Convert.ToDouble(value);
                 }
             }
         }
@@ -403,10 +403,9 @@ namespace EvreRex.LineChart
             float lastMark = lastTick * intervall;
 
             List<TickMark> majorTickMarks = new List<TickMark>();
-            // Adding floats over and over can build up rounding error, so a last mark that should
-            // equal lastMark may land just above it and be skipped.
-            for (float f = firstMark; f <= lastMark; f += (float)intervall)
+            for (long i = 0; (float)(firstMark + (double)i * intervall) <= lastMark; i++)
             {
+                float f = (float)(firstMark + (double)i * intervall);
                 majorTickMarks.Add(new TickMark(this.GetCoordinate(f), f));
             }
 

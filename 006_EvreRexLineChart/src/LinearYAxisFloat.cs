@@ -71,7 +71,7 @@ namespace EvreRex.LineChart
 				}
 				else
 				{
-					DispMinValue = (float)value;
+					DispMinValue = (float)(Convert.ToDouble (value));
 				}
 			}
 		}
@@ -113,7 +113,7 @@ namespace EvreRex.LineChart
 				}
 				else
 				{
-					DispMaxValue = (float)value;
+					DispMaxValue = (float)(Convert.ToDouble (value));
 				}
 			}
 		}
@@ -391,8 +391,9 @@ namespace EvreRex.LineChart
 			float endNumber = (float)Math.Ceiling(DispMaxValue / majorTickInterval) * majorTickInterval;
 
 			List<TickMark> tm = new List<TickMark>();
-			for (float value = startNumber; value <= endNumber; value += majorTickInterval)
+			for (long i = 0; (float)(startNumber + (double)i * majorTickInterval) <= endNumber; i++)
 			{
+				float value = (float)(startNumber + (double)i * majorTickInterval);
 				tm.Add(new TickMark(GetCoordinate(value), value));
 			}
 

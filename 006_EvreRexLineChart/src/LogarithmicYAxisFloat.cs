@@ -91,7 +91,7 @@ namespace EvreRex.LineChart
 				}
 				else
 				{
-					lValueAsFloat = (float)value;
+					lValueAsFloat = (float)Convert.ToDouble(value);
 				}
 				if (lValueAsFloat > 0)
 				{
@@ -142,7 +142,7 @@ namespace EvreRex.LineChart
 				}
 				else
 				{
-					lValueAsFloat = (float)value;
+					lValueAsFloat = (float)Convert.ToDouble(value);
 				}
 				if (lValueAsFloat > 0)
 				{
