@@ -66,6 +66,8 @@ namespace EvreRex.LineChart
 		{
 			DispMinValue = -1;
 			DispMaxValue = 3;
+			MajorTickCount = GetMajorCount();
+			CalculateTickMarks();
 		}
 		#endregion
 
@@ -320,11 +322,12 @@ namespace EvreRex.LineChart
 		{
 			Region lRegion = Regions[Name];
 			if (lRegion == null) return false;
-			// Centres the current linear extent on the region's midpoint. StartValue and EndValue
+			// Centres the current span in decades on the region's midpoint. StartValue and EndValue
 			// must be boxed floats or the casts throw.
-			float lExtent = (float)MaxValue - (float)MinValue;
+			float lExtent = DispMaxValue - DispMinValue;
 			float lMedian = ((float)lRegion.StartValue + (float)lRegion.EndValue) / 2;
-			SetInterval(lMedian - lExtent / 2, lMedian + lExtent / 2);
+			float lHalf = (float)Math.Pow(10, lExtent / 2);
+			SetInterval(lMedian / lHalf, lMedian * lHalf);
 			return true;
 		}
 		#endregion
