@@ -37,6 +37,7 @@ namespace EvreRex.LineChart
 				if (value != m_LinePattern)
 				{
 					m_LinePattern = value;
+					m_NextPatternIndex = 0;
 					OnPropertyChanged("LinePattern");
 				}
 			}
@@ -49,6 +50,8 @@ namespace EvreRex.LineChart
 			{
 				// Keeps the index in the range 0 to Length - 1. With Length 16, -3 becomes 13 and
 				// 18 becomes 2.
+				if (m_LinePattern == null)
+					return;
 				int i = value % m_LinePattern.Length;
 				if (i != m_NextPatternIndex)
 				{
@@ -109,7 +112,7 @@ namespace EvreRex.LineChart
 				// phase, less any clipped-off tail, and counts down.
 				if (y0o > y1o)
 				{
-					NextPatternIndex += (pointCount % LinePattern.Length);
+					NextPatternIndex += (LinePattern == null ? 0 : pointCount % LinePattern.Length);
 					if (x1 != x1o || y1 != y1o)
 					{
 						NextPatternIndex -= GetPointCount(x1, y1, x1o, y1o);
