@@ -1058,13 +1058,12 @@ namespace EvreRex.TransparentControls
       // A disabled control ignores simulated clicks, so no toggle, sound or event happens.
       if (Enabled)
       {
-        // The state flips before the sleep, so the checked picture is visible while the thread is
+        // The pressed look is drawn before the sleep, so it is visible while the thread is
         // blocked.
         OnMouseDownSimulate();
         // Paints into the display (I know its ugly)
         System.Threading.Thread.Sleep(pressedTimeout);
-        // OnClick toggles Checked again through Check, so a full PerformClick ends in the state it
-        // started from. CheckStateChanged fires twice.
+        // OnClick toggles Checked through Check, so CheckStateChanged fires once.
         this.OnClick(EventArgs.Empty);
       }
     }
@@ -1094,11 +1093,9 @@ namespace EvreRex.TransparentControls
     /// </summary>
     protected virtual void OnMouseDownSimulate()
     {
-      // The setter redraws and raises CheckStateChanged when the value changes.
-      Checked = !Checked; // Will cause the redraw
-      // The setter already synchronizes m_Hover. Repeating it keeps painting right even when
-      // Checked did not change.
-      m_Hover = m_Pressed; // Makes the painting correct, especially when using some dark filter or animation
+      // Draws the control as pressed; the state itself flips later in OnClick.
+      m_Hover = true; // imitates the button is pressed
+      RedrawBackground();
 
       // Must be done after redraw to prevent antiflicker
       if (!PreventFocus)
