@@ -231,9 +231,9 @@ namespace EvreRex.TextViewer
             }
             else if (animationDirection == OpacityAnimatonDirection.FadeOut)
             {
-                if (Opacity + m_FadeOutAnimationStep < 0) Opacity = 0;
-                else Opacity += m_FadeOutAnimationStep;
-                if (Opacity <= 0) animationTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                if (m_Opacity + m_FadeOutAnimationStep < 0) Opacity = 0;
+                else Opacity = m_Opacity + m_FadeOutAnimationStep;
+                if (m_Opacity <= 0) animationTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
