@@ -30,7 +30,8 @@ namespace EvreRex.TransparentControls
 			if (m_Step > 0)
 			{
 				// Wide text runs left until its right end reaches the bounds width, then back
-				// until X is 0 or more. Narrow text reverses at X 0.
+				// until X is 0 or more. Narrow text runs right until its right end reaches the
+				// bounds width, then back to X 0.
 				if (tLabelAnimated.TextSize.Width > tLabelAnimated.TextBounds.Width)
 				{ // text size is bigger then Bounds
 					if (tLabelAnimated.TextLocation.X >= 0)
@@ -38,7 +39,8 @@ namespace EvreRex.TransparentControls
 				}
 				else
 				{ // text is smaller then bounds. 
-					if (tLabelAnimated.TextLocation.X > 0)
+					if (tLabelAnimated.TextLocation.X + tLabelAnimated.TextSize.Width
+						>= tLabelAnimated.TextBounds.Width)
 					{
 						m_Step = -3;
 						OnAnimationCycleCompleted();
