@@ -13,13 +13,13 @@ namespace EvreRex.TransparentControls
 		public Point ChangeTextLocation(TLabelAnimated tLabelAnimated)
 		{
 			Point newLoc;
-			// Example: with bounds X 4, Right 96 and text width 50, the restart fires once X is 42
+			// Example: with bounds X 4, Right 96 and text width 50, the restart fires once X is -50
 			// or less. The text restarts at TextBounds.Right and a cycle is counted.
 			if (m_Step < 0 //  moving left AND
-				&& (tLabelAnimated.TextLocation.X + tLabelAnimated.TextSize.Width + tLabelAnimated.TextBounds.X)
-					<= tLabelAnimated.TextBounds.Right)
+				&& (tLabelAnimated.TextLocation.X + tLabelAnimated.TextSize.Width)
+					<= 0)
 			{
-				// text end within right bounds: locate it right
+				// text end past left bounds: locate it right
 				newLoc = new Point(tLabelAnimated.TextBounds.Right, tLabelAnimated.TextLocation.Y);
 				OnAnimationCycleCompleted();
 			}
