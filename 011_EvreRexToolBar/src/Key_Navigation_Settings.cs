@@ -228,7 +228,11 @@ namespace EvreRex.ToolBar
 		/// </summary>
 		protected virtual void ResetHighlightedToolIndex()
 		{
-			HighlightedToolIndex = KDefaultHighlightedToolIndex;
+			if (m_nHighlightedToolIndex != KDefaultHighlightedToolIndex)
+			{
+				m_nHighlightedToolIndex = KDefaultHighlightedToolIndex;
+				OnPropertyChanged(new PropertyChangedEventArgs("HighlightedToolIndex"));
+			}
 		}
 	#endregion
 	
