@@ -806,12 +806,27 @@ namespace EvreRex.ToolBar
 			// Removing the selected page moves the selection to the previous index. For the page
 			// at index 0 this gives -1, which the SelectedTabIndex setter ignores while pages
 			// remain.
+			bool firstSelected = (e.Index == 0) && (e.Index == this.SelectedTabIndex);
 			if(e.Index == this.SelectedTabIndex)
 			{
 				SelectedTabIndex = e.Index-1;
 			}
 			m_Toolbar.Tools.Remove(e.TabPage.Header);
 			this.Controls.Remove(e.TabPage);
+			// Index 0 then names the next remaining page, which is brought to front. When no
+			// page remains, as in Clear, the toolbar has already cleared the selection.
+			if(firstSelected && (SelectedTabIndex == 0))
+			{
+				foreach(TabPage tp in TabPages)
+				{
+					if(tp != e.TabPage)
+					{
+						tp.BringToFront();
+						OnSelectedTabIndexChanged(EventArgs.Empty);
+						break;
+					}
+				}
+			}
 		}
 
 		private bool IsDesignMode

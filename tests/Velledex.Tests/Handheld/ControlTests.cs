@@ -212,6 +212,12 @@ namespace Velledex.Tests.Handheld
                 tabs.TabPages.Remove(two);
                 Assert.Equal(0, tabs.SelectedTabIndex);
                 Assert.DoesNotContain(two, tabs.Controls.Cast<Control>());
+
+                var three = new EvreRex.ToolBar.TabPage("three");
+                tabs.TabPages.Add(three);
+                tabs.TabPages.Remove(one);
+                Assert.Same(three, tabs.SelectedTabPage);
+                Assert.Equal(0, tabs.Controls.GetChildIndex(three));
             }
         }
     }
