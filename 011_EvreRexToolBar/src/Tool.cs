@@ -81,7 +81,7 @@ namespace EvreRex.ToolBar
             set
             {
                 m_bEabled = value;
-                OnPropertyChanged(new PropertyChangedEventArgs("ImageIndex"));
+                OnPropertyChanged(new PropertyChangedEventArgs("Enabled"));
             }
         }
 
