@@ -192,6 +192,7 @@ namespace EvreRex.ToolBar
             // initialization of the colection of the tools
             m_ToolColection = new ToolCollection();
             m_ToolColection.PropertyChanged += OnChangedForeground;
+            m_ToolColection.PropertyChanged += OnToolCollectionChanged;
             
             // initialization of the colection of the used images
             m_PngImageList = new PngImageCollection();
@@ -1229,11 +1230,11 @@ namespace EvreRex.ToolBar
         }
 
         /// <summary>
-        /// Dock defaults to Bottom for this control, which matches CDefaultDock.
+        /// Dock is not set by the constructor and starts as None, so any other value is persisted.
         /// </summary>
         protected virtual bool ShouldSerializeDock() 
         { 
-            return this.Dock != DockStyle.Bottom; 
+            return this.Dock != DockStyle.None; 
         }
 
         protected override void OnGotFocus(EventArgs e)
@@ -1508,9 +1509,9 @@ namespace EvreRex.ToolBar
 
             if (this.m_bMouseDown)
             {
-                // The logical distance is compared with a threshold that is scaled again. At a
-                // factor of 2 with the default of 50, a swipe needs more than 200 device pixels.
-                if (Math.Abs(lengthX) > MinMouseMove * Margins.ScaleFactor.Height)
+                // The logical distance is compared with the logical threshold. At a factor of 2
+                // with the default of 50, a swipe needs more than 100 device pixels.
+                if (Math.Abs(lengthX) > MinMouseMove)
                 {
                     // perform scrolling action
                     if (this.Orientation == Orientation.Horizontal)
