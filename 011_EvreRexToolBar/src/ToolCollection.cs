@@ -177,9 +177,11 @@ namespace EvreRex.ToolBar
 				// The appropriate item is set in the underlying List object.
 				if ((index >= 0) && (index < base.List.Count))
 				{
+					((Tool)base.List[index]).PropertyChanged -= new PropertyChangedEventHandler(OnToolPropertyChanged);
 					((Tool)base.List[index]).Dispose();
 					// The tool being replaced is disposed before the slot takes the new value.
 					base.List[index] = value;
+					value.PropertyChanged += new PropertyChangedEventHandler(OnToolPropertyChanged);
 				}
 				else
 					throw new ArgumentOutOfRangeException();
