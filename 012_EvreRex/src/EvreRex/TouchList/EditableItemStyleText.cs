@@ -209,6 +209,7 @@ namespace EvreRex.TouchList
 
             // Without row data, the style's Name is shown.
             string text = Name;
+            bool formatted = false;
 
             if (rowItem != null && rowItem.Data != null)
             {
@@ -221,17 +222,28 @@ namespace EvreRex.TouchList
                 else if (rowItem.Data is IFormatProvider && FormatString != null && FormatString != string.Empty)
                 {
                     text = string.Format((IFormatProvider)rowItem.Data, FormatString, rowItem.Data);
+                    formatted = true;
                 }
                 else
                 {
                     if (FormatString != null && FormatString != string.Empty)
-                        text = string.Format(FormatString, rowItem.Data);
+                    {
+                        try
+                        {
+                            text = string.Format(FormatString, rowItem.Data);
+                        }
+                        catch (FormatException)
+                        {
+                            return;
+                        }
+                        formatted = true;
+                    }
                     else
                         text = rowItem.Data.ToString();
                 }
             }
 
-            if (FormatString != string.Empty) 
+            if (!formatted && FormatString != string.Empty) 
             {
                 try
                 {
