@@ -243,7 +243,7 @@ namespace EvreRex.TouchList
 
             FillItemBackground(gr, anOffset);
             // A missing list or an index past the end still leaves the filled background.
-            if (ImageList == null || ImageIndex >= ImageList.Images.Count || ImageList.Images[ImageIndex] == null)
+            if (ImageList == null || ImageIndex < 0 || ImageIndex >= ImageList.Images.Count || ImageList.Images[ImageIndex] == null)
                 return;
 
             Rectangle rcPos = this.GetImageDestRect(
