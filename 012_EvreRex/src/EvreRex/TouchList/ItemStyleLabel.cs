@@ -397,7 +397,7 @@ namespace EvreRex.TouchList
                     }
                     else
                     {
-                        lines.Add(tmpLine);
+                        if (tmpLine.Length > 0) lines.Add(tmpLine);
                         tmpLine = s;
                     }
                 }
