@@ -118,7 +118,7 @@ namespace EvreRex.TouchList
 
         protected virtual bool ShouldSerializeRadius()
         {
-            return !(Radius == 6f); //this is well known value
+            return !(m_Radius == 6f); //this is well known value
         }
 
         protected virtual void ResetRadius()
@@ -209,7 +209,7 @@ namespace EvreRex.TouchList
             // field is still null here, so the setter skips the unhook.
             GradientBackground = new InkColor(original.GradientBackground.Color1, original.GradientBackground.Color2,
                 original.GradientBackground.Color3, original.GradientBackground.Color4);
-            Radius = original.Radius;
+            Radius = original.m_Radius;
             UseGradient = original.UseGradient;
         }
 
