@@ -93,9 +93,9 @@ namespace EvreRex.TouchList
 
         #region Event handlers
 
-        protected override void OnClearComplete()
+        protected override void OnClear()
         {
-            base.OnClearComplete();
+            base.OnClear();
             foreach (object val in List)
             {
                 ItemStyle anItem = val as ItemStyle;
@@ -106,9 +106,26 @@ namespace EvreRex.TouchList
                         anItem.Dispose();
                 }
             }
+        }
+
+        protected override void OnClearComplete()
+        {
+            base.OnClearComplete();
 
             // Listeners get one AllRowItemsRemoved, also when Dispose clears the collection.
             OnItemChanged(this, new ItemChangedEventArgs(ItemChangeType.AllRowItemsRemoved));
+        }
+
+        protected override void OnSetComplete(int index, object oldValue, object newValue)
+        {
+            ItemStyle oldItem = oldValue as ItemStyle;
+            if (oldItem != null)
+                oldItem.PropertyChanged -= new PropertyChangedEventHandler(item_PropertyChanged);
+            ItemStyle newItem = newValue as ItemStyle;
+            if (newItem != null)
+                newItem.PropertyChanged += new PropertyChangedEventHandler(item_PropertyChanged);
+
+            base.OnSetComplete(index, oldValue, newValue);
         }
 
         protected override void OnInsertComplete(int index, object value)
