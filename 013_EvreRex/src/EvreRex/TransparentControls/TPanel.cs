@@ -521,6 +521,7 @@ namespace EvreRex.TransparentControls
         /// </summary>
         private void TPanel_GraphicsChanged(object sender, EventArgs args)
         {
+            if (m_IsPainting) return;
             ClearBackBuffer();
             this.Invalidate();            
         }
@@ -566,7 +567,7 @@ namespace EvreRex.TransparentControls
         /// Releases unmanaged and - optionally - managed resources
         /// </summary>
         /// <param name="disposing"><c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged resources.</param>
-        private void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (!disposed)
             {
@@ -585,6 +586,7 @@ namespace EvreRex.TransparentControls
                 // build buffers.
                 disposed = true;
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
