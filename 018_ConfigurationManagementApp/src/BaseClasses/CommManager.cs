@@ -587,6 +587,7 @@ namespace ConfigurationManagementApp.BaseClasses
 
         private void ConnectedPlatformsListWorker()
         {
+            bool ownsLock = false;
             try
             {
                 List<Platform> newDevices = GetConnectedTrexList();
@@ -594,6 +595,7 @@ namespace ConfigurationManagementApp.BaseClasses
                 // does not hold the lock. If two workers run at once, the later one to take the
                 // mutex may compare against a list that is already current.
                 _deviceLock.WaitOne();
+                ownsLock = true;
                 // Disconnection is matched by Id only, so a device still present with changed
                 // connection types is not counted as disconnected.
                 List<Platform> disconnectedDevices = _devices.Except(newDevices, new PlatformDisconnectedComparer()).ToList();
@@ -611,6 +613,7 @@ namespace ConfigurationManagementApp.BaseClasses
                     // The mutex is released before raising the event so handlers can call
                     // GetAllConnectedDevices without blocking on it.
                     _deviceLock.ReleaseMutex();
+                    ownsLock = false;
                     var handler = ConnectedPlatformsListChanged;
                     if (handler != null)
                     {
@@ -627,7 +630,10 @@ namespace ConfigurationManagementApp.BaseClasses
             catch (Exception exception)
             {
                 _logger.Error(exception.Message + exception.StackTrace);
-                _deviceLock.ReleaseMutex();
+                if (ownsLock)
+                {
+                    _deviceLock.ReleaseMutex();
+                }
             }
         }
 
