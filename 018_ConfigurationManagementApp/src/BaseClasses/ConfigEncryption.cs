@@ -69,16 +69,16 @@ namespace ConfigurationManagementApp.BaseClasses
                     return;
                 }
 
-                System.IO.File.Delete(sInputFilename);
-
-                fsDecrypted = new FileStream(sInputFilename, FileMode.Create, FileAccess.ReadWrite);
                 DESCryptoServiceProvider DES = new DESCryptoServiceProvider();
                 DES.Key = ASCIIEncoding.ASCII.GetBytes(EncryptionKey);
                 DES.IV = ASCIIEncoding.ASCII.GetBytes(EncryptionKey);
                 ICryptoTransform desdecrypt = DES.CreateDecryptor();
-                encStream = new CryptoStream(fsDecrypted, desdecrypt, CryptoStreamMode.Write);
+                var decryptedContent = desdecrypt.TransformFinalBlock(fileContent, 0, fileContent.Length);
 
-                encStream.Write(fileContent, 0, fileContent.Length);
+                System.IO.File.Delete(sInputFilename);
+
+                fsDecrypted = new FileStream(sInputFilename, FileMode.Create, FileAccess.ReadWrite);
+                fsDecrypted.Write(decryptedContent, 0, decryptedContent.Length);
 
             }
             catch (Exception)
