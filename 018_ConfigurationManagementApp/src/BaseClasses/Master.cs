@@ -869,21 +869,27 @@ namespace ConfigurationManagementApp.BaseClasses
                     if (isRenameFile)
                     {
                         var tmpTrixFilePath = Path.Combine(tocRepositoryPath, newfileName);
-                        // File.Move throws if the target already exists, and that lands in the
-                        // catch with a false result.
+                        // File.Move throws if the target already exists, so any leftover staged
+                        // file with the new name is removed first.
+                        if (File.Exists(tmpTrixFilePath))
+                        {
+                            File.Delete(tmpTrixFilePath);
+                        }
                         File.Move(originalFilePath, tmpTrixFilePath);
                         originalFilePath = tmpTrixFilePath;
                     }
                     isFileTransfered = ObjDevPlatform.TransferFileToDevice(originalFilePath);
                     // The staged plain copy is deleted even when the device transfer fails. If an
-                    // exception skips this line, the decrypted file stays in the repository.
+                    // exception skips this line, the finally below removes it.
                     File.Delete(originalFilePath);
-                    var sourceToc = ObjPcPlatform.GetTocEntry(originalFileName);
+                    var sourceFileName = Path.GetFileName(sourceFilePath);
+                    var sourceToc = ObjPcPlatform.GetTocEntry(sourceFileName);
                     if (sourceToc != null)
                     {
-                        // The TOC entry is looked up under the original name and added to the
-                        // device under the new name, or under its own name when null is passed.
-                        ObjDevPlatform.UpdateTocForAdd(sourceToc, isRenameFile?newfileName:null);
+                        // The TOC entry is looked up under the PC source name and added to the
+                        // device under the name the device received, or under its own name when
+                        // null is passed.
+                        ObjDevPlatform.UpdateTocForAdd(sourceToc, isRenameFile ? newfileName : (originalFileName == sourceFileName ? null : originalFileName));
                     }
                 }
             }
@@ -894,6 +900,17 @@ namespace ConfigurationManagementApp.BaseClasses
             }
             finally
             {
+                try
+                {
+                    if (File.Exists(originalFilePath))
+                    {
+                        File.Delete(originalFilePath);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error("{0}", ex.Message + ex.StackTrace);
+                }
                 // The device list is reloaded only after a success.
                 if(isFileTransfered)
                 {
