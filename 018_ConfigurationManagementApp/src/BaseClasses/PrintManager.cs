@@ -105,6 +105,7 @@ namespace ConfigurationManagementApp.BaseClasses
                 {
                     
                     MainWindowPrint.ShowProgressBar(true);
+                    bool allPrinted = true;
                     //printing one configuration file at a time
                     for (int i = 0; i < configFilesContents.Count; i++)
                     {
@@ -119,9 +120,10 @@ namespace ConfigurationManagementApp.BaseClasses
                         string neutralizedConfigContent = GlobalData.NeutralizeRestrictedXmlChar (configFilesContents[i]);
                         // Each file is printed synchronously as its own print job before the next
                         // one starts.
-                        BeginPrinting(configFilesNames[i], neutralizedConfigContent);
+                        if (!BeginPrinting(configFilesNames[i], neutralizedConfigContent))
+                            allPrinted = false;
                     }
-                    return true;
+                    return allPrinted;
                 }
                 catch (Exception)
                 {
@@ -149,8 +151,9 @@ namespace ConfigurationManagementApp.BaseClasses
         }
 
         //role of this method is to start printing the configuration file
-        private void BeginPrinting(string fileName, string printContents)
+        private bool BeginPrinting(string fileName, string printContents)
         {
+            Exception printError = null;
             try
             {
                 // Per-file state must be reset before Print(), because the PrintPage handler reads
@@ -171,13 +174,12 @@ namespace ConfigurationManagementApp.BaseClasses
                     _printDocument.DocumentName = fileName;
                     _printDocument.Print();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // A failed Print() returns without resetting _pageNumber, so the next file's
-                    // page numbers continue from this one.
-                    return;
+                    // A failed Print() is kept and reported once the page number has been reset.
+                    printError = ex;
                 }
-                // Page numbering restarts at 1 for the next file only after a successful print.
+                // Page numbering restarts at 1 for the next file.
                 _pageNumber = 0;
             }
             catch (Exception)
@@ -186,11 +188,19 @@ namespace ConfigurationManagementApp.BaseClasses
                 // the remaining files still print.
                 MessageBox.Show(String.Format(CMA_LanguageResource.PrintingErrorMessage, fileName, "\n\n"), CMA_LanguageResource.PrintConfiguration, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+            if (printError != null)
+            {
+                // The file is skipped with a message, the remaining files still print, and the
+                // caller is told that not every file was printed.
+                MessageBox.Show(String.Format(CMA_LanguageResource.PrintingErrorMessage, fileName, "\n\n"), CMA_LanguageResource.PrintConfiguration, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+            return true;
         }
 
         /// <summary>
-        /// HasMorePages is set true first and only cleared by MakeOnePageGrid when the last row is
-        /// drawn or the start index is past the end.
+        /// HasMorePages is set true first and cleared when there are no parameters, or by
+        /// MakeOnePageGrid when the last row is drawn or the start index is past the end.
         /// </summary>
         private void PrintDocumentPrintPage(object sender, PrintPageEventArgs e)
         {
@@ -291,13 +301,16 @@ namespace ConfigurationManagementApp.BaseClasses
                     }
                 }
 
-                // With no parameters HasMorePages stays true; only MakeOnePageGrid ever sets it
-                // false.
+                // With no parameters the cover page is the only page.
                 if (_confNodes.Count > 0)
                 {
                     // The returned index is where the next page starts, or -1 once everything has
                     // been printed.
                     _nodeIndexNewPage = MakeOnePageGrid(e, pageWidth, pageHeight, _confNodes, _nodeIndexNewPage);
+                }
+                else
+                {
+                    e.HasMorePages = false;
                 }
 
                 // Cleared after the grid so MakeOnePageGrid still sees the first page and keeps
