@@ -142,15 +142,14 @@ namespace ConfigurationManagementApp.BaseClasses
                 int result = 0;
                 if (char.IsDigit(thisChunk[0]) && char.IsDigit(thatChunk[0]))
                 {
-                    // "007" equals "7". A digit run beyond int range throws OverflowException.
-                    int thisNumericChunk = Convert.ToInt32(thisChunk.ToString());
-                    int thatNumericChunk = Convert.ToInt32(thatChunk.ToString());
+                    // "007" equals "7". Digit runs of any length compare by magnitude.
+                    string thisNumericChunk = thisChunk.ToString().TrimStart('0');
+                    string thatNumericChunk = thatChunk.ToString().TrimStart('0');
 
-                    if (thisNumericChunk < thatNumericChunk)
-                        result = -1;
+                    result = thisNumericChunk.Length.CompareTo(thatNumericChunk.Length);
 
-                    if (thisNumericChunk > thatNumericChunk)
-                        result = 1;
+                    if (result == 0)
+                        result = Math.Sign(String.CompareOrdinal(thisNumericChunk, thatNumericChunk));
                 }
                 else
                 {
