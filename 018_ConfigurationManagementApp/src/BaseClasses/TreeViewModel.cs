@@ -147,18 +147,12 @@ namespace ConfigurationManagementApp.BaseClasses
                 // Runs of digits compare by value, so leading zeros do not count: "07" equals "7".
                 if (Char.IsDigit(sb1[0]) && Char.IsDigit(sb2[0]))
                 {
-                    int int1 = Convert.ToInt32(sb1.ToString());
-                    int int2 = Convert.ToInt32(sb2.ToString());
+                    string num1 = sb1.ToString().TrimStart('0');
+                    string num2 = sb2.ToString().TrimStart('0');
 
-                    if (int1 < int2)
-                    {
-                        result = -1;
-                    }
-
-                    if (int1 > int2)
-                    {
-                        result = 1;
-                    }
+                    result = num1.Length != num2.Length
+                        ? num1.Length.CompareTo(num2.Length)
+                        : Math.Sign(string.CompareOrdinal(num1, num2));
                 }
                 else
                 {

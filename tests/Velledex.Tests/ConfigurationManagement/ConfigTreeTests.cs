@@ -26,6 +26,8 @@ namespace Velledex.Tests.ConfigurationManagement
             var root = Root("Item10", "item2", "Item", "Item2b");
 
             Assert.Equal(new[] { "Item", "item2", "Item2b", "Item10" }, root.Children.Select(c => c.Name));
+            // A digit run past the int range, such as a date stamp, still sorts by its value.
+            Assert.Equal(new[] { "Item9", "Item20240101120000" }, Root("Item20240101120000", "Item9").Children.Select(c => c.Name));
         }
 
         [Fact]
