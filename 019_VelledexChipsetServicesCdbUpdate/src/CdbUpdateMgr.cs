@@ -262,16 +262,18 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         public EStatus CheckPicBootBlkVersion()
         {
 
-            // This path takes no lock, so running it during a download would share the open port
-            // with that download.
-            m_PhysicalPort.OpenPort();
+            // Takes the same lock as a download, so it never shares the open port with one.
+            lock( MgrLock )
+            {
+                m_PhysicalPort.OpenPort();
 
-            RestartCdbHw();
-            var eResult = m_PicFlashLoader.CheckBootBlkVersion();
-            RestartCdbHw();
-            m_PhysicalPort.ClosePort();
+                RestartCdbHw();
+                var eResult = m_PicFlashLoader.CheckBootBlkVersion();
+                RestartCdbHw();
+                m_PhysicalPort.ClosePort();
 
-            return eResult;
+                return eResult;
+            }
         }
 
         /// <summary>
