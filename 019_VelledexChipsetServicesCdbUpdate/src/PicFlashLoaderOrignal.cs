@@ -317,7 +317,8 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 return EStatus.INVALID_IMAGE_FILE_FORMATE;
             }
 
-            StreamReader hexFileReader = new StreamReader(new FileStream(filePath, FileMode.Open, FileAccess.Read));
+            using (StreamReader hexFileReader = new StreamReader(new FileStream(filePath, FileMode.Open, FileAccess.Read)))
+            {
 
             UInt32 extendedAddress = 0;
 
@@ -388,6 +389,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             }
 
             return retStatus;
+            }
         }
 
         /// <summary>
@@ -470,6 +472,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     // Populate the page of the Configuration Words that have valid data
                     for (UInt32 cmEntry = 0; cmEntry < m_PicDeviceInfo.NumConfigWords; cmEntry++)
                     {
+                        if (m_ConfigWords[cmEntry].IsEmpty) continue;
                         CdbUpdateMgr.Log(String.Format("Downloading PIC CM word {0}", cmEntry), new Dictionary<String, Object>() {
                             {"Address :", m_ConfigWords[cmEntry].StartAddress},
                         }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
