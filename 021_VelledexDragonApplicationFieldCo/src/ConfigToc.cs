@@ -292,8 +292,12 @@ namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
             }
             catch (Exception)
             {
-                // Any load failure, including a corrupt file, replaces the index with an empty one
-                // and saves it, so the existing entries on disk are lost.
+                // A load failure on an existing index file is passed on, so the entries on disk are
+                // kept; otherwise a new empty index is created and saved.
+                if (File.Exists(this._configPath + @"\" + TocConstants.ConfigTocFile))
+                {
+                    throw;
+                }
                 this.CreateNew();
             }
         }

@@ -53,16 +53,14 @@ namespace Velledex.Tests.ConfigurationManagement
         }
 
         [Fact]
-        public void AnUnreadableIndexIsReplacedByAnEmptyOne()
+        public void AnUnreadableIndexIsKeptAndTheLoadFailureIsPassedOn()
         {
             Directory.CreateDirectory(_store);
             var file = Path.Combine(_store, TocConstants.ConfigTocFile);
             File.WriteAllText(file, "<ConfigTOC><ConfigTocEntry");
 
-            Assert.Empty(new ConfigToc(_store, false).Get());
-            var saved = new XmlDocument();
-            saved.Load(file);
-            Assert.Equal("1.0", saved.SelectSingleNode("/ConfigTOC/Version/@Value").Value);
+            Assert.Throws<XmlException>(() => new ConfigToc(_store, false));
+            Assert.Equal("<ConfigTOC><ConfigTocEntry", File.ReadAllText(file));
         }
 
         [Fact]
