@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
@@ -10,8 +11,8 @@ namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
     public class ConfigTocEntry : IConfigTocEntry
     {
         /// <summary>
-        /// Read back by Convert.ToDateTime, which parses with the current culture; a culture that
-        /// does not read month first makes Init fall back to the current time.
+        /// Read back with this same format under the current culture; a value that does not
+        /// match makes Init fall back to the current time.
         /// </summary>
         private const string DateModifiedFormat = "MM/dd/yy H:mm:ss zzz";
 
@@ -138,7 +139,8 @@ namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
             try
             {
                 
-                this.DateModified = Convert.ToDateTime(node.Attributes[TocConstants.AttrDateModified].Value);
+                this.DateModified = DateTime.ParseExact(node.Attributes[TocConstants.AttrDateModified].Value,
+                    DateModifiedFormat, CultureInfo.CurrentCulture);
             }
             catch (Exception)
             {
