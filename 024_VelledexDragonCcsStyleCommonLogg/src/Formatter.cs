@@ -29,7 +29,7 @@ namespace Velledex.Dragon.CcsStyle.Common.Logging
                 return _formatters[objectType].Format(objectToFormat, indentationCount, this);
             }
 
-            if (objectType.IsAssignableFrom(typeof(IEnumerable)))
+            if (typeof(IEnumerable).IsAssignableFrom(objectType) && !(objectToFormat is string) && !(objectToFormat is byte[]))
             {
                 var sb = new StringBuilder();
 
