@@ -62,6 +62,8 @@ namespace Velledex.Dragon.CcsStyle.Common.Logging
             {
                 // The log file sits in the directory of the assembly that constructed the logger.
                 var currentAssembly = Assembly.GetCallingAssembly().GetName().CodeBase;
+                // A code base given as a file URI is turned into a local path first.
+                if (currentAssembly.StartsWith("file:")) currentAssembly = new Uri(currentAssembly).LocalPath;
 
                 var dirName = Path.GetDirectoryName(currentAssembly);
 

@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using Velledex.Dragon.CcsStyle.Common.Logging;
 using Xunit;
 
@@ -30,6 +32,20 @@ namespace Velledex.Tests.Logging
             // The global switch overrides both.
             logger.AllowLogging(false);
             Assert.False(logger.ShouldLog(Entry(TraceEventType.Verbose, "IO")));
+        }
+
+        [Fact]
+        public void AFileLoggerWritesBesideTheAssemblyThatMadeIt()
+        {
+            var logger = new SimpleLogger(true, true, false, new Formatter());
+            logger.Log(new LogEntry("written to file", TraceEventType.Error));
+
+            var dir = Path.GetDirectoryName(typeof(SimpleLoggerTests).Assembly.Location);
+            var log = new DirectoryInfo(dir).GetFiles("trace*.log").OrderBy(f => f.LastWriteTimeUtc).Last();
+            using (var reader = new StreamReader(new FileStream(log.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                Assert.Contains("written to file", reader.ReadToEnd());
+            }
         }
     }
 }
