@@ -139,6 +139,10 @@ namespace Velledex.Dragon.Controls.Dialog_Buttons
                         _separator[i].Location = new Point(vWidth * (i + 1), 0);
                         _separator[i].Show();
                     }
+                    else if (i < (MAX_BUTTONS - 1))
+                    {
+                        _separator[i].Hide();
+                    }
                 }
                 else
                 {
