@@ -19,11 +19,11 @@ namespace Velledex.Dragon.Controls.Models
         /// overrides Fill method defined in the DialogTitleModel to add  Prompts, Help visible and Data inside the dialog.
         public override void Fill()
         {
-            // The base Fill returns early on a null DataSource, but the next line still reads
-            // DataSource, so a null source throws NullReferenceException here.
+            // The base Fill returns early on a null DataSource; a null source leaves the prompt
+            // at its default here.
             base.Fill();
-            object promptData;
-            DataSource.TryGetValue("Prompt", out promptData);
+            object promptData = null;
+            if (DataSource != null) DataSource.TryGetValue("Prompt", out promptData);
             // A missing or null prompt becomes an empty string; a non-string value throws
             // InvalidCastException.
             Prompt = promptData != null ? (string)promptData : string.Empty;
@@ -49,8 +49,8 @@ namespace Velledex.Dragon.Controls.Models
         public override void Fill()
         {
             base.Fill();
-            object sourceData;
-            DataSource.TryGetValue("Sources", out sourceData);
+            object sourceData = null;
+            if (DataSource != null) DataSource.TryGetValue("Sources", out sourceData);
             // The list is kept by reference rather than copied, so later changes to it in the data
             // source show through Sources. A missing entry yields an empty list.
             Sources = sourceData != null ? (List<string>)sourceData : new List<string>();
@@ -81,20 +81,20 @@ namespace Velledex.Dragon.Controls.Models
         /// overrides Fill method defined in the DialogTitleModel to add MajorMinorTitles, Help visible and Data inside the dialog.
         public override void Fill()
         {
-            // As with the other title models, a null DataSource passes the base Fill but throws on
-            // the first lookup below.
+            // As with the other title models, a null DataSource passes the base Fill and leaves
+            // every property below at its default.
             base.Fill();
-            object data;
-            DataSource.TryGetValue("TitleMajor", out data);
+            object data = null;
+            if (DataSource != null) DataSource.TryGetValue("TitleMajor", out data);
             TitleMajor = data != null ? (string)data : string.Empty;
             // The same variable is reused for every key; TryGetValue sets it to null when a key is
             // missing, so no earlier value leaks into the next property.
-            DataSource.TryGetValue("TitleMinor", out data);
+            if (DataSource != null) DataSource.TryGetValue("TitleMinor", out data);
             TitleMinor = data != null ? (string)data : string.Empty;
-            DataSource.TryGetValue("TitleMinorHighlight", out data);
+            if (DataSource != null) DataSource.TryGetValue("TitleMinorHighlight", out data);
             // Missing means false; a non-bool value throws InvalidCastException.
             TitleMinorHighlight = data != null ? (bool)data : false;
-            DataSource.TryGetValue("FullTitleScrollable", out data);
+            if (DataSource != null) DataSource.TryGetValue("FullTitleScrollable", out data);
             // Only whether the entry is present and non-null matters, so a stored false still
             // makes the title scrollable.
             FullTitleScrollable = data != null ? true : false;
