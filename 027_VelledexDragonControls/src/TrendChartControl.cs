@@ -285,6 +285,7 @@ namespace Velledex.Dragon.Controls
             _lineChart.ChartData.Clear();
             _lineChart.YAxis.Clear();
             _defaultYAxisValuesList.Clear();
+            _selectedYAxisIndex = 0;
         }
 
         public void SetXAxisMinMax(double length)
@@ -394,9 +395,8 @@ namespace Velledex.Dragon.Controls
 
             for (int i = 0; i < _lineChart.YAxis.Count; ++i)
             {
-                // The cast assumes every y axis is linear; a logarithmic axis added by AddYAxis
-                // would fail here.
-                var yAxis = (LinearYAxisFloat) _lineChart.YAxis[i];
+                // Limits are restored on every axis; the tick interval only on linear axes.
+                YAxis yAxis = _lineChart.YAxis[i];
                 yAxis.MinValue = _defaultYAxisValuesList[i].Item1;
                 yAxis.MaxValue = _defaultYAxisValuesList[i].Item2;
                 // As with the x axis, the minimum is set again if setting the maximum moved it.
@@ -404,7 +404,11 @@ namespace Velledex.Dragon.Controls
                 {
                     yAxis.MinValue = _defaultYAxisValuesList[i].Item1;
                 }
-                yAxis.MajorTickInterval = ((float)yAxis.MaxValue - (float)yAxis.MinValue)/10;
+                var linearYAxis = yAxis as LinearYAxisFloat;
+                if (linearYAxis != null)
+                {
+                    linearYAxis.MajorTickInterval = ((float)yAxis.MaxValue - (float)yAxis.MinValue)/10;
+                }
             }
 
             _lineChart.AnimationMode = _defaultAnimationMode;
