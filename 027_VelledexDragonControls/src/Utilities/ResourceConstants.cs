@@ -77,10 +77,10 @@ namespace Velledex.Dragon.Controls.Utilities
             public const string KeyboardLowerBKDFile = @".\DependentFiles\keyboardLowerVGA.bkd";
             public const string KeyboardNumberBKDFile = @".\DependentFiles\keyboardNumberVGA.bkd";          
             /// <summary>
-            /// The upper case layout points to the same file as the number layout, so the two show
-            /// the same keys.
+            /// The upper case layout has its own file, separate from the number layout, so the two
+            /// show different keys.
             /// </summary>
-            public const string KeyboardUpperBKDFile = @".\DependentFiles\keyboardNumberVGA.bkd";
+            public const string KeyboardUpperBKDFile = @".\DependentFiles\keyboardUpperVGA.bkd";
         }
 
         public struct KeyboardPage
