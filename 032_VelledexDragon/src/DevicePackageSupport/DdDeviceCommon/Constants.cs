@@ -5,7 +5,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceCommon
     public static class Constants
     {
         public const string DevicesDirectoryName = "Devices";
-        public const string DeviceDdFilenameFormat = "{0:2x}{1:2x}";
+        public const string DeviceDdFilenameFormat = "{0:x2}{1:x2}";
         /// <summary>
         /// Placeholders go root, separator, protocol folder, separator, manufacturer, separator,
         /// device type. Manufacturer is lowercase hex padded to at least six digits and device type
