@@ -340,9 +340,8 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                     break;
 
                 case DdProtocol.FoundationFieldbus:
-                    // The FF type is written in decimal, unlike HART, so the same number gives a
-                    // different folder name.
-                    pathToDdDictionary += string.Format(@"{0:x6}\{1}", ddDevice.ManufacturerId, ddDevice.DeviceType);
+                    // The FF type is four-digit hex as well, as the writer names the folder.
+                    pathToDdDictionary += string.Format(@"{0:x6}\{1:x4}", ddDevice.ManufacturerId, ddDevice.DeviceType);
 
                     break;
 
