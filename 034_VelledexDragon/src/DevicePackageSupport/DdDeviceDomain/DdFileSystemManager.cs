@@ -75,20 +75,20 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceDomain
 
 
         /// <summary>
-        /// The overwrite flag is not consulted here, and copy results are not reflected in the
-        /// return value, which is always 0.
+        /// The overwrite flag decides whether existing target files are replaced, and copy results
+        /// are not reflected in the return value, which is always 0.
         /// </summary>
         public static int CopyDevicePathFiles(string devicePathSource, string devicePathTarget, bool overwriteDdFiles)
         {
             int returnValue = 0;
 
 			// copy the installer path files to the control device/ddfile system path.
-			CopyFolderContents(devicePathSource, devicePathTarget);
+			CopyFolderContents(devicePathSource, devicePathTarget, overwriteDdFiles);
 
             return returnValue;
         }
 
-		private static bool CopyFolderContents(string SourcePath, string DestinationPath)
+		private static bool CopyFolderContents(string SourcePath, string DestinationPath, bool overwrite = true)
 		{
 			// A trailing separator is forced on both paths so later concatenation with a child
 			// name yields a valid path.
@@ -105,13 +105,18 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceDomain
 					}
 
                     // Files are copied before subfolders, and existing target files are replaced
-                    // because overwrite is true.
+                    // only when overwrite is true.
                     foreach (string fls in Directory.GetFiles(SourcePath))
 					{
 						FileInfo flinfo = new FileInfo(fls);
 						// The destination already ends in a separator, so adding another gives a
 						// doubled separator between folder and file name.
-						flinfo.CopyTo(string.Format("{0}{1}{2}", DestinationPath, Path.DirectorySeparatorChar, flinfo.Name), true);
+						string targetFile = string.Format("{0}{1}{2}", DestinationPath, Path.DirectorySeparatorChar, flinfo.Name);
+						if (!overwrite && File.Exists(targetFile))
+						{
+							continue;
+						}
+						flinfo.CopyTo(targetFile, true);
 					}
 
 					foreach (string drs in Directory.GetDirectories(SourcePath))
@@ -119,7 +124,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceDomain
 						DirectoryInfo drinfo = new DirectoryInfo(drs);
 						// Recursion stops at the first subfolder that fails, leaving whatever was
 						// already copied in place.
-						if (CopyFolderContents(drs, DestinationPath + drinfo.Name) == false)
+						if (CopyFolderContents(drs, DestinationPath + drinfo.Name, overwrite) == false)
 						{
 							return false;
 						}
