@@ -145,6 +145,11 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
                         }
 
                         var newFileName = string.Format(FileNameFormat, product, stationNo);
+                        var targetPath = Path.Combine(targetFolder, newFileName);
+                        // Content is appended in the order the files are listed, and a file left
+                        // over from an earlier run with the same base name would also be appended
+                        // to.
+                        File.AppendAllText(targetPath, File.ReadAllText(file));
                         // Keeps only the latest time per product and station; the rename below
                         // uses it.
                         if (dic.ContainsKey(newFileName))
@@ -159,12 +164,6 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
                         {
                             dic.Add(newFileName, tempProdTime);
                         }
-
-                        newFileName = Path.Combine(targetFolder, newFileName);
-                        // Content is appended in the order the files are listed, and a file left
-                        // over from an earlier run with the same base name would also be appended
-                        // to.
-                        File.AppendAllText(newFileName, File.ReadAllText(file));
                     }
                 }
                 catch (SystemException)
