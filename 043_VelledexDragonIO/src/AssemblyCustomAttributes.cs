@@ -33,6 +33,11 @@ namespace Velledex.Dragon.IO
       if (assembly == null)
         return;
 
+      //  The version number is stored in the assembly name rather than as a custom attribute.
+      var loadedAssembly = assembly as Assembly;
+      if (loadedAssembly != null && loadedAssembly.GetName().Version != null)
+        Version = loadedAssembly.GetName().Version.ToString();
+
       var attributes = assembly.GetCustomAttributes(typeof(System.Attribute), false);
 
       if (attributes == null)
