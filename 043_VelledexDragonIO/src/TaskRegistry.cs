@@ -283,7 +283,7 @@ namespace Velledex.Dragon.IO
 
     public override void UnRegister()
     {
-      RegistryKey mainkey = OpenRegistryKey(string.Empty, false);
+      RegistryKey mainkey = OpenRegistryKey(string.Empty, true);
       if (mainkey == null)
         return;
 
