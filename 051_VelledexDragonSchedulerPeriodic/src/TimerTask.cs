@@ -15,6 +15,7 @@ namespace Velledex.Dragon.Scheduler.Periodic {
         protected DateTime Started;
         protected uint IntervalPeriod;
         protected bool InitialPeriod;
+        private bool timerDisposed;
 
         #endregion
 
@@ -48,6 +49,7 @@ namespace Velledex.Dragon.Scheduler.Periodic {
 
             if (dispose) {
                 this.ThreadedTimer.Dispose();
+                this.timerDisposed = true;
             }
 
             return DateTime.Now;
@@ -56,7 +58,9 @@ namespace Velledex.Dragon.Scheduler.Periodic {
         #endregion
 
         public void Dispose() {
-            this.Stop();
+            if (!this.timerDisposed) {
+                this.Stop();
+            }
             this.ThreadedTimer.Dispose(); //GC not deterministic
         }
     }
