@@ -44,6 +44,7 @@ namespace Velledex.Dragon.TOA.Implementation
                 var targetContent = contents[0];
                     var isRequiredUnitPresent = true;
                     var isChoiceUnitPresent = false;
+                    var hasChoiceUnit = false;
 
                 if (targetContent.Manifest.Dependency.Length > 0)
                 {
@@ -63,6 +64,7 @@ namespace Velledex.Dragon.TOA.Implementation
                                 continue;
 
                             case Velledex.InPlant.Services.Platform.Upgrade.Common.ContentDependencyType.Module:
+                                hasChoiceUnit = true;
                                 result = _moduleChecking.Check((ModuleType)Enum.Parse(typeof(ModuleType), depenency.SupplierId, false));
 
                                 if (result)
@@ -73,7 +75,7 @@ namespace Velledex.Dragon.TOA.Implementation
                         }
                     }
 
-                    if(isRequiredUnitPresent && isChoiceUnitPresent != false)
+                    if(isRequiredUnitPresent && (isChoiceUnitPresent || !hasChoiceUnit))
                     {
                         isDependencySatisfied = true;
                     }

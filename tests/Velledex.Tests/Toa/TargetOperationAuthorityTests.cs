@@ -108,5 +108,26 @@ namespace Velledex.Tests.Toa
             Assert.Equal(StatusValue.PlatformNotActivatedAndNonCore, Authorize("TREX000123"));
             Assert.Equal(StatusValue.LicenseExpired, Authorize("TREX000789"));
         }
+
+        [Fact]
+        public void ContentDependenciesAloneAreSatisfiedWhenTheirContentsAre()
+        {
+            var registry = new ContentRegistryMock(_settings);
+            registry.AddContent(WithDependencies(Application("TREX000456", "Camera", false)));
+            registry.AddContent(WithDependencies(Application("TREX000457", "Camera", false), "TREX000456"));
+            registry.AddContent(WithDependencies(Application("TREX000458", "Camera", false), "TREX000456", "TREX000123"));
+            var checking = new DependencyChecking(new BrowseService(new RegistryService(new ContentRegistryMock(_settings), ContentRegistryMock.Create(Path.Combine(_root, "Temp")))),
+                new ModuleChecking(new PersonalityModulesEnumerator(new ModuleBusStandIn())));
+
+            Assert.True(checking.CheckDependencies("TREX000457"));
+            // TREX000123 needs a camera module, and none is fitted.
+            Assert.False(checking.CheckDependencies("TREX000458"));
+        }
+
+        private static Content WithDependencies(Content content, params string[] contentIds)
+        {
+            content.Manifest.Dependency = Array.ConvertAll(contentIds, id => new ContentDependency(id, id, ContentDependencyType.Content));
+            return content;
+        }
     }
 }
