@@ -43,9 +43,18 @@ namespace Velledex.Dragon.Utility.Log
                     _minLoggingLevel = (int)rk.GetValue(TraceEnabledValueName) > 0 ? Level.Trace : Level.Info;
                 }
             }
+            catch (UnauthorizedAccessException)
+            {
+                // no write rights for the default value, _minLoggingLevel remains at Level.Info
+            }
+            catch (System.Security.SecurityException)
+            {
+                // no write rights for the default value, _minLoggingLevel remains at Level.Info
+            }
             finally
             {
-                rk.Close();
+                if (rk != null)
+                    rk.Close();
             }           
         }
 
