@@ -106,9 +106,9 @@ namespace Velledex.Dragon.Utility
             }
 
             // The registry value overrides the built-in process guid; the fallback is used only
-            // when the value is absent.
+            // when the value or its key is absent.
             var processGuid = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\DragonRuntime", "ProcessGuid",
-                                                        "cf76e3c90d754b17ba0cca43f6eda1f1");
+                                                        "cf76e3c90d754b17ba0cca43f6eda1f1") ?? "cf76e3c90d754b17ba0cca43f6eda1f1";
 
             return new RuntimeMessageWindow(processGuid, guid);
         }
@@ -178,7 +178,6 @@ namespace Velledex.Dragon.Utility
         /// <exception cref="System.TimeoutException">The message is not received.</exception>
         public RuntimeMessage ReceiveMessage()
         {
-            lock (this)
             {
                 // The counter steps by 3 seconds per sleep, so a timeout of 10 gives checks at 0,
                 // 3, 6 and 9, about 12 s in all; Dispose ends the loop early and leads to
@@ -189,12 +188,15 @@ namespace Velledex.Dragon.Utility
                     // arrives at once.
                     Thread.Sleep(3000);
 
-                    if (this._currentReceivedMessage.HasValue)
+                    lock (this)
                     {
-                        var message = this._currentReceivedMessage.Value;
-                        this._currentReceivedMessage = null;
+                        if (this._currentReceivedMessage.HasValue)
+                        {
+                            var message = this._currentReceivedMessage.Value;
+                            this._currentReceivedMessage = null;
 
-                        return message;
+                            return message;
+                        }
                     }
                 }
             }
