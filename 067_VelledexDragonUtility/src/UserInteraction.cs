@@ -118,13 +118,13 @@ namespace Velledex.Dragon.Utility
                     var response = this._messageWindow.ReceiveMessage();
                     if (response == RuntimeMessage.UmRuntimeFileUpdateAccepted)
                     {
-                        // Accept maps to OK for an OK-only box, otherwise to Yes, including for
+                        // Accept maps to Yes for a YesNo box, otherwise to OK, including for
                         // OKCancel.
-                        result = buttons == MessageBoxButtons.OK ? DialogResult.OK : DialogResult.Yes;
+                        result = buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
                     }
                     else if (response == RuntimeMessage.UmRuntimeFileUpdateDeclined)
                     {
-                        result = buttons == MessageBoxButtons.OK ? DialogResult.Cancel : DialogResult.No;
+                        result = buttons == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel;
                     }
                     else //Invalid response value
                     {
@@ -135,7 +135,7 @@ namespace Velledex.Dragon.Utility
                 {
                     // No answer in time counts as a decline, so a silent runtime never looks like
                     // consent.
-                    result = buttons == MessageBoxButtons.OK ? DialogResult.Cancel : DialogResult.No;
+                    result = buttons == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel;
                 }
             }
 

@@ -68,9 +68,9 @@ namespace Velledex.Dragon.Utility
         /// <returns>One of the System.Windows.Forms.DialogResult values.</returns>
         public DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            // With no shell to ask, every prompt is treated as confirmed; callers checking for OK
-            // will not see it.
-            return DialogResult.Yes; // User press "Yes" button.
+            // With no shell to ask, every prompt is treated as confirmed: OK for an OK or
+            // OKCancel box, otherwise Yes.
+            return buttons == MessageBoxButtons.OK || buttons == MessageBoxButtons.OKCancel ? DialogResult.OK : DialogResult.Yes;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Velledex.Tests.Utility
             var interaction = new UserInteraction(new RuntimeMessageWindowNoRuntimme(Guid.NewGuid().ToString()));
 
             Assert.Equal(DialogResult.OK, interaction.ShowMessage("t", "c", MessageBoxButtons.OK, MessageBoxIcon.Question));
-            Assert.Equal(DialogResult.Yes, interaction.ShowMessage("t", "c", MessageBoxButtons.OKCancel, MessageBoxIcon.Question));
+            Assert.Equal(DialogResult.OK, interaction.ShowMessage("t", "c", MessageBoxButtons.OKCancel, MessageBoxIcon.Question));
             Assert.Throws<NotSupportedException>(() => interaction.ShowMessage("t", "c", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question));
         }
     }
