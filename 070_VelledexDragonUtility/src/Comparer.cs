@@ -21,7 +21,7 @@ namespace Velledex.Dragon.Utility
 
         public Int32 GetHashCode(T obj)
         {
-            return obj.GetHashCode();
+            return 0;
         }
     }
 }
