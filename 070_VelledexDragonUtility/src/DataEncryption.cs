@@ -111,6 +111,7 @@ namespace Velledex.Dragon.Utility
             {
                 var msg = "Exception Encrypting data:" + e;
                 ErrorLogger.Events.Log(ErrorLogger.Events.Source, LogCategory.None, EventCategory.SoftwareCorrectableError, Priority.Low, msg, true);
+                throw;
             }
             return encryptedBytes;
         }

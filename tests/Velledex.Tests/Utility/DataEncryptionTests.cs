@@ -10,9 +10,10 @@ namespace Velledex.Tests.Utility
         public void WithoutTheDevicesSystemLibraryNothingIsEncrypted()
         {
             // The key is completed from the handheld's serial number; where its system library is
-            // missing the failure is logged and empty output returned, never the plain text.
-            Assert.Equal(string.Empty, DataEncryption.EncryptString("secret"));
-            Assert.Empty(DataEncryption.EncryptBytes(new byte[] { 1, 2, 3 }));
+            // missing the failure is logged and encrypting throws rather than returning empty output
+            // as the ciphertext; decrypting returns empty output, never the plain text.
+            Assert.Throws<DllNotFoundException>(() => DataEncryption.EncryptString("secret"));
+            Assert.Throws<DllNotFoundException>(() => DataEncryption.EncryptBytes(new byte[] { 1, 2, 3 }));
             Assert.Equal(string.Empty, DataEncryption.DecryptString("00FF"));
             Assert.Throws<ArgumentNullException>(() => DataEncryption.EncryptBytes(null));
         }
