@@ -128,9 +128,9 @@ namespace Velledex.InPlant.Application.Fred.Common.Controls.ViewModels
 				return;
 
 			bool selectAll = (bool)IsSelectedAll;
-			// Rebuilt from scratch; clearing also leaves ActionEnabled untouched when deselecting
-			// all.
+			// Rebuilt from scratch; ActionEnabled follows the new select-all state.
 			_selectedContents.Clear();
+			ActionEnabled = selectAll;
 			if (selectAll)
 			{
 				_selectedContents.AddRange(Contents);
@@ -187,9 +187,9 @@ namespace Velledex.InPlant.Application.Fred.Common.Controls.ViewModels
 							content.IsSelected = true;
 					}
 
-					// Adds only while the tracked count differs from the grid's item count;
-					// duplicates are not checked, so the same item can be tracked twice.
-					if (contentsView.Items.Count != _selectedContents.Count)
+					// Adds only while the tracked count differs from the grid's item count and
+					// the item is not already tracked.
+					if (contentsView.Items.Count != _selectedContents.Count && !_selectedContents.Contains(content))
 						_selectedContents.Add(content);
 				}
 			}
@@ -208,6 +208,8 @@ namespace Velledex.InPlant.Application.Fred.Common.Controls.ViewModels
 				}
 				else if (contentsView.SelectedItems.Count == 0 && (e.AddedItems == null || e.AddedItems.Count == 0))
 					_contentsToBeUnselected.AddRange(contentsView.Items.Cast<IContent>());
+				else
+					_contentsToBeUnselected.AddRange(e.RemovedItems.Cast<IContent>().Where(t => !contentsView.SelectedItems.Contains(t)));
 
 				foreach (IContent content in _contentsToBeUnselected)
 				{
