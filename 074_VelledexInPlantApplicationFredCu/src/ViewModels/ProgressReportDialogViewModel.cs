@@ -853,8 +853,9 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
         private void ProcessingTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Runs on a thread-pool thread every 10 seconds and can drop below zero. The
-            // description text is not updated here.
+            // description text is then refreshed from the remaining time.
             _isProcessingTimeSpan = _isProcessingTimeSpan.Subtract(new TimeSpan(0, 0, 0, 10));
+            UpdateProcessingTimeDescription();
         }
 
         private void UpdateProcessingTimeDescription()
@@ -1044,9 +1045,12 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
                 {
                     // Set the status.
                     reportItem.Status = status;
-                    // Every status, including Success, is given this fixed text, which replaces
+                    // Every status other than Success is given this fixed text, which replaces
                     // the description the Status setter just set.
-                    reportItem.StatusDescription = "Failed To Download";
+                    if (status != CustomUserControls.ProgressStatus.Success)
+                    {
+                        reportItem.StatusDescription = "Failed To Download";
+                    }
 
                     switch (status)
                     {
