@@ -37,12 +37,6 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             try
             {
                 GetPlatformSecurityResult result = _security.GetPlatformSecurity(platformId);                
-                // The event fires after every successful query, even when the security type has
-                // not changed, and before the result is mapped.
-                if (PlatformSecurityChanged != null)
-                {
-                    PlatformSecurityChanged(platformId);
-                }
 
                 switch (result.CurrentSecurityType)
                 {
@@ -123,6 +117,11 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                     case PlatformSecurityType.Error:
                         securityType = TrexSecurityType.Unknown;
                         return false;
+                }
+
+                if (PlatformSecurityChanged != null)
+                {
+                    PlatformSecurityChanged(platformId);
                 }
 
                 return true;
