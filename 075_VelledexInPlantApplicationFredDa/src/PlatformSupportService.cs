@@ -93,7 +93,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             var scd = GetServiceContractFromCache(platformId);
 
             //If SC not cached, get sc from dordanor 
-            if (scd.ServiceContract == null)
+            if (scd?.ServiceContract == null)
             {
                 await GetServiceContractFromDordanor(platformIds);
             }
@@ -320,15 +320,20 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                 }
 
                 // "is { }" is a non-null test on the created content. CreateServiceContractPackage
-                // always returns a content object, even after a failure, so a failed package can
-                // still lead to a send.
-                if (isPlatformConnected && contentTuple != null && contentTuple.Item2 is { })
+                // always returns a content object, even after a failure, so the status is checked
+                // as well before a send.
+                if (isPlatformConnected && contentTuple != null && contentTuple.Item1 != null && contentTuple.Item1.IsSuccessful && contentTuple.Item2 is { })
                 {
                     _logger.Info("SendSC " + model.Id);
+                    var cachedSc = GetServiceContractFromCache(model.Id);
+                    if (cachedSc != null)
+                    {
+                        cachedSc.IsInstalled = false;
+                    }
                     // The send reads the contract again through the local path, then installs it
                     // on the platform.
                     await SendServiceContractToTrex(model);
-                    isPackageCreated = true;
+                    isPackageCreated = GetServiceContractFromCache(model.Id)?.IsInstalled == true;
                 }
             }
             catch (Exception exception)
