@@ -221,7 +221,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
                                 Location = cntPath,
                                 Version = version,
                                 TargetPlatform = Path.GetFileNameWithoutExtension(reps),
-                                ContentType = DetermineType(details),
+                                ContentType = DetermineType(splitCnt[0]),
                                 Size = fileSize
                             });
 
