@@ -48,8 +48,8 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
             
         }
         /// <summary>
-        /// The returned task is never completed, faulted or cancelled here, so awaiting it does not
-        /// return; the token and progress are not used.
+        /// The returned task completes with a default result once the record is filled; the token
+        /// and progress are not used.
         /// </summary>
         public Task<ComponentUpdateServiceResult> CheckForUpdatesAsync(CancellationToken cts, IProgress<ServiceRequestProgressResult> progress)
         {
@@ -93,6 +93,8 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
             catch (Exception)
             {
             }
+
+            tcs.TrySetResult(default(ComponentUpdateServiceResult));
 
 
 
