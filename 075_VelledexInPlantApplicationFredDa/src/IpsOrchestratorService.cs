@@ -107,7 +107,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             // catch.
             var taskCompletionSource = new TaskCompletionSource<ServiceRequestResult>();
 
-            var cancellationTokenSource = new CancellationTokenSource();
+            var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
 
             var serviceRequestResult = new ServiceRequestResult();
 
@@ -158,8 +158,8 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                 var ct = cancellationTokenSource.Token;
 
-                // The token passed on comes from a source created inside this method, not from the
-                // caller's token.
+                // The token passed on comes from a source linked to the caller's token, so
+                // cancelling the caller's token reaches the orchestrator.
                 var orchResult = await this._orchestratorManager.ExecuteAsync(
                                      specifier,
                                      userContext,

@@ -85,10 +85,10 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
 
             var taskCompletionSource = new TaskCompletionSource<ServiceRequestResult>();
 
-            // The token passed to the manager comes from this local source, not from the caller's
-            // cancellationToken. Cancelling the caller's token therefore does not reach the
-            // orchestrator, and nothing in this method ever cancels cts.
-            var cts = new CancellationTokenSource();
+            // The token passed to the manager comes from this local source, which is linked to the
+            // caller's cancellationToken. Cancelling the caller's token therefore reaches the
+            // orchestrator.
+            var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
 
             ServiceRequestResult result = new ServiceRequestResult();
 
