@@ -30,8 +30,7 @@ namespace Velledex.InPlant.Common.Configurations
         /// <returns>The configuration timeout value.</returns>
         public TimeSpan GetTimeout(int setTimeout, string configKey)
         {
-            // Fallback in seconds. It is used when configKey is null or empty, or when reading or
-            // converting the setting throws.
+            // Fallback in seconds. It is used when reading or converting the setting throws.
             var timeout = 5;
 
             try
@@ -41,10 +40,14 @@ namespace Velledex.InPlant.Common.Configurations
                     // The config file is reopened on every call, so edits to Dordanor.config take
                     // effect without restarting.
                     var appConfigSettings = new AppConfigSettings(Configuration.Dordanor);
-                    // The value is always read from the "DordanorDefaultTimeout" entry. If that entry
+                    // The value is read from the entry named by configKey. If that entry
                     // is missing, GetValue returns null and Convert.ToInt32 turns it into 0, which
                     // gives a zero timeout.
-                    timeout = Convert.ToInt32(appConfigSettings.GetValue("DordanorDefaultTimeout"));
+                    timeout = Convert.ToInt32(appConfigSettings.GetValue(configKey));
+                }
+                else
+                {
+                    timeout = setTimeout;
                 }
             }
             catch (Exception)
@@ -75,7 +78,7 @@ namespace Velledex.InPlant.Common.Configurations
         /// <param name="timeout">The timeout.</param>
         public void SetDordanorRequestShortTimeout(int timeout)
         {
-            // An empty key skips the config read, so the result is the 5-second fallback.
+            // An empty key skips the config read, so the given value is used.
             _dordanorShortTimeout = GetTimeout(timeout, string.Empty);
         }
         #endregion
