@@ -7,6 +7,10 @@ namespace Velledex.InPlant.Common.DataTransferObjects
     public enum ContentStatus
     {
         /// <summary>
+        /// To represent an unassigned Status
+        /// </summary>
+        None = 0,
+        /// <summary>
         /// To represent Installed as Status
         /// </summary>
         Installed = 4,
