@@ -13,7 +13,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
         public static MemoryStream ConvertObjectToXml<T>(T objectToSerialize, Type[] extraTypes = null)
         {
             XmlSerializer serializer = extraTypes != null
-                                           ? new XmlSerializer(typeof(T), extraTypes)
+                                           ? DeserializationService.CachedSerializer(typeof(T), extraTypes)
                                            : new XmlSerializer(typeof(T));
             MemoryStream memoryStream = new MemoryStream();
             StreamWriter writer = new StreamWriter(memoryStream);
@@ -30,7 +30,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
         public static void ConvertObjectToXml<T>(T objectToSerialize, string absoluteFileName, Type[] extraTypes = null)
         {
             XmlSerializer serializer = extraTypes != null
-                                           ? new XmlSerializer(typeof(T), extraTypes)
+                                           ? DeserializationService.CachedSerializer(typeof(T), extraTypes)
                                            : new XmlSerializer(typeof(T));
 
             // FileMode.Create truncates any existing file of this name, so each call replaces the
