@@ -383,7 +383,13 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
 
             if (xmlManifestData.ContactInformation.SecondaryInformation != null)
             {
-                // The secondary contact is appended after the primary one, so it lands at index 1.
+                // The secondary contact is appended after the primary one, if any, so it lands at
+                // index 1 when a primary contact exists.
+                if (cmsPackage.ManifestData.ContactInformation.ContactDetailsList == null)
+                {
+                    cmsPackage.ManifestData.ContactInformation.ContactDetailsList = new List<InformationModelCmsPackage.ContactDetails>();
+                }
+
                 cmsPackage.ManifestData.ContactInformation.ContactDetailsList.Add(new InformationModelCmsPackage.ContactDetails
                 {
                     AcademicTitle = xmlManifestData.ContactInformation.SecondaryInformation.AcademicTitle,
@@ -470,9 +476,9 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
             }
 
             cmsPackage.ContentItem.Description = xmlManifestData.ContentInformation.ContentDescription;
-            // The publisher is the company name. This requires CompanyInformation to be present,
-            // even though the company block above is treated as optional.
-            cmsPackage.ContentItem.Publisher = xmlManifestData.ContactInformation.CompanyInformation.Name;
+            // The publisher is the company name. Without CompanyInformation the publisher is left
+            // null, as the company block above is treated as optional.
+            cmsPackage.ContentItem.Publisher = xmlManifestData.ContactInformation.CompanyInformation != null ? xmlManifestData.ContactInformation.CompanyInformation.Name : null;
             // Boolean.Parse accepts "True" or "False" in any letter case, with surrounding white
             // space. This is the form written by bool.ToString in MapCmsObjectToXmlObject. Any
             // other text throws FormatException, and null throws ArgumentNullException.
