@@ -95,6 +95,24 @@ namespace Velledex.Tests.CmsPackageSupport
             Assert.False(Directory.Exists(Path.Combine(_work, "readTemp", "ReadCms", "Bundle")));
         }
 
+        /// <summary>
+        /// Clearing one extracted package removes its extraction folder; clearing them all leaves
+        /// the rest of the temporary folder.
+        /// </summary>
+        [Fact]
+        public void ClearingExtractedPackagesRemovesOnlyTheExtractionFolders()
+        {
+            var reader = new Reader();
+            reader.ReadAndExtractCmsPackage(Path.Combine(_work, "out"), Write(TwoContentPackage()), Path.Combine(_work, "readTemp"));
+            File.WriteAllText(Path.Combine(_work, "readTemp", "other.txt"), "kept");
+
+            reader.ClearExtractedPackages("Bundle");
+            Assert.False(Directory.Exists(Path.Combine(_work, "readTemp", "ReadCms", "Bundle")));
+
+            reader.ClearExtractedPackages(null);
+            Assert.True(File.Exists(Path.Combine(_work, "readTemp", "other.txt")));
+        }
+
         [Fact]
         public void ContentChangedAfterWritingIsTaggedUncertified()
         {

@@ -132,7 +132,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
 
                 if (!needCopy)
                 {
-                    _extractLocations.Add(temporaryDirectoryName);
+                    _extractLocations.Add(extractDirectoryName);
                     return packageInfo;
                 }
                 else
@@ -150,7 +150,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
                     DirectoryExtensions.DirectorySafeDelete(extractDirectoryName);
                 }
 
-                _extractLocations.Add(temporaryDirectoryName);
+                _extractLocations.Add(extractLocation);
                 return packageInfo;
             }
         }
