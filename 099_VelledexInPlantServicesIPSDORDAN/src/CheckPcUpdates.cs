@@ -177,7 +177,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 finalResponse.Header = responseHeader;
             }
 
-            finalResponse.Status = DordanorResponseMessages.SuccessfulMessageData();
+            finalResponse.Status = finalResponse.Status ?? DordanorResponseMessages.SuccessfulMessageData();
             // IsComplete is set on every path, including after an exception.
             finalResponse.Header.IsComplete = true;
 
