@@ -138,10 +138,10 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                         totalContents = dordanorResponse.Payload.InstallBase.Contents.Count;
 
                         // Groups by Id after sorting Id then Version descending, so First() keeps
-                        // the highest-version entry per Id. Version is compared as given here, not
-                        // through DataMapper.GetVersion, so ordering follows the type's own
+                        // the highest-version entry per Id. Version is parsed through
+                        // DataMapper.GetVersion, so ordering follows the parsed version's
                         // comparison. Example: Id A at versions 2 and 3 leaves only the 3 entry.
-                        var sortContents = dordanorResponse.Payload.InstallBase.Contents.OrderByDescending(ord => ord.Id).ThenByDescending(ord => ord.Version).GroupBy(grp => new { grp.Id }).Select(ci => ci.First()).ToList();
+                        var sortContents = dordanorResponse.Payload.InstallBase.Contents.OrderByDescending(ord => ord.Id).ThenByDescending(ord => DataMapper.GetVersion(ord.Version)).GroupBy(grp => new { grp.Id }).Select(ci => ci.First()).ToList();
 
                         assemblies = sortContents.Count;
 
@@ -276,7 +276,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                                     // Only the highest registered version of the matching
                                     // activation entry is compared, so a cloud entry is kept only
                                     // when it is strictly newer than that.
-                                    var exist = exists.OrderByDescending(o => o.Version).FirstOrDefault();
+                                    var exist = exists.OrderByDescending(o => DataMapper.GetVersion(o.Version)).FirstOrDefault();
 
                                     if (exist == null)
                                     {
@@ -284,7 +284,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                                     }
                                     else
                                     {
-                                        if (c.Version.CompareTo(exist.Version) > 0)
+                                        if (DataMapper.GetVersion(c.Version).CompareTo(DataMapper.GetVersion(exist.Version)) > 0)
                                             other.Add(c);
                                     }
                                 }
