@@ -166,7 +166,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                     // An activation response with no bytes sends a FailedDownload status to the
                     // service, then throws. The status call's own failure is only logged, so the
                     // thrown message is always the generic failedMessage.
-                    if (response.ResponseBytes == null)
+                    if (response.ResponseBytes == null || (response.ResponseBytes.Length == 0 && response.FileLengthInBytes > 0))
                     {
                         responseStatus = ContentDeliveryStatusType.FailedDownload;
                         deliveryStatusRequest.ContentDeliveryStatusType = responseStatus;
