@@ -74,6 +74,10 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                     .Where(x => x.SystemAttributes.SerialNumber != Names.GetFQDN()) // filter out RF's for this platform, as they are to be copied down .
                     .ToList();
                 }
+                else
+                {
+                    dRs = new List<RegistrationFile>();
+                }
                 var oContents = new List<Content>(); ;
                 var oRegFiles = new List<RegistrationFile>();
                 string platformId = requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber;
@@ -82,7 +86,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 var errorStatus = new List<Status>();
                 // The total counts the filtered registration records, not the requested ones, so
                 // with 8 contents and 3 remaining records the total is 11. A null RegistrationFile
-                // list throws here and ends up in the outer catch.
+                // list counts as empty.
                 int totalFiles = (iContents.Count + (dRs as List<RegistrationFile>).Count);
                 int nfileProcessed = 0;
                 _logger.LogInfo(_infoId, string.Format("Exporting {0} Contents and {1} RFs", iContents.Count, dRs.Count));
@@ -131,8 +135,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                     catch (Exception ex)
                     {
                         // An exception thrown while starting a move is recorded in errorStatus,
-                        // but errorStatus is never copied into the response, whose status stays
-                        // successful.
+                        // which sets the response status below.
                         errorStatus.Add(DordanorResponseMessages.FailedMessageData(ex));
                         _logger.LogException(_infoId, ex);
                     }
@@ -161,9 +164,15 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
 
 
-                // If any move faults, WhenAll rethrows, the outer catch marks the whole response
-                // as failed, and results from moves that succeeded are dropped.
-                await Task.WhenAll(tasks.ToArray());
+                // If any move faults, WhenAll rethrows; each fault is collected per task below,
+                // so results from moves that succeeded are kept.
+                try
+                {
+                    await Task.WhenAll(tasks.ToArray());
+                }
+                catch (Exception)
+                {
+                }
 
 
 
@@ -212,6 +221,10 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                     RegistrationFile = oRegFiles
                 };
                 result.Status = DordanorResponseMessages.SuccessfulMessageData();
+                if (errorStatus.Count > 0)
+                {
+                    result.Status = errorStatus[0];
+                }
             }
             catch (Exception ex)
             {
