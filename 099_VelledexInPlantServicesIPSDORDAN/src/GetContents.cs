@@ -389,7 +389,15 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                        //Re-read contnet to ensure revision has valid metadata
                        if (content.ContentTypeDetail.ContentType != ContentType.LicenseFileTemplate && content.ContentTypeDetail.ContentType != ContentType.LicenseActivationTemplate )
                        {
-                           var templist = Helper.ReadCmsPackage(Path.GetFileName(content.Location), Path.GetDirectoryName(content.Location), Path.GetDirectoryName(content.Location));
+                           List<Content> templist = null;
+                           try
+                           {
+                               templist = await Helper.ReadCmsPackage(Path.GetFileName(content.Location), Path.GetDirectoryName(content.Location), Path.GetDirectoryName(content.Location));
+                           }
+                           catch (Exception ex)
+                           {
+                               _logger.LogException(_infoId, ex);
+                           }
 
                            if (templist == null)
                            {
