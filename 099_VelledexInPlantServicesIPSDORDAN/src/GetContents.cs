@@ -483,8 +483,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                                    {
                                        // This read blocks on Result, unlike the awaited calls
                                        // above, and only its first package is returned. An empty
-                                       // list throws here and is caught below as a logged error,
-                                       // with no status entry.
+                                       // list throws here and is caught below as a logged error
+                                       // and a failed status entry.
                                        List<Content> reaCms = Helper.ReadCmsPackage(Path.GetFileName(content.Location), Path.GetDirectoryName(content.Location), Path.GetDirectoryName(content.Location)).Result;
 
                                        ContentsAdded.Add(reaCms[0]);
@@ -494,6 +494,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                            }
                            catch(Exception ex)
                            {
+                               responseStatus.Add(DordanorResponseMessages.FailedMessageData(ex));
                                _logger.LogException(_infoId, ex);
                            }
                        }

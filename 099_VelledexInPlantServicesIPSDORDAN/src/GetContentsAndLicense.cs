@@ -273,8 +273,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                     {
                         try
                         {
-                            // Move failures are only logged; they leave no status entry, so the
-                            // response can report success while some contents are missing.
+                            // Move failures are logged and recorded as a failed status entry.
                             var result = await ipsContentRepo.MoveObjectFileToIPS(content, content.Location, true);
                             Content tempContent = (Content)result;
                             // The Id is re-derived from the file name that results after the move.
@@ -284,6 +283,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                         catch (Exception ex)
                         {
                           
+                            status.Add(DordanorResponseMessages.FailedMessageData(ex));
                             _logger.LogException(_infoId, ex);
                         }
                     }
