@@ -32,8 +32,6 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
         public async Task<DordanorResponse> ProcessTask(DordanorAuthenticateUserRequestSpecifier requestSpecifier, DordanorUserContext userContext, CancellationToken cancellationToken, IProgress<DordanorRequestProgress> progress)
         {
-            System.Threading.CancellationTokenSource cancellationTokenSource =
-                new System.Threading.CancellationTokenSource();
             try
             {
                 AuthenticateDordanorUser authenticateDordanorUser = new AuthenticateDordanorUser(this._container);
@@ -41,7 +39,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 // to the thread pool if there is none, so console lines may appear out of order or
                 // after the task completes.
                 Progress<DordanorRequestProgress> progressReporter = new Progress<DordanorRequestProgress>(PingDordanorService.ReportProgress);
-                return await authenticateDordanorUser.ProcessTask(requestSpecifier, userContext, cancellationTokenSource.Token, progressReporter);
+                return await authenticateDordanorUser.ProcessTask(requestSpecifier, userContext, cancellationToken, progressReporter);
             }
             catch (Exception e)
             {
