@@ -52,7 +52,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
             // Runs before the try block, so a null Payload here throws out of the method instead
             // of becoming an error status.
-            if (requestSpecifier.Payload.InstallBase != null && requestSpecifier.Payload.InstallBase != null)
+            if (requestSpecifier.Payload.InstallBase != null && requestSpecifier.Payload.InstallBase.PlatformInformation != null)
             {
                 requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber = Helper.ResolveToParentSerialNumber(requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber);
             }
