@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -24,6 +25,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
 
         private IDordanorLogger _logger = new DordanorLogger();
         private readonly ISettings _settings = new AppConfigSettings(Configuration.Dordanor);
+        private readonly List<ChannelFactory<T>> _channelFactories = new List<ChannelFactory<T>>();
 
         /// <summary>
         /// The channel comes from a new ChannelFactory built for this endpoint, not from this
@@ -38,6 +40,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
                 var basicHttpBinding = InitializeHttpClient(endpointStr, requestTimeout);
                 var endpointAddress = new EndpointAddress(endpointStr);
                 var channelFactory = new ChannelFactory<T>(basicHttpBinding, endpointAddress);
+                _channelFactories.Add(channelFactory);
                 _interFace = channelFactory.CreateChannel();
                 return _interFace;
             }
@@ -88,6 +91,11 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
                 finally
                 {
                     Abort();
+                    foreach (var factory in _channelFactories)
+                    {
+                        try { factory.Close(); } catch { factory.Abort(); }
+                    }
+                    _channelFactories.Clear();
                 }
             }
             catch

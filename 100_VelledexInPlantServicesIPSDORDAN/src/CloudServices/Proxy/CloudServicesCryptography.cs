@@ -49,7 +49,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy
             return Task.Run(() =>
             {
                 var endpoint = new AppConfigSettings(Configuration.Dordanor).GetValue("DordanorServiceEndpoint");
-                var service = new ProxyFactory<IVelledexCloudServices>().CreateProxy(endpoint, new TimeoutVariables().DordanorCurrentTimeout);
+                var factory = new ProxyFactory<IVelledexCloudServices>();
+                var service = factory.CreateProxy(endpoint, new TimeoutVariables().DordanorCurrentTimeout);
                 var channel = (ICommunicationObject)service;
                 try
                 {
@@ -66,6 +67,10 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy
                     }
 
                     throw;
+                }
+                finally
+                {
+                    factory.CloseProxy();
                 }
             });
         }
