@@ -102,7 +102,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                         // Add installbase from registration files to return to IPS
                         listInstallBase.AddRange(installbase_FromRegFiles);
                         // This takes the first "2101" entry from the combined list and throws if
-                        // there is none; the exception is only logged.
+                        // there is none; the exception is logged and passed on.
                         installBase = listInstallBase.Where(ri => ri.PlatformInformation.SerialNumber.StartsWith("2101")).ToList()[0];
 
                         // Save the trimmed registration files to the local repository
@@ -124,11 +124,12 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
             }
             catch (Exception ex)
             {
-                // Exceptions are logged but not turned into a failed status.
+                // Exceptions are logged and passed on to the caller.
                 _logger.LogException(_infoId, ex);
+                throw;
             }
-            // The status is set to success after the try block, so every outcome, including
-            // cancellation and a missing header, reports success.
+            // The status is set to success after the try block, so every run that completes
+            // without an exception reports success.
             response.Status = DordanorResponseMessages.SuccessfulMessageData();
             // The header is restored if it was cleared, so it can always be marked complete before
             // returning.
