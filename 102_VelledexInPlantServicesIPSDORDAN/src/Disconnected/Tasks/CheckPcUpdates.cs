@@ -106,8 +106,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
             var list = new List<Content>();
             var declaredContents = requestSpecifier.Payload.InstallBase.Contents;
 
-            // When the request declares no contents, nothing is added and the returned list is
-            // empty, even though the repository holds contents.
+            // When the request declares no contents, every repository content is reported.
             foreach (var c in contents.ToList())
             {
               if (declaredContents != null)
@@ -134,6 +133,10 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
                   // reported.
                   list.Add(c);
                 }
+              }
+              else
+              {
+                list.Add(c);
               }
             }
 
