@@ -86,6 +86,20 @@ namespace Velledex.Tests.Dordanor
         }
 
         [Fact]
+        public void AnUpdateCheckWithoutAContentListOffersEveryContentOfTheLocalRepository()
+        {
+            DordanorFolders.Package(_folders.Root, IpsPlatformFolder, "APP-1", "1.0");
+
+            foreach (var requestType in new[] { DordanorRequestType.CheckUpdate, DordanorRequestType.Retry })
+            {
+                var installBase = InstallBase();
+                installBase.Contents = null;
+
+                Assert.Equal(new[] { "APP-1" }, Ids(CheckUpdates(requestType, installBase)));
+            }
+        }
+
+        [Fact]
         public void CheckUpdatesRefusesAPlatformWithoutAValidSerialNumber()
         {
             var installBase = InstallBase(Installed("APP-1", "1.0"));

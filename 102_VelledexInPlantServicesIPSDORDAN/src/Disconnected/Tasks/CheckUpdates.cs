@@ -95,7 +95,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
                 #region Check for new or changed contents
                 // If the request lists no contents, the device is treated as having nothing
                 // installed, and every item in the store is reported as available.
-                if (contents.Any())
+                if (contents != null && contents.Any())
                 {
                     foreach (var updatedContent in response.Payload.InstallBase.Contents)
                     {
