@@ -160,9 +160,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
                     RegistrationFile = resultRfCollection
                 };
 
-                // This overwrites the status, and the messages gathered in statusMessages are
-                // never attached, so partial failures still report success.
-                _response.Status = DordanorResponseMessages.SuccessfulMessageData();
+                // The first failure gathered in statusMessages, if any, becomes the status, so
+                // partial failures are not reported as success.
+                _response.Status = statusMessages.Count > 0 ? statusMessages[0] : DordanorResponseMessages.SuccessfulMessageData();
             }
             catch (Exception ex)
             {
