@@ -101,8 +101,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
                         // The location is copied into a local so each task captures this
                         // iteration's value.
                         string sourceFile = content.Location;
+                        var contentRepo = new IpsContentRepo { PlatformId = repo.PlatformId };
 
-                        var t = Task.Run(() => repo.MoveObjectFileToIPS(content, sourceFile), cancellationToken);
+                        var t = Task.Run(() => contentRepo.MoveObjectFileToIPS(content, sourceFile), cancellationToken);
                         moveFiles.Add(t);
                     }
                     catch (Exception ex)
