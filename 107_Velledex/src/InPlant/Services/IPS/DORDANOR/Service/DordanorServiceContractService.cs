@@ -150,9 +150,12 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
             }
             catch (Exception ex)
             {
-                // The exception is swallowed. The caller gets the last status and whatever content
+                // The exception is swallowed. The caller gets a failure status and whatever content
                 // fields were set so far.
                 _logger.LogException(_infoId, ex);
+                scStatus = new Status(DordanorResponseMessages.FailedMessageData(
+                    DordanorResponseMessages.ParseCode(DordanorResponseMessages.FailedToGetServiceContract)),
+                    StatusType.W, false);
             }
 
             return new Tuple<Status, Content>(scStatus, scContent);
