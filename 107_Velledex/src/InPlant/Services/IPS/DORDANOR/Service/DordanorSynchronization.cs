@@ -212,7 +212,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                                         }
                                 };
                             var tRi = service.ProcessRequest(upcds, cancellationToken, new Progress<DordanorRequestProgress>());
-                            tRi.ContinueWith(reporter1 =>
+                            var tReport = tRi.ContinueWith(reporter1 =>
                             {
                                 // A completed request that reports an unsuccessful status counts
                                 // as failed, as does a faulted one. A canceled request is in
@@ -230,7 +230,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                                 }
                             });
 
-                           tasks.Add(tRi);
+                           tasks.Add(tReport);
                         }
                         // All requests for this install base are awaited before its file is
                         // replaced.
@@ -252,7 +252,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                         _repo.SaveRegistrationInformation(installBase);
 
                         systemRisCnt++;
-                        rcPercentComplete = (double)systemRisCnt / installBaseContentCnt * 100;
+                        rcPercentComplete = (double)systemRisCnt / systemRis.Count() * 100;
                         if (rcPercentComplete >= 100)
                         {
                             progress.Report(new DordanorRequestProgress(requestId.ToString(), 100, DordanorRequestState.Completed));
