@@ -25,7 +25,7 @@ namespace Velledex.InPlant.Services.IPS.EnrollmentService.PlatComm
         /// <summary>
         /// The platform communication enrollment service.
         /// </summary>
-        private static EnrollmentResolver _enrollmentResolver;
+        private EnrollmentResolver _enrollmentResolver;
 
         #endregion
 
@@ -39,7 +39,7 @@ namespace Velledex.InPlant.Services.IPS.EnrollmentService.PlatComm
         public PlatformEnrollmentService(ILogger logger, string appId)
         {
             // Both arguments are checked before anything is assigned, so a failed construction
-            // never replaces the shared resolver created below.
+            // never creates the resolver below.
             if (logger == null)
             {
                 throw new ArgumentNullException("logger");
