@@ -26,11 +26,11 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
 
 
             /// <summary>
-            /// Convert.ToInt16 limits the value to -32768..32767; a larger setting such as 40000
+            /// Convert.ToInt32 limits the value to the int range; a larger setting
             /// throws OverflowException, a missing key gives 0, and any failure here surfaces as a
             /// TypeInitializationException on first use of Timeout.
             /// </summary>
-            public static int InstallBaseRequestTimeout = Convert.ToInt16(_settings.GetValue("InstallBaseRequestTimeout"));
+            public static int InstallBaseRequestTimeout = Convert.ToInt32(_settings.GetValue("InstallBaseRequestTimeout"));
 
         }
         #endregion
