@@ -174,7 +174,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                         else
                         {
                             var ids = swapable.Applications.Select(app => app.Id);
-                            if (ids.Any(x => x != fwApp.Id))
+                            if (ids.All(x => x != fwApp.Id))
                             {
                                 contents.Remove(fwApp);
                             }
