@@ -215,7 +215,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                   else
                   {
                     var swapAppIds = swappable.Applications.Select( ids => ids.Id );
-                    if ( swapAppIds.Any( x => x != fwApp.Id ) )
+                    if ( swapAppIds.All( x => x != fwApp.Id ) )
                     {
                       contents.Remove( fwApp );
                     }
