@@ -38,8 +38,8 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             cancellationToken.ThrowIfCancellationRequested();
 
             var dordanor = this.Container.Resolve<IDordanorRequestSender>();
-            // The result always carries this success status; the DORDANOR status is only gathered into
-            // statuses, which is never returned.
+            // The result carries this success status unless DORDANOR returns a status, which then
+            // replaces it; statuses is never returned.
             var requestStatus = new Status(null, StatusType.Success, true);
             var statuses = new List<Status>();
 
@@ -84,6 +84,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             if (dordanorStatus.Status != null)
             {
                 statuses.Add(dordanorStatus.Status);
+                requestStatus = dordanorStatus.Status;
 
                 if (dordanorStatus.Payload != null)
                 {
