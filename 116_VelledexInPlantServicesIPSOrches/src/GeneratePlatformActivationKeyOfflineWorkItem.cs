@@ -82,7 +82,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             var dordanorResponse = await dordanorRequestSender.ProcessRequest(dordanorRequestSpecifier, cancellationToken, new Progress<DordanorRequestProgress>(this.ReportWorkItemProgress));
 
             Status status = new Status(null, StatusType.Error, true);
-            if (dordanorResponse.Status != null && !dordanorResponse.Status.IsSuccessful)
+            if (dordanorResponse.Status != null)
             {
                 status = dordanorResponse.Status;
             }
@@ -97,7 +97,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 contents = OrchestratorMapper.MapContentImsToContents(dordanorResponse.Payload.InstallBase.Contents);
                 // Only the first mapped content is returned. Without response contents the result
                 // holds a new, empty Content.
-                content = contents.ToArray()[0];
+                content = contents.Count > 0 ? contents[0] : content;
             }
 
             GeneratePlatformActivationKeyOfflineWorkItemResult result = new GeneratePlatformActivationKeyOfflineWorkItemResult
