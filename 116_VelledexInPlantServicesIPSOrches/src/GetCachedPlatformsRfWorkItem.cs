@@ -70,6 +70,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             if (dordanorResponse.Status != null)
             {
                 dordanorStatuses.Add(dordanorResponse.Status);
+                status = dordanorResponse.Status;
 
                 if (dordanorResponse.Payload != null)
                 {
