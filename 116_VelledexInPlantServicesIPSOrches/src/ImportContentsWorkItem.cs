@@ -76,9 +76,8 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 }
             }
 
-            // The returned status is always this one, built as a failure, whatever the content
-            // service answers; the response status only goes into a local list that is not
-            // returned.
+            // The returned status starts as a failure and is replaced by the content service's
+            // status when the response carries one.
             Status status = new Status(null, StatusType.Failure, true);
 
             List<Status> statuses = new List<Status>();
@@ -127,6 +126,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             if (dordanorResponse.Status != null)
             {
                 statuses.Add(dordanorResponse.Status);
+                status = dordanorResponse.Status;
                 if (dordanorResponse.Payload != null)
                 {
 
