@@ -179,10 +179,8 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             // If there are neither contents nor reg files, send an empty registration
             DordanorRegisterComponentsRequestPayload resetRegFilesPayload = null;
 
-            // The reset is sent only when Contents is null and there are no files. An empty
-            // Contents array with no files sends nothing at all, and the step then reports
-            // success.
-            if (specifier.Contents == null && regFiles.Count == 0)
+            // The reset is sent only when Contents is null or empty and there are no files.
+            if ((specifier.Contents == null || !specifier.Contents.Any()) && regFiles.Count == 0)
             {
                 resetRegFilesPayload = new DordanorRegisterComponentsRequestPayload()
                 {
@@ -200,8 +198,8 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             }
 
             // At most one of the two payloads can be set, because the contents payload needs
-            // non-null Contents and the reset payload needs null Contents. So this block sends
-            // exactly one request.
+            // non-empty Contents and the reset payload needs null or empty Contents. So this
+            // block sends exactly one request.
             if (contentsPayload != null || resetRegFilesPayload != null)
             {
                 // This placeholder payload is always replaced by the contents payload or the reset
