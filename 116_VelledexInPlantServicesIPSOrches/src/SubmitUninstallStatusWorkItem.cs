@@ -129,7 +129,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 			{
 				Status = status,
 				PlatformId = specifier.PlatformId,
-				ContentIds = specifier.Contents.Where(c => c.ContentStatus == ContentStatus.Removing).Select(x => x.Id).Distinct().ToArray()
+				ContentIds = specifier.Contents.Where(c => c.ContentStatus == ContentStatus.Removed).Select(x => x.Id).Distinct().ToArray()
 			};
 
 			return result;
