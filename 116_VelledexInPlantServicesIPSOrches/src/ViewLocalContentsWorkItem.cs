@@ -93,6 +93,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 if (dordanorResponse.Status != null)
                 {
                     returnedStatuses.Add(dordanorResponse.Status);
+                    status = dordanorResponse.Status;
                     if (dordanorResponse.Payload != null)
                     {
                         // Assumes the install base and its contents list are present whenever a
