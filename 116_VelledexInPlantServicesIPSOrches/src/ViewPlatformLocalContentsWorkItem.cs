@@ -75,6 +75,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             if (response.Status != null)
             {
                 statuses.Add(response.Status);
+                overallstatus = response.Status;
 
                 // A payload is assumed to always carry an InstallBase with a Contents list.
                 if (response.Payload != null && response.Payload.InstallBase.Contents.Count > 0)
