@@ -68,7 +68,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformDataTransferService.Mock
                     // The ten half-second waits add about five seconds after the copy has already
                     // finished.
                     Thread.Sleep(500);
-                    progress.Report(progressResult);
+                    progress?.Report(progressResult);
 
                 }
 
