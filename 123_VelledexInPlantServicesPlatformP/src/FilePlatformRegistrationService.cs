@@ -79,6 +79,12 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
                     }
 
 
+                    if (filenames.Count > 0 && rf == null)
+                    {
+                        isSuccessful = false;
+                        error = string.Format("No registration file found for platform {0}.", specifier.PlatformId);
+                    }
+
                     // Ten fixed steps from 10 to 100 percent, each 500 ms apart, so at least 5
                     // seconds pass even without delay files.
                     for (int a = 10; a <= 100; a += 10)
