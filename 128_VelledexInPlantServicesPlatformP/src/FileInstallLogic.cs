@@ -43,9 +43,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 
         /// <summary>
         /// Only the first registration file whose path contains the platform id, less its first
-        /// four characters, is updated. If a second file matches, SetResult throws, and that
-        /// exception is caught and passed to SetException on a completed source, which throws out
-        /// of the method.
+        /// four characters, is updated. Later matching files are left untouched.
         /// </summary>
         public async Task<InstallServiceResult> RegisterAsync(string platformId, string applicationName, Version version, string manufacturer, DateTime installedDate, string contentType, string contentId, Data[] contentDetails, IProgress<InstallProgressResult> progress)
         {
@@ -241,8 +239,12 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 
                             taskSource.SetResult(new InstallServiceResult() { IsSuccessful = true, RegistrationFile = registrationFile });
                         }
+
+                        break;
                     }
                 }
+
+                taskSource.TrySetResult(installResult);
             }
             catch (Exception exception)
             {
@@ -250,8 +252,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
             }
 
             // Blocks until the source completes. A stored exception is rethrown wrapped in an
-            // AggregateException. If no file matched, the source never completes and this call
-            // hangs.
+            // AggregateException. If no file matched, the result is an empty InstallServiceResult.
             var result = taskSource.Task.Result;
             return result;
 
