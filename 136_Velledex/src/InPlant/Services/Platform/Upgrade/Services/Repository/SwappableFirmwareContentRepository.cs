@@ -35,9 +35,9 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Repository
                 throw new FileNotFoundException(message);
             }
             Process swappableUpdaterProcess = new Process();
-            // Arguments are joined with a single space and not quoted, so a source path containing
-            // spaces reaches the updater as several arguments.
-            swappableUpdaterProcess.StartInfo.Arguments = String.Format("{0} {1}", sourcePath, content.SwappableId);
+            // Arguments are joined with a single space; the source path is quoted so it reaches the
+            // updater as one argument even when it contains spaces.
+            swappableUpdaterProcess.StartInfo.Arguments = String.Format("\"{0}\" {1}", sourcePath + new string('\\', sourcePath.Length - sourcePath.TrimEnd('\\').Length), content.SwappableId);
             swappableUpdaterProcess.StartInfo.FileName = updaterPath;
             swappableUpdaterProcess.Start();
             // Blocks with no timeout; if the updater hangs, Install never returns.
