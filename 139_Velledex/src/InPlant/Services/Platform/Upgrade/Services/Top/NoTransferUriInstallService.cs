@@ -126,8 +126,9 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
 
             #region installation
 
-            // This overload never calls Initialize, so the step size is whatever an earlier call
-            // left behind.
+            // Each content advances the progress in three steps (deploy, register, audit).
+            Initialize(100.0 / (installPackage.Contents.Length * 3.0));
+
             foreach (Content content in installPackage.Contents)
             {
                 InstallContent(installPackage.Id, content);

@@ -115,8 +115,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
 			InstallPackage installPackage;
 			PreInstall(uri, out installPackage);
 
-			// This overload never calls Initialize, so the progress step size is whatever an
-			// earlier call set.
+			// Three progress steps per content (deploy, register, audit).
+			Initialize(100d/(installPackage.Contents.Length*3d));
 			foreach (Content content in installPackage.Contents)
 			{
 				InstallContent(installPackage.Id, content);
