@@ -15,6 +15,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
         private readonly string _registrationFilePathFormat;
         private readonly string _idregistrationFilePathFormat;
         private readonly object _syncRoot;
+        private string _lastSuffix;
+        private int _lastCounter;
         /// <summary>
         /// Tick count and wall time are captured together so later names derive time from elapsed
         /// ticks. A wall clock change after start does not shift those names.
@@ -113,18 +115,20 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
 
         private string GetUniqueName()
         {
-            // "hh" is the 12-hour clock, so 02:00 and 14:00 give the same suffix and the counter
-            // alone tells them apart.
-            var suffix = DateTime.Now.ToString("yyyy-MM-dd_hh-mm-ss");
+            // "HH" is the 24-hour clock, so 02:00 and 14:00 give different suffixes.
+            var suffix = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
             string result;
-            int counter = 0;
-            // Counter starts at 0 and rises until a free name is found, e.g.
+            int counter = suffix == _lastSuffix ? _lastCounter : 0;
+            // Counter starts at 0 for a new suffix, or after the last one used for the same
+            // suffix, and rises until a free name is found, e.g.
             // RegistrationFile_2020-06-25_02-10-05_0.xml, then _1.
             do
             {
                 result = string.Format(_registrationFilePathFormat, suffix, counter++);
             } while (File.Exists(result));
 
+            _lastSuffix = suffix;
+            _lastCounter = counter;
             return result;
         }
 
@@ -135,7 +139,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
             // negative, so the derived time jumps backward.
             var timeElapse = _startTime.AddMilliseconds((Environment.TickCount) - _startTick);
             // Milliseconds in the suffix make collisions rare; the counter covers those left.
-            var suffix = timeElapse.ToString("yyyy-MM-dd_hh-mm-ss-fff");
+            var suffix = timeElapse.ToString("yyyy-MM-dd_HH-mm-ss-fff");
             string result;
             int counter = 0;
             do
