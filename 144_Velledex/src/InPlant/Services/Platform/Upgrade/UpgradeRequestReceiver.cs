@@ -11,8 +11,7 @@ using Velledex.PlatformComm.Requests;
 namespace Velledex.InPlant.Services.Platform.Upgrade
 {
     /// <summary>
-    /// Handles six topics. REGISTRATION is subscribed but falls through ProcessRequest without a
-    /// response.
+    /// Handles six topics. REGISTRATION is answered like BROWSE, with the registration file.
     /// </summary>
     public class UpgradeRequestReceiver : RequestReceiverBase<UpgradeTopicData, UpgradeTopicResult>
     {
@@ -122,9 +121,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
         protected override void ProcessRequest(RequestSpecifier<UpgradeTopicData> requestSpecifier)
         {
             _log.Trace("Processing a request: {0}", requestSpecifier);
-            // An unmatched tag, REGISTRATION included, is only logged, and the requester gets no
-            // response.
-            if (requestSpecifier.Topic.Tag.CmpCase("BROWSE"))
+            // An unmatched tag is only logged, and the requester gets no response.
+            if (requestSpecifier.Topic.Tag.CmpCase("BROWSE") || requestSpecifier.Topic.Tag.CmpCase("REGISTRATION"))
             {
                 ProcessBrowseRequest(requestSpecifier);
             }

@@ -188,7 +188,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
         protected override void ProcessRequest(RequestSpecifier<UpgradeTopicData> requestSpecifier)
         {
             _log.Trace("Processing a request: {0}", requestSpecifier);
-            if (requestSpecifier.Topic.Tag.CmpCase("BROWSE"))
+            if (requestSpecifier.Topic.Tag.CmpCase("BROWSE") || requestSpecifier.Topic.Tag.CmpCase("REGISTRATION"))
             {
                 ProcessBrowseRequest(requestSpecifier);
             }
