@@ -5,9 +5,9 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Bootstrapper
         public static class DragonRuntime
         {
             /// <summary>
-            /// Verbatim string, so each doubled backslash stays as two characters in the value.
+            /// Verbatim string, so each backslash stays as a single character in the value.
             /// </summary>
-            public const string DragonRuntimeId = @"HKEY_LOCAL_MACHINE\\Software\\DragonRuntime";
+            public const string DragonRuntimeId = @"HKEY_LOCAL_MACHINE\Software\DragonRuntime";
             public const string ProcessGuidKeyName = @"ProcessGuid";
             public const string ProcessGuidDefaultValue = "00000000-0000-0000-0000-000000000000";
         }
