@@ -78,11 +78,12 @@ namespace Velledex.Tests.PlatformCommRequests
             Assert.Empty(resolver.GetApplications(new PlatformId(first), new Topic<string>("status")));
             Assert.Equal(new[] { "Status", "Alarm" }, resolver.GetTopics(new PlatformId(first)).Select(t => t.Topic.Tag));
 
-            // Only enrolled platforms count, and they must offer every application asked for.
+            // Only enrolled platforms count, and they must offer every application asked for, by its whole id.
             var enrolled = resolver.GetEnrolledPlatforms(new[] { new ApplicationId("App1"), new ApplicationId("App2") }).Select(p => p.Id).ToList();
             Assert.Contains(first, enrolled);
             Assert.DoesNotContain(second, enrolled);
             Assert.DoesNotContain(first, resolver.GetEnrolledPlatforms(new[] { new ApplicationId("App3") }).Select(p => p.Id));
+            Assert.DoesNotContain(first, resolver.GetEnrolledPlatforms(new[] { new ApplicationId("App") }).Select(p => p.Id));
             Assert.Equal(new[] { first }, resolver.ResolveDataBySubstring("IP_ADDRESSES", "10.1.2.4", "PLATFORM_ID"));
 
             // A platform stored twice under one PLATFORM_ID cannot be resolved.

@@ -210,7 +210,8 @@ namespace Velledex.PlatformComm.Enrollment.Local
                 if (record.Data.Values.TryGetValue("TOPICS", out topicString))
                 {
                     // Check if the topic string contains all the applications ids.
-                    if (appIds.All(x => topicString.Contains(x.Id)))
+                    var enrolledAppIds = topicString.Split(';').Select(t => t.Split(':')[0]).ToList();
+                    if (appIds.All(x => enrolledAppIds.Contains(x.Id)))
                     {
                         result.Add(record.PlatformId);
                     }
