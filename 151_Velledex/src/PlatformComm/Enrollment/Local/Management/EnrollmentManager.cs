@@ -219,6 +219,11 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
         // Replaced only after the comparisons, since SyncDateTimeUsingUsb needs the old snapshot.
         _connected = connectedPlatforms;
       }
+
+      foreach (var platform in platformsToSyncEnrollmentData)
+      {
+        _enrollmentRequestSender.BeginEnrollmentDataRequest(platform.Id, EnrollmentDataRequestCallback, false, null, 20 * 1000);
+      }
     }
 
     private Platform SyncDateTimeUsingUsb(Platform[] previousConnected, Platform[] newConnected)
@@ -336,7 +341,14 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
       {
         if (requiredTimeSync)
         {
-          HandleEnrollmentServerTime(requestResult.TopicResultData.Data.CreationTime, requestResult.TopicResultData.Data.TimeZone);
+          try
+          {
+            HandleEnrollmentServerTime(requestResult.TopicResultData.Data.CreationTime, requestResult.TopicResultData.Data.TimeZone);
+          }
+          catch (System.ComponentModel.Win32Exception ex)
+          {
+            _log.Warn("EnrollmentManager. Unable to update the system date/time: " + ex.Message);
+          }
         }
 
         var serialized = requestResult.TopicResultData.Data.EnrollmentRecords;
