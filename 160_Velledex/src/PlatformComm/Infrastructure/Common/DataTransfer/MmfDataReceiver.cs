@@ -64,7 +64,7 @@ namespace Velledex.PlatformComm.Infrastructure.Common.DataTransfer
                 Native.CloseHandle(_dataRead);
             }
 
-            PlatformBuffer.UnsubscribeFromDataReceiving(_name);
+            if (_callback != null) PlatformBuffer.UnsubscribeFromDataReceiving(_name);
         }
 
         private void Receive()
