@@ -97,10 +97,18 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Channels
 
             this.Sync.FinishInitialization();
 
+            this._pingTimer = new Timer(this.PingChannel, null, Timeout.Infinite, Timeout.Infinite);
+
             this._channel.SubscribeToTaggedDataReceived(this.ChannelTaggedDataReceived);
 
             // The timer fires at once, sending the first ping, then once every delay period.
-            this._pingTimer = new Timer(this.PingChannel, null, 0, this._pingData.MaxAllowedPingResponseDelaySeconds * 1000);
+            lock (this._pingTimer)
+            {
+                if (!this._pingTimerDisposed)
+                {
+                    this._pingTimer.Change(0, this._pingData.MaxAllowedPingResponseDelaySeconds * 1000);
+                }
+            }
         }
 
         public ConnectionType ConnectionType
