@@ -73,8 +73,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections.Multicas
         }
 
         /// <summary>
-        /// Handles one datagram. The shown code does not begin a new receive on the socket after
-        /// it.
+        /// Handles one datagram and then begins the next receive on the same socket.
         /// </summary>
         private void ReceiveCallback(IAsyncResult ar)
         {
@@ -97,12 +96,13 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections.Multicas
                     // Copies only the bytes received, so the event buffer length equals the
                     // datagram size; the receive buffer holds up to 1024 bytes.
                     Buffer.BlockCopy(localBuffer, 0, messageBuffer, 0, receivedBytes);
+                    BeginReceive(localUdpClient);
                 }
             }
             catch (Exception e)
             {
                 Log.Error("Multicast message receiving error {0}", e);
-                throw;
+                return;
             }
 
             try
@@ -133,8 +133,11 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections.Multicas
                     try
                     {
                         var receivedMessageEndpoint = GetEndPointAny(kvp.Key);
-                        // Completing the pending receive here can block until a datagram arrives.
-                        kvp.Key.Client.EndReceiveFrom(kvp.Value, ref receivedMessageEndpoint);
+                        // Completes the pending receive only if it has already finished, so this never blocks.
+                        if (kvp.Value.IsCompleted)
+                        {
+                            kvp.Key.Client.EndReceiveFrom(kvp.Value, ref receivedMessageEndpoint);
+                        }
                         kvp.Key.DropMulticastGroup(MulticastAddress);
                         kvp.Key.Close();
                     }
