@@ -138,8 +138,14 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections.Multicas
                         {
                             kvp.Key.Client.EndReceiveFrom(kvp.Value, ref receivedMessageEndpoint);
                         }
-                        kvp.Key.DropMulticastGroup(MulticastAddress);
-                        kvp.Key.Close();
+                        try
+                        {
+                            kvp.Key.DropMulticastGroup(MulticastAddress);
+                        }
+                        finally
+                        {
+                            kvp.Key.Close();
+                        }
                     }
                     catch (Exception e)
                     {

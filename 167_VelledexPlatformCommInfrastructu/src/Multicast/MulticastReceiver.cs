@@ -104,8 +104,14 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections.Multicas
                     {
                         // Each socket is dropped and closed on its own, so one failure does not
                         // stop the rest from being closed.
-                        reader.DropMulticastGroup(MulticastAddress);           
-                        reader.Close();
+                        try
+                        {
+                            reader.DropMulticastGroup(MulticastAddress);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                     }
                     catch (Exception error)
                     {
