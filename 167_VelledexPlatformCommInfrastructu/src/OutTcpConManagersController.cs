@@ -89,7 +89,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
                 List<Container> connectionManagers = _platforms[platformName];
                 // Each manager is unregistered from the composite manager before it is disposed.
-                foreach (Container container in connectionManagers)
+                foreach (Container container in connectionManagers.ToList())
                 {
                     _connectionManager.RemoveManager(container.Manager);
                     container.Manager.Dispose();
@@ -224,6 +224,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
             {
                 managers.Remove(container);
                 _connectionManager.RemoveManager(container.Manager);
+                container.Manager.Dispose();
             }
 		}
 
