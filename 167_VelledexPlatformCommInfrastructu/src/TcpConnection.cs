@@ -144,7 +144,13 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
 				var bytesRead = stream.EndRead(ar);
 
-				// A zero-byte read passes no data, but reading still continues.
+				// A zero-byte read means the peer closed the connection, so it is disposed.
+				if (bytesRead == 0)
+				{
+					Dispose();
+					return;
+				}
+
 				if (bytesRead > 0)
 				{
 					// data available - copy data from calculated buffer

@@ -71,6 +71,10 @@ namespace Velledex.Tests.PlatformComm
                 while (read < frame.Length)
                     read += stream.Read(frame, read, frame.Length - read);
                 Assert.Equal(Preamble.Concat(BitConverter.GetBytes(2)).Concat(new byte[] { 8, 7 }), frame);
+
+                // The peer closing its end disposes the connection.
+                peer.Close();
+                Assert.True(MessageTransferTests.WaitFor(() => connection.IsDisposed));
             }
             finally
             {
