@@ -400,11 +400,14 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
                     // the value.
                     neighbours[pName] = hosts;
                 }
-                else if (!neighbours.ContainsKey(value))
+                else
                 {
-                    // A duplicate name is ignored and pName keeps pointing at the earlier name, so
-                    // any address entry that follows is assigned to that earlier name.
-                    neighbours.Add(value, new string[0]);
+                    // A duplicate name keeps its recorded hosts and becomes the current name, so
+                    // any address entry that follows is assigned to it.
+                    if (!neighbours.ContainsKey(value))
+                    {
+                        neighbours.Add(value, new string[0]);
+                    }
                     pName = value;
                 }
             }
