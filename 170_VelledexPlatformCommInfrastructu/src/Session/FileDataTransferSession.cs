@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
+using System.Runtime.Serialization;
 using Velledex.Dragon.Utility.Log;
 using Velledex.Dragon.Utility;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDatabase;
@@ -502,11 +503,19 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Session
         public event EventHandler<ReservationProgressEventArgs> ReservationProgress;
 
         /// <summary>
-        /// The logger is excluded from serialization, so a deserialized instance has no logger and
-        /// needs it reassigned before it logs.
+        /// The logger is excluded from serialization and is reassigned after deserialization.
         /// </summary>
         [NonSerialized]
-        private readonly ILog _log = LogManager.Logger;       //  Logging service used by this session
+        private ILog _log = LogManager.Logger;       //  Logging service used by this session
+
+        /// <summary>
+        ///     Restores the logger on an instance created by deserialization.
+        /// </summary>
+        [OnDeserialized]
+        private void RestoreLogger(StreamingContext context)
+        {
+            _log = LogManager.Logger;
+        }
 
         /// <summary>
         ///     Throws an exception if the session has been reserved already.
