@@ -55,6 +55,11 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
         /// Suspended session drivers.
         /// </summary>
         private readonly List<IDataTransferSessionDriver> _suspendedSessiongDrivers = new List<IDataTransferSessionDriver>();
+
+        /// <summary>
+        /// Session drivers paused by the user (a subset of the suspended session drivers).
+        /// </summary>
+        private readonly List<IDataTransferSessionDriver> _userPausedSessionDrivers = new List<IDataTransferSessionDriver>();
         
         /// <summary>
         /// The maximum number of sessions allowed to run concurrently.
@@ -157,6 +162,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
 
                 _sessionDrivers.Clear();
                 _suspendedSessiongDrivers.Clear();
+                _userPausedSessionDrivers.Clear();
 
                 // The protocol events source is owned and disposed here, so it cannot be shared
                 // with another dispatcher.
@@ -344,6 +350,11 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 {
                     _suspendedSessiongDrivers.Add(driver);
                 }
+
+                if (!_userPausedSessionDrivers.Contains(driver))
+                {
+                    _userPausedSessionDrivers.Add(driver);
+                }
             }
 
             // Called outside the lock. The driver is already marked suspended, so a slot freed in
@@ -401,6 +412,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 // Remove does nothing when the driver was not suspended, so resuming a running
                 // session only calls ResumePaused on it.
                 _suspendedSessiongDrivers.Remove(driver);
+                _userPausedSessionDrivers.Remove(driver);
             }
 
             // The displaced driver is paused before the target is resumed, so the number of
@@ -767,15 +779,17 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 _sessionDrivers.Remove(driver);
 
                 _suspendedSessiongDrivers.Remove(driver);
+                _userPausedSessionDrivers.Remove(driver);
                 // Promotes the oldest queued driver once the running count drops below the limit.
                 // With a limit of zero the test is never true, so suspended drivers are never
                 // resumed automatically and must be resumed through ResumeSession.
-                if (_suspendedSessiongDrivers.Count > 0 && _sessionDrivers.Except(_suspendedSessiongDrivers).Count() < _allowedSessionsCount)
+                var queuedDriver = _suspendedSessiongDrivers.FirstOrDefault(d => !_userPausedSessionDrivers.Contains(d));
+                if (queuedDriver != null && _sessionDrivers.Except(_suspendedSessiongDrivers).Count() < _allowedSessionsCount)
                 {
-                    // Index 0 is the driver queued earliest, so queued sessions start in the order
-                    // they were suspended.
-                    nextDriver = _suspendedSessiongDrivers[0];
-                    _suspendedSessiongDrivers.RemoveAt(0);
+                    // The earliest queued driver not paused by the user is chosen, so queued
+                    // sessions start in the order they were suspended.
+                    nextDriver = queuedDriver;
+                    _suspendedSessiongDrivers.Remove(queuedDriver);
                 }
             }
 
