@@ -115,7 +115,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.ThreadSafeSessio
             // To make sure the lock acquiring thread hasn't deleted this session from the database by the previous owner
             lock (SessionDatabase)
             {
-                if (!SessionDatabase.Exists(dataId.Id, dataId.SourceServer))
+                if (!SessionDatabase.Exists(dataId.Id, dataId.SourceServer) || !SessionExists(dataId) || !ReferenceEquals(GetSession(dataId), instantiatedSession))
                 {
                     Log.Warn("The session has been deleted by the previous owner during the lock acquiring. Nothing to return");
                     instantiatedSession.ReleaseLock();
