@@ -166,6 +166,8 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.TransferProtocol
             // the count can drift when several run at once.
             NumberOfMessageProcessingThreads++;
 
+            try
+            {
             var message = (Infrastructure.Messaging.Common.IMessage)state;
 
             _log.Trace("Processing a message. ID: {0}", message.Header.Id);
@@ -202,8 +204,15 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.TransferProtocol
             }
 
             _log.Trace("The message has been processed");
-
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Failed to process a message: " + ex);
+            }
+            finally
+            {
             NumberOfMessageProcessingThreads--;
+            }
         }
 
         private void ProcessDataDescriptorResponse(Infrastructure.Messaging.Common.IMessage responseMessage)
