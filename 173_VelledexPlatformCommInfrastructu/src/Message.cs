@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using System.Threading;
 
 namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
@@ -46,6 +47,15 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
         ~Message()
         {
             SetBody(null);
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (Header != null)
+            {
+                IncrementTotalSize(Header.Size);
+            }
         }
 
         #region IMessage Members
@@ -127,14 +137,13 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
             }
 
             var message = new Message();
-            // Setting the body after construction counts the clone's size in the total and records
-            // it in the fresh header.
+            // The cloned header copies no Size, so it is assigned before the body.
+            message.Header = Header != null ? (MessageHeader)Header.Clone() : null;    
+            // Setting the body after the header counts the clone's size in the total and records
+            // it in the cloned header.
             message.Body = body;
             message.ExceptionTypeName = ExceptionTypeName;
             message.HasException = HasException;
-            // Assigning a cloned header after the body replaces the header that held the size, but
-            // the clone copies no Size, so the new header's Size stays zero.
-            message.Header = Header != null ? (MessageHeader)Header.Clone() : null;    
 
             return message;
         }
