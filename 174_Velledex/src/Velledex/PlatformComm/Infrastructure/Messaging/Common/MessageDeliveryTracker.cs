@@ -192,9 +192,14 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common
                         // The result goes to the source application; if it has no registered
                         // callback the delivery is still removed and the result is lost.
                         var app = delivery.Item.Header.SourceAddress.Application;
-                        if (_registeredCallbacks.ContainsKey(app))
+                        var callback = Sync.ExecuteEnsuringNotDisposed(() =>
                         {
-                            MakeCallbackAsync(_registeredCallbacks[app], delivery);
+                            MessageDeliveredDelegate found;
+                            return _registeredCallbacks.TryGetValue(app, out found) ? found : null;
+                        });
+                        if (callback != null)
+                        {
+                            MakeCallbackAsync(callback, delivery);
                         }
                     }
 
