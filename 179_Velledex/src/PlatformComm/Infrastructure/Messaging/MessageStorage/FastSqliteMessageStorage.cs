@@ -202,6 +202,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
                           (int) message.Header.EncryptionType;
                         _cmdInsertHeader.Parameters[ "@Size" ].Value = message.Header.Size;
 
+                        _cmdBegin.ExecuteNonQuery();
+
                         _cmdInsertHeader.ExecuteNonQuery();
 
                         var headerId = (long) _cmdLastInsertRowId.ExecuteScalar();
@@ -213,6 +215,8 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
                         cmd.Parameters[ "@Body" ].Value = message.Body;
 
                         cmd.ExecuteNonQuery();
+
+                        _cmdEnd.ExecuteNonQuery();
 
                         // The event is queued to the thread pool, so handlers run after this
                         // insert and outside the lock.
@@ -507,7 +511,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
 
     private void CreateCommands()
     {
-      // BEGIN and END are prepared here but are not used by any method in this class.
+      // BEGIN and END wrap the header and body inserts of Insert in one transaction.
       _cmdBegin = SqliteConnection.Create( "BEGIN", _connection );
       _cmdEnd = SqliteConnection.Create( "END", _connection );
       
@@ -832,10 +836,13 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
         {
           _log.Error( "An exception is caught while trying to perform an action on iteration {0}: {1}", idx, ex );
 
-          CloseConnection();
-          CreateConnection();
-          CreateTables();
-          CreateCommands();
+          lock( _syncObject )
+          {
+            CloseConnection();
+            CreateConnection();
+            CreateTables();
+            CreateCommands();
+          }
         }
       }
 
@@ -868,10 +875,13 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
         {
           _log.Error( "An exception is caught while trying to perform an action on iteration {0}: {1}", idx, ex );
 
-          CloseConnection();
-          CreateConnection();
-          CreateTables();
-          CreateCommands();
+          lock( _syncObject )
+          {
+            CloseConnection();
+            CreateConnection();
+            CreateTables();
+            CreateCommands();
+          }
         }
       }
 
