@@ -69,9 +69,9 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Transfer
 			}
 
 			int messageEnd;
-			// Only ValueAddedChannels gets a checksum here, but Deserialize demands one for every
-			// type other than None, so other verified types fail on receipt.
-			if (message.Header.VerificationType == MessageDeliveryVerificationType.ValueAddedChannels)
+			// Every type other than None gets a checksum here, as Deserialize demands one for
+			// each of them.
+			if (message.Header.VerificationType != MessageDeliveryVerificationType.None)
 			{
 				// InsertChecksum may move the start of the framed data, so messageStart is
 				// replaced; messageEnd is not used afterwards.
