@@ -189,13 +189,13 @@ namespace Velledex.PlatformComm.Interfaces.Requests
                 }
                 catch (TopicNotResolvedException ex)
                 {
-                    // A failure is stored in _exception, so End rethrows it.
-                    _exception = ex;
+                    // A failure completes the operation with the exception, so End rethrows it.
+                    Complete(null, ex);
                     _log.Trace("An exception is caught while executing an action: {0}", ex);
                 }
                 catch (Exception ex)
                 {
-                    _exception = ex;
+                    Complete(null, ex);
                     _log.Error("An exception is caught while executing an action: {0}", ex);
                 }
 

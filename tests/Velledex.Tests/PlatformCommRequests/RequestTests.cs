@@ -81,6 +81,13 @@ namespace Velledex.Tests.PlatformCommRequests
                 Assert.False(browse.Status.IsSuccessful);
                 Assert.Empty(browse.TopicResultData.Data.Items);
 
+                // A request whose receiving application cannot be resolved fails at once.
+                var unresolved = FileSystemRequestSender.BuildBrowseSpecifier("NoSuchPlatform", _folder);
+                unresolved.RequestEndPoint.Application = EndPoint.Any.Application;
+                var ending = System.Threading.Tasks.Task.Run(() => sender.EndRequest(sender.BeginRequest(unresolved)));
+                var failure = Assert.Throws<AggregateException>(() => ending.Wait(TimeSpan.FromSeconds(20)));
+                Assert.IsType<TopicNotResolvedException>(failure.InnerException);
+
                 // A topic the sender does not handle is refused before anything is sent.
                 var other = new RequestSpecifier<LdtItem>(new Topic<string>("STATUS"), new TopicData<LdtItem>(new LdtItem()),
                     delete.RequestEndPoint, new Velledex.PlatformComm.Interfaces.UserContext());
