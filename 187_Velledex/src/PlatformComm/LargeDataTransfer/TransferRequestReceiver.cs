@@ -178,7 +178,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
         {
             _log.Trace("Transferring state has changed: {0}", e.ChangeType);
 
-            // Change types not listed below, including Failures, stay Unknown.
+            // Change types not listed below stay Unknown.
             var asyncOperationStateType = AsyncOperationStateType.Unknown;
 
             switch (e.ChangeType)
@@ -204,8 +204,8 @@ namespace Velledex.PlatformComm.LargeDataTransfer
             // stored as event state.
             NotifyStateChanged(new AsyncOperationState((RequestId)e.State, asyncOperationStateType, e.Percentage));
 
-            // Only Succeeded and Cancelled are answered in this branch; Failed is forwarded as
-            // state above but gets no response or icon change here.
+            // Only Succeeded and Cancelled are answered in this branch; Failed, the same value as
+            // Failures, is answered with a negative response in the branch below.
             if (asyncOperationStateType == AsyncOperationStateType.Succeeded ||
                 asyncOperationStateType == AsyncOperationStateType.Cancelled)
             {
