@@ -47,14 +47,7 @@ namespace EvreRex.LineChart
             {
                 // Strings, as from a designer or serialized value, are parsed with the current
                 // culture. Any other number is converted.
-                if (value is string)
-                {
-                    DispMinValue = (float) Convert.ToDouble(value);
-                }
-                else
-                {
-                    DispMinValue = (float)Convert.ToDouble(value);
-                }
+                DispMinValue = (float)Convert.ToDouble(value);
 
             }
         }
@@ -80,14 +73,7 @@ namespace EvreRex.LineChart
             }
             set
             {
-                if (value is string)
-                {
-                    DispMaxValue = (float)Convert.ToDouble(value);
-                }
-                else
-                {
-                    DispMaxValue = (float)Convert.ToDouble(value);
-                }
+                DispMaxValue = (float)Convert.ToDouble(value);
             }
         }
 

@@ -65,14 +65,7 @@ namespace EvreRex.LineChart
 			get { return DispMinValue; }
 			set
 			{
-				if (value is string)
-				{
-					DispMinValue = (float)(Convert.ToDouble (value));
-				}
-				else
-				{
-					DispMinValue = (float)(Convert.ToDouble (value));
-				}
+				DispMinValue = (float)(Convert.ToDouble (value));
 			}
 		}
 		///<summary>
@@ -107,14 +100,7 @@ namespace EvreRex.LineChart
 			get { return DispMaxValue; }
 			set
 			{
-				if (value is string)
-				{
-					DispMaxValue = (float)(Convert.ToDouble (value));
-				}
-				else
-				{
-					DispMaxValue = (float)(Convert.ToDouble (value));
-				}
+				DispMaxValue = (float)(Convert.ToDouble (value));
 			}
 		}
 		///<summary>

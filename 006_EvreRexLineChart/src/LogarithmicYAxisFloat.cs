@@ -86,15 +86,7 @@ namespace EvreRex.LineChart
 			}
 			set
 			{
-				float lValueAsFloat;
-				if (value is string)
-				{
-					lValueAsFloat = (float)Convert.ToDouble(value);
-				}
-				else
-				{
-					lValueAsFloat = (float)Convert.ToDouble(value);
-				}
+				float lValueAsFloat = (float)Convert.ToDouble(value);
 				if (lValueAsFloat > 0)
 				{
 					float lValueAsExponent = (float)Math.Log10(lValueAsFloat);
@@ -137,15 +129,7 @@ namespace EvreRex.LineChart
 			}
 			set
 			{
-				float lValueAsFloat;
-				if (value is string)
-				{
-					lValueAsFloat = (float)Convert.ToDouble(value);
-				}
-				else
-				{
-					lValueAsFloat = (float)Convert.ToDouble(value);
-				}
+				float lValueAsFloat = (float)Convert.ToDouble(value);
 				if (lValueAsFloat > 0)
 				{
 					float lValueAsExponent = (float)Math.Log10(lValueAsFloat);
