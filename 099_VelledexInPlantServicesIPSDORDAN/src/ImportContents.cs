@@ -157,7 +157,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                             {
                                 var filepath = content.Location;
 
-                                var task = new IpsContentRepo { PlatformId = fileManager.PlatformId }.MoveObjectFileToIPS(content, filepath, false);
+                                var task = fileManager.MoveObjectFileToIPS(content, filepath, false);
 
                                 // The continuation is built once and cached through the
                                 // null-coalescing assignment, so every content task shares one

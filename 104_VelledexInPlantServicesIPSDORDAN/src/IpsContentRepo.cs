@@ -133,20 +133,23 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
         }
 
         /// <summary>
-        /// Copies a content's package into the platform's folder of the repository (PlatformId, or
-        /// else the folder the file comes from), or a registration file into the registration file
-        /// folder, and returns it with its new location. A file already there is kept unless
-        /// overwrite is set.
+        /// Copies a content's package into the platform's folder of the repository (PlatformId as
+        /// it is at the call, or else the folder the file comes from), or a registration file into
+        /// the registration file folder, and returns it with its new location. A file already there
+        /// is kept unless overwrite is set.
         /// </summary>
         public Task<object> MoveObjectFileToIPS(object objectFile, string sourcePath, bool overwrite = true)
         {
+            // PlatformId is read now, so a caller that changes it for its next file does not
+            // reach a copy still waiting to run.
+            var platformId = PlatformId;
             return Task.Run(() =>
             {
                 var source = sourcePath;
-                if (!File.Exists(source) && !string.IsNullOrEmpty(PlatformId) && File.Exists(source + "-" + PlatformId))
+                if (!File.Exists(source) && !string.IsNullOrEmpty(platformId) && File.Exists(source + "-" + platformId))
                 {
                     // An exported package named for its platform: "name.cmspkg-serial".
-                    source = source + "-" + PlatformId;
+                    source = source + "-" + platformId;
                 }
 
                 if (!File.Exists(source))
@@ -162,7 +165,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository
                 }
                 else
                 {
-                    var platform = string.IsNullOrEmpty(PlatformId) ? Helper.GetLastFolderNameFromPath(sourcePath) : PlatformId;
+                    var platform = string.IsNullOrEmpty(platformId) ? Helper.GetLastFolderNameFromPath(sourcePath) : platformId;
                     destination = Path.Combine(ConnectionString, platform, Path.GetFileName(sourcePath));
                 }
 

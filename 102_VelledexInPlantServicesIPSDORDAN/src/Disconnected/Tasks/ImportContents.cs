@@ -138,7 +138,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
                         if (isSuccess)
                         {
                             string pssivSourcePath = c.Location;
-                            Task<object> task = new IpsContentRepo { PlatformId = ipsRepo.PlatformId }.MoveObjectFileToIPS(c, pssivSourcePath, false);
+                            Task<object> task = ipsRepo.MoveObjectFileToIPS(c, pssivSourcePath, false);
                             task.ContinueWith((reporter) =>
                             {
                                 nfileProcessed++;
