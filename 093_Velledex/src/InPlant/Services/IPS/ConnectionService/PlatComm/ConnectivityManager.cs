@@ -70,14 +70,13 @@ namespace Velledex.InPlant.Services.IPS.ConnectionService.PlatComm
 			if (connectionService == null)
             {
 				_connectionService = new PlatformConnectionService("ConnectivityManager");
-				// Change events drive ConnectedPlatformsListChanged for the created or supplied service.
-				_connectionService.CsConnectedPlatformsListChanged += OnConnectedPlatformsListChanged;
 			}
             else
             {
 				_connectionService = connectionService;	// use the passed in connection service
-				_connectionService.CsConnectedPlatformsListChanged += OnConnectedPlatformsListChanged;
             }
+			// Change events drive ConnectedPlatformsListChanged for the created or supplied service.
+			_connectionService.CsConnectedPlatformsListChanged += OnConnectedPlatformsListChanged;
 			
 			// Clears the cached list to null; no subscriber can exist yet inside the constructor,
 			// so nothing is notified.
