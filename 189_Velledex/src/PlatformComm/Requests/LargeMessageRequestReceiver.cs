@@ -86,22 +86,22 @@ namespace Velledex.PlatformComm.Requests
         
 
         /// <summary>
-        /// Cancel, pause and resume go through the same file lookup as a new request, so a
-        /// file-based request's file is read again for each of them.
+        /// Cancel, pause and resume use the stored specifier of a request already processed, and
+        /// otherwise go through the same file lookup as a new request.
         /// </summary>
         protected override void ProcessCancellation(RequestSpecifier<TTopicData> requestSpecifier)
         {
-            _adapter.ProcessCancellation(GetTheRealRequestSpecifier(requestSpecifier));
+            _adapter.ProcessCancellation(GetSpecifier(requestSpecifier.Id) ?? GetTheRealRequestSpecifier(requestSpecifier));
         }
 
         protected override void ProcessPausing(RequestSpecifier<TTopicData> requestSpecifier)
         {
-            _adapter.ProcessPausing(GetTheRealRequestSpecifier(requestSpecifier));
+            _adapter.ProcessPausing(GetSpecifier(requestSpecifier.Id) ?? GetTheRealRequestSpecifier(requestSpecifier));
         }
 
         protected override void ProcessResuming(RequestSpecifier<TTopicData> requestSpecifier)
         {
-            _adapter.ProcessResuming(GetTheRealRequestSpecifier(requestSpecifier));
+            _adapter.ProcessResuming(GetSpecifier(requestSpecifier.Id) ?? GetTheRealRequestSpecifier(requestSpecifier));
         }
         #endregion
 
