@@ -142,12 +142,11 @@ namespace Velledex.PlatformComm.Requests
                 // is sent, so the file is in place by the time the marker arrives.
                 LargeMessageResultSenderFileBased<TTopicResult>.TransferResultToFile(localPlatformInfo, remotePlatformInfo, requestResult);
 
-                // The topic tag and the emptied data are set on the local result object, but the
-                // call below passes the original status and data.
+                // The reply carries the marker tag and empty data; the full result is in the file.
                 requestResult.Topic.Tag = "FILEBASED_MESSAGE";
                 requestResult.TopicResultData.Data = new TTopicResult();
 
-                SendResponse(requestId, status, data);
+                SendResponse(requestId, status, requestResult.TopicResultData);
             }
             
             // The specifier is removed after either reply path, so a second reply for the same id

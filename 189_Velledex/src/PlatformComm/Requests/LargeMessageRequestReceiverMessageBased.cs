@@ -144,12 +144,11 @@ namespace Velledex.PlatformComm.Requests
                 // find it when the marker arrives.
                 LargeMessageResultSenderFileBased<TTopicResult>.TransferResultToFile(localPlatformInfo, remotePlatformInfo, requestResult);
 
-                // These changes apply only to the local result object; the call below sends the
-                // original status and data.
+                // The reply carries the marker tag and empty data; the full result is in the file.
                 requestResult.Topic.Tag = "FILEBASED_MESSAGE";
                 requestResult.TopicResultData.Data = new TTopicResult();
 
-                SendResponse(requestId, status, data);
+                SendResponse(requestId, status, requestResult.TopicResultData);
             }
             Log.Trace("LargeMessageSendResponse end");
             // The specifier is removed whichever branch was taken, which ends tracking for this
