@@ -37,9 +37,8 @@ namespace Velledex.PlatformComm.Requests
             // Name depends only on the request id, so a repeated id reuses the same file.
             string largeMessageFilename = string.Format("{0}_Response.plcmlmf", requestResult.Id);
             var filePath = Path.Combine(localLargeMessageDirectory, largeMessageFilename);
-            // OpenWrite does not truncate, so a shorter result over an older file leaves its
-            // trailing bytes.
-            using (FileStream fileStream = File.OpenWrite(filePath))
+            // Create truncates any older file of the same name before the result is written.
+            using (FileStream fileStream = File.Create(filePath))
             {
                 Serializer.Serialize(requestResult, fileStream);
             }

@@ -75,9 +75,8 @@ namespace Velledex.PlatformComm.Requests
             // deletes.
             string filename = String.Format("{0}_Request.plcmlmf", requestData.Id);
             string path = Path.Combine(directory, filename);
-            // OpenWrite does not truncate the file, so if a longer file already exists under this
-            // name, its extra bytes stay after the new data.
-            using (FileStream stream = File.OpenWrite(path))
+            // Create truncates any older file of the same name before the request is written.
+            using (FileStream stream = File.Create(path))
             {
                 Serializer.Serialize(requestData, stream);
             }
