@@ -21,13 +21,13 @@ namespace Velledex.PlatformComm.Requests
     {
         private readonly Action<RequestResult<TTopicResult>, Exception> _orphanedResponseHandler;
 
-        AsyncOperationCallback _callback;
-
         private readonly IConnectedPlatforms _connectedPlatforms;
 
         private readonly EndPoint _localEndPoint;
 
         readonly List<RequestSpecifier<TTopicData>> _requestSpecifiers = new List<RequestSpecifier<TTopicData>>();
+
+        readonly Dictionary<RequestSpecifier<TTopicData>, string> _originalTags = new Dictionary<RequestSpecifier<TTopicData>, string>();
 
         public LargeMessageRequestSenderMessageBased(IConnectedPlatforms connectedPlatforms,
                     EndPoint localEndPoint, IEnumerable<Topic<string>> topics, bool launchPlatComm = true, bool autoStart = true,
@@ -58,7 +58,6 @@ namespace Velledex.PlatformComm.Requests
         public IAsyncOperation BeginLargeMessageRequest(RequestSpecifier<TTopicData> requestData, AsyncOperationCallback callback, Object state)
         {
             Log.Trace("BeginLargeMessageRequest start");
-            _callback = callback;
             // Saved before sending, so the original topic tag is still known after it is replaced
             // by the marker tag below.
             SaveSpecifier(requestData);
@@ -80,7 +79,7 @@ namespace Velledex.PlatformComm.Requests
                 requestData.TopicRequestData.Data = new TTopicData();
             }
             Log.Trace("BeginLargeMessageRequest end");
-            return BeginRequest(requestData, Callback, state);
+            return BeginRequest(requestData, ar => { if (callback != null) callback(ar); }, state);
         }
 
         public RequestResult<TTopicResult> EndLargeMessageRequest(IAsyncOperation result)
@@ -110,22 +109,18 @@ namespace Velledex.PlatformComm.Requests
             if (requestResult.Topic.Tag == "FILEBASED_MESSAGE")
             {
                 requestResult = LargeMessageRequestResultFileBased<TTopicResult>.GetRequestResultFromFile(requestResult);
-                // Restores the caller's original topic. If the specifier is missing, this throws a
-                // NullReferenceException.
-                requestResult.Topic.Tag = (GetSpecifier(requestResult.Id)).Topic.Tag;
+                // Restores the caller's original topic. If the specifier is missing, this throws an
+                // exception.
+                lock (_requestSpecifiers)
+                {
+                    requestResult.Topic.Tag = _originalTags[GetSpecifier(requestResult.Id)];
+                }
             }
             return requestResult;
         }
 
 
 
-        void Callback(IAsyncOperation ar)
-        {
-            if (_callback != null)
-            {
-                _callback(ar);
-            }
-        }
         public void PauseLargeMessageRequest(IAsyncOperation result)
         {
             PauseRequest(result);
@@ -155,6 +150,7 @@ namespace Velledex.PlatformComm.Requests
                     throw new ArgumentException(String.Format("The request specifier {0} already existst in specifiers", requestSpecifier.Id));
                 }
                 _requestSpecifiers.Add(requestSpecifier);
+                _originalTags[requestSpecifier] = requestSpecifier.Topic.Tag;
             }
         }
 
@@ -178,6 +174,10 @@ namespace Velledex.PlatformComm.Requests
                 requestSpecifier = _requestSpecifiers.SingleOrDefault(s => s.Id.Id == requestId.Id);
                 // An unknown id gives null, and Remove(null) then removes nothing.
                 _requestSpecifiers.Remove(requestSpecifier);
+                if (requestSpecifier != null)
+                {
+                    _originalTags.Remove(requestSpecifier);
+                }
             }
         }
         public void StartSender()

@@ -27,6 +27,8 @@ namespace Velledex.PlatformComm.Requests
 
         private readonly List<RequestSpecifier<TTopicData>> _requestSpecifiers = new List<RequestSpecifier<TTopicData>>();
 
+        private readonly Dictionary<RequestSpecifier<TTopicData>, String> _originalTags = new Dictionary<RequestSpecifier<TTopicData>, String>();
+
         #endregion Fields
 
         #region Public Constructors
@@ -66,9 +68,9 @@ namespace Velledex.PlatformComm.Requests
             // Only one callback is kept per instance, so a second call before the first completes
             // makes both completions go to the newer callback.
             _callback = callback;
-            // The specifier is stored before the payload is emptied below, so the original topic
-            // tag survives for restoring it on the result; a repeated request Id throws here and
-            // nothing is sent.
+            // The specifier and its topic tag are stored before the payload is emptied below, so the
+            // original tag survives for restoring it on the result; a repeated request Id throws
+            // here and nothing is sent.
             SaveSpecifier(requestData);
             String jsonString = Serializer.Serialize(requestData);
             Int32 length = jsonString.Length; //Get Message length in characters
@@ -113,9 +115,12 @@ namespace Velledex.PlatformComm.Requests
             {
                 requestResult = LargeMessageRequestResultFileBased<TTopicResult>.GetRequestResultFromFileEx(requestResult);
                 // A file-based result comes back carrying the FILEBASED_MESSAGE tag; the caller's
-                // original tag is restored from the stored specifier, which exists only while
-                // EndLargeMessageRequest has not yet deleted it.
-                requestResult.Topic.Tag = GetSpecifier(requestResult.Id).Topic.Tag;
+                // original tag is restored from the one stored with the specifier, which exists only
+                // while EndLargeMessageRequest has not yet deleted it.
+                lock (_requestSpecifiers)
+                {
+                    requestResult.Topic.Tag = _originalTags[GetSpecifier(requestResult.Id)];
+                }
             }
 			return requestResult;
         }
@@ -149,6 +154,7 @@ namespace Velledex.PlatformComm.Requests
                     throw new ArgumentException(String.Format("The request specifier {0} already existst in specifiers", requestSpecifier.Id));
                 }
                 _requestSpecifiers.Add(requestSpecifier);
+                _originalTags[requestSpecifier] = requestSpecifier.Topic.Tag;
             }
         }
 
@@ -171,6 +177,10 @@ namespace Velledex.PlatformComm.Requests
             {
                 requestData = _requestSpecifiers.SingleOrDefault(s => s.Id.Id == requestId.Id);
                 _requestSpecifiers.Remove(requestData);
+                if (requestData != null)
+                {
+                    _originalTags.Remove(requestData);
+                }
             }
         }
 
