@@ -22,7 +22,6 @@ namespace Velledex.PlatformComm.Requests
 
         private readonly EndPoint _localEndPoint;
         readonly LargeMessageRequestSenderMessageBasedEx<TTopicData, TTopicResult> _messageBasedRequestSender;
-        AsyncOperationCallback _callback;
 
         /// <summary>
         /// Static, so every instance overwrites the one shared view; the most recently built
@@ -100,12 +99,11 @@ namespace Velledex.PlatformComm.Requests
         public IAsyncOperation BeginLargeMessageRequest(RequestSpecifier<TTopicData> specifier, AsyncOperationCallback callback,
                                                         Object state)
         {
-            // Only one callback is kept per adapter, so overlapping requests with different
-            // callbacks all report to the last one given.
-            _callback = callback;
             try
             {
-                return _messageBasedRequestSender.BeginLargeMessageRequest(specifier, Callback, state);
+                // Each request carries its own caller's callback, so overlapping calls complete to
+                // the callback that started them.
+                return _messageBasedRequestSender.BeginLargeMessageRequest(specifier, ar => { if (callback != null) callback(ar); }, state);
             }
             catch (Exception ex)
             {
@@ -114,13 +112,6 @@ namespace Velledex.PlatformComm.Requests
             }
         }
 
-        void Callback(IAsyncOperation ar)
-        {
-            if (_callback != null)
-            {
-                _callback(ar);
-            }
-        }
         public RequestResult<TTopicResult> EndLargeMessageRequest(IAsyncOperation result)
         {
             try

@@ -19,8 +19,6 @@ namespace Velledex.PlatformComm.Requests
 
         private readonly Action<RequestResult<TTopicResult>, Exception> _orphanedResponseHandler;
 
-        private AsyncOperationCallback _callback;
-
 		private readonly Velledex.PlatformComm.Interfaces.Enrollment.IConnectedPlatforms _connectedPlatforms;
 
         private readonly EndPoint _localEndPoint;
@@ -65,9 +63,6 @@ namespace Velledex.PlatformComm.Requests
 
         public IAsyncOperation BeginLargeMessageRequest(RequestSpecifier<TTopicData> requestData, AsyncOperationCallback callback, Object state)
         {
-            // Only one callback is kept per instance, so a second call before the first completes
-            // makes both completions go to the newer callback.
-            _callback = callback;
             // The specifier and its topic tag are stored before the payload is emptied below, so the
             // original tag survives for restoring it on the result; a repeated request Id throws
             // here and nothing is sent.
@@ -84,7 +79,9 @@ namespace Velledex.PlatformComm.Requests
                 requestData.Topic.Tag = "FILEBASED_MESSAGE";
                 requestData.TopicRequestData.Data = new TTopicData();
             }
-            return base.BeginRequest(requestData, Callback, state);
+            // Each request carries its own caller's callback, so overlapping calls complete to the
+            // callback that started them.
+            return base.BeginRequest(requestData, ar => callback(ar), state);
         }
 
         public RequestResult<TTopicResult> EndLargeMessageRequest(IAsyncOperation result)
@@ -123,11 +120,6 @@ namespace Velledex.PlatformComm.Requests
                 }
             }
 			return requestResult;
-        }
-
-        private void Callback(IAsyncOperation ar)
-        {            
-            _callback(ar);
         }
 
         public void PauseLargeMessageRequest(IAsyncOperation result)
