@@ -58,14 +58,22 @@ namespace Velledex.PlatformComm.Requests
                 throw new InvalidOperationException(message);
             }
 
-            if (launchPlatComm)
+            try
             {
-                EnsurePlatCommRunning();
-            }
+                if (launchPlatComm)
+                {
+                    EnsurePlatCommRunning();
+                }
 
-            // The broker is resolved after the lock is held, so a rejected constructor never
-            // creates a broker that it would then have to remove.
-            MessageBroker = MessageBrokerBootstrapper.Resolve(LocalEndPoint.Application.Id);
+                // The broker is resolved after the lock is held, so a rejected constructor never
+                // creates a broker that it would then have to remove.
+                MessageBroker = MessageBrokerBootstrapper.Resolve(LocalEndPoint.Application.Id);
+            }
+            catch
+            {
+                _requestHandlerLock.Dispose();
+                throw;
+            }
 
             if (autoStart)
             {
