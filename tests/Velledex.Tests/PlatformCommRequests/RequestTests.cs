@@ -1,16 +1,19 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using PlatformServiceManager.Dragon;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.PlatformComm.Enrollment.Local.Management;
 using Velledex.PlatformComm.Enrollment.Shared;
 using Velledex.PlatformComm.Host;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
+using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.Requests;
 using Velledex.PlatformComm.LargeDataTransfer;
 using Xunit;
+using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
 namespace Velledex.Tests.PlatformCommRequests
 {
@@ -92,6 +95,37 @@ namespace Velledex.Tests.PlatformCommRequests
                 var other = new RequestSpecifier<LdtItem>(new Topic<string>("STATUS"), new TopicData<LdtItem>(new LdtItem()),
                     delete.RequestEndPoint, new Velledex.PlatformComm.Interfaces.UserContext());
                 Assert.Throws<InvalidOperationException>(() => sender.BeginRequest(other));
+            }
+        }
+
+        [Fact]
+        public void AZeroDeliveryTimeoutEndsANotGuaranteedRequestAfterTheFallbackButLeavesAGuaranteedOneWaiting()
+        {
+            // An application that takes the requests and never answers them.
+            var broker = MessageBrokerBootstrapper.Resolve("SILENT_RECEIVER");
+            broker.RegisterForMessageReceiving("SILENT_RECEIVER", message => { });
+            try
+            {
+                using (var sender = new FileSystemRequestSender("RequestTestsSilentSender"))
+                {
+                    var notGuaranteed = FileSystemRequestSender.BuildBrowseSpecifier(PlatformManager.LocalPlatformName, _folder);
+                    var guaranteed = FileSystemRequestSender.BuildBrowseSpecifier(PlatformManager.LocalPlatformName, _folder);
+                    notGuaranteed.RequestEndPoint.Application = new ApplicationId("SILENT_RECEIVER");
+                    guaranteed.RequestEndPoint.Application = new ApplicationId("SILENT_RECEIVER");
+                    guaranteed.DeliveryType = RequestDeliveryType.Guaranteed;
+                    var limited = sender.BeginRequest(notGuaranteed);
+                    var unlimited = sender.BeginRequest(guaranteed);
+
+                    // The not-guaranteed fallback is 8000 ms, checked once a second.
+                    Thread.Sleep(10000);
+                    Assert.True(limited.IsCompleted);
+                    Assert.Throws<TimeoutException>(() => sender.EndRequest(limited));
+                    Assert.False(unlimited.IsCompleted);
+                }
+            }
+            finally
+            {
+                broker.UnregisterForMessageReceiving("SILENT_RECEIVER");
             }
         }
 

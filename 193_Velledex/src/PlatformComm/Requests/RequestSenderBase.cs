@@ -415,9 +415,9 @@ namespace Velledex.PlatformComm.Requests
                 // needs the entry SaveAsyncResult added in BeginRequest and no duplicate IDs.
                 var delivery = this._requestDeliveries.Single(rd => rd.Item.RequestSpecifier.Id.Id == specifier.Id.Id);
 
-                // A guaranteed request with a zero timeout still gets an 8000 ms limit. Every
+                // A not-guaranteed request with a zero timeout still gets an 8000 ms limit. Every
                 // other request uses its own DeliveryTimeout as given.
-                if (specifier.DeliveryType == RequestDeliveryType.Guaranteed && specifier.DeliveryTimeout == 0)
+                if (specifier.DeliveryType == RequestDeliveryType.NotGuaranteed && specifier.DeliveryTimeout == 0)
                 {
                     delivery.Start(NotGuaranteedConfirmationTimeout);
                 }
