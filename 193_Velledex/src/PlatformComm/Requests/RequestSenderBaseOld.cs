@@ -539,10 +539,19 @@ namespace Velledex.PlatformComm.Requests
                     KeyValuePair<string, RequestId> element = this._messageIdToSpecifierIdMap.Single(kvp => kvp.Value.Id.Cmp(requestId.Id));
                     this._messageIdToSpecifierIdMap.Remove(element.Key);
                 }
+
+                ItemDelivery<AsyncResult<TTopicData, TTopicResult>> completedDelivery =
+                    this._requestDeliveries.SingleOrDefault(rd => rd.Item.RequestSpecifier.Id.Id == requestId.Id);
+
+                if (completedDelivery != null)
+                {
+                    this._requestDeliveries[this._requestDeliveries.IndexOf(completedDelivery)] =
+                        new ItemDelivery<AsyncResult<TTopicData, TTopicResult>>(completedDelivery.Item);
+                }
             }
 
-            // The delivery entry is left in _requestDeliveries so that EndRequest can still find
-            // it; EndRequest removes it.
+            // The delivery entry is kept in _requestDeliveries, with no timeout running, so that
+            // EndRequest can still find it; EndRequest removes it.
             AsyncResult<TTopicData, TTopicResult> asyncResult = this.GetAsyncResult(requestId);
 
             if (asyncResult == null)
@@ -583,8 +592,8 @@ namespace Velledex.PlatformComm.Requests
                 throw new InvalidOperationException("The passed IAsyncResult object is not supported");
             }
 
-            // The operation must still be registered with this sender. Once it has been ended or
-            // has timed out, it is rejected.
+            // The operation must still be registered with this sender. Once it has been ended,
+            // it is rejected.
             if (this.GetAsyncResult(asyncResult.RequestSpecifier.Id) == null)
             {
                 throw new InvalidOperationException("The passed IAsyncResult object is not found in active requests");
@@ -649,8 +658,8 @@ namespace Velledex.PlatformComm.Requests
 
                 if (requestDelivery == null)
                 {
-                    // Reaching this point means the entry was already removed, either by the
-                    // tracking loop or by an earlier EndRequest.
+                    // Reaching this point means the entry was already removed by an earlier
+                    // EndRequest.
                     throw new ArgumentException(string.Format("The specified async result ({0}) is not found", requestId));
                 }
 
@@ -678,16 +687,17 @@ namespace Velledex.PlatformComm.Requests
                         break;
                     }
 
-                    // Expired deliveries are copied and removed under the lock, but completed
-                    // outside it, so the callbacks raised by Complete never run while _syncObject
-                    // is held. Because they are removed first, a later EndRequest on a timed-out
-                    // operation fails in CheckAsyncResult, since the entry is no longer found.
+                    // Under the lock, expired deliveries are copied and replaced by entries with
+                    // no timeout running; they are completed outside it, so the callbacks raised
+                    // by Complete never run while _syncObject is held. The entries stay so that a
+                    // later EndRequest on a timed-out operation can still find them.
                     expiredDeliveries =
                         this._requestDeliveries.Where(md => md.IsTimeoutExpired).ToList();
 
                     foreach (ItemDelivery<AsyncResult<TTopicData, TTopicResult>> md in expiredDeliveries)
                     {
-                        this._requestDeliveries.Remove(md);
+                        this._requestDeliveries[this._requestDeliveries.IndexOf(md)] =
+                            new ItemDelivery<AsyncResult<TTopicData, TTopicResult>>(md.Item);
                     }
                 }
 
