@@ -209,8 +209,9 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Common
 				var result = new State();
 
 				result.ComponentData.Add(CurrentStepKey, CurrentStep);
-				// Stores the live list itself, so the saved state changes along with this tracker.
-				result.ComponentData.Add(StepsKey, _steps);
+				// Stores a copy of the list, so later changes to this tracker do not alter the saved state.
+				lock (_lockObject)
+					result.ComponentData.Add(StepsKey, new List<ProgressStep>(_steps));
 
 				return result;
 			}
