@@ -84,14 +84,12 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                 foreach (var content in _tempContentRegistry.GetContents())
                 {
                     var temp = contents.FirstOrDefault(c => c.Id.Equals(content.Id));
-                    // Temp entries whose id is not among the registered contents are skipped, so
-                    // the temp registry can only mask or replace, never add a content.
-                    if (temp is null)
+                    // A temp entry replaces the registered content with its id, or stands in for
+                    // a content unregistered while the change is pending, so it is still reported.
+                    if (temp != null)
                     {
-                        continue;
+                        contents.Remove(temp);
                     }
-
-                    contents.Remove(temp);
                     // A temp entry whose manifest name is the empty-content flag hides the content
                     // entirely; any other temp entry replaces the registered one, so on WinCE the
                     // temp registry overrides the main one per id.

@@ -89,8 +89,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
 
                 IEnumerable<Content> temporaryContents = _tempContentRegistry.GetContents();
 
-                // A temporary record only replaces an existing persisted one, and temporary
-                // records whose id is absent from the persisted list are ignored.
+                // A temporary record replaces the persisted one with its id, or stands in for a
+                // content unregistered while the change is pending.
                 foreach (Content temporaryContent in temporaryContents)
                 {
                     Content sourceContent = result.FirstOrDefault(c => c.Id.Equals(temporaryContent.Id));
@@ -100,13 +100,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                         // replace source item in the list
 
                         result.Remove(sourceContent);
+                    }
 
-                        // A placeholder record removes the persisted entry without putting
-                        // anything in its place.
-                        if (!temporaryContent.Manifest.Name.Equals(EmptyContentFlag))
-                        {
-                            result.Add(temporaryContent);
-                        }
+                    // A placeholder record removes the persisted entry without putting
+                    // anything in its place.
+                    if (!temporaryContent.Manifest.Name.Equals(EmptyContentFlag))
+                    {
+                        result.Add(temporaryContent);
                     }
                 }
             }
