@@ -200,6 +200,7 @@ namespace Velledex.Tests.DevicePackageSupport
 
             Assert.Throws<IOException>(() => new DevicePackageExtractor().Extract("Evil", _packages, _extraction));
             Assert.False(File.Exists(Path.Combine(_extraction, "outside.txt")));
+            Assert.Contains("Extraction activity follows --", File.ReadAllText(Path.Combine(_extraction, "Evil", "Evil.extraction.log.txt")));
         }
 
         [Fact]

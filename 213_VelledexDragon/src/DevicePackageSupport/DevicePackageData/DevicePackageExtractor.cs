@@ -40,18 +40,24 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
 
             // Entries are checked before extraction starts. One bad entry rejects the whole
             // package, and nothing from it is written.
-            using (zip)
+            try
             {
-                EnsureEntriesStayInFolder(zip);
-                zip.ExtractAll(ddPackageExtractiondirectoryPath, ExtractExistingFileAction.OverwriteSilently);
-            }
+                using (zip)
+                {
+                    EnsureEntriesStayInFolder(zip);
+                    zip.ExtractAll(ddPackageExtractiondirectoryPath, ExtractExistingFileAction.OverwriteSilently);
+                }
 
-            // These writes come after the using block has disposed the zip; they only touch the
-            // log writer.
-            zip.StatusMessageTextWriter.WriteLine(@"");
-            zip.StatusMessageTextWriter.WriteLine(@"Extraction complete- time(UTC)- {0}.", DateTime.UtcNow);
-            zip.StatusMessageTextWriter.Flush();
-            zip.StatusMessageTextWriter.Close();
+                // These writes come after the using block has disposed the zip; they only touch the
+                // log writer.
+                zip.StatusMessageTextWriter.WriteLine(@"");
+                zip.StatusMessageTextWriter.WriteLine(@"Extraction complete- time(UTC)- {0}.", DateTime.UtcNow);
+                zip.StatusMessageTextWriter.Flush();
+            }
+            finally
+            {
+                zip.StatusMessageTextWriter.Close();
+            }
             return ddPackageExtractiondirectoryPath;
         }
 
