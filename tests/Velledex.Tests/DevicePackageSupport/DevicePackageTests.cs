@@ -217,6 +217,19 @@ namespace Velledex.Tests.DevicePackageSupport
         }
 
         [Fact]
+        public void ReadingAPackageAgainAfterAFileWasRemovedListsOnlyItsFiles()
+        {
+            string name = BuildPackage(0x1a, 3, 5);
+            new DevicePackageFileSystemReader().Get(name, _packages);
+            File.Delete(Path.Combine(_source, "HART", "000026", "001a", "0305.sy8"));
+            BuildPackage(0x1a, 3, 5, Certified, ".fm8");
+
+            DevicePackage package = new DevicePackageFileSystemReader().Get(name, _packages);
+
+            Assert.Equal(new[] { "0305.fm8" }, package.PackageFileItems.Select(i => i.Filename).ToArray());
+        }
+
+        [Fact]
         public void TheLocatorAnswersFromTheInstalledMetadata()
         {
             string name = BuildPackage(0x1a, 3, 5);

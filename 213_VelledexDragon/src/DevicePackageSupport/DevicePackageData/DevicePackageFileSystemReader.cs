@@ -103,7 +103,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
 
         /// <summary>
         /// Name and path must be non-empty and the repository must exist, or an ArgumentException
-        /// is thrown. Repeated calls overwrite the same extract folder.
+        /// is thrown. Each call empties the same extract folder before extracting into it.
         /// </summary>
         public DevicePackage Get(string packageName, string ddPackageFileRepositoryPath)
         {
@@ -129,10 +129,11 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
 
             // Extract from the file system read stream to this folder
             var extractFolder = string.Format(@"{0}\{1}\{2}", ddPackageFileRepositoryPath, "extract", packageName);
-            if (!Directory.Exists(extractFolder))
+            if (Directory.Exists(extractFolder))
             {
-                Directory.CreateDirectory(extractFolder);
+                Directory.Delete(extractFolder, true);
             }
+            Directory.CreateDirectory(extractFolder);
 
             // The package file name is the path of the zip file read stream to extract
             string packageFileName = string.Format("{0}\\{1}.{2}", ddPackageFileRepositoryPath, packageName, "ddpkg");
