@@ -229,6 +229,30 @@ namespace Velledex.Tests.DevicePackageSupport
             Assert.Equal(new[] { "0305.fm8" }, package.PackageFileItems.Select(i => i.Filename).ToArray());
         }
 
+        /// <summary>
+        /// Put files each item under DdFiles from its protocol folder on, whatever the case of
+        /// that folder and whatever other folders above it hold "hart" in their names.
+        /// </summary>
+        [Theory]
+        [InlineData("Hart", "Hart")]
+        [InlineData("Eberhart/FF", "FF")]
+        public void PutFilesTheItemsFromTheirProtocolFolderOn(string protocolFolder, string archiveFolder)
+        {
+            string name = BuildPackage(0x1a, 3, 5);
+            DevicePackage read = new DevicePackageFileSystemReader().Get(name, _packages);
+            string folder = Path.Combine(_root, protocolFolder, "000026", "001a");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "0305.fm8"), "fm8");
+
+            new DevicePackageFileSystemWriter(_source, new TestLogger()).Put(new DevicePackage(read.PackageManifest, read.PackageCertificate,
+                new DevicePackageFileItems(new[] { new DevicePackageFileItem("0305.fm8", folder) }.ToList())));
+
+            using (var zip = ZipFile.Read(Path.Combine(_source, name + ".ddpkg")))
+            {
+                Assert.Contains("DdFiles/" + archiveFolder + "/000026/001a/0305.fm8", zip.EntryFileNames);
+            }
+        }
+
         [Fact]
         public void TheLocatorAnswersFromTheInstalledMetadata()
         {

@@ -110,9 +110,9 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
             shorterLoc = location;
             searchStr = "";
 
-            // The match is a case-insensitive substring of the whole path, but the loop below
-            // needs a segment exactly equal to "HART" or "FF".
-            if (location.ToUpper().Contains("HART"))
+            // HART is chosen when a segment equals "HART" in any case, else FF. The loop below looks
+            // for that segment in any case, and keeps the whole path if none is found.
+            if (Array.Exists(location.Split('\\', '/'), s => string.Equals(s, "HART", StringComparison.OrdinalIgnoreCase)))
                 searchStr = "HART";
             else
                 searchStr = "FF";
@@ -120,9 +120,14 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
             string dir = "";
             int cnt = 0;
 
-            while (dir != searchStr)
+            while (!string.Equals(dir, searchStr, StringComparison.OrdinalIgnoreCase))
             {
                 dir = Path.GetFileName(shorterLoc); 
+                if (shorterLoc.Length < dir.Length + 1)
+                {
+                    cnt = origLoc.Length + 1;
+                    break;
+                }
                 // cnt accumulates each stripped segment plus one for its separator. The extra 1 is
                 // dropped again in the Substring.
                 cnt = cnt + dir.Length + 1;//+1 for '\' chr
