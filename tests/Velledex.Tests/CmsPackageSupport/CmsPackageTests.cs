@@ -170,6 +170,25 @@ namespace Velledex.Tests.CmsPackageSupport
         }
 
         [Fact]
+        public void SingleContentPackageIsWrittenFromAFolderWithASpaceInItsName()
+        {
+            Directory.CreateDirectory(Path.Combine(_work, "source", "my files"));
+            var package = new OldPackage.CmsPackageBase
+            {
+                PackageId = "Meter", PackageName = "Meter", Version = "2.4", PackageType = OldPackage.PackageType.DD,
+                ContentItem = new OldContent.ContentItem
+                {
+                    ContentId = "DD-9", Name = "meter.dd", Version = "2.4", ContentType = OldContent.ContentType.DD,
+                    Location = new Uri(SourceFile(Path.Combine("my files", "meter.dd"), "device description"))
+                },
+                ManifestData = new OldPackage.ManifestData { ContactInformation = new OldPackage.ContactInformation { CompanyInformation = new OldPackage.CompanyInformation { Name = "Maker" } } },
+                ContentSpecific = new OldPackage.ContentSpecific(new ContentTypeDetail(ContentType.DD, new Data[0]), null)
+            };
+
+            Assert.Equal("Meter.cmspkg", new Writer().CreatePackage(package, Path.Combine(_work, "out")));
+        }
+
+        [Fact]
         public void WriterRefusesContentWhoseFileIsMissing()
         {
             var package = TwoContentPackage();

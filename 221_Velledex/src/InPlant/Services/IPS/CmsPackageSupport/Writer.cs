@@ -124,7 +124,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
             }
             else
             {
-                fileLocation = cmsPackage.ContentItem.Location.AbsolutePath;
+                fileLocation = cmsPackage.ContentItem.Location.LocalPath;
             }
 
             // FileInfo.Length throws FileNotFoundException if the content file does not exist.
