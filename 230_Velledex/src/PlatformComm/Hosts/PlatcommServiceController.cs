@@ -112,15 +112,26 @@ namespace Velledex.PlatformComm.Hosts
                 if (_platcommProcess == null || _platcommProcess.HasExited)
                 {
                     _logger.Trace("Starting Platcomm [{0}]", _platcommPath);
-                    // Process.Start returns null when no new process is started; the loop then
-                    // tries again.
-                    _platcommProcess = Process.Start(_platcommPath);
+                    // Process.Start returns null when no new process is started, and throws when
+                    // the program is missing or cannot start; either is logged and the loop tries
+                    // again after the delay.
+                    try
+                    {
+                        _platcommProcess = Process.Start(_platcommPath);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Error("Error while starting platcomm: {0}", ex.Message);
+                        _platcommProcess = null;
+                    }
                     if (_platcommProcess == null)
                     {
                         _logger.Error("Failed to start platcomm");
-                        continue;
                     }
-                    _logger.Trace("PID: {0}", _platcommProcess.Id);
+                    else
+                    {
+                        _logger.Trace("PID: {0}", _platcommProcess.Id);
+                    }
                 }
                 // Sleep in 100 ms slices so a stop request is noticed within about 100 ms rather
                 // than after the full delay; 5000 / 100 gives 50 slices per check.
