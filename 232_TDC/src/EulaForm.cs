@@ -44,7 +44,11 @@ namespace TDC
             RSACryptoServiceProvider cipher = new RSACryptoServiceProvider();
             cipher.FromXmlString(m_PublicKey);
             string accepted = DateTime.Now.ToString("o") + "U" + Environment.UserName;
-            Program.m_TDCKey.SetValue("EA", Helper.Encrypt(cipher, accepted, m_Logger));
+            // Encrypt gives null when it fails; nothing is stored then, so the EULA is asked for
+            // again at the next start.
+            string record = Helper.Encrypt(cipher, accepted, m_Logger);
+            if (record != null)
+                Program.m_TDCKey.SetValue("EA", record);
             m_Logger.Info("User accepted the EULA");
         }
 

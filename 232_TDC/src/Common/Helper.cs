@@ -78,7 +78,7 @@ namespace TDC.Common
             catch (Exception ex)
             {
                 logger.Error(ex.GetBaseException().ToString());
-                return s;
+                return null;
             }
         }
 
@@ -495,9 +495,8 @@ namespace TDC.Common
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.FileName = "cmd.exe";
-                // The fallback always removes the tree recursively, even when isRecursive is
-                // false.
-                startInfo.Arguments = "/C rmdir \"" + folderPath + "\" /s /q";
+                // The fallback removes the tree recursively only when isRecursive is true.
+                startInfo.Arguments = "/C rmdir \"" + folderPath + "\"" + (isRecursive ? " /s /q" : "");
                 process.StartInfo = startInfo;
                 process.Start();
                 process.WaitForExit();
