@@ -779,7 +779,7 @@ namespace TDC
 
             if (!this.m_IsCloseForReal)
             {
-                if (this.bgWorker.IsBusy)
+                if (this.bgWorker.IsBusy || (this.m_trexDeviceManager != null && this.m_trexDeviceManager.BGRunning))
                 {
                     e.Cancel = true;
                     if (this.bgWorker.CancellationPending)
