@@ -83,6 +83,9 @@ namespace Velledex.Tests.Utility
                     Assert.Equal("Ldt", Assert.Single(settings.GetSections()), true);
                     // A section that does not exist reads as missing, so the default is returned.
                     Assert.Equal("none", settings.ReadValue("Absent", "IncomingFolder", "none"));
+                    // It has no keys, and deleting a value from it is ignored.
+                    Assert.Empty(settings.GetKeys("Absent"));
+                    settings.DeleteValue("Absent", "IncomingFolder");
                 }
 
                 using (var settings = new RegistrySettings(@"HKEY_CURRENT_USER\" + name))

@@ -53,11 +53,10 @@ namespace Velledex.Dragon.Utility.Settings
                 throw new ArgumentNullException("sectionName");
             }
 
-            // OpenSubKey returning null for an absent section would fail here; only WriteValue
-            // creates missing sections.
+            // An absent section has no values; only WriteValue creates missing sections.
             using (var subKey = _key.OpenSubKey(sectionName, false))
             {
-                return subKey.GetValueNames();
+                return subKey != null ? subKey.GetValueNames() : new string[0];
             }
         }
 
@@ -82,7 +81,10 @@ namespace Velledex.Dragon.Utility.Settings
 
             using (var subKey = _key.OpenSubKey(sectionName, true))
             {
-                subKey.DeleteValue(valueName);
+                if (subKey != null)
+                {
+                    subKey.DeleteValue(valueName);
+                }
             }
         }
 

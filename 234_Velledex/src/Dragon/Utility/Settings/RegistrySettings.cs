@@ -34,7 +34,7 @@ namespace Velledex.Dragon.Utility.Settings {
          if (sectionName == null)
             throw new ArgumentNullException("sectionName");
          using (SecureRegistryKey secureRegistryKey = _key.OpenSubKey(sectionName, false))
-            return secureRegistryKey.GetValueNames();
+            return secureRegistryKey != null ? secureRegistryKey.GetValueNames() : new string[0];
       }
 
       public void DeleteValue(string sectionName, string valueName) {
@@ -46,7 +46,8 @@ namespace Velledex.Dragon.Utility.Settings {
             throw new ArgumentException("valueName");
          // A value that does not exist is ignored. No change notice is raised for deletions.
          using (SecureRegistryKey secureRegistryKey = _key.OpenSubKey(sectionName, true))
-            secureRegistryKey.DeleteValue(valueName);
+            if (secureRegistryKey != null)
+               secureRegistryKey.DeleteValue(valueName);
       }
 
       public void Dispose() {
