@@ -304,9 +304,12 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Common
             {
                 State state = new State();
                 state.ComponentData.Add(CurrentStepKey, CurrentStep);
-                // The live step list is stored, not a copy, so later changes to the steps show up
+                // A copy of the step list is stored, so later changes to the steps do not show up
                 // in the saved state.
-                state.ComponentData.Add(StepsKey, _steps);
+                lock (_lockObject)
+                {
+                    state.ComponentData.Add(StepsKey, new List<ProgressStep>(_steps));
+                }
 
                 return state;
             }
