@@ -54,7 +54,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Settings {
          if (key == null) throw new ArgumentNullException("key");
          if (defaultValue == null) throw new ArgumentNullException("defaultValue");
          object value;
-         values.TryGetValue(key, out value);
+         if (!values.TryGetValue(key, out value))
+            return defaultValue;
          return value;
       }
 
