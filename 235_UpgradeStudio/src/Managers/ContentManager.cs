@@ -316,11 +316,10 @@ namespace UpgradeStudio.Managers
                         c.TargetPlatform = IpsDataResolver.ResolveToSerialNumber(targetPlatformId);
 
                         string cId = c.Id;
-                        // Version is a string here, so "newest" means the highest string in
-                        // ordinal order, not the highest numeric version.
+                        // "Newest" is the highest parsed version, so "10.1" is above "9.5".
                         var existed = tmp
                                 .Where(x => x.Id == c.Id && x.ContentType == c.ContentType)
-                                .OrderByDescending(o => o.Version)
+                                .OrderByDescending(o => IpsDataResolver.GetVersion(o.Version))
                                 .FirstOrDefault();
 
                         // Firmware and language pack ids are matched without their last three
@@ -331,7 +330,7 @@ namespace UpgradeStudio.Managers
                         if (c.ContentType == Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content.Firmware || c.ContentType == Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content.LanguagePack)
                         {
                             cId = c.Id.Remove(c.Id.Count() - 3, 3);
-                            existed = tmp.Where(x => x.Id.Remove(x.Id.Count() - 3, 3) == cId).OrderByDescending(o => o.Version).FirstOrDefault();
+                            existed = tmp.Where(x => x.Id.Remove(x.Id.Count() - 3, 3) == cId).OrderByDescending(o => IpsDataResolver.GetVersion(o.Version)).FirstOrDefault();
                         }
 
                         // The device has nothing with this id, so the item is offered as new.
@@ -377,7 +376,7 @@ namespace UpgradeStudio.Managers
                                     }
                                     else if (tmpExisted.Count > 0)
                                     {
-                                        var tmpInFinal = tmpExisted.OrderByDescending(o => o.Version).First();
+                                        var tmpInFinal = tmpExisted.OrderByDescending(o => IpsDataResolver.GetVersion(o.Version)).First();
                                         if (0 < IpsDataResolver.GetVersion(c.Version).CompareTo(IpsDataResolver.GetVersion(tmpInFinal.Version)))
                                         {
                                             tmpContents.Add(c);
@@ -390,12 +389,12 @@ namespace UpgradeStudio.Managers
                     }
                 }
                 // Keeps one item per id and content type, taking the first after a descending
-                // string sort of Version, which is the highest version string.
+                // sort of the parsed version, which is the highest version.
                 var nonDd = tmpContents
                          .Where(c => c.ContentType != Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content.Firmware
                                   && c.ContentType != Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content.LanguagePack)
                          .OrderBy(o => o.Id)
-                         .ThenByDescending(d => d.Version)
+                         .ThenByDescending(d => IpsDataResolver.GetVersion(d.Version))
                          .GroupBy(f => new { id = f.Id, f.ContentType })
                          .Select(s => s.First())
                          .ToList();
@@ -403,11 +402,11 @@ namespace UpgradeStudio.Managers
                 _logger.Info($"Compare Entitlement--{targetPlatformId} tmpContents:{tmpContents.Count()}/nonDd:{nonDd.Count()}");
 
                 // Firmware and language packs are collapsed by trimmed id alone, so only one
-                // suffix variant per base id survives, again the highest version string.
+                // suffix variant per base id survives, the highest parsed version.
                 var allDd = tmpContents
                         .Where(c => c.ContentType == Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content.Firmware || c.ContentType == Velledex.InPlant.Application.Fred.Common.Interfaces.Types.Content.LanguagePack)
                         .OrderBy(o => o.Id.Remove(o.Id.Count() - 3, 3))
-                        .ThenByDescending(d => d.Version)
+                        .ThenByDescending(d => IpsDataResolver.GetVersion(d.Version))
                         .GroupBy(f => new { id = f.Id.Remove(f.Id.Count() - 3, 3) })
                         .Select(s => s.First())
                         .ToList();

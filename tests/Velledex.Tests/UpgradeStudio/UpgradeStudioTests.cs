@@ -460,6 +460,20 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The upgrade check's entitlement (ContentManager.ComparePlatformEntitlementAsync) keeps
+        /// one firmware variant per trimmed id: the one of the highest version.
+        /// </summary>
+        [Fact]
+        public void UpgradeCheckKeepsTheNewestFirmwareVariant()
+        {
+            var firmware = new[] { "9.5", "10.1" }.Select((version, i) => (IContent)new DragonContent { Id = "FW-A-0" + i, Version = version, ContentType = Content.Firmware }).ToList();
+
+            var result = _container.Resolve<IContentManager>().ComparePlatformEntitlementAsync(PlatformId, new List<IContent>(), firmware);
+
+            Assert.Equal("10.1", Assert.Single(result).Version);
+        }
+
+        /// <summary>
         /// Online activation (ActivateViewModel.ActivateOnline) for the signed-in user: the service
         /// refuses it and the unit stays not activated.
         /// </summary>
