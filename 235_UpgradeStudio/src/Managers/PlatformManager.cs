@@ -40,9 +40,9 @@ namespace UpgradeStudio.Managers
         private Task _scServiceTask;
 
         /// <summary>
-        /// Guards Platforms in the clone-based getters and in the final rebuild of
-        /// PopulatePlatformListAsync. The other methods that change Platforms (refresh, add, remove
-        /// and the connection handler) change it without taking this lock.
+        /// Guards Platforms in the clone-based getters, in the clearing and final rebuild of
+        /// PopulatePlatformListAsync, in the refresh's replacement of a unit and in the connection
+        /// handler. Add and remove change Platforms without taking this lock.
         /// </summary>
         private readonly object _platformsLock = new object();
         private readonly object _locResult = new object();
@@ -197,8 +197,11 @@ namespace UpgradeStudio.Managers
                         // the state set just above is overwritten whenever Platforms already
                         // exists.
                         AssignConnection(platform);
-                        Platforms.RemoveAll(s => s.Id == platformId);
-                        Platforms.Add(platform);
+                        lock (_platformsLock)
+                        {
+                            Platforms.RemoveAll(s => s.Id == platformId);
+                            Platforms.Add(platform);
+                        }
                     }
 
                     // IsLoadedCorrectly looks the id up again, so the new entry must already be in
@@ -281,9 +284,10 @@ namespace UpgradeStudio.Managers
 
         private async Task<IPlatform> GetLivePlatformById(string id, PlatformConnectionType platformConnectionType)
         {
-            // The fallback is an empty product. On failure or an empty result the caller gets an
-            // object with no content lists, and IsLoadedCorrectly then treats it as not loaded.
-            IPlatform platform = new DragonProduct();
+            // The fallback is an empty product carrying only the id. On failure or an empty result
+            // the caller gets an object with no content lists, and IsLoadedCorrectly then treats it
+            // as not loaded.
+            IPlatform platform = new DragonProduct { Id = id };
             try
             {
                 // Building ServiceRequestSpecifier.
@@ -329,9 +333,9 @@ namespace UpgradeStudio.Managers
         /// </summary>
         private async Task PopulatePlatformListAsync()
         {
-            // This call blocks on the connection service. It returns null on failure, and the
-            // lambda below then throws inside the per-unit try, so every cached unit is skipped.
-            List<IPlatform> connectedPlatforms = GetConnectedPlatforms();
+            // This call blocks on the connection service. It returns null on failure, which is
+            // treated as no connected units, so every cached unit is then marked not connected.
+            List<IPlatform> connectedPlatforms = GetConnectedPlatforms() ?? new List<IPlatform>();
 
             try
             {
@@ -339,15 +343,18 @@ namespace UpgradeStudio.Managers
 
                 List<IPlatform> newConnectedPlatform = new List<IPlatform>();
 
-                if (Platforms != null)
+                lock (_platformsLock)
                 {
-                    // Cleared before the merge and outside the lock, so for that short time
-                    // readers see an empty list.
-                    Platforms.Clear();
-                }
-                else
-                {
-                    Platforms = new List<IPlatform>();
+                    if (Platforms != null)
+                    {
+                        // Cleared before the merge under the lock, so for that short time
+                        // readers see an empty list.
+                        Platforms.Clear();
+                    }
+                    else
+                    {
+                        Platforms = new List<IPlatform>();
+                    }
                 }
 
                 foreach (IPlatform platform in cachedPlatforms)
@@ -596,59 +603,62 @@ namespace UpgradeStudio.Managers
             List<IPlatform> missingPlatforms = null;
             List<IPlatform> alreadyConnectedPlatforms = null;
             List<IPlatform> entitledPlatform = null;
-            if (Platforms != null)
+            lock (_platformsLock)
             {
-                // A unit is missing when no connected unit shares its trimmed, case-insensitive
-                // id. The check covers the whole list, including units that were never connected.
-                missingPlatforms = Platforms.Where(p => newConnectedPlatforms.All(c => string.Compare(c.Id.Trim(), p.Id.Trim(), true) != 0)).ToList();
-                alreadyConnectedPlatforms = newConnectedPlatforms.Where(connPlatform => Platforms.Any(platform => string.Compare(platform.Id.Trim(), connPlatform.Id.Trim(), true) == 0 && platform.ConnectionState == PlatformConnectionState.Connected)).ToList();
-
-                //// remove already connected platform from the new connected ones
-                entitledPlatform = newConnectedPlatforms.Where(connPlatform => alreadyConnectedPlatforms.All(alreadyConnected => string.Compare(alreadyConnected.Id.Trim(), connPlatform.Id.Trim(), true) != 0)).ToList();
-
-                foreach (IPlatform platform in alreadyConnectedPlatforms)
+                if (Platforms != null)
                 {
-                    IPlatform p = Platforms.SingleOrDefault(p1 => p1.Id == platform.Id);
+                    // A unit is missing when no connected unit shares its trimmed, case-insensitive
+                    // id. The check covers the whole list, including units that were never connected.
+                    missingPlatforms = Platforms.Where(p => newConnectedPlatforms.All(c => string.Compare(c.Id.Trim(), p.Id.Trim(), true) != 0)).ToList();
+                    alreadyConnectedPlatforms = newConnectedPlatforms.Where(connPlatform => Platforms.Any(platform => string.Compare(platform.Id.Trim(), connPlatform.Id.Trim(), true) == 0 && platform.ConnectionState == PlatformConnectionState.Connected)).ToList();
 
-                    if (p != null && p.EnrollmentState == PlatformFleetEnrollmentState.Configuring && platform.ConnectionState == PlatformConnectionState.Connected)
+                    //// remove already connected platform from the new connected ones
+                    entitledPlatform = newConnectedPlatforms.Where(connPlatform => alreadyConnectedPlatforms.All(alreadyConnected => string.Compare(alreadyConnected.Id.Trim(), connPlatform.Id.Trim(), true) != 0)).ToList();
+
+                    foreach (IPlatform platform in alreadyConnectedPlatforms)
                     {
-                        entitledPlatform.Add(platform);
+                        IPlatform p = Platforms.SingleOrDefault(p1 => p1.Id == platform.Id);
+
+                        if (p != null && p.EnrollmentState == PlatformFleetEnrollmentState.Configuring && platform.ConnectionState == PlatformConnectionState.Connected)
+                        {
+                            entitledPlatform.Add(platform);
+                        }
                     }
+
+                    if (missingPlatforms != null && missingPlatforms.Count > 0)
+                    {
+                        foreach (IPlatform p in missingPlatforms)
+                        {
+                            p.ConnectionState = PlatformConnectionState.None;
+                            // Set to null rather than a None list, so code that reads the connection
+                            // types must allow for null after a disconnect.
+                            p.AvailableConnectionTypes = null;
+                        }
+                    }
+
                 }
 
-                if (missingPlatforms != null && missingPlatforms.Count > 0)
+
+                if (entitledPlatform != null)
                 {
-                    foreach (IPlatform p in missingPlatforms)
+                    foreach (IPlatform platform in entitledPlatform)
                     {
-                        p.ConnectionState = PlatformConnectionState.None;
-                        // Set to null rather than a None list, so code that reads the connection
-                        // types must allow for null after a disconnect.
-                        p.AvailableConnectionTypes = null;
-                    }
-                }
+                        // Exact, case-sensitive id match, unlike the trimmed, case-insensitive match
+                        // above. An id that differs only in case or spacing is added as a new entry.
+                        IPlatform exist = Platforms.SingleOrDefault(p => p.Id == platform.Id);
+                        if (exist == null)
+                        {
+                            _logger.Info("PM new connected:" + platform.Id);
+                            Platforms.RemoveAll(p => p.Id == platform.Id);
+                            Platforms.Add(platform);
+                        }
+                        else
+                        {
+                            _logger.Info("PM re-connected:" + platform.Id);
 
-            }
-
-
-            if (entitledPlatform != null)
-            {
-                foreach (IPlatform platform in entitledPlatform)
-                {
-                    // Exact, case-sensitive id match, unlike the trimmed, case-insensitive match
-                    // above. An id that differs only in case or spacing is added as a new entry.
-                    IPlatform exist = Platforms.SingleOrDefault(p => p.Id == platform.Id);
-                    if (exist == null)
-                    {
-                        _logger.Info("PM new connected:" + platform.Id);
-                        Platforms.RemoveAll(p => p.Id == platform.Id);
-                        Platforms.Add(platform);
-                    }
-                    else
-                    {
-                        _logger.Info("PM re-connected:" + platform.Id);
-
-                        exist.ConnectionState = platform.ConnectionState;
-                        exist.AvailableConnectionTypes = platform.AvailableConnectionTypes;
+                            exist.ConnectionState = platform.ConnectionState;
+                            exist.AvailableConnectionTypes = platform.AvailableConnectionTypes;
+                        }
                     }
                 }
             }
