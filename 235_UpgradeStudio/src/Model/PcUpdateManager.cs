@@ -45,7 +45,7 @@ namespace UpgradeStudio.Model
         /// <summary>
         /// Credentials are loaded before the lists are created. HasPcUpdates and DownloadPcUpdates
         /// use these lists, so Initialize must be awaited first. The lists are only created here,
-        /// so entries persist across repeated HasPcUpdates calls.
+        /// and each HasPcUpdates call clears them before filling them again.
         /// </summary>
         public async Task Initialize()
         {
@@ -59,6 +59,9 @@ namespace UpgradeStudio.Model
         {
             try
             {
+                _downloadedContents.Clear();
+                _remainedContents.Clear();
+
                 var cancellationTokenSource = new CancellationTokenSource();
 
                 var serviceRequestMessage = new ServiceRequestSpecifier()
@@ -121,14 +124,11 @@ namespace UpgradeStudio.Model
                             {
                                 if (hostEntitledContent.Id == orchestratorContent.Id)
                                 {
-                                    double orchestratorEntitledContentVersion;
-                                    // TryParse leaves 0 when a version does not parse, and
-                                    // versions compare as numbers, so "1.10" (1.1) counts as lower
-                                    // than "1.9".
-                                    double.TryParse(hostEntitledContent.Version, out orchestratorEntitledContentVersion);
+                                    // Parts that do not parse count as 0, and versions compare
+                                    // part by part, so "1.10" counts as higher than "1.9".
+                                    Version orchestratorEntitledContentVersion = IpsDataResolver.GetVersion(hostEntitledContent.Version);
 
-                                    double orchestratorContentVersion;
-                                    double.TryParse(orchestratorContent.Version, out orchestratorContentVersion);
+                                    Version orchestratorContentVersion = IpsDataResolver.GetVersion(orchestratorContent.Version);
 
                                     if (orchestratorContentVersion > orchestratorEntitledContentVersion)
                                     {
@@ -159,11 +159,9 @@ namespace UpgradeStudio.Model
                             {
                                 if (hostInstalled.Id == hostEntitledContent.Id)
                                 {
-                                    double hostEntitledVersion;
-                                    double.TryParse(hostEntitledContent.Version, out hostEntitledVersion);
+                                    Version hostEntitledVersion = IpsDataResolver.GetVersion(hostEntitledContent.Version);
 
-                                    double hostInstalledVersion;
-                                    double.TryParse(hostInstalled.Version, out hostInstalledVersion);
+                                    Version hostInstalledVersion = IpsDataResolver.GetVersion(hostInstalled.Version);
 
                                     if (hostEntitledVersion > hostInstalledVersion)
                                     {
@@ -365,13 +363,11 @@ namespace UpgradeStudio.Model
                     {
                         if (lowerVersionContent.Id == latestContent.Id)
                         {
-                            double lowerVersion;
-                            double.TryParse(lowerVersionContent.Version, out lowerVersion);
+                            Version lowerVersion = IpsDataResolver.GetVersion(lowerVersionContent.Version);
 
-                            double version;
-                            double.TryParse(latestContent.Version, out version);
+                            Version version = IpsDataResolver.GetVersion(latestContent.Version);
 
-                            // Unparseable versions count as 0, so any parseable positive version
+                            // Unparseable parts count as 0, so any parseable positive version
                             // replaces them.
                             if (lowerVersion > version)
                             {

@@ -283,6 +283,26 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// Versions compare part by part: a component the PC has at "1.10" is not updated to the
+        /// repository's "1.9".
+        /// </summary>
+        [Fact]
+        public void PcUpdateCheckOffersNoLowerVersionThanInstalled()
+        {
+            var host = PlatformConstants.HostName;
+            var pc = _fixture.Platform("PC-1", "1.10");
+            File.Delete(Path.Combine(_fixture.Folder("Platforms"), Serial + ".xml"));
+            pc.SystemId = pc.SystemAttributes.Name = pc.SystemAttributes.SerialNumber = host;
+            pc.Software.Applications.ForEach(a => a.InstalledDate = "2024-01-05T10:00:00");
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(pc, Path.Combine(_fixture.Folder("Platforms"), host + ".xml"));
+            _fixture.Package(Path.Combine(_fixture.Folder("IpsContent"), host), "PC-1", "1.9");
+            var pcUpdateManager = _container.Resolve<PcUpdateManager>();
+            pcUpdateManager.Initialize().Wait();
+
+            Assert.Equal(UpdateStatus.UpdatesUnavailable, pcUpdateManager.HasPcUpdates().Result);
+        }
+
+        /// <summary>
         /// The update screen's install (UpdateViewModel): the unit's local contents go to the unit,
         /// leaving the local repository, then its information is read again and the install is
         /// registered, its registration file held for DORDANOR until the next synchronization.
