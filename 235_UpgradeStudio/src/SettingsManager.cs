@@ -129,18 +129,26 @@ namespace UpgradeStudio
                 var path = _path + _applicationName + ".xml";
                 _logger.Info("Updating settings file : " + path);
 
-                if (File.Exists(path))
+                var tempPath = path + ".tmp";
+                if (File.Exists(tempPath))
                 {
-                    // The old file is deleted before writing, so if serialization fails there is
-                    // no file left on disk.
-                    File.Delete(path);
+                    File.Delete(tempPath);
                 }
 
-                // Any exception is swallowed, so callers get no sign that the save failed.
-                XmlToolkit.ConvertObjectToXmlAndSaveToFile(_settings, path);
+                // Any exception is logged and passed on to the caller.
+                XmlToolkit.ConvertObjectToXmlAndSaveToFile(_settings, tempPath);
+
+                if (File.Exists(path))
+                {
+                    // The old file is deleted only after the new content has been written.
+                    File.Delete(path);
+                }
+                File.Move(tempPath, path);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logger.Info("Failed to update settings file : " + ex.Message);
+                throw;
             } 
         }
         
