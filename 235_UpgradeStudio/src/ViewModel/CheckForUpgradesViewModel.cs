@@ -846,8 +846,10 @@ namespace UpgradeStudio.ViewModel
                             // IsCompleted check is always true and a faulted download is never
                             // counted here. Task.WaitAll below then throws for it, and the outer
                             // catch shows FailedDownload.
-                            downloadTask.ContinueWith(cont =>
+                            downloads.Add(downloadTask.ContinueWith(cont =>
                             {
+                                lock (downloadedContents)
+                                {
                                 if (cont.IsCompleted)
                                 {
                                     // Get the different results
@@ -859,10 +861,9 @@ namespace UpgradeStudio.ViewModel
                                         {
                                             downloadedContents.AddRange((List<IContent>)cont.Result.ResultContainer);
                                             // The counters and the list are updated from
-                                            // continuations that may run at the same time, with no
-                                            // lock. The continuations are also not in
-                                            // downloadResults, so WaitAll does not wait for them
-                                            // and the counts read just after may be incomplete.
+                                            // continuations that may run at the same time, so they
+                                            // are guarded by a lock. The continuations are kept in
+                                            // downloads and waited for before the counts are read.
                                             sucDl++;
                                             _logger.Info("Downloaded OK: " + resultWindIn[0].Id);
                                         }
@@ -879,7 +880,8 @@ namespace UpgradeStudio.ViewModel
                                     errDl++;
                                     _logger.Info("Downloaded FAIL: " + entry.Value.Id);
                                 }
-                            }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                                }
+                            }, TaskContinuationOptions.OnlyOnRanToCompletion));
 
                             downloadResults.Add(downloadTask);
                         }
@@ -894,6 +896,16 @@ namespace UpgradeStudio.ViewModel
                     // Blocks this pool thread until every orchestrator task has finished. Blocking
                     // here holds up only the background work.
                     Task.WaitAll(downloadResults.ToArray());
+                    // A continuation that throws, as one reading a failed download's result does,
+                    // is logged here, so the other downloads' counts still decide the refresh.
+                    try
+                    {
+                        Task.WaitAll(downloads.ToArray());
+                    }
+                    catch (AggregateException ex)
+                    {
+                        _logger.Exception(ex);
+                    }
                     _logger.Info("Download Done : Success " + sucDl + ". Failed " + errDl + ".");
                     if (sucDl > 0)
                     {
@@ -920,7 +932,11 @@ namespace UpgradeStudio.ViewModel
                 catch (Exception ex)
                 {
                     _logger.Exception(ex);
-                    _progressDialogVm.ShowMessage(MainResources.FailedDownload);
+                    var dialogVm = _progressDialogVm;
+                    if (dialogVm != null)
+                    {
+                        dialogVm.ShowMessage(MainResources.FailedDownload);
+                    }
                 }
             }
         }
