@@ -460,7 +460,7 @@ namespace UpgradeStudio.ViewModel
             });
             ManufacturerIdChangedCommand = new RelayCommand(() =>
             {
-                UpdateManufacturerName(ManufacturerIdText);
+                UpdateManufacturerNameById(ManufacturerIdText);
             });
             var fileToolkit = new FileToolkit();
             // Each registration file whose name starts with "2101" counts as one registered unit.
@@ -825,9 +825,9 @@ namespace UpgradeStudio.ViewModel
         }
 
         /// <summary>
-        /// Converts every numeric field and all manufacturer keys between hex and decimal. The new
-        /// id is computed first, and assigned last, after Manufacturers is re-keyed, so its name
-        /// lookup finds the converted keys.
+        /// Converts every numeric field, all manufacturer keys and the id list between hex and
+        /// decimal. The new id is computed first, and assigned last, after Manufacturers is
+        /// re-keyed, so its name lookup finds the converted keys.
         /// </summary>
         private void ChangeFormat()
         {
@@ -871,6 +871,7 @@ namespace UpgradeStudio.ViewModel
                         newKeyList.Add(new KeyValuePair<int, KeyValuePair<string, string>>(manufacturer.Key, new KeyValuePair<string, string>(int.Parse(manufacturer.Value.Key, NumberStyles.HexNumber).ToString(), manufacturer.Value.Value)));
                     }
                     _keyedManufacturers = new List<KeyValuePair<int, KeyValuePair<string, string>>>(newKeyList);
+                    ManufacturerIdList = _keyedManufacturers.Select(m => m.Value.Key).ToList();
                 }
                 ManufacturerIdText = manId;
                 return;
@@ -915,6 +916,7 @@ namespace UpgradeStudio.ViewModel
                     newKeyList.Add(new KeyValuePair<int, KeyValuePair<string, string>>(manufacturer.Key, new KeyValuePair<string, string>(string.Format("{0:x6}", int.Parse(manufacturer.Value.Key)).ToUpper(), manufacturer.Value.Value)));
                 }
                 _keyedManufacturers = new List<KeyValuePair<int, KeyValuePair<string, string>>>(newKeyList);
+                ManufacturerIdList = _keyedManufacturers.Select(m => m.Value.Key).ToList();
             }
 
             ManufacturerIdText = manId;
@@ -925,9 +927,13 @@ namespace UpgradeStudio.ViewModel
             var fullNameList = new List<string>();
             var idList = new List<string>();
             // The lists are reloaded on every Protocol change, including the assignment in
-            // ClearFields. Ids come back in the service's own format, regardless of
-            // SelectedNumberFormat.
-            var manufacturers = _ddImportService.GetManufacturers(Protocol);
+            // ClearFields. The service gives hex ids; while Decimal is selected they are converted
+            // as ChangeFormat converts them.
+            IEnumerable<KeyValuePair<string, string>> manufacturers = _ddImportService.GetManufacturers(Protocol);
+            if (SelectedNumberFormat == NumberFormat.Decimal)
+            {
+                manufacturers = manufacturers.Select(m => new KeyValuePair<string, string>(int.Parse(m.Key, NumberStyles.HexNumber).ToString(), m.Value)).ToList();
+            }
             Manufacturers = new ObservableCollection<KeyValuePair<string, string>>(manufacturers);
             _keyedManufacturers = new List<KeyValuePair<int, KeyValuePair<string, string>>>();
             int counter = 0;
