@@ -432,8 +432,9 @@ namespace UpgradeStudio.ViewModel
                     _logger.Info(string.Format("Exporting {0} to {1}", contents.Count, _targetExportPathString));
                     // Runs validation and the export off the UI thread, because
                     // LaunchProgressDialog blocks the dispatcher in ShowDialog. Exceptions inside
-                    // this async lambda end up in the returned task and never reach the catch
-                    // below, which only sees failures while the task is being started.
+                    // this async lambda fault the unwrapped task, whose continuation logs them and
+                    // marks the item failed; the catch below only sees failures while the task is
+                    // being started.
                     Task.Factory.StartNew(async () =>
                     {
                         // Blocks this worker until LaunchProgressDialog has created
@@ -479,7 +480,14 @@ namespace UpgradeStudio.ViewModel
 
                             _logger.Info(exportStatus.ToString());
                         }
-                    });
+                    }).Unwrap().ContinueWith(t =>
+                    {
+                        _logger.Exception(t.Exception);
+                        if (_progressDialogVm != null)
+                        {
+                            _progressDialogVm.SetReportItemToComplete(guid.ToString(), ProgressStatus.Failed);
+                        }
+                    }, TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception ex)
                 {
