@@ -56,8 +56,8 @@ namespace UpgradeStudio.ViewModel
         public bool st_local;
 
         /// <summary>
-        /// The name passed to RaisePropertyChanged is the enum's type name, not this property's
-        /// name. Bindings to TrexSecurityUiOption do not receive this notification.
+        /// The name passed to RaisePropertyChanged is this property's name, so bindings to
+        /// TrexSecurityUiOption receive this notification.
         /// </summary>
         public TrexSecurityUiOptions TrexSecurityUiOption
         {
@@ -69,7 +69,7 @@ namespace UpgradeStudio.ViewModel
             set
             {
                 trexSecurityUiOption = value;
-                this.RaisePropertyChanged("TrexSecurityUiOptions");
+                this.RaisePropertyChanged("TrexSecurityUiOption");
             }
         }
 
@@ -1404,12 +1404,15 @@ namespace UpgradeStudio.ViewModel
             }
             catch (Exception e)
             {
-                // The catch also uses _progressDialogVm. If the exception happens before
-                // LaunchProgressDialog has run, that field can still be null.
+                // The failure is shown in the progress dialog only when LaunchProgressDialog has
+                // made it; an exception before that, e.g. with no unit selected, is only logged.
                 _logger.Info("Failed to change Trex Security type!");
 
-                this._progressDialogVm.SetInstallReportToCompleteFailed(MainResources.TrexSecurityChangeFailedMessage);
-                this._progressDialogVm.ProgressStatus = string.Empty;
+                if (this._progressDialogVm != null)
+                {
+                    this._progressDialogVm.SetInstallReportToCompleteFailed(MainResources.TrexSecurityChangeFailedMessage);
+                    this._progressDialogVm.ProgressStatus = string.Empty;
+                }
             }
         }
 
