@@ -841,6 +841,7 @@ namespace UpgradeStudio.ViewModel
 					serviceContractText = _scService.SetServiceContractText(platform.ServiceContractDetails);
 					sc = platform.ServiceContractDetails;
 					PlatformSupportDetailString = serviceContractText;
+					PlatformSupportDetailStringVisibility = System.Windows.Visibility.Visible;
 			        SetPlatformSupportDetailStyle(sc);
 				}
 
