@@ -38,7 +38,23 @@ namespace UpgradeStudio.ViewModel
             WindowClosing = new RelayCommand<CancelEventArgs>(WindowClosingAction);
             // Not awaited, so the constructor returns before the delay or the update check
             // finishes.
-            Initialize();
+            RunInitialize();
+        }
+
+        private async void RunInitialize()
+        {
+            try
+            {
+                await Initialize();
+            }
+            catch (Exception ex)
+            {
+                _logger.Exception(ex);
+                MessageBox.Show(ex.Message);
+                // Such a failure comes before Initialize's first await, while the splash window
+                // is still being built, so the main page is opened once the splash is up.
+                Application.Current.Dispatcher.BeginInvoke(new Action(ShowMainPage));
+            }
         }
 
         public async Task Initialize()
