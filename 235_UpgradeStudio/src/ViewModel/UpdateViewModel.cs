@@ -1130,12 +1130,10 @@ namespace UpgradeStudio.ViewModel
                     _progressDialogVm.ProgressDescription = "Registering installed contents to DORDANOR.";
                 }
 
-                // The registration call is started without being awaited, so the code below runs
-                // regardless of its outcome. Any error from that call does not reach the catch
-                // below.
-                Task.Run(() => _orchestratorService.ExecuteOrchestratorAsync(requestSpecifier, cts.Token,
-                                    new Progress<ServiceRequestProgressResult>(Orchestrator_RegisterPlatformInstallProgress)))
-                    .ConfigureAwait(false);
+                // The registration call is started here and awaited after the progress steps
+                // below; its outcome decides the registration state of this unit.
+                Task<ServiceRequestResult> registerTask = Task.Run(() => _orchestratorService.ExecuteOrchestratorAsync(requestSpecifier, cts.Token,
+                                    new Progress<ServiceRequestProgressResult>(Orchestrator_RegisterPlatformInstallProgress)));
 
                 int selectionProgressNum = _progressDialogVm.ReportItems.Count;
 
@@ -1154,9 +1152,12 @@ namespace UpgradeStudio.ViewModel
                     await Task.Delay(new TimeSpan(0, 0, ii)).ConfigureAwait(false);
                 }
 
+                ServiceRequestResult registerResult = await registerTask.ConfigureAwait(false);
+                bool registered = registerResult != null && registerResult.RequestState == ServiceRequestState.Completed;
+
                 lock (_progressLock)
                 {
-                    installProgressResult.ContentRegistrationState = OperationState.Success;
+                    installProgressResult.ContentRegistrationState = registered ? OperationState.Success : OperationState.Failed;
                     installProgressResult.RegisterCompletionPercentage = 100;
                     installProgressResult.InstallCompletionPercentage = 100;
                     installProgressResult.RegisterCompletionPercentage = 100;
@@ -1182,12 +1183,15 @@ namespace UpgradeStudio.ViewModel
                     _progressDialogVm.ProgressStatus = msg;
                     _progressDialogVm.PercentageCompletion = 100;
 
-                    // refresh all complete notification
+                    // refresh this unit's complete notification
                     if (_progressDialogVm.ReportItems.Count > 0)
                     {
                         foreach (ProgressReportItem progressReportItem in _progressDialogVm.ReportItems)
                         {
-                            _progressDialogVm.SetReportItemToComplete(progressReportItem, ProgressStatus.Success);
+                            if (string.Compare(progressReportItem.Id, installProgressResult.NotifyTrexInstallationId, true) == 0)
+                            {
+                                _progressDialogVm.SetReportItemToComplete(progressReportItem, registered ? ProgressStatus.Success : ProgressStatus.Error);
+                            }
                         }
                     }
                 }
