@@ -130,11 +130,6 @@ namespace UpgradeStudio
                 _logger.Info("Updating settings file : " + path);
 
                 var tempPath = path + ".tmp";
-                if (File.Exists(tempPath))
-                {
-                    File.Delete(tempPath);
-                }
-
                 // Any exception is logged and passed on to the caller.
                 XmlToolkit.ConvertObjectToXmlAndSaveToFile(_settings, tempPath);
 

@@ -103,7 +103,7 @@ namespace Velledex.PlatformComm.Requests
             {
                 // Each request carries its own caller's callback, so overlapping calls complete to
                 // the callback that started them.
-                return _messageBasedRequestSender.BeginLargeMessageRequest(specifier, ar => { if (callback != null) callback(ar); }, state);
+                return _messageBasedRequestSender.BeginLargeMessageRequest(specifier, callback, state);
             }
             catch (Exception ex)
             {

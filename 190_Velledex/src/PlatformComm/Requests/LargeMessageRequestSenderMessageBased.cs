@@ -79,7 +79,7 @@ namespace Velledex.PlatformComm.Requests
                 requestData.TopicRequestData.Data = new TTopicData();
             }
             Log.Trace("BeginLargeMessageRequest end");
-            return BeginRequest(requestData, ar => { if (callback != null) callback(ar); }, state);
+            return BeginRequest(requestData, callback, state);
         }
 
         public RequestResult<TTopicResult> EndLargeMessageRequest(IAsyncOperation result)

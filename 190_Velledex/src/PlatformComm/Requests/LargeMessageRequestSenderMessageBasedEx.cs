@@ -81,7 +81,7 @@ namespace Velledex.PlatformComm.Requests
             }
             // Each request carries its own caller's callback, so overlapping calls complete to the
             // callback that started them.
-            return base.BeginRequest(requestData, ar => callback(ar), state);
+            return base.BeginRequest(requestData, callback, state);
         }
 
         public RequestResult<TTopicResult> EndLargeMessageRequest(IAsyncOperation result)
