@@ -538,21 +538,16 @@ namespace EvreRex.LineChart
             }
             rowColumnAxisCollection.Add(XAxis);
 
-            Axis rowColumnAxis;
-
-            foreach (Axis rowColumnAxisLocal in rowColumnAxisCollection)
+            foreach (Axis rowColumnAxis in rowColumnAxisCollection)
             {
-                rowColumnAxis = rowColumnAxisLocal;
                 if (rowColumnAxis != null) rowColumnAxis.DrawBackRegions(gx);
             }
-            foreach (Axis rowColumnAxisLocal in rowColumnAxisCollection)
+            foreach (Axis rowColumnAxis in rowColumnAxisCollection)
             {
-                rowColumnAxis = rowColumnAxisLocal;
                 if (rowColumnAxis != null) rowColumnAxis.DrawBackGridLines(gx);
             }
-            foreach (Axis rowColumnAxisLocal in rowColumnAxisCollection)
+            foreach (Axis rowColumnAxis in rowColumnAxisCollection)
             {
-                rowColumnAxis = rowColumnAxisLocal;
                 if (rowColumnAxis != null) rowColumnAxis.DrawBackLimitLines(gx);
             }
 

@@ -300,8 +300,7 @@ namespace EvreRex.LineChart
         {
             // This maps a pixel linearly to a value. For example, with range 0..10, start X 40 and
             // length 100, X = 65 gives 2.5. Pixels outside the axis give values outside the range.
-            float value = this.DispMinValue + (this.DispMaxValue - this.DispMinValue) * (((float)(aX - StartingPoint.X)) / ((float)Length));
-            return value;
+            return this.DispMinValue + (this.DispMaxValue - this.DispMinValue) * (((float)(aX - StartingPoint.X)) / ((float)Length));
         }
 
 

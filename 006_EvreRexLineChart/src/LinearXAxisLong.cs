@@ -339,8 +339,7 @@ namespace EvreRex.LineChart
 		{
 			// This maps a pixel linearly onto the value range. With Min 0, Max 1000 and Length
 			// 500, a point 250 px right of the start gives 500.
-			long dblValue = this.DispMinValue + (long)Math.Round((double)((this.DispMaxValue - this.DispMinValue) * ((float)(aX - StartingPoint.X) / (float)Length)));
-			return dblValue;
+			return this.DispMinValue + (long)Math.Round((double)((this.DispMaxValue - this.DispMinValue) * ((float)(aX - StartingPoint.X) / (float)Length)));
 		}
 
 		/// <summary>

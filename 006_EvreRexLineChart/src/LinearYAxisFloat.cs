@@ -321,9 +321,7 @@ namespace EvreRex.LineChart
 		/// <returns>The logical axis value.</returns>
 		internal override object GetValue (int aY)
 		{
-			float val = DispMinValue + (DispMaxValue - DispMinValue) * ((StartingPoint.Y - aY) / (float)Length); 
-				
-			return val;
+			return DispMinValue + (DispMaxValue - DispMinValue) * ((StartingPoint.Y - aY) / (float)Length); 
 		}
 
 		/// <summary>

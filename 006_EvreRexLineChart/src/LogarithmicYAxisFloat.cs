@@ -337,8 +337,7 @@ namespace EvreRex.LineChart
 			// Linear interpolation in exponent space: with exponents -1..3, the axis midpoint
 			// gives 10^1 = 10.
 			float aExponent = DispMinValue + (DispMaxValue - DispMinValue) * ((float)(StartingPoint.Y - aY) / (float)Length);
-			float lResult = (float)Math.Pow(10, aExponent);
-			return lResult;
+			return (float)Math.Pow(10, aExponent);
 		}
 
 		/// <summary>

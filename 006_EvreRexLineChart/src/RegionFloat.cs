@@ -88,8 +88,7 @@ namespace EvreRex.LineChart
         {
             get
             {
-                var r = new RegionFloat();
-                return r;
+                return new RegionFloat();
             }
         }
     }

@@ -44,20 +44,17 @@ namespace EvreRex.LineChart
 			using (Pen axisPen = new Pen(this.Color))
 			{
 				Point startPoint = StartingPoint;
-				int length = Length;
-				gx.DrawLine(axisPen, startPoint.X, startPoint.Y, startPoint.X + length, startPoint.Y);
+				gx.DrawLine(axisPen, startPoint.X, startPoint.Y, startPoint.X + Length, startPoint.Y);
 				int majAxis = startPoint.Y;
 				int majTicks = majAxis + this.MajorTickLength;
 				int minTicks = majAxis + this.MinorTickLength;
 				
-				TickMark majTickMark;
 				int coordinate;
 				foreach (TickMark item in this.MajorTickMarks)
 				{
 					// Only the coordinate is used here; the tick's value matters when labels are
 					// drawn.
-					majTickMark = item;
-					coordinate = majTickMark.Coordinate;
+					coordinate = item.Coordinate;
 					gx.DrawLine(axisPen, coordinate, majAxis, coordinate, majTicks);
 				}
 
@@ -305,8 +302,7 @@ namespace EvreRex.LineChart
 		{
 			using (Brush axisTextBrush = new SolidBrush(Color))
 			{
-                Font font = this.Font;
-                SizeF size = gx.MeasureString(this.Description, font);//test string drawn to get its width
+                SizeF size = gx.MeasureString(this.Description, this.Font);//test string drawn to get its width
                 Point origin = this.StartingPoint;
                 // The caption is centred along the axis length. With Length 200 and a text width
                 // of 80, it starts 60 px right of the origin.
