@@ -385,8 +385,8 @@ namespace EvreRex.LineChart
                 // a factor above 1 gives a negative adjustment and widens the range.
                 long adjustment = (long)Math.Round(((double)axisMax - (double)axisMin) * (1f - zoomFactorX) / 2.0);
                 
-                xMinValue = (long)axisMin + adjustment;
-                xMaxValue = (long)axisMax - adjustment;
+                xMinValue = axisMin + adjustment;
+                xMaxValue = axisMax - adjustment;
                 // The upper bound is 2^61 - 1; the zoom is dropped if the span falls below one
                 // unit or rises past it.
                 if (((long)xMaxValue - (long)xMinValue) < 1 || ((long)xMaxValue - (long)xMinValue) > 2305843009213693951)
