@@ -410,13 +410,13 @@ namespace EvreRex.LineChart
 
             // The limits for every Y axis are gathered before any axis is changed. If one axis
             // fails its range check, the method returns with no X or Y axis modified.
-            foreach (YAxis me in this.YAxis)
+            foreach (YAxis yAxis in this.YAxis)
             {
 
-                if (me is LinearYAxisFloat)
+                if (yAxis is LinearYAxisFloat)
                 {
-                    float axisMin = (float)me.MinValue;
-                    float axisMax = (float)me.MaxValue;
+                    float axisMin = (float)yAxis.MinValue;
+                    float axisMax = (float)yAxis.MaxValue;
                     float adjustment = ((axisMax - axisMin) * (1f - zoomFactorY)) / 2.0f;
                     float targMin = axisMin+adjustment;
                     float targMax = axisMax - adjustment;
@@ -430,13 +430,13 @@ namespace EvreRex.LineChart
                         yaxisMaxValues.Add(targMax);
                     }
                 }
-                else if (me is LogarithmicYAxisFloat)
+                else if (yAxis is LogarithmicYAxisFloat)
                 {
                     // A logarithmic axis is zoomed in log10 space, so it shrinks evenly in
                     // decades. With 10..1000 and factor 0.5, the log range 1..3 becomes 1.5..2.5,
                     // which is about 31.6..316.
-                    float axisMin = (float)Math.Log10((float)me.MinValue);
-                    float axisMax = (float)Math.Log10((float)me.MaxValue);
+                    float axisMin = (float)Math.Log10((float)yAxis.MinValue);
+                    float axisMax = (float)Math.Log10((float)yAxis.MaxValue);
                     float adjustment = ((axisMax - axisMin) * (1f - zoomFactorY)) / 2.0f;
                     
                     float shortMin = (axisMin + adjustment);
@@ -1679,10 +1679,10 @@ namespace EvreRex.LineChart
             // Cached points are walked in ascending x order, and each consecutive pair
             // in one series is treated as a segment.
             List<List<VisibleData>>.Enumerator currentList = GetValuesSortedByX(m_VisibleData).GetEnumerator();
-            int V1x = 0;
-            int nx;
-            int Vn0 = 0;
-            int Vn1;
+            int prevX = 0;
+            int nextX;
+            int prevY = 0;
+            int nextY;
 
             List<VisibleData> currentListItem;
             int index;
@@ -1691,33 +1691,33 @@ namespace EvreRex.LineChart
                 currentListItem = currentList.Current;
                 index = ListVisibleDataContainsDS(currentListItem, aiDataSeries);
                 if (index < 0) continue;
-                V1x = currentListItem[index].X;
-                Vn0 = currentListItem[index].Y;                
+                prevX = currentListItem[index].X;
+                prevY = currentListItem[index].Y;                
                 break;
             }
 
-            InterpolationMode param = ChartData[aiDataSeries].InterpolationMode;
+            InterpolationMode interpolationMode = ChartData[aiDataSeries].InterpolationMode;
             while (currentList.MoveNext())
             {
                 currentListItem = currentList.Current;
                 index = ListVisibleDataContainsDS(currentListItem, aiDataSeries);
                 if (index < 0) continue;
-                nx = currentListItem[index].X;
-                Vn1 = currentListItem[index].Y;
+                nextX = currentListItem[index].X;
+                nextY = currentListItem[index].Y;
                 
-                switch (param)
+                switch (interpolationMode)
                 {
                     case InterpolationMode.Angled:
-                        if (IsPointInEllipse(aPoint, new Point(V1x, Vn0), new Point(nx, Vn0))) return true;
-                        if (IsPointInEllipse(aPoint, new Point(nx, Vn0), new Point(nx, Vn1))) return true;
+                        if (IsPointInEllipse(aPoint, new Point(prevX, prevY), new Point(nextX, prevY))) return true;
+                        if (IsPointInEllipse(aPoint, new Point(nextX, prevY), new Point(nextX, nextY))) return true;
                         break;
                     case InterpolationMode.Straight:
-                        if (IsPointInEllipse(aPoint, new Point(V1x, Vn0), new Point(nx, Vn1))) return true;
+                        if (IsPointInEllipse(aPoint, new Point(prevX, prevY), new Point(nextX, nextY))) return true;
                         break;
                 }
 
-                V1x = nx;
-                Vn0 = Vn1;
+                prevX = nextX;
+                prevY = nextY;
 
             }
             return false;
@@ -1910,10 +1910,10 @@ namespace EvreRex.LineChart
             if (m_SweepData == null) return;
 
             List<List<VisibleData>>.Enumerator currentList = GetValuesSortedByX(m_SweepData).GetEnumerator();
-            int V1x = 0;
-            int nx;
-            int Vn0 = 0;
-            int Vn1;
+            int prevX = 0;
+            int nextX;
+            int prevY = 0;
+            int nextY;
 
             List<VisibleData> currentListItem;
             int index;
@@ -1922,11 +1922,11 @@ namespace EvreRex.LineChart
                 currentListItem = currentList.Current;
                 index = ListVisibleDataContainsDS(currentListItem, aiDataSeries);
                 if (index < 0) continue;
-                V1x = currentListItem[index].X;
+                prevX = currentListItem[index].X;
                 // Drawing of the old trace starts from the first cached point at or beyond where
                 // the new data has reached.
-                if (V1x < aLastX) continue;
-                Vn0 = currentListItem[index].Y;
+                if (prevX < aLastX) continue;
+                prevY = currentListItem[index].Y;
                 break;
             }
 
@@ -1937,21 +1937,21 @@ namespace EvreRex.LineChart
                 index = ListVisibleDataContainsDS(currentListItem, aiDataSeries);
                 if (index < 0) continue;
 
-                nx = currentListItem[index].X;
-                Vn1 = currentListItem[index].Y;
+                nextX = currentListItem[index].X;
+                nextY = currentListItem[index].Y;
                 switch (anInterpMode)
                 {
                     case InterpolationMode.Angled:
-                        gx.DrawLine(aPen, V1x, Vn0, nx, Vn0);
-                        gx.DrawLine(aPen, nx, Vn0, nx, Vn1);
+                        gx.DrawLine(aPen, prevX, prevY, nextX, prevY);
+                        gx.DrawLine(aPen, nextX, prevY, nextX, nextY);
                         break;
                     case InterpolationMode.Straight:
-                        gx.DrawLine(aPen, V1x, Vn0, nx, Vn1);
+                        gx.DrawLine(aPen, prevX, prevY, nextX, nextY);
                         break;
                 }
 
-                V1x = nx;
-                Vn0 = Vn1;
+                prevX = nextX;
+                prevY = nextY;
             }
         }
 

@@ -395,8 +395,8 @@ namespace EvreRex.LineChart
 		{
 			// This is the same linear pixel-to-value mapping as the long axis, computed on
 			// DateTime ticks.
-			long dblValue = this.DispMinValue.Ticks + (long)Math.Round((double)((this.DispMaxValue.Ticks - this.DispMinValue.Ticks) * ((float)(aX - StartingPoint.X) / (float)Length)));
-			return new DateTime(dblValue);
+			long ticks = this.DispMinValue.Ticks + (long)Math.Round((double)((this.DispMaxValue.Ticks - this.DispMinValue.Ticks) * ((float)(aX - StartingPoint.X) / (float)Length)));
+			return new DateTime(ticks);
 		}
 
 		/// <summary>

@@ -76,8 +76,8 @@ namespace EvreRex.LineChart
 			{
 				// Grid lines run upward from the axis by PerpendicularLineLength, so they span the
 				// plot area above it.
-				int orgLeft = StartingPoint.Y;
-				int orgRight = orgLeft - this.PerpendicularLineLength;
+				int orgBottom = StartingPoint.Y;
+				int orgTop = orgBottom - this.PerpendicularLineLength;
 				int originPos = StartingPoint.X;
                 int coordinate;
 				foreach (TickMark item in this.MajorTickMarks)
@@ -87,7 +87,7 @@ namespace EvreRex.LineChart
 					// the perpendicular axis at that X.
 					if (coordinate == originPos)
 						continue;
-					gx.DrawLine(gridPen, coordinate, orgLeft, coordinate, orgRight);
+					gx.DrawLine(gridPen, coordinate, orgBottom, coordinate, orgTop);
 				}
 			}
 		}
@@ -102,8 +102,8 @@ namespace EvreRex.LineChart
 			if (LimitLines == null)
 				return;
             int coord;
-			int orgLeft = StartingPoint.Y;
-			int orgRight = orgLeft - this.PerpendicularLineLength;
+			int orgBottom = StartingPoint.Y;
+			int orgTop = orgBottom - this.PerpendicularLineLength;
 			Pen pen;
 			foreach (LimitLine item in this.LimitLines)
 			{
@@ -116,7 +116,7 @@ namespace EvreRex.LineChart
 				try
 				{
 					coord = GetCoordinate(item.CorrespondingValue);
-					gx.DrawLine(pen, coord, orgLeft, coord, orgRight);
+					gx.DrawLine(pen, coord, orgBottom, coord, orgTop);
 				}
 				finally
 				{
