@@ -1529,9 +1529,7 @@ namespace EvreRex.RoundTextBox
 		/// </summary>
 		private SizeF detectResolution()
 		{
-			SizeF aDpi = CurrentAutoScaleDimensions;
-
-			return new SizeF( aDpi.Width / 96f, CurrentAutoScaleDimensions.Height / 96f );
+			return new SizeF( CurrentAutoScaleDimensions.Width / 96f, CurrentAutoScaleDimensions.Height / 96f );
 		}
 
 		/// <summary>
@@ -2442,9 +2440,7 @@ namespace EvreRex.RoundTextBox
 			int iRectLeft = Width - Margins.Right - iRectWidth;
 			int iRectBottom = (int)( ( Height - iRectHeight ) / 2f );
 
-			var bReturn = new Rectangle( iRectLeft, iRectBottom, iRectWidth, iRectHeight );
-
-			return bReturn;
+			return new Rectangle( iRectLeft, iRectBottom, iRectWidth, iRectHeight );
 		}
 
 		public void Paste()
