@@ -2438,9 +2438,9 @@ namespace EvreRex.RoundTextBox
 			int iRectHeight = (int)Math.Round( KImageHeight * Height );
 			int iRectWidth = iRectHeight;
 			int iRectLeft = Width - Margins.Right - iRectWidth;
-			int iRectBottom = (int)( ( Height - iRectHeight ) / 2f );
+			int iRectTop = (int)( ( Height - iRectHeight ) / 2f );
 
-			return new Rectangle( iRectLeft, iRectBottom, iRectWidth, iRectHeight );
+			return new Rectangle( iRectLeft, iRectTop, iRectWidth, iRectHeight );
 		}
 
 		public void Paste()
