@@ -2072,8 +2072,8 @@ namespace EvreRex.ToolBar
             bool isQvga = (Environment.OSVersion.Platform != PlatformID.WinCE) &&
                 ((Parent.Width == 480 && Parent.Height == 588) || 
                 (Parent.Width == 640 && Parent.Height == 428));
-            Render res = new Render(this.DetectResolution(), AutoScaleImages, isQvga);
-            res.Images = this.Images;
+            Render render = new Render(this.DetectResolution(), AutoScaleImages, isQvga);
+            render.Images = this.Images;
 
             // The offset shifts all tools by the animation displacement, so tools of the next page
             // slide in from the far end.
@@ -2121,38 +2121,38 @@ namespace EvreRex.ToolBar
                     if (this.m_bShowCursorOnFirstTouch && this.m_nMouseDownItemIdx > -1 
                         && this.m_nMouseDownItemIdx == i)
                     {
-                        this.DrawTouchFeedback(gr, toolRect, res, i);
+                        this.DrawTouchFeedback(gr, toolRect, render, i);
                     }
                     else if (i == this.SelectedToolIndex)
                     {
                         if (this.DisplayCursor)
                         {
-                            res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
+                            render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
                         }
 
                         // When the selected tool is also highlighted by the keyboard, the
                         // highlighting cursor is drawn over the selection cursor.
                         if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                         {
-                            res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
+                            render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
                                 this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                         }
                         else
                         {
-                        res.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
+                        render.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
                             this.Tools[i].FontSelected, this.Tools[i].ForeColorSelected, this.Tools[i]);
                     }
                 }
                     else if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                     {
-                        res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                        res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
+                        render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                        render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
                             this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                     }
                     else
                     {
-                    res.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, 
+                    render.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, 
                         this.Tools[i].Font, this.Tools[i].ForeColor, this.Tools[i]);
                     }
                 }
@@ -2189,36 +2189,36 @@ namespace EvreRex.ToolBar
                         if (this.m_bShowCursorOnFirstTouch && this.m_nMouseDownItemIdx > -1 
                             && this.m_nMouseDownItemIdx == i)
                         {
-                            this.DrawTouchFeedback(gr, toolRect, res, i);
+                            this.DrawTouchFeedback(gr, toolRect, render, i);
                         }
                         else if (i == this.SelectedToolIndex)
                         {
                             if (this.DisplayCursor)
                             {
-                                res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
+                                render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
                             }
 
                             if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                             {
-                                res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                                res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
+                                render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                                render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
                                     this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                             }
                             else
                             {
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
                                 this.Tools[i].FontSelected, this.Tools[i].ForeColorSelected, this.Tools[i]);
                         }
                     }
                         else if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                         {
-                            res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex, 
+                            render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex, 
                                 this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                         }
                         else
                         {
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, this.Tools[i].Font,
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, this.Tools[i].Font,
                                 this.Tools[i].ForeColor, this.Tools[i]);
                         }
                     }
@@ -2268,8 +2268,8 @@ namespace EvreRex.ToolBar
                 ((Parent.Width == 480 && Parent.Height == 588) || 
                 (Parent.Width == 640 && Parent.Height == 428));
 
-            Render res = new Render(this.DetectResolution(), AutoScaleImages, isQvga);
-            res.Images = this.Images;
+            Render render = new Render(this.DetectResolution(), AutoScaleImages, isQvga);
+            render.Images = this.Images;
 
             int currentOffset = -offset;
             // With Right or Fill dock, tools start at the left edge. Otherwise they start after
@@ -2311,37 +2311,37 @@ namespace EvreRex.ToolBar
                     if (this.m_bShowCursorOnFirstTouch && this.m_nMouseDownItemIdx > -1 
                         && this.m_nMouseDownItemIdx == i)
                     {
-                        this.DrawTouchFeedback(gr, toolRect, res, i);
+                        this.DrawTouchFeedback(gr, toolRect, render, i);
                     }
                     else if (i == this.SelectedToolIndex)
                     {
                         if (this.DisplayCursor)
                         {
-                            res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
+                            render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
                         }
 
                         if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                         {
-                            res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
+                            render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
                                 this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                         }
                         else
                         {
 
-                        res.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
+                        render.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
                             this.Tools[i].FontSelected, this.Tools[i].ForeColorSelected, this.Tools[i]);
                     }
                     }
                     else if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                     {
-                        res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                        res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
+                        render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                        render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
                             this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                     }
                     else
                     {
-                    res.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, this.Tools[i].Font,
+                    render.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, this.Tools[i].Font,
                         this.Tools[i].ForeColor, this.Tools[i]);
                     }
                 }
@@ -2372,37 +2372,37 @@ namespace EvreRex.ToolBar
                         if (this.m_bShowCursorOnFirstTouch && this.m_nMouseDownItemIdx > -1 
                             && this.m_nMouseDownItemIdx == i)
                         {
-                            this.DrawTouchFeedback(gr, toolRect, res, i);
+                            this.DrawTouchFeedback(gr, toolRect, render, i);
                         }
                         else if (i == this.SelectedToolIndex)
                         {
                             if (this.DisplayCursor)
                             {
-                                res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
+                                render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.Cursor, this.BackgroundFillDirection);
                             }
 
                             if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                             {
-                                res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                                res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
+                                render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                                render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex,
                                     this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                             }
                             else
                             {
 
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageSelectedIndex, 
                                 this.Tools[i].FontSelected, this.Tools[i].ForeColorSelected, this.Tools[i]);
                         }
                     }
                         else if (this.KeyNavigation.KeyNavigation && i == this.KeyNavigation.HighlightedToolIndex && this.m_KeyNavigationStarted)
                         {
-                            res.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex, 
+                            render.DrawCursor(gr, this.m_DrawingHelper, toolRect, this.KeyNavigation.HighlightingCursor, this.BackgroundFillDirection);
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageHighlightedIndex, 
                                 this.Tools[i].FontHighlighted, this.Tools[i].ForeColorHighlighted, this.Tools[i]);
                         }
                         else
                         {
-                            res.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, this.Tools[i].Font,
+                            render.DrawTool(gr, toolRect, this.Tools[i].ImageIndex, this.Tools[i].Font,
                                 this.Tools[i].ForeColor, this.Tools[i]);
                         }
                     }
