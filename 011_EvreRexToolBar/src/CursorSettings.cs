@@ -421,8 +421,7 @@ namespace EvreRex.ToolBar
 		/// <returns></returns>
 		public override string ToString()
 		{
-			const string KResultedString = "Cursor Settings";
-			return KResultedString;
+			return "Cursor Settings";
 		}
 
 		/// <summary>

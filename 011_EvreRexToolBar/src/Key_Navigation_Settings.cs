@@ -242,9 +242,8 @@ namespace EvreRex.ToolBar
 		/// <returns></returns>
 		public override string ToString()
 		{
-			string strResultedString = "Key Navigation: " 
+			return "Key Navigation: " 
 				+ ((KeyNavigation == true) ? "Enabled" : "Disabled");
-			return strResultedString;
 		}
 
 		/// <summary>

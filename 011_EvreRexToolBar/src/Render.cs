@@ -236,8 +236,7 @@ namespace EvreRex.ToolBar
 						break;
 
 				}
-				Rectangle imgRect = new Rectangle(aBounds.X + hOffset, aBounds.Y + vOffset, anImgWidth, anImgHeight);
-				return imgRect;
+				return new Rectangle(aBounds.X + hOffset, aBounds.Y + vOffset, anImgWidth, anImgHeight);
 			}
 		}
 
