@@ -10,9 +10,9 @@ namespace EvreRex.LineChart
 		private object m_CorrespondingValue = null;
 		private Color m_Color = Settings.KDefaultLimitLineColor;
 		/// <summary>
-		/// The 3 here must match ShouldSerializeWidth and ResetWidth, which treat 3 as the default.
+		/// Starts at Settings.KDefaultLimitLineWidth (3), the default ShouldSerializeWidth and ResetWidth use.
 		/// </summary>
-		private int m_Width = 3;
+		private int m_Width = Settings.KDefaultLimitLineWidth;
 		private bool m_bDisplayLabel = true;
 		private Color m_LabelForegroundColor = Color.Black;
 		private Color m_LabelBackgroundColor = Color.White;
@@ -140,7 +140,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual bool ShouldSerializeWidth()
 		{
-			return Width != 3;
+			return Width != Settings.KDefaultLimitLineWidth;
 		}
 
 		///<summary>
@@ -148,7 +148,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual void ResetWidth()
 		{
-			Width = 3;
+			Width = Settings.KDefaultLimitLineWidth;
 		}
 
 		///<summary>

@@ -23,7 +23,7 @@ namespace EvreRex.LineChart
             // are used.
             LimitValue = limitValue;
             Color = Settings.KDefaultLimitLineColor;
-            Width = 3;
+            Width = Settings.KDefaultLimitLineWidth;
         }
 
 		/// <summary>

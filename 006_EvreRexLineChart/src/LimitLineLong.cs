@@ -20,7 +20,7 @@ namespace EvreRex.LineChart
             // When no colour or width is given, the default colour and a width of 3 px are used.
             LimitValue = limitValue;
             Color = Settings.KDefaultLimitLineColor;
-            Width = 3;
+            Width = Settings.KDefaultLimitLineWidth;
         }
 
 		/// <summary>

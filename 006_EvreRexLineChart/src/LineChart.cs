@@ -1314,7 +1314,7 @@ namespace EvreRex.LineChart
 
                 // A selection smaller than 10 pixels in either direction is ignored, so a tap does
                 // not zoom.
-                if (pixelDistanceX < 10 || pixelDistanceY < 10)//then we don't need to adjust it at all.
+                if (pixelDistanceX < Settings.KDefaultLineChartMouseSelectMinLength || pixelDistanceY < Settings.KDefaultLineChartMouseSelectMinLength)//then we don't need to adjust it at all.
                 {
                     m_bVisibleDataChanged = true;
                     RedrawForeground();
@@ -1457,7 +1457,7 @@ namespace EvreRex.LineChart
                 iYStart = InternalRect.Bottom;
             }
 
-            using (Pen pen = new Pen(Settings.KDefaultLineChartMouseSelectColor, 1))
+            using (Pen pen = new Pen(Settings.KDefaultLineChartMouseSelectColor, Settings.KDefaultLineChartMouseSelectWidth))
             {
                 gx.DrawLine(pen, iXStart, iYStart, iXStart, iYEnd);
                 gx.DrawLine(pen, iXend, iYStart, iXend, iYEnd);
@@ -1791,7 +1791,7 @@ namespace EvreRex.LineChart
         //***************************************************************
         private void DrawHighlightedPoint(Graphics gx)
         {
-            using (Pen p = new Pen(HighlightPointColor, 1))
+            using (Pen p = new Pen(HighlightPointColor, Settings.KDefaultLineChartHighlightPointWidth))
             {
                 Rectangle inner = this.InternalRect;
                 int iXMin = inner.X;

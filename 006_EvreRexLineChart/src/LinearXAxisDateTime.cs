@@ -41,7 +41,7 @@ namespace EvreRex.LineChart
 		/// <summary>
 		/// The interval is stored in ticks: 36000000000 ticks equal one hour.
 		/// </summary>
-		private long m_MajorTickInterval = 36000000000;
+		private long m_MajorTickInterval = Settings.KDefaultAxisDateTimeInterval;
 
 		private void SetDefaults()
 		{
@@ -181,7 +181,7 @@ namespace EvreRex.LineChart
 		/// <returns></returns>
 		protected virtual bool ShouldSerializeMajorTickInterval()
 		{
-			return this.MajorTickInterval.Ticks != 36000000000; //1 hour
+			return this.MajorTickInterval.Ticks != Settings.KDefaultAxisDateTimeInterval; //1 hour
 		}
 
 		/// <summary>
@@ -189,7 +189,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMajorTickInterval()
 		{
-			this.MajorTickInterval = new TimeSpan(36000000000); //1 hour
+			this.MajorTickInterval = new TimeSpan(Settings.KDefaultAxisDateTimeInterval); //1 hour
 		}
 
 		#endregion

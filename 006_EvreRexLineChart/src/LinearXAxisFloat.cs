@@ -54,12 +54,12 @@ namespace EvreRex.LineChart
 
         protected virtual bool ShouldSerializeMinValue()
         {
-            return (DispMinValue != 0f);
+            return (DispMinValue != Settings.KDefaultAxisFloatMinValue);
         }
 
         protected virtual void ResetMinValue()
         {
-            DispMinValue = 0f;
+            DispMinValue = Settings.KDefaultAxisFloatMinValue;
         }
 
         /// <summary>
@@ -80,12 +80,12 @@ namespace EvreRex.LineChart
         protected virtual bool ShouldSerializeMaxValue()
         {
             // 10 matches the initial m_DispMaxValue, so an unchanged maximum is not serialized.
-            return (DispMaxValue != 10f);
+            return (DispMaxValue != Settings.KDefaultAxisFloatMaxValue);
         }
 
         protected virtual void ResetMaxValue()
         {
-            DispMaxValue = 10f;
+            DispMaxValue = Settings.KDefaultAxisFloatMaxValue;
         }
 
         /// <summary>
@@ -110,12 +110,12 @@ namespace EvreRex.LineChart
 
         protected virtual bool ShouldSerializeMajorTickInterval()
         {
-            return (this.MajorTickInterval != 2f);
+            return (this.MajorTickInterval != Settings.KDefaultAxisFloatInterval);
         }
 
         protected virtual void ResetMajorTickInterval()
         {
-            this.MajorTickInterval = 2f;
+            this.MajorTickInterval = Settings.KDefaultAxisFloatInterval;
         }
 
         /// <summary>
@@ -208,12 +208,12 @@ namespace EvreRex.LineChart
 
         protected virtual bool ShouldSerializeDispMinValue()
         {
-            return (DispMinValue != 0f);
+            return (DispMinValue != Settings.KDefaultAxisFloatMinValue);
         }
 
         protected virtual void ResetDispMinValue()
         {
-            DispMinValue = 0f;
+            DispMinValue = Settings.KDefaultAxisFloatMinValue;
         }
 
         /// <summary>
@@ -236,12 +236,12 @@ namespace EvreRex.LineChart
 
         protected virtual bool ShouldSerializeDispMaxValue()
         {
-            return (DispMaxValue != 10f);
+            return (DispMaxValue != Settings.KDefaultAxisFloatMaxValue);
         }
 
         protected virtual void ResetDispMaxValue()
         {
-            DispMaxValue = 10f;
+            DispMaxValue = Settings.KDefaultAxisFloatMaxValue;
         }
 
         #endregion
@@ -448,8 +448,8 @@ namespace EvreRex.LineChart
 
         private float m_DispZoomStart;
         private float m_DispZoomEnd;
-        private float m_DispMinValue = 0f;
-        private float m_DispMaxValue = 10f;
-        private float m_MajorTickInterval = 2f;
+        private float m_DispMinValue = Settings.KDefaultAxisFloatMinValue;
+        private float m_DispMaxValue = Settings.KDefaultAxisFloatMaxValue;
+        private float m_MajorTickInterval = Settings.KDefaultAxisFloatInterval;
     }
 }

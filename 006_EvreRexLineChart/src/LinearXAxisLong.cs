@@ -29,9 +29,9 @@ namespace EvreRex.LineChart
 		/// reads them to set the scale.
 		/// </summary>
 		private long m_DispZoomStart, m_DispZoomEnd;
-		private long m_DispMinValue = 0;
-		private long m_DispMaxValue = 1000;
-		private long m_MajorTickInterval = 200;
+		private long m_DispMinValue = Settings.KDefaultAxisLongMinValue;
+		private long m_DispMaxValue = Settings.KDefaultAxisLongMaxValue;
+		private long m_MajorTickInterval = Settings.KDefaultAxisLongInterval;
 
 		#region Scale parameters
 
@@ -59,7 +59,7 @@ namespace EvreRex.LineChart
 		protected virtual bool ShouldSerializeMinValue()
 		{
 			// Serialization is skipped while the value equals the field default of 0.
-			return this.DispMinValue != 0;
+			return this.DispMinValue != Settings.KDefaultAxisLongMinValue;
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMinValue()
 		{
-			this.DispMinValue = 0;
+			this.DispMinValue = Settings.KDefaultAxisLongMinValue;
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace EvreRex.LineChart
 		protected virtual bool ShouldSerializeMaxValue()
 		{
 			// Serialization is skipped while the value equals the field default of 1000.
-			return this.DispMaxValue != 1000;
+			return this.DispMaxValue != Settings.KDefaultAxisLongMaxValue;
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMaxValue()
 		{
-			this.DispMaxValue = 1000;
+			this.DispMaxValue = Settings.KDefaultAxisLongMaxValue;
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace EvreRex.LineChart
 		/// <returns></returns>
 		protected virtual bool ShouldSerializeMajorTickInterval()
 		{
-			return this.MajorTickInterval != 200;
+			return this.MajorTickInterval != Settings.KDefaultAxisLongInterval;
 		}
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMajorTickInterval()
 		{
-			this.MajorTickInterval = 200;
+			this.MajorTickInterval = Settings.KDefaultAxisLongInterval;
 		}
 
 		#endregion
@@ -241,7 +241,7 @@ namespace EvreRex.LineChart
 		/// <returns></returns>
 		protected virtual bool ShouldSerializeDispMinValue()
 		{
-			return this.DispMinValue != 0;
+			return this.DispMinValue != Settings.KDefaultAxisLongMinValue;
 		}
 
 		/// <summary>
@@ -249,7 +249,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetDispMinValue()
 		{
-			this.DispMinValue = 0;
+			this.DispMinValue = Settings.KDefaultAxisLongMinValue;
 		}
 
 		/// <summary>
@@ -280,7 +280,7 @@ namespace EvreRex.LineChart
 		/// <returns></returns>
 		protected virtual bool ShouldSerializeDispMaxValue()
 		{
-			return this.DispMaxValue != 1000;
+			return this.DispMaxValue != Settings.KDefaultAxisLongMaxValue;
 		}
 
 		/// <summary>
@@ -288,7 +288,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetDispMaxValue()
 		{
-			this.DispMaxValue = 1000;
+			this.DispMaxValue = Settings.KDefaultAxisLongMaxValue;
 		}
 
 		/// <summary>

@@ -17,9 +17,9 @@ namespace EvreRex.LineChart
 		/// </summary>
 		private float m_DispZoomStart;
 		private float m_DispZoomEnd;
-		private float m_DispMinValue = 0;
-		private float m_DispMaxValue = 10;
-		private float m_MajorTickInterval = 2;
+		private float m_DispMinValue = Settings.KDefaultAxisFloatMinValue;
+		private float m_DispMaxValue = Settings.KDefaultAxisFloatMaxValue;
+		private float m_MajorTickInterval = Settings.KDefaultAxisFloatInterval;
 		#endregion //Private Fields
 
 		#region Constructors
@@ -73,7 +73,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual bool ShouldSerializeMinValue()
 		{
-			return !(DispMinValue == 0.0f);
+			return !(DispMinValue == Settings.KDefaultAxisFloatMinValue);
 		}
 
 		/// <summary>
@@ -81,7 +81,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMinValue()
 		{
-			DispMinValue = 0.0f;
+			DispMinValue = Settings.KDefaultAxisFloatMinValue;
 		}
 
 		/// <summary>
@@ -108,7 +108,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual bool ShouldSerializeMaxValue()
 		{
-			return !(DispMaxValue == 10.0f);
+			return !(DispMaxValue == Settings.KDefaultAxisFloatMaxValue);
 		}
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMaxValue()
 		{
-			DispMaxValue = 10.0f;
+			DispMaxValue = Settings.KDefaultAxisFloatMaxValue;
 		}
 
 		/// <summary>
@@ -146,7 +146,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual bool ShouldSerializeMajorTickInterval()
 		{
-			return !(MajorTickInterval == 2.0f);
+			return !(MajorTickInterval == Settings.KDefaultAxisFloatInterval);
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetMajorTickInterval()
 		{
-			MajorTickInterval = 2f;
+			MajorTickInterval = Settings.KDefaultAxisFloatInterval;
 		}
 		#endregion //Public Properties
 
@@ -229,7 +229,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual bool ShouldSerializeDispMinValue()
 		{
-			return !(DispMinValue == 0.0f);
+			return !(DispMinValue == Settings.KDefaultAxisFloatMinValue);
 		}
 
 		/// <summary>
@@ -237,7 +237,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetDispMinValue()
 		{
-			DispMinValue = 0.0f;
+			DispMinValue = Settings.KDefaultAxisFloatMinValue;
 		}
 
 		/// <summary>
@@ -263,7 +263,7 @@ namespace EvreRex.LineChart
 		///</summary>
 		protected virtual bool ShouldSerializeDispMaxValue()
 		{
-			return !(DispMaxValue == 10.0f);
+			return !(DispMaxValue == Settings.KDefaultAxisFloatMaxValue);
 		}
 
 		/// <summary>
@@ -271,7 +271,7 @@ namespace EvreRex.LineChart
 		/// </summary>
 		protected virtual void ResetDispMaxValue()
 		{
-			DispMaxValue = 10.0f;
+			DispMaxValue = Settings.KDefaultAxisFloatMaxValue;
 		}
 		#endregion //Internal Properties
 

@@ -64,8 +64,8 @@ namespace EvreRex.LineChart
 		/// </summary>
 		private void SetDefaults()
 		{
-			DispMinValue = -1;
-			DispMaxValue = 3;
+			DispMinValue = Settings.KDefaultLogAxisFloatMinValue;
+			DispMaxValue = Settings.KDefaultLogAxisFloatMaxValue;
 			MajorTickCount = GetMajorCount();
 			CalculateTickMarks();
 		}

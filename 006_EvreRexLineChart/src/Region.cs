@@ -36,7 +36,7 @@ namespace EvreRex.LineChart
 
 		public Region()
 		{
-			Font = new Font("Tahoma", 8, FontStyle.Regular);
+			Font = new Font("Tahoma", Settings.KDefaultRegionFontSize, FontStyle.Regular);
 		}
 
 		public string Name
@@ -142,13 +142,13 @@ namespace EvreRex.LineChart
 		{
 			Font font = this.Font;
 			if (font.Name != "Tahoma") return true;
-			if (font.Size != 8) return true;
+			if (font.Size != Settings.KDefaultRegionFontSize) return true;
 			if (font.Style != FontStyle.Regular) return true;
 			return false;
 		}
 		protected virtual void ResetFont()
 		{
-			Font = new Font("Tahoma", 8, FontStyle.Regular);
+			Font = new Font("Tahoma", Settings.KDefaultRegionFontSize, FontStyle.Regular);
 		}
 
 		public virtual EvreRex.Common.Layout.Alignment Alignment
