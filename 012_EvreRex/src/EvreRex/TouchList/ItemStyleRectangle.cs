@@ -380,16 +380,16 @@ namespace EvreRex.TouchList
                 // so any exactly magenta pixel in the gradient or border is dropped too.
                 m_BmpBackBufferImgAttr.SetColorKey(m_TransparentColorKey, m_TransparentColorKey);
 
-                using (Graphics gr1 = Graphics.FromImage(m_BmpBackBuffer))
+                using (Graphics backBufferGr = Graphics.FromImage(m_BmpBackBuffer))
                 {
                     // One pixel smaller so the right and bottom border lines fall inside the
                     // bitmap.
                     Rectangle rcItem = new Rectangle(0, 0, destRect.Width - 1, destRect.Height - 1);
 
-                    gr1.Clear(m_TransparentColorKey);
+                    backBufferGr.Clear(m_TransparentColorKey);
 
                     m_DrawingHelper.SetSmoothingMode(SmoothingMode.SmoothingModeAntiAlias);
-                    m_DrawingHelper.FillRoundedRect(gr1, rcItem, aRadius, aGradientTemplate, aBorderColor, 1.0f, GradientFillDirection.TopToBottom);
+                    m_DrawingHelper.FillRoundedRect(backBufferGr, rcItem, aRadius, aGradientTemplate, aBorderColor, 1.0f, GradientFillDirection.TopToBottom);
                 }
             }
 
