@@ -325,9 +325,7 @@ namespace EvreRex.TouchList
 
             for (int i = 0; i < textWithLineBreaks.Length; i++)
             {
-                string tmpText = textWithLineBreaks[i];
-                string[] wrapText = SubWrapText(gr, aFont, tmpText, maxLength);
-                toRet.AddRange(wrapText);
+                toRet.AddRange(SubWrapText(gr, aFont, textWithLineBreaks[i], maxLength));
             }
 
             return toRet.ToArray();
@@ -342,9 +340,7 @@ namespace EvreRex.TouchList
 
             for (int i = 0; i < lines.Length; i++)
             {
-                string s = lines[i];
-                string[] curLineLst = Wrap(gr, aFont, s, maxLength);
-                toRet.AddRange(curLineLst);
+                toRet.AddRange(Wrap(gr, aFont, lines[i], maxLength));
             }
 
             return toRet.ToArray();
