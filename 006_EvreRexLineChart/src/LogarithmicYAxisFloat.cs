@@ -434,11 +434,11 @@ namespace EvreRex.LineChart
 			{
 				int lY = StartingPoint.Y;
 				float lLength = DispMaxValue - DispMinValue;
-				float lValue1 = (float)GetValue(lY + anOffset);
+				float lMinValue = (float)GetValue(lY + anOffset);
 				// Keeps the same span in decades while shifting the lower bound by the pixel
 				// offset.
-				float lValue2 = (float)(Math.Pow(10, Math.Log10(lValue1) + lLength));
-				SetInterval(lValue1, lValue2);
+				float lMaxValue = (float)(Math.Pow(10, Math.Log10(lMinValue) + lLength));
+				SetInterval(lMinValue, lMaxValue);
 			}
 		}
 
