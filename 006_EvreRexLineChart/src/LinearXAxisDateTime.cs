@@ -536,8 +536,8 @@ namespace EvreRex.LineChart
 				int nOrigion = StartingPoint.X;
 				long nlen = DispMaxValue.Ticks - DispMinValue.Ticks;
 				// The pixel offset becomes the new start time, and the span in ticks is kept.
-				DateTime dtOldStart = Convert.ToDateTime(GetValue(nOrigion + anOffset));
-                SetInterval(dtOldStart, new DateTime(dtOldStart.Ticks + nlen));
+				DateTime dtNewStart = Convert.ToDateTime(GetValue(nOrigion + anOffset));
+                SetInterval(dtNewStart, new DateTime(dtNewStart.Ticks + nlen));
 			}
 		}
 

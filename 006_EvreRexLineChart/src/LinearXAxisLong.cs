@@ -442,8 +442,8 @@ namespace EvreRex.LineChart
 				// The offset is in pixels. The value at start + offset becomes the new minimum,
 				// and the span is kept. With 0 to 1000 over 500 px, an offset of 50 gives 100 to
 				// 1100.
-				long nOldStart = Convert.ToInt64(GetValue(nOrigion + anOffset));
-				SetInterval(nOldStart, nOldStart + nlen);
+				long nNewStart = Convert.ToInt64(GetValue(nOrigion + anOffset));
+				SetInterval(nNewStart, nNewStart + nlen);
 			}
 		}
 
