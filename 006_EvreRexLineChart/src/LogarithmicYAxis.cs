@@ -62,7 +62,7 @@ namespace EvreRex.LineChart
 			{
 				// Any nonzero count becomes 8, the minors at 2..9 times each decade; 0 keeps minor
 				// ticks off.
-				value = (value == 0) ? 0 : 8;				// logarithmic Axes can only have 0 or 8 minor ticks
+				value = (value == 0) ? 0 : Settings.KDefaultAxisMinorTickCountLogarithmic;				// logarithmic Axes can only have 0 or 8 minor ticks
 				base.MinorTickCount = value;
 			}
 		}
