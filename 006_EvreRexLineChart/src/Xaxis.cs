@@ -263,7 +263,7 @@ namespace EvreRex.LineChart
 							{
                                 // The background is widened by 3 px on each side so it covers
                                 // slightly more than the text.
-                                int nMoreWidth = 3;
+                                int nMoreWidth = Settings.KDefaultAxisLabelsBgSpacer;
                                 gx.FillRectangle(bgBrush, (int)markXCoor - nMoreWidth, (int)markYCoor, (int)measuredSize.Width + 2*nMoreWidth, (int)measuredSize.Height);
 							}
 						}
