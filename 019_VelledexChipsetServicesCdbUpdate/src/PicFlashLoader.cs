@@ -249,7 +249,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     // 3.
                     m_PicDeviceInfo.m_ProcessorId = (Byte)((((UInt32)responseMsg[PIC_PROCESSOR_ID_BYTE] >> 4) & 0x0F));
                     //Get PicBblkSwRev (MAJOR RELEASE 0x02 MINOR RELEASE 0x00
-                    m_PicDeviceInfo.m_BblkSWRev = (Byte)(responseMsg[PIC_BBLK_REV_BYTE]);
+                    m_PicDeviceInfo.m_BblkSWRev = responseMsg[PIC_BBLK_REV_BYTE];
 
                     CdbUpdateMgr.Log("PIC device Id successfully read", new Dictionary<String, Object>() {
                         {"Time :",count},
@@ -298,14 +298,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 // Program page N starts at ProgramMemStartAddress + N * NumInstProgramMemPage *
                 // PicInstSizeWords, which is in word addresses and not bytes.
                 m_ProgramMemPages[page] = new PicPageMem(
-                    (UInt32)m_PicDeviceInfo.ProgramMemStartAddress + ((UInt32)m_PicDeviceInfo.NumInstProgramMemPage * page * m_PicDeviceInfo.PicInstSizeWords),
+                    m_PicDeviceInfo.ProgramMemStartAddress + ((UInt32)m_PicDeviceInfo.NumInstProgramMemPage * page * m_PicDeviceInfo.PicInstSizeWords),
                     PageMemoryType.PROGRAM,
                     m_PicDeviceInfo.ProgramMemPageSize);
             }
             for (UInt16 cmWord = 0; cmWord < numConfigWords; cmWord++)
             {
                 m_ConfigWords[cmWord] = new PicPageMem(
-                        (UInt32)m_PicDeviceInfo.ConfigMemStartAddress + (UInt32)(cmWord * m_PicDeviceInfo.PicInstSizeWords),
+                        m_PicDeviceInfo.ConfigMemStartAddress + (UInt32)(cmWord * m_PicDeviceInfo.PicInstSizeWords),
                     PageMemoryType.CONFIGURATION,
                     m_PicDeviceInfo.ConfigWordSize);
             }
@@ -531,7 +531,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     // PicInstSizeWords). If the address lies below the program start, the unsigned
                     // subtraction wraps to a very large number. That fails the range test below
                     // and is not indexed.
-                    UInt32 pageNum = (UInt32)(address - (UInt32)m_PicDeviceInfo.ProgramMemStartAddress) /
+                    UInt32 pageNum = (address - m_PicDeviceInfo.ProgramMemStartAddress) /
                         (UInt32)(m_PicDeviceInfo.NumInstProgramMemPage * m_PicDeviceInfo.PicInstSizeWords);
 
                     if (pageNum >= (UInt32)m_PicDeviceInfo.NumProgramMemPages)
@@ -552,7 +552,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
                 else
                 {
-                    UInt32 configpageNum = (UInt32)(address - (UInt32)m_PicDeviceInfo.ConfigMemStartAddress) /
+                    UInt32 configpageNum = (address - m_PicDeviceInfo.ConfigMemStartAddress) /
                         (UInt32)(m_PicDeviceInfo.NumInstConfigPage * m_PicDeviceInfo.PicInstSizeWords);
 
                     if (configpageNum >= (UInt32)m_PicDeviceInfo.NumConfigWords)
