@@ -140,7 +140,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// Download payload is a 4-byte page address followed by one 128-byte page, so 132 bytes in
         /// all.
         /// </summary>
-        private const byte PAYLOAD_DATA_DOWNLOAD_REQ = 128 + 4;
+        private const byte PAYLOAD_DATA_DOWNLOAD_REQ = BinImageData.HORNET_PAGE_SIZE + 4;
 
         #endregion
 
@@ -396,7 +396,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         /// <returns>EStatus.SUCCESS if device is available, EStatus.HORNET_DEVICE_POLLING_TIMEOUT if device unavailable, positive number as a result of MACROs otherwise</returns>
         private EStatus Poll()
         {
-            const UInt32 timeout = 5000;
+            const UInt32 timeout = HornetDeviceConfig.POLLING_TIMEOUT_MS;
             const UInt16 waitTime = 50;
 
             // Prepare request
@@ -695,7 +695,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 // Time tick
                 time += 50;
             }
-            while (time < 90000);
+            while (time < HornetDeviceConfig.INIT_DOWNLOAD_TIMEOUT_MS);
 
             // Timeout
             return EStatus.HORNET_FLASH_INIT_DOWNLOAD_TIMEOUT;
@@ -761,7 +761,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             // Integer division, so only whole 128-byte pages are sent. For example 1000 bytes
             // gives 7 pages, and the last 104 bytes are not sent, yet they still count in
             // m_TotalBytesToDownload.
-            var pageCount = (m_TotalBytesToDownload / 128);
+            var pageCount = (m_TotalBytesToDownload / BinImageData.HORNET_PAGE_SIZE);
             UInt32 totalTime = 0;
 
             CdbUpdateMgr.Log("Hornet flash download", 
@@ -773,7 +773,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 ConvUInt32toByteArr(ref dataBytes, 0, startAddress); // Copy page start address
                 // The source offset is m_TotalBytesDownloaded, so that counter must go up by
                 // exactly one page per iteration.
-                Array.Copy(m_BinImageData.GetData, (int)m_TotalBytesDownloaded, dataBytes, 4, 128);
+                Array.Copy(m_BinImageData.GetData, (int)m_TotalBytesDownloaded, dataBytes, 4, BinImageData.HORNET_PAGE_SIZE);
 
                 // Prepare Request
                 byte[] requestBytes = BuildTxReq(m_HornetDeviceInfo.m_DeviceAddress, HOST_ADDRESS, 
@@ -879,8 +879,8 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
 
                 // Calculate progress
-                m_TotalBytesDownloaded += 128;
-                startAddress += 128;
+                m_TotalBytesDownloaded += BinImageData.HORNET_PAGE_SIZE;
+                startAddress += BinImageData.HORNET_PAGE_SIZE;
 
                 // Raise event
                 OnPageDownloadEvent(null);
@@ -914,7 +914,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             UInt32 time = 0;
 
-            const UInt32 timeout = 65000;
+            const UInt32 timeout = HornetDeviceConfig.TERMINATE_DOWNLOAD_TIMEOUT_MS;
             const UInt16 waitTime = 50;
 
             CdbUpdateMgr.Log("Terminating hornet flash download", null,

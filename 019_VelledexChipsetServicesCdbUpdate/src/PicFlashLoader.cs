@@ -623,7 +623,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 {"Address :", address},
             }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
             //Try sending request 3 sec no response exit
-            while (count < 3000)
+            while (count < PicDeviceConfig.READ_PAGE_MEM_TIMEOUT_MS)
             {
                 if (m_PhysicalPort.SendData(requestMsg))
                 {
@@ -637,7 +637,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
 
             // The count goes up by 50 only after an empty receive, so the limit is 60 empty polls.
             // This is treated as 3000 ms only if each RcvData poll takes about 50 ms.
-            while (count < 3000) //Wait for 3 Seconds for High End PIC devices.
+            while (count < PicDeviceConfig.READ_PAGE_MEM_TIMEOUT_MS) //Wait for 3 Seconds for High End PIC devices.
             {
                 if (m_PhysicalPort.RcvData(ref pageData) != 0)
                 {
@@ -699,7 +699,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
             }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
             //msg transmit - ok msg recv from device like 01h if not ok timeout
-            while (count < 3000)
+            while (count < PicDeviceConfig.WRITE_PAGE_MEM_TIMEOUT_MS)
             {
                 if (m_PhysicalPort.SendData(requestMsg))
                 {
@@ -711,7 +711,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
             }
 
-            while (count < 3000)
+            while (count < PicDeviceConfig.WRITE_PAGE_MEM_TIMEOUT_MS)
             {
                 if (m_PhysicalPort.RcvData(ref dummyByte) != 0)
                 {
@@ -780,7 +780,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 {"Address :", address},
             }, System.Diagnostics.TraceEventType.Information, EVerbosity.MESSAGE_DATA_LOG);
 
-            while (count < 3000)
+            while (count < PicDeviceConfig.WRITE_CONFIG_MEM_TIMEOUT_MS)
             {
                 if (m_PhysicalPort.SendData(requestMsg))
                 {
@@ -792,7 +792,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                 }
             }
 
-            while (count < 3000)
+            while (count < PicDeviceConfig.WRITE_CONFIG_MEM_TIMEOUT_MS)
             {
                 if (m_PhysicalPort.RcvData(ref dummyByte) != 0)
                 {
