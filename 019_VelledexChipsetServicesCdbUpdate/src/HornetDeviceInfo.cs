@@ -12,14 +12,14 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
         public byte m_SoftwareRevMinor;
         public byte m_SystemRam;
         public byte m_OtherRam;
-        public byte m_SytemRom;
+        public byte m_SystemRom;
         public byte m_SystemEProm;
         public byte m_SystemClock;
         public byte m_SystemBusWidth;
         public byte m_SystemRomMfgId;
         public byte m_SystemRomPartId1;
         public byte m_SystemRomPartId2;
-        public byte m_SystemRoomPartId3;
+        public byte m_SystemRomPartId3;
         public byte m_SystemRomLockStatus;
 
         public uint SystemApplicationSize

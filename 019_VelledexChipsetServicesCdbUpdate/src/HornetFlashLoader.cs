@@ -526,7 +526,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     m_HornetDeviceInfo.m_SoftwareRevMinor = responseBytes[MESSAGE_BODY + 1];
                     m_HornetDeviceInfo.m_SystemRam = responseBytes[MESSAGE_BODY + 2];
                     m_HornetDeviceInfo.m_OtherRam = responseBytes[MESSAGE_BODY + 3];
-                    m_HornetDeviceInfo.m_SytemRom = responseBytes[MESSAGE_BODY + 4];
+                    m_HornetDeviceInfo.m_SystemRom = responseBytes[MESSAGE_BODY + 4];
                     m_HornetDeviceInfo.m_SystemEProm = responseBytes[MESSAGE_BODY + 5];
                     m_HornetDeviceInfo.m_SystemClock = responseBytes[MESSAGE_BODY + 6];
                     m_HornetDeviceInfo.m_SystemBusWidth = responseBytes[MESSAGE_BODY + 7];
@@ -578,7 +578,7 @@ namespace Velledex.ChipsetServices.CdbUpdate.Implementation
                     m_HornetDeviceInfo.m_SystemRomMfgId = responseBytes[MESSAGE_BODY];
                     m_HornetDeviceInfo.m_SystemRomPartId1 = responseBytes[MESSAGE_BODY + 1];
                     m_HornetDeviceInfo.m_SystemRomPartId2 = responseBytes[MESSAGE_BODY + 2];
-                    m_HornetDeviceInfo.m_SystemRoomPartId3 = responseBytes[MESSAGE_BODY + 3];
+                    m_HornetDeviceInfo.m_SystemRomPartId3 = responseBytes[MESSAGE_BODY + 3];
                     m_HornetDeviceInfo.m_SystemRomLockStatus = responseBytes[MESSAGE_BODY + 4];
 
                     return EStatus.SUCCESS;
