@@ -99,44 +99,44 @@ namespace ConfigurationManagementApp.BaseClasses
         /// </summary>
         public int CompareTo(TreeRootViewModel other)
         {
-            string str1 = Name;
-            string str2 = other.Name;
+            string thisName = Name;
+            string thatName = other.Name;
 
-            if (str1 == null || str2 == null)
+            if (thisName == null || thatName == null)
                 return 0;
 
             int thisMarker = 0;
             int thatMarker = 0;
 
-            while (thisMarker < str1.Length || thatMarker < str2.Length)
+            while (thisMarker < thisName.Length || thatMarker < thatName.Length)
             {
                 // When all chunks so far match, the name that runs out first sorts first, so
                 // "Item" comes before "Item1".
-                if (thisMarker >= str1.Length)
+                if (thisMarker >= thisName.Length)
                     return -1;
-                if (thatMarker >= str2.Length)
+                if (thatMarker >= thatName.Length)
                     return 1;
-                char thisCh = str1[thisMarker];
-                char thatCh = str2[thatMarker];
+                char thisCh = thisName[thisMarker];
+                char thatCh = thatName[thatMarker];
                 StringBuilder thisChunk = new StringBuilder();
                 StringBuilder thatChunk = new StringBuilder();
 
-                while ((thisMarker < str1.Length) && (thisChunk.Length == 0 || IsChunk(thisCh, thisChunk[0])))
+                while ((thisMarker < thisName.Length) && (thisChunk.Length == 0 || IsChunk(thisCh, thisChunk[0])))
                 {
                     thisChunk.Append(thisCh);
                     thisMarker++;
 
-                    if (thisMarker < str1.Length)
-                        thisCh = str1[thisMarker];
+                    if (thisMarker < thisName.Length)
+                        thisCh = thisName[thisMarker];
                 }
 
-                while ((thatMarker < str2.Length) && (thatChunk.Length == 0 || IsChunk(thatCh, thatChunk[0])))
+                while ((thatMarker < thatName.Length) && (thatChunk.Length == 0 || IsChunk(thatCh, thatChunk[0])))
                 {
                     thatChunk.Append(thatCh);
                     thatMarker++;
 
-                    if (thatMarker < str2.Length)
-                        thatCh = str2[thatMarker];
+                    if (thatMarker < thatName.Length)
+                        thatCh = thatName[thatMarker];
                 }
 
                 int result = 0;

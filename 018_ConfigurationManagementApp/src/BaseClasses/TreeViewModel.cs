@@ -92,54 +92,54 @@ namespace ConfigurationManagementApp.BaseClasses
         /// </summary>
         public int CompareTo(TreeViewModel other)
         {
-            String arg1 = this.Name;
-            String arg2 = other.Name;
+            String thisName = this.Name;
+            String otherName = other.Name;
 
             // A null label on either side makes the pair compare equal.
-            if (arg1 == null || arg2 == null)
+            if (thisName == null || otherName == null)
             {
                 return 0;
             }
 
             // Handle strings with numbers so that XXX2 will come before XXX10.
             int x1 = 0, x2 = 0;
-            while (x1 < arg1.Length || x2 < arg2.Length)
+            while (x1 < thisName.Length || x2 < otherName.Length)
             {
                 // Every run so far tied and this label ran out first, so "Item" sorts before
                 // "Item1".
-                if (x1 >= arg1.Length)
+                if (x1 >= thisName.Length)
                 {
                     return -1;
                 }
 
-                if (x2 >= arg2.Length)
+                if (x2 >= otherName.Length)
                 {
                     return 1;
                 }
 
-                char ch1 = arg1[x1];
-                char ch2 = arg2[x2];
+                char ch1 = thisName[x1];
+                char ch2 = otherName[x2];
 
                 StringBuilder sb1 = new StringBuilder();
                 StringBuilder sb2 = new StringBuilder();
                 // Collects the longest run of the same class as its first character.
-                while (x1 < arg1.Length && (0 == sb1.Length || IsChunk(ch1, sb1[0])))
+                while (x1 < thisName.Length && (0 == sb1.Length || IsChunk(ch1, sb1[0])))
                 {
                     sb1.Append(ch1);
                     x1++;
-                    if (x1 < arg1.Length)
+                    if (x1 < thisName.Length)
                     {
-                        ch1 = arg1[x1];
+                        ch1 = thisName[x1];
                     }
                 }
 
-                while (x2 < arg2.Length && (0 == sb2.Length || IsChunk(ch2, sb2[0])))
+                while (x2 < otherName.Length && (0 == sb2.Length || IsChunk(ch2, sb2[0])))
                 {
                     sb2.Append(ch2);
                     x2++;
-                    if (x2 < arg2.Length)
+                    if (x2 < otherName.Length)
                     {
-                        ch2 = arg2[x2];
+                        ch2 = otherName[x2];
                     }
                 }
 
