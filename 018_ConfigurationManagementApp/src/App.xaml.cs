@@ -140,22 +140,22 @@ namespace ConfigurationManagementApp
 
                         App app = new App();
 
-                        var scrn1 = new SplScreen(time);
+                        var splashScreen = new SplScreen(time);
 
                         //For Loading Splash Images from a Files
                         try
                         {
                             // A failure loading a custom splash image is only logged, and the
                             // splash still runs with the image it already had.
-                            var selectedSplashImages = scrn1.GetSelectedSplashImage_ConfigFile();
+                            var selectedSplashImages = splashScreen.GetSelectedSplashImage_ConfigFile();
 
                             if (selectedSplashImages != ConfigurationManagementApp.Properties.Resources.defaultSplashImage)
                             {
-                                var fullImageName = scrn1.GetSelectedSplashImage_ActualFolder(selectedSplashImages);
+                                var fullImageName = splashScreen.GetSelectedSplashImage_ActualFolder(selectedSplashImages);
                                 // An empty name skips loading and keeps the current image.
                                 if (fullImageName != string.Empty)
                                 {
-                                    scrn1.SplshImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(fullImageName));
+                                    splashScreen.SplshImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(fullImageName));
                                 }
                             }
                         }
@@ -163,7 +163,7 @@ namespace ConfigurationManagementApp
                         {
                             logger.Error("{0}", ex.Message + ex.StackTrace);
                         }
-                        app.Run(scrn1);
+                        app.Run(splashScreen);
 
                     }
                     catch (Exception ex)
