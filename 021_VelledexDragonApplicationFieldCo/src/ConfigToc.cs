@@ -356,9 +356,9 @@ namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
 
         private void AddAttribute(XmlNode node, string attribute, string value)
         {
-            XmlAttribute a1 = this._configToc.CreateAttribute(attribute);
-            a1.Value = value;
-            node.Attributes.Append(a1);
+            XmlAttribute xmlAttribute = this._configToc.CreateAttribute(attribute);
+            xmlAttribute.Value = value;
+            node.Attributes.Append(xmlAttribute);
         }
 
         /// <summary>

@@ -262,9 +262,9 @@ namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
 
         private static void AddAttribute(XmlDocument xmldoc, XmlNode node, string attribute, string value)
         {
-            XmlAttribute a1 = xmldoc.CreateAttribute(attribute);
-            a1.Value = value;
-            node.Attributes.Append(a1);
+            XmlAttribute xmlAttribute = xmldoc.CreateAttribute(attribute);
+            xmlAttribute.Value = value;
+            node.Attributes.Append(xmlAttribute);
         }
 
         private static void UpdateAttribute(XmlNode node, string attribute, string value)
