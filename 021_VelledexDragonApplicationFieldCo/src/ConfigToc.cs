@@ -46,8 +46,7 @@ namespace Velledex.Dragon.Application.FieldCommunicator.DeviceConfigToc
 
         public string GetPath()
         {
-            string ret = this._configPath;
-            return ret;
+            return this._configPath;
         }
 
         /// <summary>

@@ -81,8 +81,7 @@ namespace ConfigurationManagementApp.BaseClasses
 
         public bool DoesFileExist(string fileName)
         {
-            bool retValue = _commManager.DoesFileExist(_id, fileName);
-            return retValue;
+            return _commManager.DoesFileExist(_id, fileName);
         }
 
         public ulong GetFileSize(string fileName)

@@ -37,9 +37,7 @@ namespace ConfigurationManagementApp.BaseClasses
         {
             MatchEvaluator evaluator =delegate(Match match)
             {
-                var key = match.Value;
-                var result = Regex.Replace(key, "&+", "and", RegexOptions.Singleline);
-                return result;
+                return Regex.Replace(match.Value, "&+", "and", RegexOptions.Singleline);
             };
             string filter = "";
             try

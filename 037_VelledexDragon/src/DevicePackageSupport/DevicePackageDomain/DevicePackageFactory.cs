@@ -56,8 +56,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageDomain
                 ddPackageFileItems.Add(new DevicePackageFileItem(ddFile.Filename, ddItemFilePath));
             }
 
-            var ddPackageFileItemsList = new DevicePackageFileItems(ddPackageFileItems);
-            return ddPackageFileItemsList;
+            return new DevicePackageFileItems(ddPackageFileItems);
         }
 
         /// <summary>
@@ -76,8 +75,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageDomain
                 ddPackageFileItems.Add(new DevicePackageFileItem(ddFile.Filename, ddItemFilePath));
             }
 
-            var ddPackageFileItemsList = new DevicePackageFileItems(ddPackageFileItems);
-            return ddPackageFileItemsList;
+            return new DevicePackageFileItems(ddPackageFileItems);
         }
 
         /// <summary>
