@@ -142,13 +142,13 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageDomain
         private void UninstallPreviousVersion(string packageName, System.Collections.Generic.List<string> excludedFiles = null)
         {
             var oldmanifest = _installedPackageRepository.GetDevicePackageManifest(packageName, _metadataPath);
-            var ddtem = DevicePackageFactory.CreateDdItemFromDevicePackageManifest(oldmanifest);
+            var ddItem = DevicePackageFactory.CreateDdItemFromDevicePackageManifest(oldmanifest);
             // also delete the file(s) for this version
             _metadataWriter.Delete(packageName);
 
             _installedPackageRepository.Delete(packageName, _metadataPath);
 
-            _ddFileSystemWriter.Delete(ddtem, excludedFiles);
+            _ddFileSystemWriter.Delete(ddItem, excludedFiles);
         }
     }
 }

@@ -48,12 +48,12 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageDomain
             }
             var manifest = _packageMetadataRepository.GetDevicePackageManifest(packageName, _packageMetadataRepositoryPath);
             // Need to create a DD item to handle the removal of the DD files
-            var ddtem = DevicePackageFactory.CreateDdItemFromDevicePackageManifest(manifest);
+            var ddItem = DevicePackageFactory.CreateDdItemFromDevicePackageManifest(manifest);
 
             _metadataWriter.Delete(packageName);
             _packageMetadataRepository.Delete(packageName, _packageMetadataRepositoryPath);
 
-            _ddFileSystemWriter.Delete(ddtem);
+            _ddFileSystemWriter.Delete(ddItem);
         }
     }
 }
