@@ -19,32 +19,32 @@ namespace Velledex.Dragon.Controls
         {
             add
             {
-                EventHandler handler2;
+                EventHandler expected;
                 EventHandler cb = this.cb;
                 do
                 {
-                    handler2 = cb;
-                    EventHandler handler3 = (EventHandler) Delegate.Combine(handler2, value);
+                    expected = cb;
+                    EventHandler updated = (EventHandler) Delegate.Combine(expected, value);
                     // Lock-free add: if another thread changed cb after it was read,
                     // CompareExchange returns that newer value and the loop retries, so no
                     // concurrent subscription is lost.
-                    cb = Interlocked.CompareExchange<EventHandler>(ref this.cb, handler3, handler2);
+                    cb = Interlocked.CompareExchange<EventHandler>(ref this.cb, updated, expected);
                 }
-                while (cb != handler2);
+                while (cb != expected);
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler expected;
                 EventHandler cb = this.cb;
                 do
                 {
-                    handler2 = cb;
-                    EventHandler handler3 = (EventHandler) Delegate.Remove(handler2, value);
+                    expected = cb;
+                    EventHandler updated = (EventHandler) Delegate.Remove(expected, value);
                     // Same retry loop as add; removing a handler that was never added leaves the
                     // list unchanged.
-                    cb = Interlocked.CompareExchange<EventHandler>(ref this.cb, handler3, handler2);
+                    cb = Interlocked.CompareExchange<EventHandler>(ref this.cb, updated, expected);
                 }
-                while (cb != handler2);
+                while (cb != expected);
             }
         }
 
