@@ -246,14 +246,14 @@ namespace Velledex.Dragon.Controls
 
         public int AddLimitLine(int yAxisIndex, float value, Color color)
         {
-            LimitLineFloat limitLine1 = new LimitLineFloat
+            LimitLineFloat limitLine = new LimitLineFloat
             {
                 Color = color,
                 LimitValue = value,
                 DisplayLabel = false
             };
 
-            _lineChart.YAxis[yAxisIndex].LimitLines.Add(limitLine1);
+            _lineChart.YAxis[yAxisIndex].LimitLines.Add(limitLine);
 
             // Index of the line just added on that axis.
             return _lineChart.YAxis[yAxisIndex].LimitLines.Count - 1;
