@@ -72,7 +72,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
             (DdProtocol protocol, ulong manufacturerId, ulong deviceType, ulong deviceRevision)
         {
             DdDevice ddDevice = null;
-            string dictionaryDirectoryPath = Constants.DeviceDirectoryPath(
+            string deviceDirectoryPath = Constants.DeviceDirectoryPath(
                 Ddrootpath, protocol, manufacturerId, deviceType);
             // HART names need exactly two more characters after the device revision ("03??.*"). FF
             // allows any tail, so FF names carry extra characters before the extension.
@@ -80,9 +80,9 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                                                  ? String.Format("{0:x2}??.*", deviceRevision)
                                                  : String.Format("{0:x2}*.*", deviceRevision);
 
-            if (Directory.Exists(dictionaryDirectoryPath))
+            if (Directory.Exists(deviceDirectoryPath))
             {
-                DirectoryInfo directory = new DirectoryInfo(dictionaryDirectoryPath);
+                DirectoryInfo directory = new DirectoryInfo(deviceDirectoryPath);
                 FileInfo[] finfo = directory.GetFiles(searchPatternFileFilter);
 
                 UInt64 maxddRev = 0x0000U;
@@ -139,7 +139,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceData
                 string ddName = DetermineDdName(ddFilesDevice);
 
                 string deviceName;
-                string manufacturerName = ReadNames(dictionaryDirectoryPath, ddName, out deviceName);
+                string manufacturerName = ReadNames(deviceDirectoryPath, ddName, out deviceName);
 
                 ddDevice = new DdDevice(
                     protocol, manufacturerId, deviceType, deviceRevision, ddFilesDevice, manufacturerName, deviceName);
