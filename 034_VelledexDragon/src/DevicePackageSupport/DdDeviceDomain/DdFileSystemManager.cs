@@ -36,24 +36,24 @@ namespace Velledex.Dragon.DevicePackageSupport.DdDeviceDomain
 			string ddHartDictionaryPath = DdItemConversion.GetFullPath(ddHartDictionary, ddFileSystemReaderSource.Ddrootpath);
 			// Full paths are built against the source root, so the writer receives source file
 			// locations and must read from them while the source still exists.
-			ddFileSystemTarget.Update((DdItem)ddHartDictionary, ddHartDictionaryPath);
+			ddFileSystemTarget.Update(ddHartDictionary, ddHartDictionaryPath);
 
 			// copy the ff dictionary.
 			string ddFfDictionaryPath = DdItemConversion.GetFullPath(ddFfDictionary, ddFileSystemReaderSource.Ddrootpath);
-			ddFileSystemTarget.Update((DdItem)ddFfDictionary, ddFfDictionaryPath);
+			ddFileSystemTarget.Update(ddFfDictionary, ddFfDictionaryPath);
 
 			// copy the hart DD devices.
 			foreach (DdDevice ddDevice in ddHartDevices)
 			{
 				string ddImageFilePath = DdItemConversion.GetFullPath(ddDevice, ddFileSystemReaderSource.Ddrootpath);
-				ddFileSystemTarget.Update((DdItem)ddDevice, ddImageFilePath);
+				ddFileSystemTarget.Update(ddDevice, ddImageFilePath);
 			}
 
 			// copy the ff DD devices.
 			foreach (DdDevice ddDevice in ddFfDevices)
 			{
 				string ddImageFilePath = DdItemConversion.GetFullPath(ddDevice, ddFileSystemReaderSource.Ddrootpath);
-				ddFileSystemTarget.Update((DdItem)ddDevice, ddImageFilePath);
+				ddFileSystemTarget.Update(ddDevice, ddImageFilePath);
 			}
 		}
 
