@@ -95,8 +95,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageDomain
             var unZippedDevicePackagePath = _packageExtractor.Extract(ddPackageName, ddPackagesPath, _extractionPath);
 
             var sourcepath = string.Format(@"{0}\DdFiles", unZippedDevicePackagePath);
-            var destinationpath = _devicesPath;
-            DdFileSystemManager.CopyDevicePathFiles(sourcepath, destinationpath, true);
+            DdFileSystemManager.CopyDevicePathFiles(sourcepath, _devicesPath, true);
 
             // Update the package meta data
             _installedPackageRepository.Update(ddPackageName, unZippedDevicePackagePath, _metadataPath);
