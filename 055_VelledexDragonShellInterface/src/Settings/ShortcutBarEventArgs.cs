@@ -1,114 +1,19 @@
+using System;
+
 namespace Velledex.Dragon.Shell.Interface.Settings
 {
-    #region Shortcut Bar Events
-
-    /// <summary>
-    /// The event args for a shortcut bar event.
-    /// </summary>
-    public class ShortcutBarAppsEventArgs : ShortcutBarEventArgs
+    public abstract class ShortcutBarEventArgs : EventArgs, IShortcutBarEventArgs
     {
-        #region Constructors
+        private string name;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ShortcutBarAppsEventArgs"/> class.
+        /// The setter is public, so any event handler may change Name.
         /// </summary>
-        public ShortcutBarAppsEventArgs()
-            : base("apps")
+        public string Name { get { return name; } set { name = value; } }
+
+        protected ShortcutBarEventArgs(string name)
         {
+            Name = name;
         }
-
-        #endregion Constructors
     }
-
-    /// <summary>
-    /// The event args for a shortcut bar event.
-    /// </summary>
-    public class ShortcutBarBluetoothEventArgs : ShortcutBarEventArgs
-    {
-        #region Constructors
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ShortcutBarBluetoothEventArgs"/> class.
-        /// </summary>
-        public ShortcutBarBluetoothEventArgs()
-            : base("bluetooth")
-        {
-        }
-
-        #endregion Constructors
-    }
-
-    /// <summary>
-    /// The event args for a shortcut bar event.
-    /// </summary>
-    public class ShortcutBarBrightnessEventArgs : ShortcutBarEventArgs
-    {
-        #region Constructors
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ShortcutBarBrightnessEventArgs"/> class.
-        /// </summary>
-        public ShortcutBarBrightnessEventArgs()
-            : base("brightness")
-        {
-        }
-
-        #endregion Constructors
-    }
-
-    /// <summary>
-    /// The event args for a shortcut bar event.
-    /// </summary>
-    public class ShortcutBarHomeEventArgs : ShortcutBarEventArgs
-    {
-        #region Constructors
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ShortcutBarHomeEventArgs"/> class.
-        /// </summary>
-        public ShortcutBarHomeEventArgs()
-            : base("home")
-        {
-        }
-
-        #endregion Constructors
-    }
-
-    /// <summary>
-    /// The event args for a shortcut bar event.
-    /// </summary>
-    public class ShortcutBarMoreEventArgs : ShortcutBarEventArgs
-    {
-        #region Constructors
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ShortcutBarMoreEventArgs"/> class.
-        /// </summary>
-        public ShortcutBarMoreEventArgs()
-            : base("setting")
-        {
-        }
-
-        #endregion Constructors
-    }
-
-    /// <summary>
-    /// The event args for a shortcut bar event.
-    /// </summary>
-    public class ShortcutBarWifiEventArgs : ShortcutBarEventArgs
-    {
-        #region Constructors
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="ShortcutBarWifiEventArgs"/> class.
-        /// </summary>
-        public ShortcutBarWifiEventArgs()
-            : base("wifi")
-        {
-        }
-
-        #endregion Constructors
-    }
-
-    #endregion Shortcut Bar Events
 }
