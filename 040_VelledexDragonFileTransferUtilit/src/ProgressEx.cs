@@ -6,7 +6,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api
 	public class ProgressEx<T> : IProgress<T>
 	{
 		private readonly Action<T> _handler;
-		private EventHandler<T> h;
+		private EventHandler<T> _progressChanged;
 
 		public ProgressEx()
 		{
@@ -21,24 +21,24 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api
 
 		public event EventHandler<T> ProgressChanged {
 			add {
-				EventHandler<T> @event = this.h;
-				EventHandler<T> event2;
+				EventHandler<T> @event = this._progressChanged;
+				EventHandler<T> snapshot;
 				do {
-					event2 = @event;
+					snapshot = @event;
 					// Lock-free subscribe: retry until no other thread swapped the delegate
 					// between the read and the exchange.
-					EventHandler<T> value2 = (EventHandler<T>)Delegate.Combine(event2, value);
-					@event = Interlocked.CompareExchange<EventHandler<T>>(ref this.h, value2, event2);
-				} while (@event != event2);
+					EventHandler<T> updated = (EventHandler<T>)Delegate.Combine(snapshot, value);
+					@event = Interlocked.CompareExchange<EventHandler<T>>(ref this._progressChanged, updated, snapshot);
+				} while (@event != snapshot);
 			}
 			remove {
-				EventHandler<T> @event = this.h;
-				EventHandler<T> event2;
+				EventHandler<T> @event = this._progressChanged;
+				EventHandler<T> snapshot;
 				do {
-					event2 = @event;
-					EventHandler<T> value2 = (EventHandler<T>)Delegate.Remove(event2, value);
-					@event = Interlocked.CompareExchange<EventHandler<T>>(ref this.h, value2, event2);
-				} while (@event != event2);
+					snapshot = @event;
+					EventHandler<T> updated = (EventHandler<T>)Delegate.Remove(snapshot, value);
+					@event = Interlocked.CompareExchange<EventHandler<T>>(ref this._progressChanged, updated, snapshot);
+				} while (@event != snapshot);
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api
 			// Both targets are read into locals first, so a concurrent unsubscribe cannot null
 			// them between the check and the call.
 			var method = this._handler;
-			EventHandler<T> action = this.h;
+			EventHandler<T> action = this._progressChanged;
 			// Runs synchronously on the reporting thread, unlike Progress<T>, which posts to the
 			// captured context.
 			if (method != null)
