@@ -34,8 +34,8 @@ namespace Velledex.Dragon.TOA.Bootstrapper
 
 			// Build Browse Service
 			ContentRegistryMock instanceContentRegistry = new ContentRegistryMock(settings);
-			var instanceContentRegistry2 = ContentRegistryMock.Create("Temp\\ContentRegistry\\");
-			RegistryService registryService = new RegistryService(instanceContentRegistry, instanceContentRegistry2);
+			var tempContentRegistry = ContentRegistryMock.Create("Temp\\ContentRegistry\\");
+			RegistryService registryService = new RegistryService(instanceContentRegistry, tempContentRegistry);
 			BrowseService browseService = new BrowseService(registryService);
 
 			// Build Dependency Checking
