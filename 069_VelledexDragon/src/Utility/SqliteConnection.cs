@@ -71,21 +71,21 @@ namespace Velledex.Dragon.Utility
 			if (SqliteConnection._connectionCtor == null)
 			{
 				Assembly assembly = SqliteLoader.LoadSqliteAssembly();
-				Type type = assembly.GetType("System.Data.SQLite.SQLiteConnection");
-				SqliteConnection._connectionCtor = type.GetConstructor(new Type[]
+				Type connectionType = assembly.GetType("System.Data.SQLite.SQLiteConnection");
+				SqliteConnection._connectionCtor = connectionType.GetConstructor(new Type[]
 				{
 					typeof(string)
 				});
-				Type type2 = assembly.GetType("System.Data.SQLite.SQLiteCommand");
+				Type commandType = assembly.GetType("System.Data.SQLite.SQLiteCommand");
 				// The command constructor takes the connection type found above, so the connection
 				// type must be resolved first.
-				SqliteConnection._commandCtor = type2.GetConstructor(new Type[]
+				SqliteConnection._commandCtor = commandType.GetConstructor(new Type[]
 				{
 					typeof(string),
-					type
+					connectionType
 				});
-				Type type3 = assembly.GetType("System.Data.SQLite.SQLiteParameter");
-				SqliteConnection._parameterCtor = type3.GetConstructor(new Type[]
+				Type parameterType = assembly.GetType("System.Data.SQLite.SQLiteParameter");
+				SqliteConnection._parameterCtor = parameterType.GetConstructor(new Type[]
 				{
 					typeof(string),
 					typeof(object)

@@ -30,18 +30,18 @@ namespace Velledex.Dragon.Utility
 						Module module = assembly.GetModules()[0];
 						// Strips the module file name from its full path to get the entry assembly's
 						// folder, so the relative paths below resolve there.
-						string currentDirectory2 = module.FullyQualifiedName.Replace(module.Name, string.Empty);
-						Directory.SetCurrentDirectory(currentDirectory2);
+						string entryAssemblyDirectory = module.FullyQualifiedName.Replace(module.Name, string.Empty);
+						Directory.SetCurrentDirectory(entryAssemblyDirectory);
 					}
 				}
 				// The deployer is optional and runs only when its file sits beside the entry
 				// assembly.
 				if (File.Exists("Velledex.Dragon.Utility.SqliteDeployer.dll"))
 				{
-					Assembly assembly2 = Assembly.Load("Velledex.Dragon.Utility.SqliteDeployer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=c647dbb851a32114");
-					Type type = assembly2.GetType("Velledex.Dragon.Utility.SqliteDeployer");
-					MethodInfo method2 = type.GetMethod("Deploy", BindingFlags.Static | BindingFlags.Public);
-					method2.Invoke(null, new object[0]);
+					Assembly deployerAssembly = Assembly.Load("Velledex.Dragon.Utility.SqliteDeployer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=c647dbb851a32114");
+					Type type = deployerAssembly.GetType("Velledex.Dragon.Utility.SqliteDeployer");
+					MethodInfo deployMethod = type.GetMethod("Deploy", BindingFlags.Static | BindingFlags.Public);
+					deployMethod.Invoke(null, new object[0]);
 				}
 				result = Assembly.Load(new AssemblyName
 				{
