@@ -111,8 +111,8 @@ namespace Velledex.Dragon.Utility
 
                     for (var n = 0; n < fieldInfoList.Count; n++)
                     {
-                        var fieldListInfoADone = ((fieldInfoList[n].DeclaringType == fieldInfos[i].DeclaringType) && (fieldInfoList[n].Name == fieldInfos[i].Name));
-                        if (fieldListInfoADone)
+                        var alreadyInList = ((fieldInfoList[n].DeclaringType == fieldInfos[i].DeclaringType) && (fieldInfoList[n].Name == fieldInfos[i].Name));
+                        if (alreadyInList)
                         {
                             found = true;
                             break;
