@@ -41,7 +41,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
         /// <returns></returns>
         public async Task<AuthenticationServiceResult> ReadSavedDordanorUser()
         {
-            AuthenticationServiceResult retValueSome = new AuthenticationServiceResult();
+            AuthenticationServiceResult retValue = new AuthenticationServiceResult();
             DordanorUserAuthentication authentication = new DordanorUserAuthentication();
 
             var user = authentication.ReadSavedDordanorUser();
@@ -51,12 +51,12 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             var converter = new StringToolkit();
             // The saved entry is a key/value pair whose key is the user name and whose value
             // becomes the secure password.
-            retValueSome.UserAccount = new FredUser
+            retValue.UserAccount = new FredUser
             {
                 UserName = dordanorUserAccount.Key,
                 SecurePassword = dordanorUserAccount.Value
             };
-            return retValueSome;
+            return retValue;
         }
 
         /// <summary>
