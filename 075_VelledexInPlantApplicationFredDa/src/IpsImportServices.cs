@@ -71,15 +71,15 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                              ServiceRequestPayload = sourceLoc
                                          };
 
-                var result2 = await this._orchestratorService.ExecuteOrchestratorAsync(serviceRequest, dordanorCancellationSource.Token,
+                var orchestratorResult = await this._orchestratorService.ExecuteOrchestratorAsync(serviceRequest, dordanorCancellationSource.Token,
                     new Progress<ServiceRequestProgressResult>(this.ReportOrchestratorProgress));
 
-                if (result2.RequestState == ServiceRequestState.Completed)
+                if (orchestratorResult.RequestState == ServiceRequestState.Completed)
                 {
                     this._logger.Info("Operation success.");
                     // This cast throws if the orchestrator returns a different container type, and
                     // the catch below then yields the empty list.
-                    result = (List<IContent>)result2.ResultContainer;
+                    result = (List<IContent>)orchestratorResult.ResultContainer;
 
                     if (result.Count > 0)
                     {
@@ -239,14 +239,14 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                              UserAccount = DordanorConnectionInfo.DORDANORUser
                                          };
 
-                var result2 = await this._orchestratorService.ExecuteOrchestratorAsync(serviceRequest, cancellationSource.Token,
+                var orchestratorResult = await this._orchestratorService.ExecuteOrchestratorAsync(serviceRequest, cancellationSource.Token,
                     new Progress<ServiceRequestProgressResult>(this.ReportOrchestratorProgress));
 
-                if (result2.RequestState == ServiceRequestState.Completed)
+                if (orchestratorResult.RequestState == ServiceRequestState.Completed)
                 {
 
                     // A state other than Completed leaves result empty, and nothing is logged.
-                    result = (List<IContent>)result2.ResultContainer;
+                    result = (List<IContent>)orchestratorResult.ResultContainer;
 
                     if (result.Count > 0)
                     {
