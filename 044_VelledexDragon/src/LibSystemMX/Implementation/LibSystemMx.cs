@@ -147,7 +147,7 @@ namespace Velledex.Dragon.LibSystemMX.Implementation
                     // NUL characters, while zero bytes in the date part are left as they are.
                     for (int i = 8; i < bufferSize; i++)
                     {
-                        tmpBuffer[i] = (byte)(tmpBuffer[i] == 0 ? (byte)'0' : tmpBuffer[i]);
+                        tmpBuffer[i] = tmpBuffer[i] == 0 ? (byte)'0' : tmpBuffer[i];
                     }
 
                     Encoding enc = Encoding.UTF8;
@@ -270,7 +270,7 @@ namespace Velledex.Dragon.LibSystemMX.Implementation
                     // is shown as zeros.
                     for (int i = 8; i < bufferSize; i++)
                     {
-                        tmpBuffer[i] = (byte)(tmpBuffer[i] == 0 ? (byte)'0' : tmpBuffer[i]);
+                        tmpBuffer[i] = tmpBuffer[i] == 0 ? (byte)'0' : tmpBuffer[i];
                     }
 
                     Encoding enc = Encoding.UTF8;
