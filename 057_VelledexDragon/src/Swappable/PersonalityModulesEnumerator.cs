@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Velledex.Dragon.LibSystemMX.Interfaces;
 using Velledex.Dragon.Utility.Log;
+using Address = Velledex.Dragon.LibSystemMX.Interfaces.Module.Address;
 
 namespace Velledex.Dragon.Swappable
 {
@@ -86,42 +87,42 @@ namespace Velledex.Dragon.Swappable
 
             var modules = new List<Module>();
 
-            var availableModule = GetModule("Baseboard", 0x52);
+            var availableModule = GetModule("Baseboard", Address.Baseboard);
 
             if (availableModule != null)
             {
                 modules.Add(availableModule);
             }
 
-            availableModule = GetModule("Camera", 0x54);
+            availableModule = GetModule("Camera", Address.Camera);
 
             if (availableModule != null)
             {
                 modules.Add(availableModule);
             }
 
-            availableModule = GetModule("Cdb", 0x56);
+            availableModule = GetModule("Cdb", Address.Cdb);
 
             if (availableModule != null)
             {
                 modules.Add(availableModule);
             }
 
-            availableModule = GetModule("Cell3G4G", 0x55);
+            availableModule = GetModule("Cell3G4G", Address.Cell3G4G);
 
             if (availableModule != null)
             {
                 modules.Add(availableModule);
             }
 
-            availableModule = GetModule("ImxCpu", 0x51);
+            availableModule = GetModule("ImxCpu", Address.ImxCpu);
 
             if (availableModule != null)
             {
                 modules.Add(availableModule);
             }
 
-            availableModule = GetModule("Wireless", 0x53);
+            availableModule = GetModule("Wireless", Address.Wireless);
 
             if (availableModule != null)
             {
@@ -130,7 +131,7 @@ namespace Velledex.Dragon.Swappable
 
             // The battery is probed at 0xFE. 0xFE is also the ModuleId that GetModule and
             // SelectModuleType treat as eBattery.
-            availableModule = GetModule("Battery", 0xFE);
+            availableModule = GetModule("Battery", Address.Battery);
 
             if (availableModule != null)
             {
@@ -152,14 +153,14 @@ namespace Velledex.Dragon.Swappable
 
             var modules = new List<Module>();
 
-            var availableModule = GetModule("Camera", 0x54);
+            var availableModule = GetModule("Camera", Address.Camera);
 
             if(availableModule != null)
             {
                 modules.Add(availableModule);
             }
 
-            availableModule = GetModule("Cdb", 0x56);
+            availableModule = GetModule("Cdb", Address.Cdb);
 
             if (availableModule != null)
             {

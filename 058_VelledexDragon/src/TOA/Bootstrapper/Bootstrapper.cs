@@ -65,7 +65,7 @@ namespace Velledex.Dragon.TOA.Bootstrapper
 		private static String GetPlatformId()
 		{
 			string platformId = string.Empty;
-			Swappable.Module cpuModule = GetModule("ImxCpu", 81);
+			Swappable.Module cpuModule = GetModule("ImxCpu", LibSystemMX.Interfaces.Module.Address.ImxCpu);
 
 			if (cpuModule != null)
 			{
