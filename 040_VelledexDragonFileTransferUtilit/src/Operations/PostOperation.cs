@@ -25,7 +25,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api.Operations
 			progress.Report(new ProgressResult {
 				Message = "Post operation is completed",
 				State = State.Completed,
-				TotalProgress = 100.0
+				TotalProgress = ProgressResult.MaxPercentage
 			});
 			return Task.FromResult(true);
 		}

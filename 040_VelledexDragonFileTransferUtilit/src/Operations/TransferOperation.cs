@@ -40,7 +40,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api.Operations
             }
 
             // Use as a step for a progress counter
-            var progressStep = 100.0 / transferList.Count;
+            var progressStep = ProgressResult.MaxPercentage / transferList.Count;
 
             // Do everything that should be done in the workflow
             while (counter < transferList.Count)
@@ -194,7 +194,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api.Operations
             {
                 Message = "Transfer Complete",
                 AdditionalInformation = $"{counter} of {transferList.Count} files transferred",
-                TotalProgress = 100,
+                TotalProgress = ProgressResult.MaxPercentage,
                 State = State.Completed
             });
         }

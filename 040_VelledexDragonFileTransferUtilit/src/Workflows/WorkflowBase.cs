@@ -28,12 +28,12 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.Api.Workflows
 				// the token itself.
 				context.Token.ThrowIfCancellationRequested();
 
-				var progressStep = 100.0 * Operations[i].Contribution / progressDenominator;
+				var progressStep = ProgressResult.MaxPercentage * Operations[i].Contribution / progressDenominator;
 
 				EventHandler<ProgressResult> progressChanged = delegate(object s, ProgressResult r) {
 					// Maps the operation's own 0–100 into its slice, e.g. currentValue 25 with
 					// step 50 and inner 40 gives 45.
-					var value = currentValue + progressStep * r.TotalProgress / 100.0;
+					var value = currentValue + progressStep * r.TotalProgress / ProgressResult.MaxPercentage;
 					progress.Report(new ProgressResult() {
 						Message = r.Message,
 						TotalProgress = value,

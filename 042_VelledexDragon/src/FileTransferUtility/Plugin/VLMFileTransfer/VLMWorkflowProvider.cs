@@ -69,7 +69,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
                 var destinations = context.Profile.Patterns.Where(p => Directory.Exists(p.Destination)).ToDictionary(p => p, p => Directory.GetFiles(p.Destination));
                 // One step per downloaded file across all folders, so the bar reaches 100 after
                 // the last file. With no files at all the sum is zero and the step is infinity.
-                var progressStep = 100d / destinations.Values.Sum(v => v.Length);
+                var progressStep = ProgressResult.MaxPercentage / destinations.Values.Sum(v => v.Length);
                 var currentProgress = 0.0;
                 foreach (var destination in destinations)
                 {
@@ -266,7 +266,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
             // patterns the post operation tests for.
             context.Profile.Patterns.Add(new PatternItem {DirectoryPath = "\\SDMemory\\ValveLink Mobile\\Export\\", Pattern = "*.exp", TransferType = TransferType.Copy, Destination = context.Profile.GetAbsoluteDestination("Export\\"), });
             context.Profile.Patterns.Add(new PatternItem { DirectoryPath = "\\SDMemory\\ValveLink Mobile\\Log\\", Pattern = "*.txt", TransferType = TransferType.Copy, Destination = context.Profile.GetAbsoluteDestination("Log\\"), });
-            var progressStep = 100d / context.Profile.Patterns.Count;
+            var progressStep = ProgressResult.MaxPercentage / context.Profile.Patterns.Count;
 
             // The index is advanced inside the progress report, so it counts finished patterns.
             for (var i = 0; i < context.Profile.Patterns.Count;)
@@ -303,7 +303,7 @@ namespace Velledex.Dragon.FileTransferUtility.Plugin.VLMFileTransfer
 
             }
 
-            progress.Report(new ProgressResult { Message = "Pre operation is completed", State = State.Completed, TotalProgress = 100 });
+            progress.Report(new ProgressResult { Message = "Pre operation is completed", State = State.Completed, TotalProgress = ProgressResult.MaxPercentage });
         }
     }
 }
