@@ -81,9 +81,7 @@ namespace Velledex.Dragon.Utility
             }
 
             // Shows a local box with the first button as default, blocking until the user answers.
-            var message = MessageBox.Show(text, caption, buttons, icon, MessageBoxDefaultButton.Button1);
-
-            return message;
+            return MessageBox.Show(text, caption, buttons, icon, MessageBoxDefaultButton.Button1);
         }
     }
 }

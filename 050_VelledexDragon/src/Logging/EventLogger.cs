@@ -90,9 +90,7 @@ namespace Velledex.Dragon.Logging
 
         private static Message BuildMsmqMessage(LogRecord logRecord, bool isRecoverable)
         {
-            string msg = logRecord.Message;
-
-            Message message = new Message(msg);
+            Message message = new Message(logRecord.Message);
             switch (logRecord.Priority)
             {
                 case Priority.High:
