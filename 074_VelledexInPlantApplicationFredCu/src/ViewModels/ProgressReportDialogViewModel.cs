@@ -396,7 +396,7 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
         private string _trexId;
         private bool _hasAcknowledge;
         private string _processingDetailsDesc;
-        private TimeSpan _isProcessingTimeSpan;
+        private TimeSpan _remainingProcessingTime;
         private bool _timerRunning;
         private System.Timers.Timer _timer;
         private string _progressMessage;
@@ -801,7 +801,7 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
             // This stores the remaining time and stops percentage text from replacing the
             // description. The countdown itself starts in RunProcessingTimeCountDown.
             this._isShowPercentageAsProcessingDescription = false;
-            _isProcessingTimeSpan = timeSpan;
+            _remainingProcessingTime = timeSpan;
         }
 
         /// <summary>
@@ -854,7 +854,7 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
         {
             // Runs on a thread-pool thread every 10 seconds and can drop below zero. The
             // description text is then refreshed from the remaining time.
-            _isProcessingTimeSpan = _isProcessingTimeSpan.Subtract(new TimeSpan(0, 0, 0, 10));
+            _remainingProcessingTime = _remainingProcessingTime.Subtract(new TimeSpan(0, 0, 0, 10));
             UpdateProcessingTimeDescription();
         }
 
@@ -868,50 +868,50 @@ namespace Velledex.InPlant.Application.Fred.CustomUserControls.ViewModels
 
             // Shows the two largest non-zero units. Whole days and hours leave out minutes, so 1
             // day 2 hours 30 minutes reads as 1 day 2 hours.
-            if (_isProcessingTimeSpan.Days > 0 && _isProcessingTimeSpan.Hours > 0)
+            if (_remainingProcessingTime.Days > 0 && _remainingProcessingTime.Hours > 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Days > 1 ? MainResources.ProgressDays : MainResources.ProgressDay;
-                oppMeasure = _isProcessingTimeSpan.Hours > 1 ? MainResources.ProgressHours : MainResources.ProgressHour;
+                lblMeasure = _remainingProcessingTime.Days > 1 ? MainResources.ProgressDays : MainResources.ProgressDay;
+                oppMeasure = _remainingProcessingTime.Hours > 1 ? MainResources.ProgressHours : MainResources.ProgressHour;
 
-                description = string.Format(multi, _isProcessingTimeSpan.Days, lblMeasure, _isProcessingTimeSpan.Hours, oppMeasure);
+                description = string.Format(multi, _remainingProcessingTime.Days, lblMeasure, _remainingProcessingTime.Hours, oppMeasure);
             }
-            else if (_isProcessingTimeSpan.Days > 0 && _isProcessingTimeSpan.Hours == 0)
+            else if (_remainingProcessingTime.Days > 0 && _remainingProcessingTime.Hours == 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Days > 1 ? MainResources.ProgressDays : MainResources.ProgressDay;
+                lblMeasure = _remainingProcessingTime.Days > 1 ? MainResources.ProgressDays : MainResources.ProgressDay;
 
-                description = string.Format(single, _isProcessingTimeSpan.Days, lblMeasure);
+                description = string.Format(single, _remainingProcessingTime.Days, lblMeasure);
             }
-            else if (_isProcessingTimeSpan.Hours > 0 && _isProcessingTimeSpan.Minutes > 0)
+            else if (_remainingProcessingTime.Hours > 0 && _remainingProcessingTime.Minutes > 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Hours > 1 ? MainResources.ProgressHours : MainResources.ProgressHour;
-                oppMeasure = _isProcessingTimeSpan.Minutes > 1 ? MainResources.ProgressMinutes : MainResources.ProgressMinute;
+                lblMeasure = _remainingProcessingTime.Hours > 1 ? MainResources.ProgressHours : MainResources.ProgressHour;
+                oppMeasure = _remainingProcessingTime.Minutes > 1 ? MainResources.ProgressMinutes : MainResources.ProgressMinute;
 
-                description = string.Format(multi, _isProcessingTimeSpan.Hours, lblMeasure, _isProcessingTimeSpan.Minutes, oppMeasure);
+                description = string.Format(multi, _remainingProcessingTime.Hours, lblMeasure, _remainingProcessingTime.Minutes, oppMeasure);
             }
-            else if (_isProcessingTimeSpan.Hours > 0 && _isProcessingTimeSpan.Minutes == 0)
+            else if (_remainingProcessingTime.Hours > 0 && _remainingProcessingTime.Minutes == 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Hours > 1 ? MainResources.ProgressHours : MainResources.ProgressHour;
+                lblMeasure = _remainingProcessingTime.Hours > 1 ? MainResources.ProgressHours : MainResources.ProgressHour;
 
-                description = string.Format(single, _isProcessingTimeSpan.Hours, lblMeasure);
+                description = string.Format(single, _remainingProcessingTime.Hours, lblMeasure);
             }
-            else if (_isProcessingTimeSpan.Minutes > 0 && _isProcessingTimeSpan.Seconds > 0)
+            else if (_remainingProcessingTime.Minutes > 0 && _remainingProcessingTime.Seconds > 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Minutes > 1 ? MainResources.ProgressMinutes : MainResources.ProgressMinute;
-                oppMeasure = _isProcessingTimeSpan.Seconds > 1 ? MainResources.ProgressSeconds : MainResources.ProgressSecond;
+                lblMeasure = _remainingProcessingTime.Minutes > 1 ? MainResources.ProgressMinutes : MainResources.ProgressMinute;
+                oppMeasure = _remainingProcessingTime.Seconds > 1 ? MainResources.ProgressSeconds : MainResources.ProgressSecond;
 
-                description = string.Format(multi, _isProcessingTimeSpan.Minutes, lblMeasure, _isProcessingTimeSpan.Seconds, oppMeasure);
+                description = string.Format(multi, _remainingProcessingTime.Minutes, lblMeasure, _remainingProcessingTime.Seconds, oppMeasure);
             }
-            else if (_isProcessingTimeSpan.Minutes > 0 && _isProcessingTimeSpan.Seconds == 0)
+            else if (_remainingProcessingTime.Minutes > 0 && _remainingProcessingTime.Seconds == 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Minutes > 1 ? MainResources.ProgressMinutes : MainResources.ProgressMinute;
+                lblMeasure = _remainingProcessingTime.Minutes > 1 ? MainResources.ProgressMinutes : MainResources.ProgressMinute;
 
-                description = string.Format(single, _isProcessingTimeSpan.Minutes, lblMeasure);
+                description = string.Format(single, _remainingProcessingTime.Minutes, lblMeasure);
             }
-            else if (_isProcessingTimeSpan.Seconds > 0)
+            else if (_remainingProcessingTime.Seconds > 0)
             {
-                lblMeasure = _isProcessingTimeSpan.Seconds > 1 ? MainResources.ProgressSeconds : MainResources.ProgressSecond;
+                lblMeasure = _remainingProcessingTime.Seconds > 1 ? MainResources.ProgressSeconds : MainResources.ProgressSecond;
 
-                description = string.Format(single, _isProcessingTimeSpan.Seconds, lblMeasure);
+                description = string.Format(single, _remainingProcessingTime.Seconds, lblMeasure);
             }
             else
             {
