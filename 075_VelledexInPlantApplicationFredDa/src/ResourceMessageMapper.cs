@@ -145,11 +145,11 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
             switch (code)
             {
-                case "40401":
+                case Common.Helpers.ApplicationConstants.PlatformServiceGeneralErrorCode:
                     return LanguageResources.MainResources.StartUpConnectionErrorMessage;
-                case "23502":
+                case Common.Helpers.ApplicationConstants.DdImportInvalidFiles:
                     return LanguageResources.MainResources.DdImportInvalidSelectedFiles;
-                case "23531":
+                case Common.Helpers.ApplicationConstants.DdImportUnsupportedFdi:
                     return LanguageResources.MainResources.DdImportUnsupportedFdi;
                 default:
                     matched = false;
