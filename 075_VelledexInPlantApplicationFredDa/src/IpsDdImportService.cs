@@ -104,7 +104,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             {
                 var retVal = (DeviceInfo) reply.StatusData;
 
-                Common.Interfaces.Models.DeviceInfo dt = new Common.Interfaces.Models.DeviceInfo
+                Common.Interfaces.Models.DeviceInfo fredDeviceInfo = new Common.Interfaces.Models.DeviceInfo
                 {
                     DdFiles = new List<string>(retVal.DdFiles),
                     DeviceName = retVal.DeviceName,
@@ -119,7 +119,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                 return new ServiceRequestResult
                 {
                     RequestState = ServiceRequestState.Completed,
-                    ResultContainer = dt
+                    ResultContainer = fredDeviceInfo
                 };
             }
             else
