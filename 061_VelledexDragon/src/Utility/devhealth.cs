@@ -169,10 +169,10 @@ namespace Velledex.Dragon.Utility
             // With isBlockingCall false, Run returns and releases the lock as soon as the process
             // starts, so the lock then covers only unpacking and launch. Disposing the Process
             // object does not stop the tool.
-            using (var psi = Process.Start(ExePath, args.ToString()))
+            using (var process = Process.Start(ExePath, args.ToString()))
             {
                 if (isBlockingCall)
-                    psi.WaitForExit();
+                    process.WaitForExit();
             }
         }
 
