@@ -28,10 +28,10 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
         /// The supplied service is held for the object's lifetime and its change event is
         /// subscribed here.
         /// </summary>
-        public IpsConnectionService(IConnectionService connectedPlatforms)
+        public IpsConnectionService(IConnectionService connectionService)
         {
-            _connectedPlatforms = connectedPlatforms;
-            _connectedPlatforms.CsConnectedPlatformsListChanged += OnConnectedPlatformsListChanged;
+            _connectionService = connectionService;
+            _connectionService.CsConnectedPlatformsListChanged += OnConnectedPlatformsListChanged;
             // The list is built once at construction through the same path the change event uses,
             // with null sender and payload.
             OnConnectedPlatformsListChanged(null, null);
@@ -52,7 +52,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
             try
             {
-                var connectedPlatforms = _connectedPlatforms.GetConnectedPlatformsAsync().ToList();
+                var connectedPlatforms = _connectionService.GetConnectedPlatformsAsync().ToList();
                 // The method runs synchronously despite its name. Any exception here, including an
                 // unknown connection type, is placed on the returned task rather than thrown, so
                 // callers only see it when they await.
@@ -112,7 +112,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
             List<IPlatform> platforms = new List<IPlatform>();
             // The event payload is ignored and the list is re-read from the service, so the null
             // arguments passed from the constructor are harmless.
-            var connectedPlatforms = _connectedPlatforms.GetConnectedPlatformsAsync().ToList();
+            var connectedPlatforms = _connectionService.GetConnectedPlatformsAsync().ToList();
             foreach (PlatformInformation connectedPlatform in connectedPlatforms)
             {
                 platforms.Add(new DragonProduct
@@ -181,7 +181,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
         #endregion
 
         #region Private Variables
-        private IConnectionService _connectedPlatforms;
+        private IConnectionService _connectionService;
 
         #endregion
     }
