@@ -962,7 +962,6 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                 };
                     }
 
-                // SP1 - Export contents v2
                 case "EuExportContents":
                     {
                         var dataContents = new List<Velledex.InPlant.Common.DataTransferObjects.Content>();
@@ -2965,7 +2964,6 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                     break;
 
-                // SP1 - Export contents v2
                 case "EuExportContents":
                     {
                         var result = (ExportContentsOrchestratorResult)orchResult;
