@@ -62,8 +62,8 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
 
          var notificationMmfName = string.Format("MMF_CON_NTF_{0}", appId);
 
-         var notificationDataSender = new MmfDataReceiver(notificationMmfName);
-         _notifObjectReceiver = new BinaryObjectReceiver(notificationDataSender);
+         var notificationDataReceiver = new MmfDataReceiver(notificationMmfName);
+         _notifObjectReceiver = new BinaryObjectReceiver(notificationDataReceiver);
          // Subscribed at construction, so reports can arrive even before Connect, once the service
          // knows this app id.
          _notifObjectReceiver.SubscribeForDataReceiving(NotificationCallback);
