@@ -46,9 +46,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
 
       // The size passed on here may be the override set above instead of the argument.
       IDataReceiver dataReceiver = _dataReceiverFactory.Create(receiverName, receiverSize);
-      var objectReceiver = new BinaryObjectReceiver(dataReceiver);
-
-      return objectReceiver;
+      return new BinaryObjectReceiver(dataReceiver);
     }
   }
 }

@@ -44,9 +44,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
       }
 
       IDataSender dataSender = _dataSenderFactory.Create(receiverName, receiverBufferSize);
-      var objectSender = new BinaryObjectSender(dataSender);
-
-      return objectSender;
+      return new BinaryObjectSender(dataSender);
     }
   }
 }

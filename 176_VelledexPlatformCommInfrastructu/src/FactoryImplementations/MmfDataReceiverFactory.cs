@@ -23,8 +23,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
       }
 
       // The receiver name must match the name the sender side uses for the same channel.
-      var dataSender = new MmfDataReceiver(receiverName);
-      return dataSender;
+      return new MmfDataReceiver(receiverName);
     }
   }
 }

@@ -23,8 +23,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
       }
 
       // The name picks the shared-memory channel, so it must match the receiver's name exactly.
-      var dataSender = new MmfDataSender(receiverName);
-      return dataSender;
+      return new MmfDataSender(receiverName);
     }
   }
 }

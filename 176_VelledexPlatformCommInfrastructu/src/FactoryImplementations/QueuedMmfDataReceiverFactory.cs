@@ -28,8 +28,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
       }
 
       // Every receiver made by this factory feeds the shared queue processor above.
-      var dataSender = new QueuedMmfDataReceiver(receiverName, _callbackQueueProcessor);
-      return dataSender;
+      return new QueuedMmfDataReceiver(receiverName, _callbackQueueProcessor);
     }
   }
 }

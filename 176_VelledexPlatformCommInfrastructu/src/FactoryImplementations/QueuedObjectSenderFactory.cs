@@ -34,8 +34,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
     /// <param name="receiverBufferSize">Maximum size of the message that can be transferred using this IObjectSender instance.</param>
     /// <returns>An IObjectSender instance.</returns>
     public IObjectSender Create(string receiverName, int receiverBufferSize) {
-      var objectSender = new QueuedObjectSender(_objectSenderFactory.Create(receiverName, receiverBufferSize), _queuedLock);
-      return objectSender;
+      return new QueuedObjectSender(_objectSenderFactory.Create(receiverName, receiverBufferSize), _queuedLock);
     }
   }
 }
