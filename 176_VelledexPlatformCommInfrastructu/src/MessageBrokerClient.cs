@@ -48,10 +48,10 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common {
 
       // Both sizes must match the broker-side receivers: 826400 for messages, 4096 for
       // registrations.
-      const int messageSendreSize = 826400;
+      const int messageSenderSize = 826400;
       // Messages and registrations go to the broker's channels, named after the broker app id.
       string messageSenderName = string.Format("MMF_MSG_MSG_{0}", messageBrokerAppId);
-      _messageSender = objectSenderFactory.Create(messageSenderName, messageSendreSize);
+      _messageSender = objectSenderFactory.Create(messageSenderName, messageSenderSize);
 
       const int regInfoSenderSize = 4096;
       string regInfoSenderName = string.Format("MMF_MSG_REG_{0}", messageBrokerAppId);

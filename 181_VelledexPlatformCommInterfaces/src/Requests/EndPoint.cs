@@ -54,8 +54,8 @@ namespace Velledex.PlatformComm.Interfaces.Requests
             // Missing parts show as "<NOT_SET>". For example, an endpoint for application LDT on
             // platform P1 prints "'LDT' at 'P1'".
             var appStr = Application != null ? Application.Id : "<NOT_SET>";
-            var platfomStr = Platform != null ? Platform.Id : "<NOT_SET>";
-            var text = string.Format("'{0}' at '{1}'", appStr, platfomStr);
+            var platformStr = Platform != null ? Platform.Id : "<NOT_SET>";
+            var text = string.Format("'{0}' at '{1}'", appStr, platformStr);
             return text;
         }
         #endregion

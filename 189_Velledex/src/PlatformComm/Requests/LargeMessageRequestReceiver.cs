@@ -258,13 +258,13 @@ namespace Velledex.PlatformComm.Requests
             var requestSourcePlatformName = requestSpecifier.ResponseEndPoint.Platform.Id;
             // The source folder is worked out from the sender's platform type and the target
             // folder from the local platform type, since the two folders can differ.
-            var origladLocation           = Helper.LargeMessageTransfersLocation(requestSpecifier.PlatformType);
+            var sourceFolder              = Helper.LargeMessageTransfersLocation(requestSpecifier.PlatformType);
 
             var localPlatformInfo = Helper.GetLocalPlatformInfo();
             var folder = Helper.LargeMessageTransfersLocation(localPlatformInfo.PlatformType);
 
             var fileName =  string.Format("{0}_Request.plcmlmf", requestSpecifier.Id);            
-            var firPath  = Path.Combine(origladLocation, fileName);
+            var sourceFilePath = Path.Combine(sourceFolder, fileName);
             
             if (requestSourcePlatformName != PlatformManager.LocalPlatformName)
             {
@@ -279,7 +279,7 @@ namespace Velledex.PlatformComm.Requests
                     
                     var transferSpecifier =
                         LargeDataTransferSpecifierBuilder.Build(
-                            firPath,                         
+                            sourceFilePath,                         
                             requestSourcePlatformName,
                             PlatformManager.LocalPlatformName,
                             folder);

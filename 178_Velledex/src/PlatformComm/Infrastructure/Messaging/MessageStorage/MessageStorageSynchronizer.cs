@@ -37,8 +37,6 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
       if (ramStorageSource == null) throw new ArgumentNullException("ramStorageSource");
       if (ramStorageDestination == null) throw new ArgumentNullException("ramStorageDestination");
 
-      var sps = persistentStorageSource;
-
       _persistentStorageDestination = persistentStorageDestination;
       _ramStorageSource = ramStorageSource;
       _ramStorageDestination = ramStorageDestination;
@@ -47,10 +45,10 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
       // The whole durable store is read during construction, by the id of every header. ToList
       // forces the read to finish before any insert, so a failing read leaves the RAM store
       // untouched.
-      var l = sps.GetMessages(sps.GetHeaders().Select(h => h.Id)).ToList();
+      var savedMessages = persistentStorageSource.GetMessages(persistentStorageSource.GetHeaders().Select(h => h.Id)).ToList();
       // Each saved message is passed to the RAM destination with the flag set to true. An empty
       // durable store inserts nothing.
-      l.ForEach(m => _ramStorageDestination.Insert(m, true));
+      savedMessages.ForEach(m => _ramStorageDestination.Insert(m, true));
       
     }
 

@@ -679,10 +679,10 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
 
       // The blob column wins whenever it is not null. Otherwise the string column is used, which
       // is DBNull if the header has no body row.
-      var boby = reader[ "BodyBlob" ];
-      if( !( boby is DBNull ) )
+      var body = reader[ "BodyBlob" ];
+      if( !( body is DBNull ) )
       {
-        message.Body = boby;
+        message.Body = body;
       }
       else
       {

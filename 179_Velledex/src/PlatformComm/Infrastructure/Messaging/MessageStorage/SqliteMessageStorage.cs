@@ -174,13 +174,13 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
                             command.ExecuteNonQuery();
                         }
 
-                        var spql = string.Format("SELECT COUNT(*) FROM {0} WHERE Id = @Id", HeadersTableName);
+                        var sql = string.Format("SELECT COUNT(*) FROM {0} WHERE Id = @Id", HeadersTableName);
                         // Messages whose Id is already stored are skipped, not updated; a
                         // duplicate Id later in the same batch is skipped too, because the earlier
                         // insert is visible inside the transaction.
                         foreach (var item in list)
                         {
-                            using (var command = SqliteConnection.Create(spql, connection))
+                            using (var command = SqliteConnection.Create(sql, connection))
                             {
                                 command.Parameters.Add(SqliteConnection.Create("@Id", item.Header.Id));
 
