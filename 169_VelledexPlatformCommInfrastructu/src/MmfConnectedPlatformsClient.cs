@@ -129,7 +129,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
             // (because it won't know we've disconnected) but ignore all exceptions.
          }
 
-         ((IDisposable)_notifObjectReceiver).Dispose();
+         _notifObjectReceiver.Dispose();
       }
 
       private void NotificationCallback(object instance)

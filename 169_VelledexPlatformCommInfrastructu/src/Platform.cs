@@ -255,7 +255,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Platforms
                     // The rejected channel is disposed on the thread pool, so the dispose does not
                     // run inside this synchronized section. The exception is thrown right after
                     // the work is queued.
-                    ThreadPool.QueueUserWorkItem( (s) => ( (INamedChannel)namedChannel ).Dispose() );
+                    ThreadPool.QueueUserWorkItem( (s) => namedChannel.Dispose() );
                     throw new InvalidOperationException( msg );
                 }
                 _channels.Add( namedChannel );
