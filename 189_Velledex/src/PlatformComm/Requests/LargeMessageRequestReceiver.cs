@@ -123,7 +123,7 @@ namespace Velledex.PlatformComm.Requests
 
             // Replies whose serialized form is under 500000 bytes go as a normal message; anything
             // at or above that size goes through a file.
-            if (size < 500000)
+            if (size < Interfaces.LargeMessage.Constants.MaxMessageBasedDataSize)
             {
                 SendResponse(requestId, status, data);
             }

@@ -123,7 +123,7 @@ namespace Velledex.PlatformComm.Requests
             Log.Trace("LargeMessageSendResponse serialized size {0}", size);
             // The threshold is 500000 serialized bytes; a result of exactly that size goes through
             // the file path.
-            if (size < 500000)
+            if (size < Interfaces.LargeMessage.Constants.MaxMessageBasedDataSize)
             {
                 Log.Trace("LargeMessageSendResponse is using regular response");
                 SendResponse(requestId, status, data);

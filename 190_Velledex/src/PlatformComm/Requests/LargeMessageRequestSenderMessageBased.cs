@@ -66,7 +66,7 @@ namespace Velledex.PlatformComm.Requests
             // Counts the characters of the serialized string, not encoded bytes.
             int size = s.Length;
             Log.Trace("BeginLargeMessageRequest After serialize. size = {0}", size);
-            if (size > 500000L)
+            if (size > Interfaces.LargeMessage.Constants.MaxMessageBasedDataSize)
             {
                 Log.Trace("BeginLargeMessageRequest is using file based request");
 

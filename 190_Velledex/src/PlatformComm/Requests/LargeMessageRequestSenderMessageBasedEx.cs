@@ -72,7 +72,7 @@ namespace Velledex.PlatformComm.Requests
             // Above 500000 characters of serialized text the payload goes to a file and only an
             // empty TTopicData is sent, flagged by the FILEBASED_MESSAGE tag; the receiver must
             // recognise that tag to load the real data.
-            if (length > 500000)
+            if (length > Interfaces.LargeMessage.Constants.MaxMessageBasedDataSize)
             {
                 PlatformInfo localInfo = Helper.GetLocalPlatformInfo();
                 LargeMessageRequestSenderFileBased<TTopicData>.WriteToFile(localInfo, requestData, _localEndPoint);
