@@ -19,12 +19,10 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Session
 
         public IDataTransferSession Create(string sessionId, string workingFolder, DateTime creationDate, string sourceServer, string sourceApp)
         {
-            var session = new FileDataTransferSession(workingFolder, sessionId, creationDate, sourceServer, sourceApp, _diskSpaceLimit)
+            return new FileDataTransferSession(workingFolder, sessionId, creationDate, sourceServer, sourceApp, _diskSpaceLimit)
                               {
                                   ParentDatabase = ParentDatabase
                               };
-
-            return session;
         }
 
         /// <summary>

@@ -26,9 +26,7 @@ namespace Velledex.PlatformComm.Interfaces.LargeDataTransfer
             var topicData = new TopicData<TransferTopicData>(data);
 
             // A transfer request uses guaranteed delivery.
-            var request = new RequestSpecifier<TransferTopicData>(topic, topicData, receiver, new UserContext()) { DeliveryType = RequestDeliveryType.Guaranteed };
-
-            return request;
+            return new RequestSpecifier<TransferTopicData>(topic, topicData, receiver, new UserContext()) { DeliveryType = RequestDeliveryType.Guaranteed };
         }
 
         public static RequestSpecifier<TransferTopicData> Build(string fileName, string destinationPlatform)

@@ -16,9 +16,7 @@ namespace Velledex.PlatformComm.Interfaces.LargeDataTransfer
             var topicData = new TopicData<StatusTopicData>(data);
 
             // A status query uses non-guaranteed delivery, unlike a transfer request.
-            var request = new RequestSpecifier<StatusTopicData>(topic, topicData, receiver, new UserContext()) { DeliveryType = RequestDeliveryType.NotGuaranteed };
-
-            return request;
+            return new RequestSpecifier<StatusTopicData>(topic, topicData, receiver, new UserContext()) { DeliveryType = RequestDeliveryType.NotGuaranteed };
         }
 
         #endregion

@@ -55,8 +55,7 @@ namespace Velledex.PlatformComm.Interfaces.Requests
             // platform P1 prints "'LDT' at 'P1'".
             var appStr = Application != null ? Application.Id : "<NOT_SET>";
             var platformStr = Platform != null ? Platform.Id : "<NOT_SET>";
-            var text = string.Format("'{0}' at '{1}'", appStr, platformStr);
-            return text;
+            return string.Format("'{0}' at '{1}'", appStr, platformStr);
         }
         #endregion
 

@@ -113,8 +113,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
             var endpoint = new EndPoint(new PlatformId(platform), new ApplicationId("LDT_SERVER_RECEIVER"));
             var requestData = new TopicData<LdtItem>(item);
 
-            var specifier =
-                new RequestSpecifier<LdtItem>(
+            return new RequestSpecifier<LdtItem>(
                     new Topic<string>(topicName),
                     requestData,
                     endpoint,
@@ -122,8 +121,6 @@ namespace Velledex.PlatformComm.LargeDataTransfer
                 {
                     DeliveryType = RequestDeliveryType.PublishSubscribe
                 };
-
-            return specifier;
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Velledex.PlatformComm.Requests
                 File.Delete(filePath);
             }
 
-            TransferResultToFileResult transferResultToFileResult = new TransferResultToFileResult()
+            return new TransferResultToFileResult()
             {
                 Status = returnStatus,
                 LargeMessageFileHeader = new LargeMessageFileHeader()
@@ -71,8 +71,6 @@ namespace Velledex.PlatformComm.Requests
                     LargeMessageFilename = largeMessageFilename
                 },
             };
-
-            return transferResultToFileResult;
         }
         #endregion
     }

@@ -437,7 +437,7 @@ namespace Velledex.PlatformComm.Requests
 
         private static IMessage CreateManagementMessage(string taskNamePostfix, RequestSpecifier<TTopicData> requestSpecifier)
         {
-            Message message = new Message
+            return new Message
                                   {
                                       Header = new MessageHeader
                                                    {
@@ -483,7 +483,6 @@ namespace Velledex.PlatformComm.Requests
                                           Serializer.Serialize(
                                               requestSpecifier.Id)
                                   };
-            return message;
         }
 
         private void HandleRequestStateChanged(AsyncOperationState state)

@@ -420,7 +420,7 @@ namespace Velledex.PlatformComm.Requests
         /// </returns>
         private static IMessage CreateManagementMessage(string taskNamePostfix, RequestSpecifier<TTopicData> requestSpecifier)
         {
-            var message = new Message
+            return new Message
             {
                 Header = new MessageHeader
                 {
@@ -431,8 +431,6 @@ namespace Velledex.PlatformComm.Requests
                 },
                 Body = Serializer.Serialize(requestSpecifier.Id)
             };
-
-            return message;
         }
 
         /// <summary>

@@ -164,8 +164,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
             // its files in the extract folder.
             var fileItems = GetFileItems(extractFolder);
 
-            DevicePackage devicePackage = new DevicePackage(manifest, packageCertificate, fileItems);
-            return devicePackage;
+            return new DevicePackage(manifest, packageCertificate, fileItems);
         }
 
         /// <summary>

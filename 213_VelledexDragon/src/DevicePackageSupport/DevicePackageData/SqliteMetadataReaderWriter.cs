@@ -985,8 +985,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 LEFT OUTER JOIN {4} dic ON m.ManifestId = dic.ManifestId";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, FileItemsTableName, DeviceInfosTableName, DictionaryInfosTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText);
-            return manifests;
+            return ReadInternal(cmdText);
         }
 
         public IEnumerable<DevicePackageManifest> ReadDictionaries()
@@ -999,8 +998,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 INNER JOIN {3} f ON m.ManifestId = f.ManifestId";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, DictionaryInfosTableName, FileItemsTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText);
-            return manifests;
+            return ReadInternal(cmdText);
         }
 
         public IEnumerable<DevicePackageManifest> ReadDictionaries(DdProtocol protocol)
@@ -1013,9 +1011,8 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 WHERE dic.DictionaryProtocol = @DictionaryProtocol";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, DictionaryInfosTableName, FileItemsTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText,
+            return ReadInternal(cmdText,
                 SqliteConnection.Create("@DictionaryProtocol", (long)protocol));
-            return manifests;
         }
 
         public IEnumerable<DevicePackageManifest> ReadDevices()
@@ -1028,8 +1025,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 INNER JOIN {3} f ON m.ManifestId = f.ManifestId";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, DeviceInfosTableName, FileItemsTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText);
-            return manifests;
+            return ReadInternal(cmdText);
         }
 
         public IEnumerable<DevicePackageManifest> ReadDevices(DdProtocol protocol)
@@ -1043,9 +1039,8 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 dev.DeviceProtocol = @DeviceProtocol";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, DeviceInfosTableName, FileItemsTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText,
+            return ReadInternal(cmdText,
                 SqliteConnection.Create("@DeviceProtocol", (long)protocol));
-            return manifests;
         }
 
         public IEnumerable<DevicePackageManifest> ReadDevices(DdProtocol protocol, string manufacturerName)
@@ -1063,10 +1058,9 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 dev.ManufacturerName = @ManufacturerName";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, DeviceInfosTableName, FileItemsTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText,
+            return ReadInternal(cmdText,
                 SqliteConnection.Create("@DeviceProtocol", (long)protocol),
                 SqliteConnection.Create("@ManufacturerName", manufacturerName));
-            return manifests;
         }
 
         public IEnumerable<DevicePackageManifest> ReadDevices(DdProtocol protocol, string manufacturerName,
@@ -1085,11 +1079,10 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 dev.DeviceName = @DeviceName";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 AuthorInfosTableName, DeviceInfosTableName, FileItemsTableName);
-            IEnumerable<DevicePackageManifest> manifests = ReadInternal(cmdText,
+            return ReadInternal(cmdText,
                 SqliteConnection.Create("@DeviceProtocol", (long)protocol),
                 SqliteConnection.Create("@ManufacturerName", manufacturerName),
                 SqliteConnection.Create("@DeviceName", deviceName));
-            return manifests;
         }
 
         public IEnumerable<DeviceInstallationInfo> ReadInstalledDevices()
@@ -1104,9 +1097,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
 				LEFT OUTER JOIN {3} dic ON m.ManifestId = dic.ManifestId";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 InstallationInfoTableName, DeviceInfosTableName, DictionaryInfosTableName);
-            IEnumerable<DeviceInstallationInfo> deviceInstallationInfos =
-                ReadInternalDeviceInstallationInfos(cmdText);
-            return deviceInstallationInfos;
+            return ReadInternalDeviceInstallationInfos(cmdText);
         }
 
         public IEnumerable<DeviceInstallationInfo> ReadInstalledDevices(string packageName)
@@ -1123,10 +1114,8 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
                 WHERE m.PackageName = @DevicePackageName";
             string cmdText = string.Format(CultureInfo.InvariantCulture, cmdTextTemplate, ManifestsTableName,
                 InstallationInfoTableName, DeviceInfosTableName, DictionaryInfosTableName);
-            IEnumerable<DeviceInstallationInfo> deviceInstallationInfos =
-                ReadInternalDeviceInstallationInfos(cmdText,
+            return ReadInternalDeviceInstallationInfos(cmdText,
                 SqliteConnection.Create("@DevicePackageName", packageName));
-            return deviceInstallationInfos;
         }
 
         public void Insert(DevicePackageManifest manifest)

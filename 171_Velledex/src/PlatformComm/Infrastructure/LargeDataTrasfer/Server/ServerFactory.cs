@@ -22,8 +22,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Server
             // Each server gets its own file system storage rooted at path. The server owns it and
             // disposes it in its Dispose, so it must not be shared between servers.
             var fileSystemStorage = new FileSystemStorage(path);
-            var server = new LargeDataTransferServer(serverApplicationName, fileSystemStorage, messageBroker, maxTotalBufferSize);
-            return server;
+            return new LargeDataTransferServer(serverApplicationName, fileSystemStorage, messageBroker, maxTotalBufferSize);
         }
     }
 }

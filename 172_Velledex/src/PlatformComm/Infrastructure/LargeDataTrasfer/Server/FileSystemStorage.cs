@@ -68,8 +68,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Server
         }
         private FileInfo FindRequestedFile(string dataItemId)
         {
-            FileInfo requestedfile = new FileInfo(GetFullName(dataItemId));
-            return requestedfile;
+            return new FileInfo(GetFullName(dataItemId));
         }
         private string GetFullName(string dataItemId)
         {

@@ -721,7 +721,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
 
       var size = (int) reader[ "Size" ];
 
-      var header = new MessageHeader
+      return new MessageHeader
                    {
                      Id = id,
                      CorrelationId = correlationId,
@@ -751,8 +751,6 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
                      EncryptionType = encryptionType,
                      Size = size
                    };
-
-      return header;
     }
 
     private static string AddIdParameters( DbCommand cmd, IEnumerable<string> input )

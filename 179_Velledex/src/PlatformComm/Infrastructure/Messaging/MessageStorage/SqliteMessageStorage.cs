@@ -482,8 +482,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.MessageStorage
             {
                 try
                 {
-                    TResult result = func.Invoke();
-                    return result;
+                    return func.Invoke();
                 }
                 catch (Exception ex)
                 {
