@@ -83,12 +83,12 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
             {
                 foreach (var content in _tempContentRegistry.GetContents())
                 {
-                    var temp = contents.FirstOrDefault(c => c.Id.Equals(content.Id));
+                    var registeredContent = contents.FirstOrDefault(c => c.Id.Equals(content.Id));
                     // A temp entry replaces the registered content with its id, or stands in for
                     // a content unregistered while the change is pending, so it is still reported.
-                    if (temp != null)
+                    if (registeredContent != null)
                     {
-                        contents.Remove(temp);
+                        contents.Remove(registeredContent);
                     }
                     // A temp entry whose manifest name is the empty-content flag hides the content
                     // entirely; any other temp entry replaces the registered one, so on WinCE the
@@ -210,13 +210,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                 {
                     // The registered entry is read before RemoveContent below; reordering these
                     // steps would leave nothing to copy into the temp registry.
-                    var temp = _contentRegistry.GetContents()
+                    var registeredContent = _contentRegistry.GetContents()
                         .FirstOrDefault(c => c.Id.Equals(content.Id));
-                    if (temp != null)
+                    if (registeredContent != null)
                     {
                         // Keeping the removed entry in the temp registry lets Enumerate and
                         // GetInfo still report it on WinCE while the removal is pending.
-                        _tempContentRegistry.AddContent(temp);
+                        _tempContentRegistry.AddContent(registeredContent);
                     }
                 }
             }
