@@ -54,7 +54,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
         /// <summary>
         /// Suspended session drivers.
         /// </summary>
-        private readonly List<IDataTransferSessionDriver> _suspendedSessiongDrivers = new List<IDataTransferSessionDriver>();
+        private readonly List<IDataTransferSessionDriver> _suspendedSessionDrivers = new List<IDataTransferSessionDriver>();
 
         /// <summary>
         /// Session drivers paused by the user (a subset of the suspended session drivers).
@@ -161,7 +161,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 }
 
                 _sessionDrivers.Clear();
-                _suspendedSessiongDrivers.Clear();
+                _suspendedSessionDrivers.Clear();
                 _userPausedSessionDrivers.Clear();
 
                 // The protocol events source is owned and disposed here, so it cannot be shared
@@ -299,9 +299,9 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 // suspended ones. For example, with a limit of 2 and three drivers of which one is
                 // suspended, two are running, so the new driver joins the queue instead of
                 // starting.
-                if (_allowedSessionsCount != 0 && _sessionDrivers.Except(_suspendedSessiongDrivers).Count() == _allowedSessionsCount)
+                if (_allowedSessionsCount != 0 && _sessionDrivers.Except(_suspendedSessionDrivers).Count() == _allowedSessionsCount)
                 {
-                    _suspendedSessiongDrivers.Add(driver);
+                    _suspendedSessionDrivers.Add(driver);
                     suspendSession = true;
                 }
 
@@ -346,9 +346,9 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
 
                 // The check keeps a driver from appearing twice in the suspended list. A duplicate
                 // would need two removals before it counted as running again.
-                if (!_suspendedSessiongDrivers.Contains(driver))
+                if (!_suspendedSessionDrivers.Contains(driver))
                 {
-                    _suspendedSessiongDrivers.Add(driver);
+                    _suspendedSessionDrivers.Add(driver);
                 }
 
                 if (!_userPausedSessionDrivers.Contains(driver))
@@ -397,7 +397,7 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 {
                     // Builds the running set as all drivers minus the suspended ones, kept in the
                     // order they were added.
-                    idTransfers = _sessionDrivers.Except(_suspendedSessiongDrivers).ToList();
+                    idTransfers = _sessionDrivers.Except(_suspendedSessionDrivers).ToList();
                     // A driver that is already running needs no slot. Otherwise, when the running
                     // set is full, the earliest-added running driver is moved to the suspended
                     // list to make room. For example, with a limit of 1, running A and suspended
@@ -405,13 +405,13 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                     if (!idTransfers.Contains(driver) && idTransfers.Count == _allowedSessionsCount)
                     {
                         firstId = idTransfers[0];
-                        _suspendedSessiongDrivers.Add(firstId);
+                        _suspendedSessionDrivers.Add(firstId);
                     }
                 }
 
                 // Remove does nothing when the driver was not suspended, so resuming a running
                 // session only calls ResumePaused on it.
-                _suspendedSessiongDrivers.Remove(driver);
+                _suspendedSessionDrivers.Remove(driver);
                 _userPausedSessionDrivers.Remove(driver);
             }
 
@@ -778,18 +778,18 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
             {
                 _sessionDrivers.Remove(driver);
 
-                _suspendedSessiongDrivers.Remove(driver);
+                _suspendedSessionDrivers.Remove(driver);
                 _userPausedSessionDrivers.Remove(driver);
                 // Promotes the oldest queued driver once the running count drops below the limit.
                 // With a limit of zero the test is never true, so suspended drivers are never
                 // resumed automatically and must be resumed through ResumeSession.
-                var queuedDriver = _suspendedSessiongDrivers.FirstOrDefault(d => !_userPausedSessionDrivers.Contains(d));
-                if (queuedDriver != null && _sessionDrivers.Except(_suspendedSessiongDrivers).Count() < _allowedSessionsCount)
+                var queuedDriver = _suspendedSessionDrivers.FirstOrDefault(d => !_userPausedSessionDrivers.Contains(d));
+                if (queuedDriver != null && _sessionDrivers.Except(_suspendedSessionDrivers).Count() < _allowedSessionsCount)
                 {
                     // The earliest queued driver not paused by the user is chosen, so queued
                     // sessions start in the order they were suspended.
                     nextDriver = queuedDriver;
-                    _suspendedSessiongDrivers.Remove(queuedDriver);
+                    _suspendedSessionDrivers.Remove(queuedDriver);
                 }
             }
 

@@ -26,7 +26,7 @@ namespace Velledex.PlatformComm.Requests
         {
             // The due time is 0, so the first expiry check runs immediately and then repeats every
             // 1000 ms, until DisposeInternal disposes the timer.
-            _timer = new Timer(CheckForExpiried,  null, 0, DeliveriesTrackingDelayMilliseconds);
+            _timer = new Timer(CheckForExpired,  null, 0, DeliveriesTrackingDelayMilliseconds);
         }
 
         #endregion
@@ -233,7 +233,7 @@ namespace Velledex.PlatformComm.Requests
 
         /// <summary>
         /// The timer is disposed while the lock is held. A callback that is already waiting can
-        /// still run CheckForExpiried once after this point.
+        /// still run CheckForExpired once after this point.
         /// </summary>
         protected internal override void DisposeInternal()
         {
@@ -506,7 +506,7 @@ namespace Velledex.PlatformComm.Requests
         /// <summary>
         /// The map entry is removed under the lock, but the AsyncResult is completed outside it.
         /// This keeps caller callbacks from running while _syncObject is held, except when the
-        /// caller is CheckForExpiried, which already holds the lock.
+        /// caller is CheckForExpired, which already holds the lock.
         /// </summary>
         private void CompleteAsyncResult(RequestId requestId, RequestResult<TTopicResult> result, Exception exception)
         {
@@ -596,7 +596,7 @@ namespace Velledex.PlatformComm.Requests
         /// locks are re-entrant on one thread. Expired entries are first copied to a list, because
         /// _requestDeliveries cannot be changed while it is being enumerated.
         /// </summary>
-        private void CheckForExpiried(object state)
+        private void CheckForExpired(object state)
         {
             List<ItemDelivery<AsyncResult<TTopicData, TTopicResult>>> expiredDeliveries;
 
