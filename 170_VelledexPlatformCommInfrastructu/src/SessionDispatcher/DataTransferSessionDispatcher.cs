@@ -382,8 +382,8 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
 
             EnsureNotDisposed();
 
-            IDataTransferSessionDriver driver, firstId = null;
-            List<IDataTransferSessionDriver> idTransfers;
+            IDataTransferSessionDriver driver, displacedDriver = null;
+            List<IDataTransferSessionDriver> runningDrivers;
             lock (_sessionDrivers)
             {
                 driver = _sessionDrivers.SingleOrDefault(d => d.DataId.Equals(dataId));
@@ -397,15 +397,15 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
                 {
                     // Builds the running set as all drivers minus the suspended ones, kept in the
                     // order they were added.
-                    idTransfers = _sessionDrivers.Except(_suspendedSessionDrivers).ToList();
+                    runningDrivers = _sessionDrivers.Except(_suspendedSessionDrivers).ToList();
                     // A driver that is already running needs no slot. Otherwise, when the running
                     // set is full, the earliest-added running driver is moved to the suspended
                     // list to make room. For example, with a limit of 1, running A and suspended
                     // B, resuming B suspends A.
-                    if (!idTransfers.Contains(driver) && idTransfers.Count == _allowedSessionsCount)
+                    if (!runningDrivers.Contains(driver) && runningDrivers.Count == _allowedSessionsCount)
                     {
-                        firstId = idTransfers[0];
-                        _suspendedSessionDrivers.Add(firstId);
+                        displacedDriver = runningDrivers[0];
+                        _suspendedSessionDrivers.Add(displacedDriver);
                     }
                 }
 
@@ -417,9 +417,9 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDispatche
 
             // The displaced driver is paused before the target is resumed, so the number of
             // running drivers never goes above the limit. Both calls run outside the lock.
-            if (firstId != null)
+            if (displacedDriver != null)
             {
-                firstId.Pause();
+                displacedDriver.Pause();
             }
 
             driver.ResumePaused();
