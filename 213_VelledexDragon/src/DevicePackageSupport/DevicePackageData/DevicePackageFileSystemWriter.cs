@@ -65,7 +65,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
             {
                 var itemFile = string.Format("{0}\\{1}", packageFileItem.FileItemSourcePath, packageFileItem.Filename);
                 // Add the dir, excluding the "..\..\DDPackages\ddPackageName\VendorDeviceFolder" part
-                var itemDir = SetDdPath(packageFileItem.FileItemSourcePath);
+                var itemDir = GetDdPath(packageFileItem.FileItemSourcePath);
                 // Files go under "DdFiles\<path after HART/FF>", which is the nesting GetFileItems
                 // expects when reading.
                 var itemDestinationDir = string.Format(@"DdFiles\{0}", itemDir);
@@ -101,7 +101,7 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
         /// Returns the tail of location starting at its last "HART" or "FF" segment. For example,
         /// "C:\P\HART\Vendor\Dev" gives "HART\Vendor\Dev" (cnt 16, so 15 characters kept).
         /// </summary>
-        private string SetDdPath(string location)
+        private string GetDdPath(string location)
         {
             string shorterLoc;
             string origLoc = location;
