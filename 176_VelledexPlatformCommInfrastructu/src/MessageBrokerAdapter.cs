@@ -47,14 +47,14 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common {
 
       // The broker's receiver sizes must match the sizes clients use on the other end: 826400 for
       // messages, 4096 for registrations.
-      const int receiverSize = 826400;
+      const int receiverSize = Constants.MainBufferSize;
       string messageReceiverName = string.Format("MMF_MSG_MSG_{0}", appId);
       _messageReceiver = objectReceiverFactory.Create(messageReceiverName, receiverSize);
       // Subscribing starts inside the constructor, so callbacks may run before
       // FinishInitialization is reached.
       _messageReceiver.SubscribeForDataReceiving(MessageCallback);
 
-      const int regInfoReceiverSize = 4096;
+      const int regInfoReceiverSize = Constants.RegistrationInfoBufferSize;
       string regInfoReceiverName = string.Format("MMF_MSG_REG_{0}", appId);
       _regInfoReceiver = objectReceiverFactory.Create(regInfoReceiverName, regInfoReceiverSize);
       _regInfoReceiver.SubscribeForDataReceiving(RegistrationInfoCallback);

@@ -48,16 +48,16 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common {
 
       // Both sizes must match the broker-side receivers: 826400 for messages, 4096 for
       // registrations.
-      const int messageSenderSize = 826400;
+      const int messageSenderSize = Constants.MainBufferSize;
       // Messages and registrations go to the broker's channels, named after the broker app id.
       string messageSenderName = string.Format("MMF_MSG_MSG_{0}", messageBrokerAppId);
       _messageSender = objectSenderFactory.Create(messageSenderName, messageSenderSize);
 
-      const int regInfoSenderSize = 4096;
+      const int regInfoSenderSize = Constants.RegistrationInfoBufferSize;
       string regInfoSenderName = string.Format("MMF_MSG_REG_{0}", messageBrokerAppId);
       _regInfoSender = objectSenderFactory.Create(regInfoSenderName, regInfoSenderSize);
 
-      const int notificationReceiverSize = 826400;
+      const int notificationReceiverSize = Constants.MainBufferSize;
       // Notifications arrive on a channel named after this client's own app id; the broker's
       // delegates send to that name.
       string notificationreceiverName = string.Format("MMF_MSG_NTF_{0}", appId);

@@ -37,7 +37,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
         throw new ArgumentException("The App ID cannot be empty", "appId");
       }
       // 826400 matches the size MessageBrokerClient gives its own notification receiver.
-      const int receiverSize = 826400;
+      const int receiverSize = Constants.MainBufferSize;
       // Received and delivered callbacks for one app id share the same notification channel; the
       // client tells them apart by the type of the data object.
       string objectSenderName = string.Format("MMF_MSG_NTF_{0}", appId);
@@ -58,7 +58,7 @@ namespace Velledex.PlatformComm.Infrastructure.Messaging.Common.FactoryImplement
       if (string.IsNullOrEmpty(appId)) {
         throw new ArgumentException("The App ID cannot be empty", "appId");
       }
-      const int receiverSize = 826400;
+      const int receiverSize = Constants.MainBufferSize;
       string objectSenderName = string.Format("MMF_MSG_NTF_{0}", appId);
       // A new sender is created on every registration, even when one already exists for this app
       // id.
