@@ -225,9 +225,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 {
                     if (result.Status.IsSuccessful && result.RegistrationFiles != null)
                     {
-                        var rg = result.RegistrationFiles;
-
-                        foreach (var registrationFile in rg)
+                        foreach (var registrationFile in result.RegistrationFiles)
                         {
                             // Only files for the requested ids are kept, even if the cache returns
                             // others.

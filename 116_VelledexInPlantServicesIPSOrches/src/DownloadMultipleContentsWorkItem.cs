@@ -31,8 +31,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
         {
             // The cast throws InvalidCastException when the orchestrator hands this item any other
             // specifier type.
-            var workitemResult = await ProcessInternalAsync((DownloadMultipleContentsWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
-            return workitemResult;
+            return await ProcessInternalAsync((DownloadMultipleContentsWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
         }
 
         private async Task<OrchestratorWorkItemResultBase> ProcessInternalAsync(DownloadMultipleContentsWorkItemSpecifier specifier,

@@ -76,24 +76,23 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
             // Send request
             var dordanorResponse = await dordanor.ProcessRequest(dordanorRequestSpecifier, cancellationToken, new Progress<DordanorRequestProgress>(ReportWorkItemProgress));
 
-            var dordanorStatus = dordanorResponse;
             var contents = new List<Content>();
             var files = new List<RegistrationFile>();
 
             // With no status, nothing from the response is read and the result holds empty arrays.
-            if (dordanorStatus.Status != null)
+            if (dordanorResponse.Status != null)
             {
-                statuses.Add(dordanorStatus.Status);
-                requestStatus = dordanorStatus.Status;
+                statuses.Add(dordanorResponse.Status);
+                requestStatus = dordanorResponse.Status;
 
-                if (dordanorStatus.Payload != null)
+                if (dordanorResponse.Payload != null)
                 {
                     // Map contents and add to results
-                    if (dordanorStatus.Payload.InstallBase.Contents.Count > 0)
+                    if (dordanorResponse.Payload.InstallBase.Contents.Count > 0)
                     {
                         // Only the Contents count is checked before this point, so an InstallBase
                         // of null would throw a NullReferenceException.
-                        contents.AddRange(OrchestratorMapper.MapContentImsToContents(dordanorStatus.Payload.InstallBase.Contents));
+                        contents.AddRange(OrchestratorMapper.MapContentImsToContents(dordanorResponse.Payload.InstallBase.Contents));
 
                         foreach (var content in contents)
                         {
@@ -108,12 +107,12 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                     }
 
                     // Add registration files to results
-                    var payloadFiles = ((DordanorGetContentResponsePayload)dordanorStatus.Payload).RegistrationFile;
+                    var payloadFiles = ((DordanorGetContentResponsePayload)dordanorResponse.Payload).RegistrationFile;
                     if (payloadFiles.Count > 0 && payloadFiles.Count > 0)
                     {
                         // The payload is cast here, so a response that is not an
                         // DordanorGetContentResponsePayload throws InvalidCastException.
-                        files.AddRange(((DordanorGetContentResponsePayload)dordanorStatus.Payload).RegistrationFile);
+                        files.AddRange(((DordanorGetContentResponsePayload)dordanorResponse.Payload).RegistrationFile);
                     }
                 }
             }

@@ -35,8 +35,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 
         public override async Task<OrchestratorWorkItemResultBase> ProcessAsync(OrchestratorWorkItemSpecifierBase specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)
         {
-            var result = await ProcessInternalAsync((GetPlatformRegistrationFileWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
-            return result;
+            return await ProcessInternalAsync((GetPlatformRegistrationFileWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
         }
 
         private async Task<OrchestratorWorkItemResultBase> ProcessInternalAsync(GetPlatformRegistrationFileWorkItemSpecifier specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)

@@ -49,8 +49,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
         /// <returns></returns>
         public async override Task<OrchestratorWorkItemResultBase> ProcessAsync(OrchestratorWorkItemSpecifierBase specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)
         {
-            var result = await ProcessInternalAsync((NotifyPlatformToInstallContentWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
-            return result;
+            return await ProcessInternalAsync((NotifyPlatformToInstallContentWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
         }
 
         private async Task<OrchestratorWorkItemResultBase> ProcessInternalAsync(NotifyPlatformToInstallContentWorkItemSpecifier specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)

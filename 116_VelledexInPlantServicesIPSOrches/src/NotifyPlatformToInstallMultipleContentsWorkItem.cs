@@ -33,8 +33,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
         #region Methods
         public async override Task<OrchestratorWorkItemResultBase> ProcessAsync(OrchestratorWorkItemSpecifierBase specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)
         {
-            var result = await ProcessInternalAsync((NotifyPlatformToInstallMultipleContentsWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
-            return result;
+            return await ProcessInternalAsync((NotifyPlatformToInstallMultipleContentsWorkItemSpecifier)specifier, userContext, cancellationToken, progress);
         }
 
         private async Task<OrchestratorWorkItemResultBase> ProcessInternalAsync(NotifyPlatformToInstallMultipleContentsWorkItemSpecifier specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)

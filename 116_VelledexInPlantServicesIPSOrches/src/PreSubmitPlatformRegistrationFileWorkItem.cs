@@ -58,13 +58,11 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
         {
             // The cast throws InvalidCastException if the orchestrator passes any other specifier
             // type.
-            var task = await this.ProcessInternalAsync(
+            return await this.ProcessInternalAsync(
                 (PreSubmitPlatformRegistrationFileWorkItemSpecifier) specifier,
                 userContext,
                 cancellationToken,
                 progress);
-
-            return task;
         }
 
         /// <summary>

@@ -62,9 +62,8 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 
             // Each progress update from the content service is passed to ReportWorkItemProgress
             // while the request runs.
-            DordanorResponse dordanorRequestResult = await dordanorRequestSender.ProcessRequest(req, cancellationToken, new Progress<DordanorRequestProgress>(ReportWorkItemProgress));
+            DordanorResponse response = await dordanorRequestSender.ProcessRequest(req, cancellationToken, new Progress<DordanorRequestProgress>(ReportWorkItemProgress));
 
-            DordanorResponse response = dordanorRequestResult;
             Velledex.InPlant.Common.Status.Status overallstatus = new Velledex.InPlant.Common.Status.Status(null, StatusType.Success, true);
 
             List<Content> contents = new List<Content>();
