@@ -184,12 +184,12 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 }
             }
 
-            var ret2 = new CheckUpdatesPerPlatformIdWorkItemResult();
-            ret2.Status = statusAll;
+            var workItemResult = new CheckUpdatesPerPlatformIdWorkItemResult();
+            workItemResult.Status = statusAll;
             // Duplicates with the same target, id, version and type are collapsed, and the first
             // occurrence is kept. This covers several platforms that resolve to one parent.
-            ret2.Contents = contents.GroupBy(x => new { x.TargetedPlatformId, x.Id, x.Version, x.ContentType }).Select(s => s.First()).ToArray();
-            return ret2;
+            workItemResult.Contents = contents.GroupBy(x => new { x.TargetedPlatformId, x.Id, x.Version, x.ContentType }).Select(s => s.First()).ToArray();
+            return workItemResult;
             #endregion
         }
 

@@ -65,20 +65,20 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                     PlatformId = pId
                 };
 
-                var t1 = pRegistrationSvc.GenerateRegistrationFileAsync(specifierToUse, cancellationToken, new Progress<RegistrationProgressResult>(ReportWorkItemProgress));
+                var registrationTask = pRegistrationSvc.GenerateRegistrationFileAsync(specifierToUse, cancellationToken, new Progress<RegistrationProgressResult>(ReportWorkItemProgress));
                 int timeOutInMs = OrchestratorConstants.Timeout.InstallBaseRequestTimeout;
                 // Whichever task finishes first wins. If the delay wins, the registration call is
                 // not cancelled and keeps running unobserved. If the token is cancelled, the delay
                 // task ends cancelled and also wins the race, so cancellation takes the "not in
                 // time" branch.
-                if ((await Task.WhenAny(t1, Task.Delay(timeOutInMs, cancellationToken))) == t1)
+                if ((await Task.WhenAny(registrationTask, Task.Delay(timeOutInMs, cancellationToken))) == registrationTask)
                 {
-                    // Reading Result here never blocks because t1 has already completed. A faulted
-                    // t1 throws an AggregateException, which the catch below logs as its innermost
+                    // Reading Result here never blocks because the task has already completed. A faulted
+                    // task throws an AggregateException, which the catch below logs as its innermost
                     // message.
-                    if (t1.Result.IsSuccessful && t1.Result.RegistrationFile != null)
+                    if (registrationTask.Result.IsSuccessful && registrationTask.Result.RegistrationFile != null)
                     {
-                        regFileResult = t1.Result.RegistrationFile;
+                        regFileResult = registrationTask.Result.RegistrationFile;
 
                         // Matching uses Contains, so any application whose Id includes either
                         // substring is retagged. An application with a null Id throws here and

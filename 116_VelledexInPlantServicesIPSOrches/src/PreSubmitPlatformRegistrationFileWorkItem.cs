@@ -121,7 +121,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                 {
                     // Each file gets its own install base mapped from that file, and each request
                     // carries exactly one file.
-                    var ri = OrchestratorMapper.MapRegistrationFileToRegistrationInformation(regFile);
+                    var registrationInformation = OrchestratorMapper.MapRegistrationFileToRegistrationInformation(regFile);
 
                     var dordanorRequestSpecifier = new DordanorRegisterComponentsRequestSpecifier
                     {
@@ -135,7 +135,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                         },
                         Payload = new DordanorRegisterComponentsRequestPayload
                         {
-                            InstallBase = ri,
+                            InstallBase = registrationInformation,
                             RegistrationFile = new List<RegistrationFile> { regFile }
                         }
                     };
