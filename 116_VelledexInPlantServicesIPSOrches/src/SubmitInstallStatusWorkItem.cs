@@ -83,7 +83,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
                     var registrationContent = Mapper.Map<Common.DataTransferObjects.Content, CmsContent>(content);
                     // Every reported package gets the same status value 4, whatever status it had
                     // on input.
-                    registrationContent.ContentStatus = 4;
+                    registrationContent.ContentStatus = (int)ContentStatus.Installed;
                     installBase.Contents.Add(registrationContent);
                 }
 

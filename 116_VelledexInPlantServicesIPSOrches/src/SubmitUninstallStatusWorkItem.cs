@@ -93,7 +93,7 @@ namespace Velledex.InPlant.Services.IPS.OrchestratorWorkItem
 
 			// Every reported content gets the same status code, overwriting whatever the new
 			// objects held.
-			registrationInformation.Contents.ForEach(cs => cs.ContentStatus = 8);
+			registrationInformation.Contents.ForEach(cs => cs.ContentStatus = (int)ContentStatus.Uninstalled);
 
 			DordanorContentdeliveryStatusRequestSpecifier requestSpecifier = new DordanorContentdeliveryStatusRequestSpecifier()
 			{
