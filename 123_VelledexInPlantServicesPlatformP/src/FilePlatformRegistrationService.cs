@@ -54,16 +54,16 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
                                 if (Directory.Exists(Path.Combine(fileLoc, spid)))
                                 {
                                     
-                                    foreach (var fileabc in Directory.GetFiles(Path.Combine(fileLoc, spid)))
+                                    foreach (var delayFile in Directory.GetFiles(Path.Combine(fileLoc, spid)))
                                     {
-                                        int timeabc = 0;
+                                        int delaySeconds = 0;
                                         // Names that are not integers leave the delay at 0, so
                                         // such files add no wait.
-                                        int.TryParse(Path.GetFileNameWithoutExtension(fileabc),out timeabc);
-                                        Console.WriteLine("Sleeping for " + timeabc + " seconds");
+                                        int.TryParse(Path.GetFileNameWithoutExtension(delayFile),out delaySeconds);
+                                        Console.WriteLine("Sleeping for " + delaySeconds + " seconds");
                                         // Delays add up: files named 2 and 3 give a 5 second wait
                                         // in total.
-                                        System.Threading.Thread.Sleep(timeabc * 1000);
+                                        System.Threading.Thread.Sleep(delaySeconds * 1000);
                                     }      
                                 }
 

@@ -19,13 +19,13 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
         /// One progress object is reused and reported again on every step, so receivers see the
         /// same instance change.
         /// </summary>
-        private RegistrationProgressResult _rpr;
+        private RegistrationProgressResult _progressResult;
         private double _dpercentProgress;
 
         public WmiPlatformRegistrationService()
         {
             _dpercentProgress = 0;
-            _rpr = new RegistrationProgressResult();
+            _progressResult = new RegistrationProgressResult();
         }
 
         public async Task<PlatformRegistrationServiceResult> GenerateRegistrationFileAsync(PlatformRegistrationServiceSpecifierBase specifier, CancellationToken cancellationToken, IProgress<RegistrationProgressResult> progress)
@@ -545,10 +545,10 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
 
 
                     _dpercentProgress = _dpercentProgress + eachPercentage;
-                    _rpr.PercentCompletedValue = _dpercentProgress;
-                    _rpr.State = PlatformRegistrationServiceState.Running;
+                    _progressResult.PercentCompletedValue = _dpercentProgress;
+                    _progressResult.State = PlatformRegistrationServiceState.Running;
 
-                    progress.Report(_rpr);
+                    progress.Report(_progressResult);
 
 
                 }

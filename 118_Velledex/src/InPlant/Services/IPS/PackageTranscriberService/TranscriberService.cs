@@ -37,10 +37,10 @@ namespace Velledex.InPlant.Services.IPS.PackageTranscriberService
             string zipFile = null;
 
             ISettings settings = new AppConfigSettings(Configuration.User);
-            string tempPath1 = settings.GetValue("IpsTranscribedPackagesRepository");
+            string repositoryDirectory = settings.GetValue("IpsTranscribedPackagesRepository");
             // The repository setting is joined to the platform name by plain concatenation, so it
             // must already end with a separator or the platform folder lands beside it.
-            string tmpDirectoryName = tempPath1 + @platformName;
+            string tmpDirectoryName = repositoryDirectory + @platformName;
             using (ZipArchive archive = ZipFile.OpenRead(@absoluteFileName))
             {
                 foreach (ZipArchiveEntry entry in archive.Entries)
