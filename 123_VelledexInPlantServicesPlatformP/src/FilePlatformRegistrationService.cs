@@ -71,8 +71,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformRegistrationService.Test.Mo
 
                                 // If several file names contain the id, each one is parsed and the
                                 // last one wins.
-                                string val = f.ReadFileContents(file);
-                                rf = val.ConvertXmlToObject<RegistrationFile>();
+                                rf = f.ReadFileContents(file).ConvertXmlToObject<RegistrationFile>();
                             }
                             
                         }

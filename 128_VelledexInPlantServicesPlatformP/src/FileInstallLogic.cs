@@ -316,9 +316,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
             {
                 foreach (var item in data.ToList())
                 {
-                    var temp = new ContentDetail() { Key = item.Key, Value = item.Value };
-
-                    contentDetails.Add(temp);
+                    contentDetails.Add(new ContentDetail() { Key = item.Key, Value = item.Value });
                 }
 
                 return contentDetails.ToArray();

@@ -21,9 +21,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
         public virtual void Start()
         {
-            var tname = string.Format("{0}: connecting...", this);
-            var tr = new Thread(DoConnect) { IsBackground = true, Name = tname };
-            tr.Start();
+            new Thread(DoConnect) { IsBackground = true, Name = string.Format("{0}: connecting...", this) }.Start();
         }
 
         private void DoConnect()

@@ -178,9 +178,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
             }
             var packageSignature = new InstallPackageSignature(w);
             var packageManifest = new InstallPackageManifest(packageSignature, steps.ToArray());
-            InstallPackage installPackage = new InstallPackage(cmsPackage.PackageInformation.PackageId,packageManifest, contents.ToArray());
-            
-            return installPackage;
+            return new InstallPackage(cmsPackage.PackageInformation.PackageId,packageManifest, contents.ToArray());
         }
     }
 }

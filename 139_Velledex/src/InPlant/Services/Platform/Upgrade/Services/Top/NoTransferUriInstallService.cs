@@ -261,8 +261,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
             #region unpacking
 
             _log.Trace("Determinig the install package ID...", new object[0]);
-            Uri x = new Uri(uri);
-            string installPackageId = System.IO.Path.GetFileNameWithoutExtension(x.LocalPath);
+            string installPackageId = System.IO.Path.GetFileNameWithoutExtension(new Uri(uri).LocalPath);
             _log.Trace("...done: {0}", new object[] { installPackageId });
 
             _log.Trace("Unpacking...", new object[0]);

@@ -31,15 +31,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
 			// Every content item is checked in turn, and each one makes its own query to the
 			// update source.
 			Content[] contents = _browseService.GetContents(new BrowseServiceFilterCriteriaStub());
-			Content[] array = contents;
-			foreach(Content content in array)
+			foreach(Content content in contents)
 			{
 				InstallPackage[] updates = _updateSource.GetUpdates(content.Id);
 				InstallPackage installPkg = null;
 				ContentVersion newVersion = null;
 				ContentVersion currentVersion = content.Manifest.Version;
-				InstallPackage[] array2 = updates;
-				foreach(InstallPackage installPackage in array2)
+				foreach(InstallPackage installPackage in updates)
 				{
 					Content[] updatedContents = installPackage.Contents;
 					// First throws if a package offered for this content does not itself contain
