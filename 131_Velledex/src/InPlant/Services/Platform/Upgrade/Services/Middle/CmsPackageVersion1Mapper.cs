@@ -113,7 +113,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                         contents.Add(new DdContent(c.Id, manifest, Path.GetFileNameWithoutExtension(c.FileName)));
                         break;
                     case ContentType.Firmware:
-                        var Id = 0;
+                        var swappableId = 0;
                         // If SwappableId appears more than once, the last one wins. If it is
                         // missing, the id stays 0. Convert.ToInt16 throws on text that is not
                         // numeric, and the cast to byte keeps only the low 8 bits, so 300 becomes
@@ -121,9 +121,9 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
                         foreach (var detail in c.ContentTypeDetail.Items)
                         {
                             if (detail.Key == "SwappableId")
-                                Id = Convert.ToInt16(detail.Value);
+                                swappableId = Convert.ToInt16(detail.Value);
                         }
-                        contents.Add(new SwappableFirmwareContent(c.Id, manifest, (byte)Id));
+                        contents.Add(new SwappableFirmwareContent(c.Id, manifest, (byte)swappableId));
                         break;
                     case ContentType.License:
                         manifest.Details = ContentDetailMapper.MapLicenseDetails(c.ContentTypeDetail.Items);
@@ -168,15 +168,15 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Middle
             // The signature is 10 bytes from System.Random, with each byte in the range 0 to 255,
             // filled from the last index down to the first.
             var random = new System.Random();
-            int num;
-            int key = 10;
-            var w = new byte[key];
-            for (num = key; num > 0;)
+            int index;
+            int signatureLength = 10;
+            var signatureBytes = new byte[signatureLength];
+            for (index = signatureLength; index > 0;)
             {
-                num--;
-                w[num] = (byte)random.Next(0, 256);
+                index--;
+                signatureBytes[index] = (byte)random.Next(0, 256);
             }
-            var packageSignature = new InstallPackageSignature(w);
+            var packageSignature = new InstallPackageSignature(signatureBytes);
             var packageManifest = new InstallPackageManifest(packageSignature, steps.ToArray());
             return new InstallPackage(cmsPackage.PackageInformation.PackageId,packageManifest, contents.ToArray());
         }
