@@ -69,7 +69,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
             var userInteractionMock = new Dragon.Utility.UserInteractionMock();
             // The receiver's endpoint is this machine's platform name paired with the fixed
             // UPGRADE_RECEIVER application id.
-            var playformId = new PlatformId(PlatformManager.LocalPlatformName);
+            var platformId = new PlatformId(PlatformManager.LocalPlatformName);
             var restartManager = new RestartAndExitManager();
 
 
@@ -78,7 +78,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
             var systemTimeSyncLogic = new SystemTimeSyncLogic();
 
             var applicationIdUpgrade = new ApplicationId("UPGRADE_RECEIVER");
-            var endPointReceiver = new EndPoint(playformId, applicationIdUpgrade);
+            var endPointReceiver = new EndPoint(platformId, applicationIdUpgrade);
 
             var upgradeReceiver = new UpgradeRequestReceiver(incomingFolder,
                 new BrowseLogic(browseService, new HardwareInfoService()),

@@ -43,12 +43,12 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
 
             restartRequired = false;
 
-            var it = ( contentIds as string[] ) ?? contentIds.ToArray();
+            var contentIdArray = ( contentIds as string[] ) ?? contentIds.ToArray();
             // Each item gets an equal share, for example 4 ids give 25 percent per step; an empty
             // list gives a step of positive infinity and no deletions.
-            Initialize( 100d / it.Length );
+            Initialize( 100d / contentIdArray.Length );
 
-            foreach (var contentId in it)
+            foreach (var contentId in contentIdArray)
             {
                 bool requiresRestart;
                 _deleteService.Delete(contentId, out requiresRestart);

@@ -76,8 +76,8 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
 
             // Materializes the ids once so a lazy sequence is not enumerated more than needed; an
             // empty list still runs the tool with a bare "uninstall".
-            var it = (contentIds as string[]) ?? contentIds.ToArray();
-            var ids = string.Join(" ", it.Select(QuoteArgument));
+            var contentIdArray = (contentIds as string[]) ?? contentIds.ToArray();
+            var ids = string.Join(" ", contentIdArray.Select(QuoteArgument));
             var arguments = string.Format("uninstall {0}", ids);
 
             string processPath = Path.Combine(_updateShellPath, updateShellAppName);
