@@ -106,7 +106,7 @@ namespace Velledex.PlatformComm.Infrastructure.Common.DataTransfer
         /// <summary>
         /// Opens an event
         /// </summary>
-        public static IntPtr OpenEvent2(string name)
+        public static IntPtr OpenEventHandle(string name)
         {
             const int EVENT_ALL_ACCESS = 0x1F0003; // Win32
             if (Environment.OSVersion.Platform == PlatformID.WinCE)
