@@ -17,11 +17,11 @@ namespace Velledex.PlatformComm.Infrastructure.Common
 			var attributes = new SecurityAttributes();
 
 			attributes.nLength = Marshal.SizeOf(typeof(SecurityAttributes));
-		    int elem;
+		    int securityDescriptorSize;
 		    Native.ConvertStringSecurityDescriptorToSecurityDescriptor("D:P(A;OICI;GA;;;SY)(A;OICI;GA;;;BA)(A;OICI;GA;;;IU)(A;OICI;GA;;;WD)", 
                                                                        1,
                                                                        out attributes.lpSecurityDescriptor, 
-                                                                       out elem);
+                                                                       out securityDescriptorSize);
 
 			return attributes;
 		}

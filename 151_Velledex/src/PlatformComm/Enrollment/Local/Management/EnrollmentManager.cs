@@ -187,7 +187,7 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
             continue;
           }
 
-          var idRequest = false;
+          var alreadyConnected = false;
           foreach (var platform in _connected)
           {
             // A platform counts as new unless the previous snapshot held the same id with at least
@@ -197,12 +197,12 @@ namespace Velledex.PlatformComm.Enrollment.Local.Management
 
             if (isEqualId && isConnected)
             {
-              idRequest = true;
+              alreadyConnected = true;
               break;
             }
           }
 
-          if (!idRequest)
+          if (!alreadyConnected)
           {
             platformsToSyncEnrollmentData.Add(connectedPlatform);
           }
