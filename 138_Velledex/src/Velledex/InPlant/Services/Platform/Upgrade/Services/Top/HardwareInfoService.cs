@@ -245,10 +245,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
                 
                 // The cast throws InvalidCastException if OsVersion is stored as a non-string type
                 // such as a DWORD.
-                string
-                    sslot = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\Platform", "OsVersion", "<not set>");
-
-                return sslot;
+                return (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\Platform", "OsVersion", "<not set>");
             }
         }
 
