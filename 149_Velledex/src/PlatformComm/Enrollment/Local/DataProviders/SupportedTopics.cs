@@ -128,11 +128,11 @@ namespace Velledex.PlatformComm.Enrollment.Local.DataProviders
                     {
                         // if it contains in the list of topics to unpublish, don't add it into the set, otherwise add it
                         bool addOldTopic = true;
-                        foreach (Topic<string> topicU in topicsToUnpublish)
+                        foreach (Topic<string> topicToUnpublish in topicsToUnpublish)
                         {
                             // Matching is by tag only; the application argument is not compared,
                             // so a tag is removed whichever application published it.
-                            if (oldTopic.Topic.Tag.Equals(topicU.Tag))
+                            if (oldTopic.Topic.Tag.Equals(topicToUnpublish.Tag))
                             {
                                 addOldTopic = false;
                                 break;
