@@ -104,8 +104,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
                     // exception is caught and returned through the task.
                     if (filename.Contains(platformId.Remove(0, 4)))
                     {
-                        var getFile = fileToolkit.ReadFileContents(filename);
-                        var registrationFile = XmlToolkit.ConvertXmlToObject<RegistrationFile>(getFile);
+                        var registrationFile = XmlToolkit.ConvertXmlToObject<RegistrationFile>(fileToolkit.ReadFileContents(filename));
 
                         // Activation only sets the flag and rewrites the file; applications are
                         // left untouched.
@@ -253,8 +252,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 
             // Blocks until the source completes. A stored exception is rethrown wrapped in an
             // AggregateException. If no file matched, the result is an empty InstallServiceResult.
-            var result = taskSource.Task.Result;
-            return result;
+            return taskSource.Task.Result;
 
         }
 

@@ -81,7 +81,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 							var contactType = cmsPackageBase.Contents[0].ContentTypeDetail.ContentType;
 							var contentTypeDetails = MapToContentDetailsDto(cmsPackageBase.Contents[0].ContentTypeDetail.Items);
 							Console.WriteLine("REGISTERING : " + contentDescption);
-							var _installServiceResult = await _installLogic.RegisterAsync(
+							installServiceResult = await _installLogic.RegisterAsync(
 								platformId,
 								contentDescption,
 								contentVersion,
@@ -91,8 +91,6 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 								contentContentId,
 								contentTypeDetails,
 								new Progress<InstallProgressResult>(RegisterProgressReporter));
-
-							installServiceResult = _installServiceResult;
 						}
 					}
 					catch (Exception)

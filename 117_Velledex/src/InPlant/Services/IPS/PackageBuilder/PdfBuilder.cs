@@ -43,10 +43,9 @@ namespace Velledex.InPlant.Services.IPS.PackageBuilder
             };
 
             PackageModels.CmsPackageBase.CmsPackageBase package = new PackageModels.CmsPackageVersion1(contents,packageInformation);
-            string path = info.OutputPath;
             // All packages share one fixed working folder under the system temp path, so two
             // builds running at once would use the same folder.
-            _commandService.CreatePackage(package, path, Path.Combine(Path.GetTempPath(), "UGSPDFTemp"));           
+            _commandService.CreatePackage(package, info.OutputPath, Path.Combine(Path.GetTempPath(), "UGSPDFTemp"));           
         }
     }
 }
