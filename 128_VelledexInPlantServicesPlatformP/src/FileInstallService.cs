@@ -78,7 +78,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 						// registered, leaving the previous result in place.
 						if (cmsPackageBase.Contents[0].ContentTypeDetail != null)
 						{
-							var contactType = cmsPackageBase.Contents[0].ContentTypeDetail.ContentType;
+							var contentType = cmsPackageBase.Contents[0].ContentTypeDetail.ContentType;
 							var contentTypeDetails = MapToContentDetailsDto(cmsPackageBase.Contents[0].ContentTypeDetail.Items);
 							Console.WriteLine("REGISTERING : " + contentDescption);
 							installServiceResult = await _installLogic.RegisterAsync(
@@ -87,7 +87,7 @@ namespace Velledex.InPlant.Services.Platform.PlatformUpdateService.Test.Mock
 								contentVersion,
 								contentPublisher,
 								installDate,
-								contactType.ToString(),
+								contentType.ToString(),
 								contentContentId,
 								contentTypeDetails,
 								new Progress<InstallProgressResult>(RegisterProgressReporter));

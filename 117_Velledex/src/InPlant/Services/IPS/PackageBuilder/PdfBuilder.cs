@@ -9,11 +9,11 @@ namespace Velledex.InPlant.Services.IPS.PackageBuilder
     /// </summary>
     public class PdfBuilder
     {
-        IWriter _commandService;
+        IWriter _packageWriter;
        
         public PdfBuilder()
         {
-            _commandService = new Writer();           
+            _packageWriter = new Writer();           
         }
         public void Create(PdfInfo info)
         {
@@ -45,7 +45,7 @@ namespace Velledex.InPlant.Services.IPS.PackageBuilder
             PackageModels.CmsPackageBase.CmsPackageBase package = new PackageModels.CmsPackageVersion1(contents,packageInformation);
             // All packages share one fixed working folder under the system temp path, so two
             // builds running at once would use the same folder.
-            _commandService.CreatePackage(package, info.OutputPath, Path.Combine(Path.GetTempPath(), "UGSPDFTemp"));           
+            _packageWriter.CreatePackage(package, info.OutputPath, Path.Combine(Path.GetTempPath(), "UGSPDFTemp"));           
         }
     }
 }

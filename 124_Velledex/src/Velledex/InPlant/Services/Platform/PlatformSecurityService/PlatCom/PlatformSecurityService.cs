@@ -166,9 +166,9 @@ namespace Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom
         RequestSpecifier<SecurityData> BuildGetSecurityDataRequest(string sid,  PlatformId requestPlatformId, int timeout = 20000)
         {
             var topic = new Topic<string>("SECURITY_GET_TYPE");
-            var securityDataSender = new SecurityData { Sid = sid };
+            var securityData = new SecurityData { Sid = sid };
             var requestSpecifier = new RequestSpecifier<SecurityData>(topic,
-                new TopicData<SecurityData>(securityDataSender),
+                new TopicData<SecurityData>(securityData),
                 new EndPoint(requestPlatformId, new ApplicationId("SECURITY_MANAGER_REQUEST_RECEIVER")), new Velledex.PlatformComm.Interfaces.UserContext());
 
             requestSpecifier.DeliveryType = RequestDeliveryType.GuaranteedP2;
@@ -184,9 +184,9 @@ namespace Velledex.InPlant.Services.Platform.PlatformSecurityService.PlatCom
 		RequestSpecifier<SecurityData> BuildSetAccountDataRequest(SecurityType securityType, string sid, PlatformId requestPlatformId, int timeout = 20000)
 		{
 			var topic = new Topic<string>("SECURITY_ACCOUNT_DATA");
-            var securityDataSender = new SecurityData { Sid = sid, SecurityType = securityType };
+            var securityData = new SecurityData { Sid = sid, SecurityType = securityType };
 			var requestSpecifier = new RequestSpecifier<SecurityData>(topic,
-				new TopicData<SecurityData>(securityDataSender),
+				new TopicData<SecurityData>(securityData),
 				new EndPoint(requestPlatformId, new ApplicationId("SECURITY_MANAGER_REQUEST_RECEIVER")), new Velledex.PlatformComm.Interfaces.UserContext());
 
 			requestSpecifier.DeliveryType = RequestDeliveryType.GuaranteedP2;
