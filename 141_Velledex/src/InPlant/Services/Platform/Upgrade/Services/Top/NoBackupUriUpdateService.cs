@@ -164,10 +164,10 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
                     {
                         _log.Trace("Some current version of the content exists. Deleting");
 
-                        bool cLocalRestartRequired;
-                        _deleteService.Delete(contentId, out cLocalRestartRequired);
+                        bool deleteRestartRequired;
+                        _deleteService.Delete(contentId, out deleteRestartRequired);
 
-                        if (cLocalRestartRequired)
+                        if (deleteRestartRequired)
                         {
                             restartRequired = true;
                         }
@@ -183,10 +183,10 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Services.Top
                         {
                             _log.Trace("Some current version of the content exists. Deleting");
 
-                            bool cLocalRestartRequired;
-                            _deleteService.Delete(contentId, out cLocalRestartRequired);
+                            bool deleteRestartRequired;
+                            _deleteService.Delete(contentId, out deleteRestartRequired);
 
-                            if (cLocalRestartRequired)
+                            if (deleteRestartRequired)
                             {
                                 restartRequired = true;
                             }
