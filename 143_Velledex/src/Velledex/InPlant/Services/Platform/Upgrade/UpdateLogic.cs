@@ -99,18 +99,18 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
                     break;
                 }
 
-                var question = _userInteraction.ShowMessage(UpdateIsAvailableText, "Upgrade",
+                var answer = _userInteraction.ShowMessage(UpdateIsAvailableText, "Upgrade",
                     System.Windows.Forms.MessageBoxButtons.YesNoCancel,
                     System.Windows.Forms.MessageBoxIcon.Question);
 
-                if (question == System.Windows.Forms.DialogResult.Yes)
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     _log.Trace("The user managed to continue");
                     _updateService.Update(uri, contentIds, out restartRequired, out exitRequired);
                     break;
                 }
 
-                if (question == System.Windows.Forms.DialogResult.No)
+                if (answer == System.Windows.Forms.DialogResult.No)
                 {
                     _log.Trace("The user managed to wait");
                     // Sleeping goes through the interrupt request, and the next pass checks
