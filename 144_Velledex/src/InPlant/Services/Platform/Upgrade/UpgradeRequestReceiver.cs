@@ -217,14 +217,13 @@ namespace Velledex.InPlant.Services.Platform.Upgrade
                     var packageName = Path.ChangeExtension(contentsToInstall, PackageExtension);
                     var packagePath = Path.Combine(_temporaryRepositoryDir, packageName);
 
-                    bool success;
-                    bool startSdrShellStatus;
-                    _updateLogic.Update("file://" + packagePath, out success, out startSdrShellStatus);
+                    bool restartRequired;
+                    bool exitRequired;
+                    _updateLogic.Update("file://" + packagePath, out restartRequired, out exitRequired);
                     progressSupport.NextStep();
-                    if (success)
+                    if (restartRequired)
                     {                        
-                        // One successful package is enough to require a restart. Failed packages
-                        // are not reported and do not stop the loop.
+                        // One package that needs a restart is enough to require one.
                         restartIsRequired = true;
                     }
                 }
