@@ -109,7 +109,7 @@ namespace Velledex.PlatformComm.Enrollment.Local.DataProviders
                 List<Topic<string>> topicsToUnpublish = new List<Topic<string>>(topics);
 
                 // create new set of topics to publish
-                List<TopicEndPoint> topicsTop = new List<TopicEndPoint>();
+                List<TopicEndPoint> topicsToKeep = new List<TopicEndPoint>();
 
                 // get local enrollment record
                 EnrollmentRecord local = _enrollmentInfoProvider.Get();
@@ -142,12 +142,12 @@ namespace Velledex.PlatformComm.Enrollment.Local.DataProviders
                         // Without a stored TOPICS value the list stays empty and an empty topic
                         // string is saved.
                         if (addOldTopic)
-                            topicsTop.Add(oldTopic);
+                            topicsToKeep.Add(oldTopic);
                     }
                 }
 
                 // add topics string to the local enrollment record
-                local.Data.Values.Add("TOPICS", EnrollmentResolver.TopicsToString(topicsTop));
+                local.Data.Values.Add("TOPICS", EnrollmentResolver.TopicsToString(topicsToKeep));
 
                 // save record to the enrollment storage
                 _enrollmentStorage.SetEnrollmentRecord(local);
