@@ -16,7 +16,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
 		private string _instanceName;
 
-		protected override int InputBufferSize => 16384;
+		protected override int InputBufferSize => Constants.ConnectivityTcpInputBufferSize;
 
 		protected override int OutputBufferSize => 0;
 

@@ -169,12 +169,12 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         {
             // Chunk size for outgoing writes; a 150000-byte send goes out as 65536, 65536 and
             // 18928 bytes.
-            get { return 64*1024; }
+            get { return Constants.ConnectivitySerialOutputBufferSize; }
         }
 
         protected override int InputBufferSize
         {
-            get { return 64*1024; }
+            get { return Constants.ConnectivitySerialInputBufferSize; }
         }
 
         #endregion

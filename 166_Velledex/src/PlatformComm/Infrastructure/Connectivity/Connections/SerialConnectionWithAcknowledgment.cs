@@ -22,12 +22,12 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
         protected override int OutputBufferSize
         {
-            get { return 64*1024; }
+            get { return Constants.ConnectivitySerialOutputBufferSize; }
         }
 
         protected override int InputBufferSize
         {
-            get { return 64*1024; }
+            get { return Constants.ConnectivitySerialInputBufferSize; }
         }
 
         #endregion
