@@ -108,8 +108,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
             var client = new TcpClient();
             client.Connect(endpoint);
             var connectionType = networkState.DetermineConnectionType(client.Client);
-            var result = new TcpConnection(client, connectionType, true);
-            return result;
+            return new TcpConnection(client, connectionType, true);
         }
 
         private void ConnectionManagerConnectionAvailable(object sender, ConnectionEventArgs e)
