@@ -53,10 +53,10 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
             IEnumerable<IpEndPoint> actualEndPoints = _platformResolver.ResolvePlatformIp(platformName);
             // Materialises the result once so it is not enumerated again by Any, RemoveManagers
             // and AddManagers.
-            var host = actualEndPoints as List<IpEndPoint> ?? actualEndPoints.ToList();
+            var actualEndPointList = actualEndPoints as List<IpEndPoint> ?? actualEndPoints.ToList();
 
             // No outgoing link is made to a platform that resolves to any address of this device.
-            if (host.Any(ep => _network.IsLocalAddress(IPAddress.Parse(ep.Address))))
+            if (actualEndPointList.Any(ep => _network.IsLocalAddress(IPAddress.Parse(ep.Address))))
             {
                 return;
             }
@@ -72,8 +72,8 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
                 // Stale endpoints are removed before new ones are added, so a list that keeps the
                 // same endpoint does not get a duplicate manager.
-                RemoveManagers(connectionManagers, host);
-                AddManagers(connectionManagers, host);                
+                RemoveManagers(connectionManagers, actualEndPointList);
+                AddManagers(connectionManagers, actualEndPointList);                
 			}
 		}
         
@@ -105,20 +105,20 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
             foreach (IpEndPoint endpoint in actualEndPoints)
             {
-                bool contains = true;
+                bool notExist = true;
                 foreach (Container container in managers)
                 {
                     // Endpoints match on both address string and port; the same address on another
                     // port gets its own manager.
                     if (container.Endpoint.Address.Equals(endpoint.Address) && container.Endpoint.Port == endpoint.Port)
                     {
-                        contains = false;
+                        notExist = false;
                         break;
                     }
                 }
 
                 // True here means no existing manager covers this endpoint.
-                if (contains)
+                if (notExist)
                 {
                     OutgoingTcpConnectionManager connectionManager = new OutgoingTcpConnectionManager(_network, endpoint.Address, endpoint.Port, InstantiateConnectionRetries);
                     connectionManager.SubscribeToDisposed(ConnectionManagerDisposed);
