@@ -142,7 +142,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
         /// </summary>
         internal void HandleRecievedBytes(byte[] bytes)
         {
-            var lst = new List<byte[]>();
+            var completedPackets = new List<byte[]>();
             lock (_incomingSyncObject)
             {
                 // A chunk that is or ends with a reset drops any half-built packet and restarts
@@ -187,7 +187,7 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
                     _incomingBufferIndex += needbytes;
                     if (_incomingBuffer.Length == _incomingBufferIndex)
                     {
-                        lst.Add(_incomingBuffer);
+                        completedPackets.Add(_incomingBuffer);
                         _incomingBuffer = null;
                         _state = ConnectionState.WaitPreamble;
                     }
@@ -196,17 +196,17 @@ namespace Velledex.PlatformComm.Infrastructure.Connectivity.Connections
 
             // A completed packet that is itself a framed reset discards it and every packet before
             // it in this chunk.
-            for (int index = 0; index < lst.Count; index++)
+            for (int index = 0; index < completedPackets.Count; index++)
             {
-                var buf = lst[index];
+                var buf = completedPackets[index];
                 if (CheckForResetBytes(buf))
                 {
-                    lst.RemoveRange(0, index + 1);
+                    completedPackets.RemoveRange(0, index + 1);
                     index = -1;
                 }
             }
 
-            foreach (var buf in lst)
+            foreach (var buf in completedPackets)
             {
                 NotifyBytesRecieved(buf);
             }
