@@ -77,10 +77,8 @@ namespace TalraZo.System.Runtime.Serialization
             {
                 if (!current)
                     throw new InvalidOperationException(AssemblyResources.InvOp_EnumOpCantHappen);
-                SerializationEntry sc1;
-                sc1 = new SerializationEntry(members[currentItem],
+                return new SerializationEntry(members[currentItem],
                    data[currentItem], types[currentItem]);
-                return sc1;
             }
         }
 
