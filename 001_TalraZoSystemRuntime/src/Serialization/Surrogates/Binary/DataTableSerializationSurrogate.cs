@@ -27,10 +27,9 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
         void ISerializationSurrogate.GetObjectData(object obj, SerializationInfo info, StreamingContext context)
         {
             DataTable dt = (DataTable)obj;
-            // A null context counts as true. The flag is named schemaOnly, but when it is true the
-            // expressions, constraints and rows are also written; when false only the column
-            // schema goes out.
-            bool schemaOnly = context.Context != null ? Convert.ToBoolean(context.Context, CultureInfo.InvariantCulture) : true;
+            // A null context counts as true. When it is true the expressions, constraints and rows
+            // are also written; when false only the column schema goes out.
+            bool includeContents = context.Context != null ? Convert.ToBoolean(context.Context, CultureInfo.InvariantCulture) : true;
 
             info.AddValue("DataTable.RemotingVersion", new Version(2, 0));
             info.AddValue("DataTable.RemotingFormat", serializationFormat);
@@ -83,7 +82,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
                     // Always written as zero, so the auto-increment counter is not carried across.
                     // SetObjectData never reads it back.
                     info.AddValue(prefix + ".AutoIncrementCurrent", 0);
-                    if (schemaOnly)
+                    if (includeContents)
                     {
                         // Written only when the flag is set, because SetObjectData reads this key
                         // only under the same flag. The two sides must agree or the lookup fails.
@@ -93,7 +92,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
                 }
                 #endregion
 
-                if (schemaOnly)
+                if (includeContents)
                 {
                     // Tables are written one at a time here, so table index 0 is used and foreign
                     // keys pointing outside this table are left out.
@@ -106,7 +105,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
         object ISerializationSurrogate.SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
         {
             DataTable dt = (DataTable)obj;
-            bool schemaOnly = context.Context != null ? Convert.ToBoolean(context.Context, CultureInfo.InvariantCulture) : true;
+            bool includeContents = context.Context != null ? Convert.ToBoolean(context.Context, CultureInfo.InvariantCulture) : true;
 
             // The format is read before the version, so data written in any other format is
             // skipped entirely.
@@ -168,7 +167,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
                             dt.Columns.Add(dc);
                         }
                         // Expressions are assigned at the end of the method
-                        if (schemaOnly)
+                        if (includeContents)
                         {
                             expressions[i] = info.GetString(prefix + ".Expression");
                         }
@@ -177,7 +176,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
 
                     // Expressions are set only after every column exists, because an expression
                     // may refer to a column that comes later in the list.
-                    if (schemaOnly)
+                    if (includeContents)
                     {
                         // Loop to set the columns expressions
                         for (int i = 0; i < numCols; i++)
