@@ -20,19 +20,19 @@ public class LinkedListSerializationSurrogate<T> : ISerializationSurrogate, IDes
       StreamingContext context
       ) {
 
-      LinkedList<T> linkedl_list = (LinkedList<T>)obj;
+      LinkedList<T> linkedList = (LinkedList<T>)obj;
       Type type = typeof(LinkedList<>).MakeGenericType(typeof(T));
       FieldInfo fieldInfo = type.GetField("version", BindingFlags.Instance | BindingFlags.NonPublic);
 
       // The private "version" field is read by reflection so that it can be written back unchanged
       // after the list is refilled.
       info.AddValue("Version", (int)fieldInfo.GetValue(obj));
-      info.AddValue("Count", linkedl_list.Count);
+      info.AddValue("Count", linkedList.Count);
       // An empty list stores no "Data" entry, so the reader must check "Count" before asking for
       // it.
-      if (linkedl_list.Count != 0) {
-          T[] array = new T[linkedl_list.Count];
-          linkedl_list.CopyTo(array, 0);
+      if (linkedList.Count != 0) {
+          T[] array = new T[linkedList.Count];
+          linkedList.CopyTo(array, 0);
           info.AddValue("Data", array, typeof(T[]));
       }
     }
