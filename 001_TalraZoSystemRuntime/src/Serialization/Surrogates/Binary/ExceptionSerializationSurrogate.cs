@@ -24,7 +24,7 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
 			info.AddValue("RemoteStackIndex", 0, typeof(int));
 			info.AddValue("ExceptionMethod", null, typeof(string));
 			// If the field is not found, 0 is written so the key is always present.
-			info.AddValue("HResult", HResultField==null ? (object)0 : (object)HResultField.GetValue(ex), typeof(int));
+			info.AddValue("HResult", HResultField==null ? (object)0 : HResultField.GetValue(ex), typeof(int));
 			info.AddValue("Source", null, typeof(string));
 		}
 
