@@ -40,7 +40,7 @@ namespace EvreRex.Charts
 				iSpacing = 0;
 			// Half the spacing goes below the first bar so the bars sit centred in their slots; 20
 			// px spacing gives a 10 px gap.
-			int iLeftSpacingForFirstBar = (int)Math.Round((double)(iSpacing / 2.0));
+			int iLeftSpacingForFirstBar = (int)Math.Round(iSpacing / 2.0);
 
 			int iBarHeight = (int)Math.Round((double)iYAxisUsableHeight / (double)DataValues.Count);
 
@@ -121,7 +121,7 @@ namespace EvreRex.Charts
 			{
 				SizeF sizeForLabel = gr.MeasureString(aDataValue.AxisLabel, this.Font);
 
-				Rectangle rcText = new Rectangle(0, (int)(aDataValue.ClientRectangle.Y), AxisMargins.Left, aDataValue.ClientRectangle.Height);
+				Rectangle rcText = new Rectangle(0, aDataValue.ClientRectangle.Y, AxisMargins.Left, aDataValue.ClientRectangle.Height);
 				// A below-minimum arrow sits left of the axis, so the caption area is narrowed by
 				// the arrow's size to keep them from overlapping.
 				if (MinValue > aDataValue.Value)
@@ -172,7 +172,7 @@ namespace EvreRex.Charts
 				pt.Y = aDataValue.BarRectangle.Y + (int)Math.Round((double)(aDataValue.BarRectangle.Height - sizeForLabel.Height) / 2.0);
 
 
-				Rectangle rcText = new Rectangle(pt.X, (int)(aDataValue.ClientRectangle.Y), Width - pt.X, aDataValue.ClientRectangle.Height);
+				Rectangle rcText = new Rectangle(pt.X, aDataValue.ClientRectangle.Y, Width - pt.X, aDataValue.ClientRectangle.Height);
 				StringFormat sf = new StringFormat();
 				sf.Alignment = StringAlignment.Near;
 				sf.LineAlignment = StringAlignment.Center;
@@ -192,7 +192,7 @@ namespace EvreRex.Charts
 
 			// The arrow rectangle is half as wide as it is high, giving a triangle pointing left
 			// or right.
-			int iIndicatorSizeHalf = (int)Math.Round((double)(OutOfRangeIndicator.ArrowSize / 2.0));
+			int iIndicatorSizeHalf = (int)Math.Round(OutOfRangeIndicator.ArrowSize / 2.0);
 			int iIndicatorSize = OutOfRangeIndicator.ArrowSize;
 			int iPadding = OutOfRangeIndicator.Padding;
 			bool bArrowLeft = true;
@@ -204,13 +204,13 @@ namespace EvreRex.Charts
 				// Below-minimum arrows sit left of the Y axis, pointing left, inside the caption
 				// margin.
 				iX = m_Origin.X - iIndicatorSizeHalf - iPadding;
-				iY = (int)(aDataValue.BarRectangle.Y + (int)Math.Round((double)((aDataValue.BarRectangle.Height - iIndicatorSize) / 2.0)));
+				iY = aDataValue.BarRectangle.Y + (int)Math.Round((aDataValue.BarRectangle.Height - iIndicatorSize) / 2.0);
 				clrArrow = OutOfRangeIndicator.ColorBelowMin;
 			}
 			else
 			{
-				iX = (int)(aDataValue.BarRectangle.X + aDataValue.BarRectangle.Width + iPadding);
-				iY = (int)(aDataValue.BarRectangle.Y + (int)Math.Round((double)((aDataValue.BarRectangle.Height - iIndicatorSize) / 2.0)));
+				iX = aDataValue.BarRectangle.X + aDataValue.BarRectangle.Width + iPadding;
+				iY = aDataValue.BarRectangle.Y + (int)Math.Round((aDataValue.BarRectangle.Height - iIndicatorSize) / 2.0);
 				bArrowLeft = false;
 				clrArrow = OutOfRangeIndicator.ColorAboveMax;
 			}
@@ -236,13 +236,13 @@ namespace EvreRex.Charts
 			{
 				arrPoints[0] = new Point(aRect.X + width, aRect.Y);
 				arrPoints[1] = new Point(aRect.X + width, aRect.Y + height);
-				arrPoints[2] = new Point(aRect.X, aRect.Y + (int)Math.Round((double)(height / 2.0)));
+				arrPoints[2] = new Point(aRect.X, aRect.Y + (int)Math.Round(height / 2.0));
 			}
 			else
 			{
 				arrPoints[0] = new Point(aRect.X, aRect.Y);
 				arrPoints[1] = new Point(aRect.X, aRect.Y + height);
-				arrPoints[2] = new Point(aRect.X + width, aRect.Y + (int)Math.Round((double)(height / 2.0)));
+				arrPoints[2] = new Point(aRect.X + width, aRect.Y + (int)Math.Round(height / 2.0));
 			}
 
 			return arrPoints;
@@ -421,7 +421,7 @@ namespace EvreRex.Charts
 						strText = value.ToString();
 					SizeF textSize = gr.MeasureString(strText, this.Font);
 					// The label is centred horizontally on the tick and placed just below its end.
-					Point ptTextStart = new Point((int)(iX - Math.Round((double)(textSize.Width / 2.0))), (int)(anOrigo.Y + length));
+					Point ptTextStart = new Point((int)(iX - Math.Round(textSize.Width / 2.0)), anOrigo.Y + length);
 					gr.DrawString(strText, this.Font, brLabels, ptTextStart.X, ptTextStart.Y);
 					nSpecialSample++;
 				}
