@@ -93,8 +93,7 @@ namespace EvreRex.Charts
 			// px, value 25 gives 75. When MaxValue equals MinValue the division gives infinity or
 			// NaN.
 			double dblBarWidth = aTotalInPixels / (MaxValue - MinValue) * (aValue - MinValue);
-			int iBarWidth = (int)Math.Round(dblBarWidth);
-			return iBarWidth;
+			return (int)Math.Round(dblBarWidth);
 		}
 
 		private void DrawDataValue(Graphics gr, DataValue aDataValue)
