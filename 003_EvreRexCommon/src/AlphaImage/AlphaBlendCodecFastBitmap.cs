@@ -139,12 +139,12 @@ namespace EvreRex.Common.AlphaImage
     internal void ConvertFromMemory(IntPtr memory)
     {
       flags = Marshal.ReadInt32(memory);
-      int count = Marshal.ReadInt32((IntPtr) (((long) (IntPtr) memory) + 4L));
+      int count = Marshal.ReadInt32((IntPtr) (((long) memory) + 4L));
       entries = new Color[count];
       for (int i = 0; i < count; i++)
       {
         // Entry i is at offset 8 + 4*i, so entry 2 is at 16.
-        int argb = Marshal.ReadInt32((IntPtr) (((long) (IntPtr) memory) + (8L + (i * 4))));
+        int argb = Marshal.ReadInt32((IntPtr) (((long) memory) + (8L + (i * 4))));
         entries[i] = Color.FromArgb(argb);
       }
     }
@@ -155,10 +155,10 @@ namespace EvreRex.Common.AlphaImage
       // Marshal.FreeCoTaskMem.
       IntPtr dest = Marshal.AllocCoTaskMem(4 * (2 + entries.Length));
       Marshal.WriteInt32(dest, 0, flags);
-      Marshal.WriteInt32((IntPtr) (((long) (IntPtr) dest) + 4L), 0, entries.Length);
+      Marshal.WriteInt32((IntPtr) (((long) dest) + 4L), 0, entries.Length);
       for (int i = 0; i < entries.Length; i++)
       {
-        Marshal.WriteInt32((IntPtr) (((long) (IntPtr) dest) + (4 * (i + 2))), 0, entries[i].ToArgb());
+        Marshal.WriteInt32((IntPtr) (((long) dest) + (4 * (i + 2))), 0, entries[i].ToArgb());
       }
       return dest;
     }

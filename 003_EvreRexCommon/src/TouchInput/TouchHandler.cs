@@ -746,7 +746,7 @@ namespace EvreRex.Common.TouchInput
 			{
 				// The fractional remainder carries over between ticks, so slow speeds still move.
 				// 0.03 px/ms over 40 ms gives 1.2, which moves 1 and keeps 0.2.
-				float dx = (float)ElasticSpeedX * AnimationInterval + reminderDx;
+				float dx = ElasticSpeedX * AnimationInterval + reminderDx;
 				moveH = (int)Math.Round(dx);
 				reminderDx = dx - moveH;
 
@@ -771,7 +771,7 @@ namespace EvreRex.Common.TouchInput
 			if (Parent.OffsetY < 0 ||
 				Parent.OffsetY + Parent.ViewDimensions.Height > Parent.DocumentDimensions.Height)
 			{
-				float dy = (float)ElasticSpeedY * AnimationInterval + reminderDy;
+				float dy = ElasticSpeedY * AnimationInterval + reminderDy;
 				moveV = (int)Math.Round(dy);
 				reminderDy = dy - moveV;
 
