@@ -584,9 +584,8 @@ namespace EvreRex.Common.TouchInput
 			{
 				PushToArray<int>(e.X, avgHistoryX, avgHistoryX.Length);
 				PushToArray<int>(e.Y, avgHistoryY, avgHistoryY.Length);
-				MouseEventArgs m = new MouseEventArgs(e.Button, 0,
+				return new MouseEventArgs(e.Button, 0,
 					AverageCalculation(avgHistoryX), AverageCalculation(avgHistoryY), 0);
-				return m;
 			}
 			return e;
 		}
