@@ -396,7 +396,7 @@ namespace EvreRex.Common.Drawing
         /// both fill and border. aRadius is not fitted to rc. The direction is taken as
         /// GradientFill.FillDirection directly.
         /// </summary>
-        internal static void FillRoundRectangle2(Graphics gx, Rectangle rc, int aRadius, RoundRectCorners aCorners,
+        internal static void FillRoundRectangleAsPolygon(Graphics gx, Rectangle rc, int aRadius, RoundRectCorners aCorners,
             InkColor aGradientTemplate, Color aBorderColor, float aPenWidth, GradientFill.FillDirection aFillDirection)
         {
             int cBmpWidth = (aFillDirection == GradientFill.FillDirection.TopToBottom) ? 1 : rc.Width;
