@@ -75,11 +75,11 @@ namespace EvreRex.Common.Drawing
             {
                 // Each GetHdc must be paired with ReleaseHdc, and neither Graphics can be drawn on
                 // while its HDC is held.
-                IntPtr dc1 = fromImagegraphics.GetHdc();
-                IntPtr dc2 = aGraphics.GetHdc();
-                BitBlt(dc1, 0, 0, rectangle.Width, rectangle.Height, dc2, rectangle.Left, rectangle.Top, SRCCOPY); ;
-                fromImagegraphics.ReleaseHdc(dc1);
-                aGraphics.ReleaseHdc(dc2);
+                IntPtr hdcDest = fromImagegraphics.GetHdc();
+                IntPtr hdcSrc = aGraphics.GetHdc();
+                BitBlt(hdcDest, 0, 0, rectangle.Width, rectangle.Height, hdcSrc, rectangle.Left, rectangle.Top, SRCCOPY); ;
+                fromImagegraphics.ReleaseHdc(hdcDest);
+                aGraphics.ReleaseHdc(hdcSrc);
             }
             return bmpRet;
         }
