@@ -943,7 +943,7 @@ namespace EvreRex.Common
                 {
                     uint externalImageWidth, externalImageHeight, externalImageChannels;
                     int hresult = -1;
-                    int hresult2 = -1;
+                    int decodeHresult = -1;
 
                     hresult = GetImageInfo(m_EncodedDataBuffer.ByteArray, m_EncodedDataBuffer.Length,
                         out externalImageWidth, out externalImageHeight, out externalImageChannels);
@@ -957,10 +957,10 @@ namespace EvreRex.Common
                         int hresultStride = (int)(externalImageWidth * externalImageChannels);
                         m_DecodedDataBuffer = new UnmanagedByteArray(bufferSize);
 
-                        hresult2 = DecodeImage(m_EncodedDataBuffer.ByteArray, m_EncodedDataBuffer.Length, m_DecodedDataBuffer.ByteArray,
+                        decodeHresult = DecodeImage(m_EncodedDataBuffer.ByteArray, m_EncodedDataBuffer.Length, m_DecodedDataBuffer.ByteArray,
                             out width, out height, out stride, out imgChannels);
 
-                        if (hresult2 == 0)
+                        if (decodeHresult == 0)
                         {
                             m_Size = new Size((int)externalImageWidth, (int)externalImageHeight);
                             m_DecodedStride = hresultStride;
@@ -969,9 +969,9 @@ namespace EvreRex.Common
 
                     // If GetImageInfo failed, DecodeImage was never called, so GetImageInfo's code
                     // is the one reported.
-                    if ((hresult != 0) || (hresult2 != 0))
+                    if ((hresult != 0) || (decodeHresult != 0))
                     {
-                        int hresultErr = (hresult != 0) ? hresult : hresult2;
+                        int hresultErr = (hresult != 0) ? hresult : decodeHresult;
                         throw new Exception("Can't decode PNG image by PNGNative.dll. Error code returned from DecodeImage function: " + hresultErr.ToString() + ".");
                     }
                     else
