@@ -954,7 +954,7 @@ namespace EvreRex.Common
                         // For example, a 100 x 50 image with 4 channels gets a stride of 400 bytes
                         // and a buffer of 20,000 bytes.
                         int bufferSize = (int)(externalImageWidth * externalImageHeight * externalImageChannels);
-                        int hresultStride = (int)(externalImageWidth * externalImageChannels);
+                        int packedStride = (int)(externalImageWidth * externalImageChannels);
                         m_DecodedDataBuffer = new UnmanagedByteArray(bufferSize);
 
                         decodeHresult = DecodeImage(m_EncodedDataBuffer.ByteArray, m_EncodedDataBuffer.Length, m_DecodedDataBuffer.ByteArray,
@@ -963,7 +963,7 @@ namespace EvreRex.Common
                         if (decodeHresult == 0)
                         {
                             m_Size = new Size((int)externalImageWidth, (int)externalImageHeight);
-                            m_DecodedStride = hresultStride;
+                            m_DecodedStride = packedStride;
                         }
                     }
 
