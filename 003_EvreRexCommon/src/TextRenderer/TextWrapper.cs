@@ -428,7 +428,7 @@ namespace EvreRex.Common.TextRenderer
 
             // Only a capacity hint; nMaxWidth must not be zero here or the division throws.
             List<string> aLines = new List<string>(sText.Length / nMaxWidth);
-            string aLine = "", aLine2, sRest;
+            string aLine = "", aPiece, sRest;
             int j;
             foreach (string line in lines)
             {
@@ -453,24 +453,24 @@ namespace EvreRex.Common.TextRenderer
                         sRest = line;
                         do
                         {
-                            aLine2 = "";
+                            aPiece = "";
                             for (j = 0; j < sRest.Length; j++)
                             {
-                                SizeF lineSize2 = gr.MeasureString(aLine2 + sRest[j], aFont);
-                                if (lineSize2.Width > nMaxWidth)
+                                SizeF pieceSize = gr.MeasureString(aPiece + sRest[j], aFont);
+                                if (pieceSize.Width > nMaxWidth)
                                     break;
                                 else
-                                    aLine2 = aLine2 + sRest[j];
+                                    aPiece = aPiece + sRest[j];
                             }
                             // If not even one character fits, splitting cannot advance, so the
                             // whole space-joined text is returned as a single line instead of
                             // looping forever.
-                            if (aLine2.Length == 0)
+                            if (aPiece.Length == 0)
                             {
                                 return new string[1] { sText };
                             }
-                            aLines.Add(aLine2);
-                            sRest = sRest.Remove(0, aLine2.Length);
+                            aLines.Add(aPiece);
+                            sRest = sRest.Remove(0, aPiece.Length);
                             SizeF restSize = gr.MeasureString(sRest, aFont);
                             if (restSize.Width <= nMaxWidth)
                             {
