@@ -48,7 +48,7 @@ namespace EvreRex.Common.Drawing
         private static extern bool DeleteObject(IntPtr hObject);
 
         [System.Runtime.InteropServices.DllImport("EvreRex.Common.dll", EntryPoint = "BeeAlphaBlend3", SetLastError = true)]
-        private static extern bool BeeAlphaBlend(IntPtr hdcDC, IntPtr bmpPath2, int x, int y, byte Alpha);
+        private static extern bool BeeAlphaBlend(IntPtr hdcDC, IntPtr hBitmap, int x, int y, byte Alpha);
 
         /// <summary>
         /// Draws the specified Image at the specified location and with the specified size.
