@@ -613,7 +613,7 @@ namespace EvreRex.Keyboard
                 {
                     if (key.PressedImage != null)
                     {
-                        GrOffScreen.DrawImage((Image)key.PressedImage, key.Location.X, key.Location.Y);
+                        GrOffScreen.DrawImage(key.PressedImage, key.Location.X, key.Location.Y);
                         CallDrawKeyExtension(GrOffScreen, key);
                         redraw = true;
                     }
@@ -691,7 +691,7 @@ namespace EvreRex.Keyboard
                 if (aKey.PressedImage != null)
                 {
                     Graphics gr = CreateGraphics();
-                    GrOffScreen.DrawImage((Image)aKey.PressedImage, aKey.Location.X, aKey.Location.Y);
+                    GrOffScreen.DrawImage(aKey.PressedImage, aKey.Location.X, aKey.Location.Y);
                     CallDrawKeyExtension(GrOffScreen, aKey);
 
                     gr.DrawImage(m_BmpOffscreen, 0, 0);
@@ -746,11 +746,11 @@ namespace EvreRex.Keyboard
 
                     if (key.Focussed && key.FocussedImage != null)
                     {
-                        GrOffScreen.DrawImage((Image)key.FocussedImage, key.Location.X, key.Location.Y);
+                        GrOffScreen.DrawImage(key.FocussedImage, key.Location.X, key.Location.Y);
                     }
                     else
                     {
-                        GrOffScreen.DrawImage((Image)key.NormalImage, key.Location.X, key.Location.Y);
+                        GrOffScreen.DrawImage(key.NormalImage, key.Location.X, key.Location.Y);
                     }
                     CallDrawKeyExtension(GrOffScreen, key);
                         gr.DrawImage(m_BmpOffscreen, 0, 0);
@@ -806,7 +806,7 @@ namespace EvreRex.Keyboard
                             Graphics gr = CreateGraphics();
                             // Drawn straight on the screen, not into the buffer; the next paint
                             // redraws from key state.
-                            gr.DrawImage((Image)keyToUse.NormalImage, keyToUse.Location.X, keyToUse.Location.Y);
+                            gr.DrawImage(keyToUse.NormalImage, keyToUse.Location.X, keyToUse.Location.Y);
                             gr.Dispose();
                         }
                     }
@@ -984,7 +984,7 @@ namespace EvreRex.Keyboard
                     if (key.NormalImage != null && key.Type == Type.Normal)
                     {
                         Graphics gr = CreateGraphics();
-                        GrOffScreen.DrawImage((Image)key.NormalImage, key.Location.X, key.Location.Y);
+                        GrOffScreen.DrawImage(key.NormalImage, key.Location.X, key.Location.Y);
                         CallDrawKeyExtension(GrOffScreen, key);
                         gr.DrawImage(m_BmpOffscreen, 0, 0);
                         gr.Dispose();
@@ -1055,7 +1055,7 @@ namespace EvreRex.Keyboard
                         {
                             if (keyToUse.Type != Type.CheckBox || (keyToUse.Type == Type.CheckBox && keyToUse.IsChecked == false))
                             {
-                                GrOffScreen.DrawImage((Image)keyToUse.NormalImage, keyToUse.Location.X, keyToUse.Location.Y);
+                                GrOffScreen.DrawImage(keyToUse.NormalImage, keyToUse.Location.X, keyToUse.Location.Y);
                                 dirty = true;
                             }
                         }
@@ -1094,7 +1094,7 @@ namespace EvreRex.Keyboard
 
                     if (key.NormalImage != null)
                     {
-                        GrOffScreen.DrawImage((Image)key.NormalImage, key.Location.X, key.Location.Y);
+                        GrOffScreen.DrawImage(key.NormalImage, key.Location.X, key.Location.Y);
                     }
                 }
             }
@@ -2219,7 +2219,7 @@ namespace EvreRex.Keyboard
                 // outside the client area.
                 if (key.Focussed && key.FocussedImage != null && SelectionVisible)
                 {
-                    gr.DrawImage((Image)key.FocussedImage, key.Location.X, key.Location.Y);
+                    gr.DrawImage(key.FocussedImage, key.Location.X, key.Location.Y);
                 }
                 else if (key.NormalImage != null && (
                     key.Type == Type.Normal ||
@@ -2228,12 +2228,12 @@ namespace EvreRex.Keyboard
                     ) )            
                     && ClientRectangle.Width > key.Location.X && ClientRectangle.Height > key.Location.Y)
                 {                    
-                    gr.DrawImage((Image)key.NormalImage, key.Location.X, key.Location.Y);
+                    gr.DrawImage(key.NormalImage, key.Location.X, key.Location.Y);
                 }
                 else if (key.PressedImage != null && key.IsChecked == true && 
                     ClientRectangle.Width > key.Location.X && ClientRectangle.Height > key.Location.Y)
                 {                    
-                    gr.DrawImage((Image)key.PressedImage, key.Location.X, key.Location.Y);
+                    gr.DrawImage(key.PressedImage, key.Location.X, key.Location.Y);
                 }
 
                 // The extension runs for every key after its image, including keys that drew no
