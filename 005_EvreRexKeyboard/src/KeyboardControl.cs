@@ -993,8 +993,7 @@ namespace EvreRex.Keyboard
                     // The corrected position above only chooses the key; the actual release point
                     // must still be inside it. Releasing elsewhere restores the normal image but
                     // sends no press or key-up and leaves modifier and checkbox state as it was.
-                    Point p1 = new Point(e.X, e.Y);
-                    if (!keyDimension.Contains(p1))
+                    if (!keyDimension.Contains(new Point(e.X, e.Y)))
                         break;
                                         
                     Keys mappedKey = GetRealKey(key.MappedKey);
