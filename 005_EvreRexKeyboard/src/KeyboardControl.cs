@@ -1029,10 +1029,10 @@ namespace EvreRex.Keyboard
                             SendKeyPressOutside(keyToUse);
                         }
 
-                        KeyEventArgs ev1 = new KeyEventArgs(dataToSend);
-                        OnKeyUp(ev1);
+                        KeyEventArgs ev = new KeyEventArgs(dataToSend);
+                        OnKeyUp(ev);
 
-                        if (!ev1.Handled)
+                        if (!ev.Handled)
                         {
                             SetFocusToDestinationControl();
 
