@@ -1065,9 +1065,9 @@ namespace EvreRex.Keyboard
                         break;
                     }
                     
-                    Graphics gr1 = CreateGraphics();
-                    gr1.DrawImage(m_BmpOffscreen, 0, 0);
-                    gr1.Dispose();
+                    Graphics controlGraphics = CreateGraphics();
+                    controlGraphics.DrawImage(m_BmpOffscreen, 0, 0);
+                    controlGraphics.Dispose();
 
                     break;
                 }
