@@ -1200,7 +1200,7 @@ namespace EvreRex.Keyboard
             keybd_event(Convert.ToByte(chrKey), 0x0, KEYEVENT_KEYDOWN, m_Silent);
         }
 
-        private bool MyContains(string strKeys)
+        private bool ContainsAlt(string strKeys)
         {
             return strKeys.Contains("alt");
         }
