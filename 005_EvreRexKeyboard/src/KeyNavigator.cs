@@ -370,13 +370,13 @@ namespace EvreRex.Keyboard
 			Int32		iBestKey;
 
 			// 先行調査
-			Int32 iFirstNavigationRow0 = aKey.FirstNavigationRow;
-			if (iFirstNavigationRow0 > m_firstRow)
+			Int32 iFirstNavigationRow = aKey.FirstNavigationRow;
+			if (iFirstNavigationRow > m_firstRow)
 			{
 				// 自分より上の行全体から，行の高さの都合により同一行スキャン時に漏れてしまう隣接行を1行目とする
 				// 2008/10/22 Starts
 				// 上段3層目で障害がでないように行を見つかるまで遡る
-				for (iTargetRow = iFirstNavigationRow0 - 1; iTargetRow >= m_firstRow; iTargetRow--)
+				for (iTargetRow = iFirstNavigationRow - 1; iTargetRow >= m_firstRow; iTargetRow--)
 				{
 					if(m_KeyTable.ContainsKey(iTargetRow))
 					{
@@ -401,7 +401,7 @@ namespace EvreRex.Keyboard
 
 			aiNewKeys = m_KeyTable[iTargetRow];
 
-			List<Int32>	aiCurrentRowKeys = m_KeyTable[iFirstNavigationRow0];
+			List<Int32>	aiCurrentRowKeys = m_KeyTable[iFirstNavigationRow];
 
 			List<Int32>	aiNewKeyCandidates = new List<Int32>();
 			// Keys that also sit on the current key's first row span both rows and would not move
@@ -433,13 +433,13 @@ namespace EvreRex.Keyboard
 			Int32	iBestKey;
 
 			// 先行調査
-			Int32 iLastNavigationRow0 = aKey.LastNavigationRow;
-			if (iLastNavigationRow0 < m_lastRow)
+			Int32 iLastNavigationRow = aKey.LastNavigationRow;
+			if (iLastNavigationRow < m_lastRow)
 			{
 				// 自分より下の行全体から，行の高さの都合により同一行スキャン時に漏れてしまう隣接行を1行目とする
 				// 2008/10/22 Starts
 				// 下段1層目で障害がでないように行を見つかるまで戻る
-				for (iTargetRow = iLastNavigationRow0 + 1; iTargetRow <= m_lastRow; iTargetRow++)
+				for (iTargetRow = iLastNavigationRow + 1; iTargetRow <= m_lastRow; iTargetRow++)
 				{
 					if (m_KeyTable.ContainsKey(iTargetRow))
 					{
@@ -463,7 +463,7 @@ namespace EvreRex.Keyboard
 
 			aiNewKeys = m_KeyTable[iTargetRow];
 
-			List<Int32> aiCurrentRowKeys = m_KeyTable[iLastNavigationRow0];
+			List<Int32> aiCurrentRowKeys = m_KeyTable[iLastNavigationRow];
 
 			List<Int32>	aiNewKeyCandidates = new List<Int32>();
 			foreach (Int32 iNewKey in aiNewKeys)
