@@ -1330,48 +1330,48 @@ namespace EvreRex.Keyboard
             // Enum.Parse accepts the lower-cased text because ignoreCase is true, and a value with
             // no name is written as a number and parses back as well. The byte cast compares only
             // the low 8 bits, so modifier flags do not change the match.
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 191)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemQuestion)
             {
                 keybd_event(VirtualKeyMappings.Shift, 0x0, KEYEVENT_KEYDOWN, m_Silent);
                 keybd_event(VirtualKeyMappings.OemQuestion, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 190)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemPeriod)
             {
                 keybd_event(VirtualKeyMappings.OemPeriod, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 188)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemComma)
             {
                 keybd_event(VirtualKeyMappings.OemComma, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 220)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemSlash)
             {
                 keybd_event(VirtualKeyMappings.OemSlash, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 186)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemSemiColon)
             {
                 keybd_event(VirtualKeyMappings.OemSemiColon, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 222)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemQuote)
             {
                 keybd_event(VirtualKeyMappings.OemQuote, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 219)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemOpenBrackets)
             {
                 keybd_event(VirtualKeyMappings.OemOpenBrackets, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 221)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemCloseBrackets)
             {
                 keybd_event(VirtualKeyMappings.OemCloseBrackets, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 187)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemPlus)
             {
                 keybd_event(VirtualKeyMappings.OemPlus, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
@@ -1393,7 +1393,7 @@ namespace EvreRex.Keyboard
                 keybd_event(VirtualKeyMappings.OemPlus, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 109 || (byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 189)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)Keys.Subtract || (byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemMinus)
             {
                 keybd_event(VirtualKeyMappings.OemMinus, 0x0, KEYEVENT_KEYDOWN, m_Silent);
             }
@@ -1569,48 +1569,48 @@ namespace EvreRex.Keyboard
 
             // This is the reverse of the down order: the key goes up before the Shift that was
             // pressed with it.
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 191)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemQuestion)
             {
                 keybd_event(VirtualKeyMappings.OemQuestion, 0x0, KEYEVENT_KEYUP, m_Silent);
                 keybd_event(VirtualKeyMappings.Shift, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 190)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemPeriod)
             {
                 keybd_event(VirtualKeyMappings.OemPeriod, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 188)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemComma)
             {
                 keybd_event(VirtualKeyMappings.OemComma, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 220)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemSlash)
             {
                 keybd_event(VirtualKeyMappings.OemSlash, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 186)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemSemiColon)
             {
                 keybd_event(VirtualKeyMappings.OemSemiColon, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 222)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemQuote)
             {
                 keybd_event(VirtualKeyMappings.OemQuote, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 219)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemOpenBrackets)
             {
                 keybd_event(VirtualKeyMappings.OemOpenBrackets, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 221)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemCloseBrackets)
             {
                 keybd_event(VirtualKeyMappings.OemCloseBrackets, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 187)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemPlus)
             {
                 keybd_event(VirtualKeyMappings.OemPlus, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
@@ -1632,7 +1632,7 @@ namespace EvreRex.Keyboard
                 keybd_event(VirtualKeyMappings.Shift, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
 
-            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 109 || (byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == 189)
+            if ((byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)Keys.Subtract || (byte)(Keys)(Enum.Parse(typeof(Keys), strKeys, true)) == (byte)VirtualKeyMappings.OemMinus)
             {
                 keybd_event(VirtualKeyMappings.OemMinus, 0x0, KEYEVENT_KEYUP, m_Silent);
             }
