@@ -48,7 +48,7 @@ namespace Velledex.Tests.Licensing
             _manager.AddLicense(LicenseHelper.GetLicense(Encoding.Unicode.GetBytes(key)));
         }
 
-        private LicenseCheckStatus Check2(string appId, string serial = Serial)
+        private LicenseCheckStatus CheckStatus(string appId, string serial = Serial)
         {
             return new LicenseChecking2(LogManager.Logger, _manager).LicenseCheck(new LicenseCheckRequest(serial, appId)).LicenseCheckStatus;
         }
@@ -60,7 +60,7 @@ namespace Velledex.Tests.Licensing
         {
             Store("TREX000123", startInDays, durationDays);
 
-            Assert.Equal(expected, Check2("TREX000123"));
+            Assert.Equal(expected, CheckStatus("TREX000123"));
         }
 
         [Fact]
@@ -68,8 +68,8 @@ namespace Velledex.Tests.Licensing
         {
             Store("TREX000123", -400, 30);
 
-            Assert.Equal(LicenseCheckStatus.LicenseNotFound, Check2("TREX000123", "F6E5D4C3B2A1"));
-            Assert.Equal(LicenseCheckStatus.LicenseNotFound, Check2("TREX000124"));
+            Assert.Equal(LicenseCheckStatus.LicenseNotFound, CheckStatus("TREX000123", "F6E5D4C3B2A1"));
+            Assert.Equal(LicenseCheckStatus.LicenseNotFound, CheckStatus("TREX000124"));
         }
 
         [Fact]
@@ -124,7 +124,7 @@ namespace Velledex.Tests.Licensing
             _manager.AddLicenseFile(file);
 
             // Found and read from the storage: refused as expired, not as missing.
-            Assert.Equal(LicenseCheckStatus.LicenseIsExpired, Check2("TREX000123"));
+            Assert.Equal(LicenseCheckStatus.LicenseIsExpired, CheckStatus("TREX000123"));
         }
 
         [Fact]
