@@ -139,8 +139,7 @@ namespace EvreRex.Keyboard
         {
             // The copy gets the same colors but none of this instance's PropertyChanged
             // subscribers.
-            InkColor inkColor = new InkColor(this.Color1, this.Color2, this.Color3, this.Color4);
-            return inkColor;
+            return new InkColor(this.Color1, this.Color2, this.Color3, this.Color4);
         }
     }
 }

@@ -524,8 +524,7 @@ namespace EvreRex.Keyboard
                 if (NormalImage != null)
                 {
                     byte[] serializedBitmap = GetByteArrayFromBitmap(NormalImage);
-                    string serializedBase64 = Convert.ToBase64String(serializedBitmap);
-                    return serializedBase64;
+                    return Convert.ToBase64String(serializedBitmap);
                 }
                 return null;
             }
@@ -569,8 +568,7 @@ namespace EvreRex.Keyboard
                 if (FocussedImage != null)
                 {
                     byte[] serializedBitmap = GetByteArrayFromBitmap(FocussedImage);
-                    string serializedBase64 = Convert.ToBase64String(serializedBitmap);
-                    return serializedBase64;
+                    return Convert.ToBase64String(serializedBitmap);
                 }
                 return null;
             }
@@ -613,8 +611,7 @@ namespace EvreRex.Keyboard
                 if (PressedImage != null)
                 {
                     byte[] serializedBitmap = GetByteArrayFromBitmap(PressedImage);
-                    string serializedBase64 = Convert.ToBase64String(serializedBitmap);
-                    return serializedBase64;
+                    return Convert.ToBase64String(serializedBitmap);
                 }
                 return null;
             }
@@ -988,8 +985,7 @@ namespace EvreRex.Keyboard
                 if (this.KeyboardBackground != null)
                 {
                     byte[] serializedBitmap = GetByteArrayFromBitmap(this.KeyboardBackground as Bitmap);
-                    string serializedBase64 = Convert.ToBase64String(serializedBitmap);
-                    return serializedBase64;
+                    return Convert.ToBase64String(serializedBitmap);
                 }
                 return null;
             }
