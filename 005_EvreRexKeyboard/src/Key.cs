@@ -984,7 +984,7 @@ namespace EvreRex.Keyboard
             {
                 if (this.KeyboardBackground != null)
                 {
-                    byte[] serializedBitmap = GetByteArrayFromBitmap(this.KeyboardBackground as Bitmap);
+                    byte[] serializedBitmap = GetByteArrayFromBitmap(this.KeyboardBackground);
                     return Convert.ToBase64String(serializedBitmap);
                 }
                 return null;
