@@ -64,7 +64,7 @@ namespace EvreRex.Common.Drawing
                 {
                     int index = (j * m.Stride) + (i * 3);
                     // The distance is scaled so the ellipse becomes a circle of radius xC.
-                    double dLen = GetA(i + 1, j + 1, xC, yC);
+                    double dLen = GetScaledDistance(i + 1, j + 1, xC, yC);
                     // Pixels farther than xC are outside the ellipse and keep their original
                     // bytes.
                     if (!(dLen > xC))
@@ -106,7 +106,7 @@ namespace EvreRex.Common.Drawing
             aBmpDest.UnlockBits(m);
         }
 
-        private static double GetA(int aX, int aY, int aAMax, int aBMax)
+        private static double GetScaledDistance(int aX, int aY, int aAMax, int aBMax)
         {
             // The ratio is yC / xC. For a 40x20 bitmap, xC = 20 and yC = 10 give 0.5, so a
             // vertical offset of 10 counts as 20 and lands on the edge.
