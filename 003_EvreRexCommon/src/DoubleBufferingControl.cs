@@ -225,12 +225,12 @@ namespace EvreRex.Common
     {
       if ((m_BmpControlBitmap == null) || (!DoubleBufferingEnabled))
       {
-        using (Bitmap m_BmpBack = new Bitmap(Width, Height))
+        using (Bitmap bmpBack = new Bitmap(Width, Height))
         {
-          using (Graphics gfxBack = Graphics.FromImage(m_BmpBack))
+          using (Graphics gfxBack = Graphics.FromImage(bmpBack))
           {
             OnPaint(new PaintEventArgs(gfxBack, area));
-            gfx.DrawImage(m_BmpBack,
+            gfx.DrawImage(bmpBack,
               new Rectangle(0, 0, area.Width, area.Height),
               area,
               GraphicsUnit.Pixel);
