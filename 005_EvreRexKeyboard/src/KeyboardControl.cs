@@ -1710,7 +1710,7 @@ namespace EvreRex.Keyboard
             switch (sc)
             {
                 case SpecialKey.CapsLock:
-                    vk = 0x14;              
+                    vk = (byte)VirtualKeyMappings.CapsLock;              
                     evSilent = 0x1;
                     m_Silent = 0x0;
                     // On mouse down IsChecked still holds the state from before the tap, so this
@@ -1718,33 +1718,33 @@ namespace EvreRex.Keyboard
                     KEYEVENT = isChecked == false ? (byte)0x1 : (byte)0x0;
                     break;
                 case SpecialKey.Alt:
-                    vk = 0x12;
+                    vk = (byte)VirtualKeyMappings.Alt;
                     // Alt, Ctrl and Shift latch their flag on key-down. ApplySpecialKeys reads the
                     // flags, and ResetSpecialKeys clears them after the next normal key.
                     m_IsAlt = true;
                     break;
                 case SpecialKey.Ctrl:
-                    vk = 0x11;
+                    vk = (byte)VirtualKeyMappings.Control;
                     m_IsCtrl = true;
                     break;
                 case SpecialKey.Shift:
-                    vk = 0x10;
+                    vk = (byte)VirtualKeyMappings.Shift;
                     m_IsShift = true;
                     break;
                 case SpecialKey.PageDown:
-                    vk = 0x22;
+                    vk = (byte)Keys.PageDown;
                     break;
                 case SpecialKey.PageUp:
-                    vk = 0x21;
+                    vk = (byte)Keys.PageUp;
                     break;
                 case SpecialKey.Backspace:
-                    vk = 0x8;
+                    vk = (byte)Keys.Back;
                     break;
                 case SpecialKey.Enter:
-                    vk = 0x0D;
+                    vk = (byte)Keys.Enter;
                     break;
                 case SpecialKey.Escape:
-                    vk = 0x1B;
+                    vk = (byte)Keys.Escape;
                     break;
             }
             // Caps lock is the only case that changes the second and third arguments and m_Silent.
@@ -1774,7 +1774,7 @@ namespace EvreRex.Keyboard
             switch (sc)
             {
                 case SpecialKey.CapsLock:
-                    vk = 0x14;                    
+                    vk = (byte)VirtualKeyMappings.CapsLock;                    
                     evSilent = 0x3;
                     m_Silent = 0x0;
 
@@ -1785,28 +1785,28 @@ namespace EvreRex.Keyboard
                     m_IsCapsLock = isChecked;
                     break;
                 case SpecialKey.Alt:
-                    vk = 0x12;
+                    vk = (byte)VirtualKeyMappings.Alt;
                     break;
                 case SpecialKey.Ctrl:
-                    vk = 0x11;
+                    vk = (byte)VirtualKeyMappings.Control;
                     break;
                 case SpecialKey.Shift:
-                    vk = 0x10;
+                    vk = (byte)VirtualKeyMappings.Shift;
                     break;
                 case SpecialKey.PageDown:
-                    vk = 0x22;
+                    vk = (byte)Keys.PageDown;
                     break;
                 case SpecialKey.PageUp:
-                    vk = 0x21;
+                    vk = (byte)Keys.PageUp;
                     break;
                 case SpecialKey.Backspace:
-                    vk = 0x8;
+                    vk = (byte)Keys.Back;
                     break;
                 case SpecialKey.Enter:
-                    vk = 0x0D;
+                    vk = (byte)Keys.Enter;
                     break;
                 case SpecialKey.Escape:
-                    vk = 0x1B;
+                    vk = (byte)Keys.Escape;
                     break;
             }
 
