@@ -101,8 +101,7 @@ namespace EvreRex.Common.Drawing
             base.OnClear();
 
             // Listeners receive the hook name as PropertyName, not a property of this class.
-            PropertyChangedEventArgs evArgs = new PropertyChangedEventArgs("OnClearComplete");
-            OnPropertyChanged(evArgs);
+            OnPropertyChanged(new PropertyChangedEventArgs("OnClearComplete"));
         }
 
         /// <summary>
@@ -116,8 +115,7 @@ namespace EvreRex.Common.Drawing
             if (e != null)
             {
                 e.Changed += new EventHandler(OnGraphicsElementChanged);
-                PropertyChangedEventArgs evArgs = new PropertyChangedEventArgs("OnInsertComplete");
-                OnPropertyChanged(evArgs);
+                OnPropertyChanged(new PropertyChangedEventArgs("OnInsertComplete"));
             }
 
             base.OnInsertComplete(index, value);
@@ -139,8 +137,7 @@ namespace EvreRex.Common.Drawing
                     (e as IDisposable).Dispose();
                 }
                 e = null;
-                PropertyChangedEventArgs evArgs = new PropertyChangedEventArgs("OnRemoveComplete");
-                OnPropertyChanged(evArgs);
+                OnPropertyChanged(new PropertyChangedEventArgs("OnRemoveComplete"));
             }
             base.OnRemoveComplete(index, value);
         }
