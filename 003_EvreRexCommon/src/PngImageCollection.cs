@@ -128,8 +128,7 @@ namespace EvreRex.Common
         protected override void OnClearComplete()
         {
             // Notify property changed listeners
-            PropertyChangedEventArgs e = new PropertyChangedEventArgs("OnClearComplete");
-            OnPropertyChanged(e);
+            OnPropertyChanged(new PropertyChangedEventArgs("OnClearComplete"));
         }
 
         protected override void OnInsertComplete(int index, object value)
@@ -143,8 +142,7 @@ namespace EvreRex.Common
                 png.PropertyChanged += new PropertyChangedEventHandler(OnPngImagePropertyChanged);
 
                 // Notify property changed listeners
-                PropertyChangedEventArgs e = new PropertyChangedEventArgs("OnInsertComplete");
-                OnPropertyChanged(e);
+                OnPropertyChanged(new PropertyChangedEventArgs("OnInsertComplete"));
             }          
             base.OnInsertComplete(index, value);
 
@@ -166,8 +164,7 @@ namespace EvreRex.Common
             png = null;
 
             // Notify property changed listeners
-            PropertyChangedEventArgs e = new PropertyChangedEventArgs("OnRemoveComplete");
-            OnPropertyChanged(e);
+            OnPropertyChanged(new PropertyChangedEventArgs("OnRemoveComplete"));
           }
           
           base.OnRemoveComplete(index, value);
