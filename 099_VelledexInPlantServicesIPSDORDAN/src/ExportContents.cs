@@ -87,7 +87,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 // The total counts the filtered registration records, not the requested ones, so
                 // with 8 contents and 3 remaining records the total is 11. A null RegistrationFile
                 // list counts as empty.
-                int totalFiles = (iContents.Count + (dRs as List<RegistrationFile>).Count);
+                int totalFiles = (iContents.Count + dRs.Count);
                 int nfileProcessed = 0;
                 _logger.LogInfo(_infoId, string.Format("Exporting {0} Contents and {1} RFs", iContents.Count, dRs.Count));
                 foreach (Content content in iContents)

@@ -172,7 +172,7 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator
                 if (workItemResult != null && workItemResult.Status != null)
                 {
                     var statuses = new List<Status>(){ workItemResult.Status, status };
-                    workItemResult.Status = new Status((object)null, StatusType.Failure, statuses, false);
+                    workItemResult.Status = new Status(null, StatusType.Failure, statuses, false);
                 }
                 else if (workItemResult != null)
                 {

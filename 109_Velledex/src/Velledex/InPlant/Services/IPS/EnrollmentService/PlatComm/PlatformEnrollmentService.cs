@@ -51,7 +51,7 @@ namespace Velledex.InPlant.Services.IPS.EnrollmentService.PlatComm
             this._logger = logger;
 
             // Config up the resolver itself and its enrollment request sender.
-            _enrollmentResolver = new EnrollmentResolver((new EnrollmentRequestSender((IEnrollmentInfoProvider)null, true, $"ENROLLMENT_REQUEST_SENDER_{appId}")));
+            _enrollmentResolver = new EnrollmentResolver((new EnrollmentRequestSender(null, true, $"ENROLLMENT_REQUEST_SENDER_{appId}")));
 
         }
 
