@@ -87,9 +87,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
                 var cloudServicesCryptography = _container.Resolve<CloudServicesCryptography>();
                 var response = await cloudServicesCryptography.ProcessRequest(cloudRequest);
-                var finalDordanorResponse = response;
 
-                finalResponse = CloudServicesObjectMapper.MapResponse(requestSpecifier.Header.RequestType, finalDordanorResponse);
+                finalResponse = CloudServicesObjectMapper.MapResponse(requestSpecifier.Header.RequestType, response);
 
                 // With no payload from the mapper, a placeholder is built that holds the caller's
                 // serial number and an empty content list, and the call is marked as failed.

@@ -92,10 +92,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 contentdeliveryStatusRequest.ContentDeliveryStatusType = CloudServicesObjectMapper.MapContentDeliveryStatusType(requestSpecifier.ContentDeliveryStatusType);
                 contentdeliveryStatusRequest.Request = cloudDeliveryRequest;
 
-                var _cloudRequest = contentdeliveryStatusRequest;
-
                 var cloudServices = this._container.Resolve<CloudServicesCryptography>();
-                var _response = await cloudServices.ProcessDeliveryStatus(_cloudRequest);
+                var _response = await cloudServices.ProcessDeliveryStatus(contentdeliveryStatusRequest);
 
                 // On success the mapped response replaces the one built above, including its
                 // payload.

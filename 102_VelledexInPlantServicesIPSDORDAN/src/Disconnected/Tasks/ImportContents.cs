@@ -137,8 +137,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
 
                         if (isSuccess)
                         {
-                            string pssivSourcePath = c.Location;
-                            Task<object> task = ipsRepo.MoveObjectFileToIPS(c, pssivSourcePath, false);
+                            Task<object> task = ipsRepo.MoveObjectFileToIPS(c, c.Location, false);
                             task.ContinueWith((reporter) =>
                             {
                                 nfileProcessed++;
