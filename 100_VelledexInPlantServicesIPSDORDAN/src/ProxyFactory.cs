@@ -105,8 +105,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
 
         protected override ServiceEndpoint CreateDescription()
         {
-            ServiceEndpoint serviceEndpoint = base.CreateDescription();
-            return serviceEndpoint;
+            return base.CreateDescription();
         }
 
         public BasicHttpBinding InitializeHttpClient(string address, TimeSpan reqestTimeout)

@@ -57,9 +57,7 @@ namespace Velledex.InPlant.Common.Configurations
 
             // The number is treated as seconds. For example, 30 becomes 00:00:30, and the 5-second
             // fallback becomes 00:00:05.
-            var dordanorTimeout = new TimeSpan(0, 0, timeout);
-
-            return dordanorTimeout;
+            return new TimeSpan(0, 0, timeout);
         }
 
         #region DordanorShortTimeout

@@ -18,8 +18,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
         /// <returns>The encrypted text.</returns>
         public static string Encrpyt(string value, string salt)
         {
-            string encryptedString = EncryptStringWithSalt(value, salt);
-            return encryptedString;
+            return EncryptStringWithSalt(value, salt);
         }
 
         /// <summary>

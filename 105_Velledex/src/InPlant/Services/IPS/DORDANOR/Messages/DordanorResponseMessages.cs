@@ -210,8 +210,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Messages
         {
             // Output form is "[IPS-DORDANOR:code] description", for example "[IPS-DORDANOR:10001]
             // Successful".
-            string output = string.Format("[IPS-DORDANOR:{0}] {1}", responseDescription.Code, responseDescription.Description);
-            return output;
+            return string.Format("[IPS-DORDANOR:{0}] {1}", responseDescription.Code, responseDescription.Description);
         }
 
         #endregion
