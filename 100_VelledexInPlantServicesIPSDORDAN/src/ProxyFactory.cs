@@ -56,7 +56,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
 
         public T Client { get { return _interFace; } }
 
-        public void OpnenProxy(string _id)
+        public void OpenProxy(string _id)
         {
             try
             {

@@ -133,14 +133,14 @@ namespace Velledex.InPlant.Common.Configurations
         }
         #endregion
 
-        #region DordanorLOngTimeout
+        #region DordanorLongTimeout
         /// <summary>
         /// Gets the DORDANOR long timeout.
         /// </summary>
         /// <value>
         /// The DORDANOR long timeout.
         /// </value>
-        public TimeSpan DordanorLOngTimeout
+        public TimeSpan DordanorLongTimeout
         {
             get { return _dordanorLongTimeout; }
         }

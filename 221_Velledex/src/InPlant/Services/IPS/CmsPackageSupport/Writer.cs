@@ -132,7 +132,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
 
             certificatePhrase += fileInfo.Length.ToString();
 
-            string cryptData = EncryptionService.Encrpyt(CertificationService.CreateCertificateText(cmsPackage.ContentItem), certificatePhrase);
+            string cryptData = EncryptionService.Encrypt(CertificationService.CreateCertificateText(cmsPackage.ContentItem), certificatePhrase);
 
             // The certificate goes into the archive under the service's root directory, and the
             // inner .cipkg goes at the root.
@@ -206,7 +206,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport
             }
             
             CertificationService certificationService = new CertificationService(temporaryDirectoryName);
-            string cryptData = EncryptionService.Encrpyt(CertificationService.CreateCertificateText(cmsPackage.Contents), certificatePhrase);
+            string cryptData = EncryptionService.Encrypt(CertificationService.CreateCertificateText(cmsPackage.Contents), certificatePhrase);
             cmsPackage.Certificate = certificationService.CreateCertificate(Path.GetFileNameWithoutExtension(cmsPackage.PackageInformation.PackageFileName), cryptData);
 
             contentLocations.Add(cmsPackage.Certificate.Location);

@@ -11,12 +11,12 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
     public static class EncryptionService
     {
         /// <summary>
-        /// Encrpyt text based on a <see cref="_password"/>.
+        /// Encrypt text based on a <see cref="_password"/>.
         /// </summary>
         /// <param name="value">The text to be encrypted.</param>
         /// <param name="salt">Salt added to encryption.</param>
         /// <returns>The encrypted text.</returns>
-        public static string Encrpyt(string value, string salt)
+        public static string Encrypt(string value, string salt)
         {
             return EncryptStringWithSalt(value, salt);
         }
