@@ -53,7 +53,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
         private string _infoId = String.Empty;
         private Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository.DordanorContentRepo _ecsrepo = new LocalRepository.DordanorContentRepo();
-        private List<RegisterTrexInformation> _reqrtis = new List<RegisterTrexInformation>();
+        private List<RegisterTrexInformation> _requestTrexInformation = new List<RegisterTrexInformation>();
         private enum RegResult { Faulted , Full , Partial }
         public async Task<DordanorResponse> ProcessTask(DordanorRegisterComponentsRequestSpecifier requestSpecifier, DordanorUserContext userContext,
              CancellationToken cancellationToken, IProgress<DordanorRequestProgress> progress)
@@ -166,7 +166,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                         ibList = regisInfoInstallBase.TrimContentsForRegistration();
                         // Trex information comes from the trimmed files and is matched to each
                         // request by serial number.
-                        this._reqrtis = ibRFList.MapRequestTrexInformation();
+                        this._requestTrexInformation = ibRFList.MapRequestTrexInformation();
                     }                                        
                     // Requester need not send RF if this LsID is not inappliance, hence communicate DORDANOR will make the file for us.
 
@@ -195,7 +195,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
                         // Each install base may have its respective trex information. To optimize component registration invoke
                         // GetTrexInformation once and add it to each request.
-                        RegisterTrexInformation reqtrex = this._reqrtis.SingleOrDefault(f => f.SystemAttributes.SerialNumber == request.RequestPayLoad.SystemInformation.SerialNumber);
+                        RegisterTrexInformation reqtrex = this._requestTrexInformation.SingleOrDefault(f => f.SystemAttributes.SerialNumber == request.RequestPayLoad.SystemInformation.SerialNumber);
 
                         if (reqtrex != null)
                         {
