@@ -15,7 +15,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
     /// </summary>
     public class ProxyFactory<T> : ChannelFactory<T>
     {
-        public T _interFace;
+        public T _channel;
 
         public ProxyFactory()
             : base(typeof(T))
@@ -29,7 +29,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
 
         /// <summary>
         /// The channel comes from a new ChannelFactory built for this endpoint, not from this
-        /// factory; the last channel created is kept in _interFace and exposed as Client.
+        /// factory; the last channel created is kept in _channel and exposed as Client.
         /// </summary>
         public T CreateProxy(string endpointStr, TimeSpan requestTimeout)
         {
@@ -41,8 +41,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
                 var endpointAddress = new EndpointAddress(endpointStr);
                 var channelFactory = new ChannelFactory<T>(basicHttpBinding, endpointAddress);
                 _channelFactories.Add(channelFactory);
-                _interFace = channelFactory.CreateChannel();
-                return _interFace;
+                _channel = channelFactory.CreateChannel();
+                return _channel;
             }
             catch (EndpointNotFoundException ep)
             {
@@ -54,7 +54,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Common
             }
         }
 
-        public T Client { get { return _interFace; } }
+        public T Client { get { return _channel; } }
 
         public void OpenProxy(string _id)
         {
