@@ -172,7 +172,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                 }
                 else if (requestSpecifier.GetType() == typeof(DordanorRegisterComponentsRequestSpecifier))
                 {
-                    var registerSpecifier = _serviceContainer.Resolve<IRegisterComponents>(_dordanorConnection);
+                    var registerComponents = _serviceContainer.Resolve<IRegisterComponents>(_dordanorConnection);
 
                     if (_dordanorConnection == "cloud".ToLower() && requestSpecifier.Header.AuthenticationCredentials == null)
                     {
@@ -185,7 +185,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                     }
 
 
-                    response = await registerSpecifier.ProcessTask(
+                    response = await registerComponents.ProcessTask(
                         requestSpecifier as DordanorRegisterComponentsRequestSpecifier, dordanorContext, cancellationToken,
                         progress).ConfigureAwait(continueOnCapturedContext: false);
                 }
@@ -239,35 +239,35 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                     // Reconciliation uses _local, Retry uses _pc, deferred activation uses
                     // _license, and service contract inquiry uses _servicecontract. Any other type
                     // uses _dordanor.
-                    var cloudCheckUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_dordanor");
+                    var checkUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_dordanor");
 
                     if (requestSpecifier.Header.RequestType == DordanorRequestType.Reconciliation)
                     {
-                        cloudCheckUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_local");
+                        checkUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_local");
                     }
                     else if (requestSpecifier.Header.RequestType ==
                              DordanorRequestType.Retry)
                     {
-                        cloudCheckUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_pc");
+                        checkUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_pc");
                     }
                     else if (requestSpecifier.Header.RequestType ==
                              DordanorRequestType.CheckForPackageUpdateAndDownload)
                     {
                         // Package update checks always use the offline "disconnected_platform"
                         // handler, even when credentials were given.
-                        cloudCheckUpdates = _serviceContainer.Resolve<ICheckUpdates>("disconnected".ToLower() + "_platform");
+                        checkUpdates = _serviceContainer.Resolve<ICheckUpdates>("disconnected".ToLower() + "_platform");
                     }
                     else if (requestSpecifier.Header.RequestType == DordanorRequestType.DeferredContentActivation)
                     {
-                        cloudCheckUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_license");
+                        checkUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_license");
                     }
                     else if (requestSpecifier.Header.RequestType ==
                              DordanorRequestType.ServiceContractInquiry)
                     {
-                        cloudCheckUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_servicecontract");
+                        checkUpdates = _serviceContainer.Resolve<ICheckUpdates>(_dordanorConnection + "_servicecontract");
                     }
 
-                    response = await cloudCheckUpdates
+                    response = await checkUpdates
                         .ProcessTask(requestSpecifier as DordanorCheckUpdatesRequestSpecifier, dordanorContext, cancellationToken,
                             progress).ConfigureAwait(continueOnCapturedContext: false);
                 }
@@ -304,9 +304,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                     //to the DORDANOR Server.
                     if (response.Status != null)
                     {
-                        if (response.Status.StatusData is Exception data1)
+                        if (response.Status.StatusData is Exception statusException)
                         {
-                            msg += $"{data1.Message}\n";
+                            msg += $"{statusException.Message}\n";
                         }
 
                         if (response.Status.StatusData is string)
