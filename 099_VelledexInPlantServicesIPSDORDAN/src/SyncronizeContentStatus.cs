@@ -93,11 +93,11 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 contentdeliveryStatusRequest.Request = cloudDeliveryRequest;
 
                 var cloudServices = this._container.Resolve<CloudServicesCryptography>();
-                var _response = await cloudServices.ProcessDeliveryStatus(contentdeliveryStatusRequest);
+                var deliveryStatusResponse = await cloudServices.ProcessDeliveryStatus(contentdeliveryStatusRequest);
 
                 // On success the mapped response replaces the one built above, including its
                 // payload.
-                response = CloudServicesObjectMapper.MapResponse(requestSpecifier.Header.RequestType, _response.Response);
+                response = CloudServicesObjectMapper.MapResponse(requestSpecifier.Header.RequestType, deliveryStatusResponse.Response);
                 // Only an explicit successful status counts; any exception leaves result false.
                 result = response.Status.IsSuccessful == true;
                 

@@ -59,12 +59,12 @@ namespace Velledex.InPlant.Common.Status
             builder.AppendLine(string.Format("{0}Status [{1}, {2}, {3}]", spacing, status.IsSuccessful, status.StatusType, status.StatusData));
             if (status.InnerStatuses != null)
             {
-                foreach (Status status2 in status.InnerStatuses)
+                foreach (Status innerStatus in status.InnerStatuses)
                 {
-                    if (status2 != null)
+                    if (innerStatus != null)
                     {
                         // Each nesting level adds one tab. Null children are skipped.
-                        builder.AppendLine(this.GetStatusAsString(status2, spacing + "\t"));
+                        builder.AppendLine(this.GetStatusAsString(innerStatus, spacing + "\t"));
                     }
                 }
             }

@@ -76,7 +76,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                 foreach (var rf in rFs)
                 {
                     var serialNumber = rf.SystemAttributes.SerialNumber;
-                    var upcds = new DordanorRegisterComponentsRequestSpecifier
+                    var registerSpecifier = new DordanorRegisterComponentsRequestSpecifier
                     {
                         Header = header,
                         Payload = new DordanorRegisterComponentsRequestPayload
@@ -89,7 +89,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                     // Neither the task nor its continuation is awaited here, so the method can
                     // return before uploads finish. Progress reports are the only per-file
                     // completion signal.
-                    var tRf = Task.Run(() => service.ProcessRequest(upcds, cancellationToken, new Progress<DordanorRequestProgress>()));
+                    var tRf = Task.Run(() => service.ProcessRequest(registerSpecifier, cancellationToken, new Progress<DordanorRequestProgress>()));
                     tRf.ContinueWith((rRf) =>
                         
                     {
@@ -198,7 +198,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                         {
                             // Id is set to the file name for the request and in failure logs.
                             c.Id = c.FileName;
-                            var upcds = new DordanorContentdeliveryStatusRequestSpecifier
+                            var deliveryStatusSpecifier = new DordanorContentdeliveryStatusRequestSpecifier
                                 {
                                     ContentDeliveryStatusType = (DordanorContentDeliveryStatusTypes)c.ContentStatus,
                                     Header = header,
@@ -211,7 +211,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Service
                                                 }
                                         }
                                 };
-                            var tRi = service.ProcessRequest(upcds, cancellationToken, new Progress<DordanorRequestProgress>());
+                            var tRi = service.ProcessRequest(deliveryStatusSpecifier, cancellationToken, new Progress<DordanorRequestProgress>());
                             var tReport = tRi.ContinueWith(reporter1 =>
                             {
                                 // A completed request that reports an unsuccessful status counts
