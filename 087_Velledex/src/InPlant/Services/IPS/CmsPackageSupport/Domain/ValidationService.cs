@@ -3,7 +3,7 @@ using System.IO;
 using CmsPackage = Velledex.InPlant.Services.IPS.CmsPackageSupport.InformationModel.CmsPackage;
 using ContentType =
     Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content.ContentType;
-using VErsionCmsPackage = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
+using VersionedCmsPackage = Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase;
 
 namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
 {
@@ -80,7 +80,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
         /// Unlike the overload above, this one deletes an existing package file in the temporary
         /// folder, so running it is not free of side effects.
         /// </summary>
-        public static void WriteChecker(VErsionCmsPackage.CmsPackageBase cmsPackage, string directoryName, string temporaryDirectoryName)
+        public static void WriteChecker(VersionedCmsPackage.CmsPackageBase cmsPackage, string directoryName, string temporaryDirectoryName)
         {
             // Check for Valid entry in File name of package
             if (cmsPackage.PackageInformation.PackageFileName == null)
@@ -132,7 +132,7 @@ namespace Velledex.InPlant.Services.IPS.CmsPackageSupport.Domain
 
             // Check for Valid entry in Content Name, Location and Version
 
-            foreach (VErsionCmsPackage.Content.Content contentItem in cmsPackage.Contents)
+            foreach (VersionedCmsPackage.Content.Content contentItem in cmsPackage.Contents)
             {
                 // Settings and Excel content need only a name and an existing file; other content
                 // types also need a version.
