@@ -110,7 +110,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                     
                     List<Task<Response>> responseTaskList = new List<Task<Response>>();
                     
-                    // Requirement #1, #2 and #3
+                    // The request's own install base, when it has a serial number, is registered first
                     if (requestSpecifier.Payload.InstallBase != null && requestSpecifier.Payload.InstallBase.PlatformInformation.SerialNumber != null)
                     {
                         // The serial is resolved to its parent before the install base joins the
@@ -133,7 +133,6 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                         ibList = regisInfoInstallBase.TrimContentsForRegistration();
                     }                              
                     
-                    /// Requirement #5, #6, #7
                     /// Map the incoming Regisration File to Registration Information
                     /// request specifier's payload may have null RegistrationFile                    
                     if (((DordanorRegisterComponentsRequestPayload)requestSpecifier.Payload).RegistrationFile != null)
