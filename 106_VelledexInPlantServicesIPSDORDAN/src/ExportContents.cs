@@ -44,8 +44,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
 
         public async Task<DordanorResponse> ProcessTask(DordanorGetContentRequestSpecifier requestSpecifier, DordanorUserContext userContext, CancellationToken cancellationToken, IProgress<DordanorRequestProgress> progress)
         {
-            DordanorResponse _response = new DordanorResponse();
-            _response.Header = new DordanorResponseHeader()
+            DordanorResponse response = new DordanorResponse();
+            response.Header = new DordanorResponseHeader()
             {
                 ResponseId = Guid.NewGuid(),
                 RequestId = requestSpecifier.Header.RequestId,
@@ -149,7 +149,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
                         _logger.LogInfo(_infoId, ex.Message);
                     }
                 }
-                _response.Payload = new DordanorGetContentResponsePayload()
+                response.Payload = new DordanorGetContentResponsePayload()
                 {
                     InstallBase = new Velledex.InPlant.InformationModel.Platform.RegistrationInformation
                     {
@@ -162,17 +162,17 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
 
                 // The first failure gathered in statusMessages, if any, becomes the status, so
                 // partial failures are not reported as success.
-                _response.Status = statusMessages.Count > 0 ? statusMessages[0] : DordanorResponseMessages.SuccessfulMessageData();
+                response.Status = statusMessages.Count > 0 ? statusMessages[0] : DordanorResponseMessages.SuccessfulMessageData();
             }
             catch (Exception ex)
             {
-                _response.Status = DordanorResponseMessages.FailedMessageData(ex);
+                response.Status = DordanorResponseMessages.FailedMessageData(ex);
                 _logger.LogInfo(_infoId, ex.Message);
             }
 
 
-            _response.Header.IsComplete = true;
-            return _response;
+            response.Header.IsComplete = true;
+            return response;
         }
     }
 }

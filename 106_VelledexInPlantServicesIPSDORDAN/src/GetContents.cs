@@ -36,8 +36,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
         #endregion
         public async Task<DordanorResponse> ProcessTask(DordanorGetContentRequestSpecifier requestSpecifier, DordanorUserContext userContext, CancellationToken cancellationToken, IProgress<DordanorRequestProgress> progress)
         {
-            DordanorResponse _response = new DordanorResponse();
-            _response.Header = new DordanorResponseHeader()
+            DordanorResponse response = new DordanorResponse();
+            response.Header = new DordanorResponseHeader()
             {
                 ResponseId = Guid.NewGuid(),
                 RequestId = requestSpecifier.Header.RequestId,
@@ -81,7 +81,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
                     resultContent.Add(await repo.MoveContentsToIPSRepo(content, content.ContentTypeDetail.ContentType == ContentType.CrossPackageContentRootFile));
                 }
 
-                _response.Payload = new DordanorGetContentResponsePayload()
+                response.Payload = new DordanorGetContentResponsePayload()
                 {
                     InstallBase = new Velledex.InPlant.InformationModel.Platform.RegistrationInformation
                     {
@@ -91,18 +91,18 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
                     }
                 };
 
-                _response.Status = DordanorResponseMessages.SuccessfulMessageData();
+                response.Status = DordanorResponseMessages.SuccessfulMessageData();
 
 
             }
             catch (Exception ex)
             {
-                _response.Status = DordanorResponseMessages.FailedMessageData(ex);
+                response.Status = DordanorResponseMessages.FailedMessageData(ex);
                 _logger.LogInfo(_infoId, ex.Message);
             }
 
-            _response.Header.IsComplete = true;
-            return _response;
+            response.Header.IsComplete = true;
+            return response;
         }
     }
 }
