@@ -11,13 +11,13 @@ namespace Velledex.InPlant.Common.Helpers
         /// </summary>
         public static string ConvertObjectToXml<T>(this T objectToSerialize)
         {
-            XmlSerializer xsSubmit = new XmlSerializer(objectToSerialize.GetType());
+            XmlSerializer xmlSerializer = new XmlSerializer(objectToSerialize.GetType());
             var xml = string.Empty;
 
-            using (var sww = new StringWriter())
+            using (var writer = new StringWriter())
             {
-                xsSubmit.Serialize(sww, objectToSerialize);
-                xml = sww.ToString();
+                xmlSerializer.Serialize(writer, objectToSerialize);
+                xml = writer.ToString();
             }
 
             return xml;
@@ -44,21 +44,21 @@ namespace Velledex.InPlant.Common.Helpers
         /// </summary>
         public static void ConvertObjectToXmlAndSaveToFile<T>(this T objectToSerialize, string filename)
         {
-            XmlSerializer xsSubmit = new XmlSerializer(objectToSerialize.GetType());
+            XmlSerializer xmlSerializer = new XmlSerializer(objectToSerialize.GetType());
 
-            using (StreamWriter sww = new StreamWriter(filename))
+            using (StreamWriter writer = new StreamWriter(filename))
             {
-                xsSubmit.Serialize(sww, objectToSerialize);
+                xmlSerializer.Serialize(writer, objectToSerialize);
             }
         }
 
         /// <summary>
         /// The argument is a file path, opened with FileMode.Open, so the file must already exist.
         /// </summary>
-        public static T CmsConvertXmlToObject<T>(string xmlToDeserialize)
+        public static T CmsConvertXmlToObject<T>(string xmlFilePath)
         {
             var xmlSerializer = new XmlSerializer(typeof(T));
-            var read = new FileStream(xmlToDeserialize, FileMode.Open);
+            var read = new FileStream(xmlFilePath, FileMode.Open);
             var result = (T)xmlSerializer.Deserialize(read);
             read.Close();
             return result;
@@ -71,10 +71,10 @@ namespace Velledex.InPlant.Common.Helpers
         public static void CmsConvertObjectToXml<T>(this T objectToSerialize, string fileName)
         {
             XmlSerializer objSerializer = new XmlSerializer(objectToSerialize.GetType());
-            XmlSerializer xsSubmit = new XmlSerializer(typeof(T));
-            StreamWriter sww = new StreamWriter(fileName);
-            xsSubmit.Serialize(sww, objectToSerialize);
-            sww.Close();
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
+            StreamWriter writer = new StreamWriter(fileName);
+            xmlSerializer.Serialize(writer, objectToSerialize);
+            writer.Close();
         }
     }
 }
