@@ -47,9 +47,9 @@ namespace Velledex.InPlant.Common.UserManager
         public List<DordanorCredential> GetAllCredentials()
         {
             var credentials = new List<DordanorCredential>();
-            var directory = Directory.GetFiles(this._directory);
+            var files = Directory.GetFiles(this._directory);
 
-            foreach (var file in directory)
+            foreach (var file in files)
             {
                 // The file name without its extension already holds the "domain#%user" key that
                 // GetCredential expects.
