@@ -26,16 +26,16 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.ContentHandler.SpecialVersion
             {
                 var studioRepository = new IpsContentRepo(); 
 
-                var assemblyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HandledContents.SpecialVersion.xml");
-                if (!File.Exists(assemblyPath))
+                var handledContentsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HandledContents.SpecialVersion.xml");
+                if (!File.Exists(handledContentsPath))
                 {
                     // Without the settings file the list is returned untouched.
                     return contentsToUpdate;
                 }
 
-                string Settings = Helper.ReadAllText(assemblyPath);
+                string handledContentsXml = Helper.ReadAllText(handledContentsPath);
 
-                DordanorHandledContentsList SPContent = XmlToolkit.ConvertXmlToObject<DordanorHandledContentsList>(Settings);
+                DordanorHandledContentsList SPContent = XmlToolkit.ConvertXmlToObject<DordanorHandledContentsList>(handledContentsXml);
 
                 if (SPContent != null && SPContent.Contents != null)
                 {
