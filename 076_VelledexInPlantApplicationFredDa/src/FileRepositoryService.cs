@@ -191,7 +191,6 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
                         count++;
                         var cnt = Path.GetFileNameWithoutExtension(cntPath);
                         string[] splitCnt = cnt.Split('_');
-                        var name = cnt;
 
                         string preRelease = null;
                         // The part after the last underscore is taken only when the name has at
@@ -211,13 +210,12 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
                             version = "1.0";
                         }
 
-                        var details = name;                            
                         contentsCollection.Add(
                             new VelledexContent
                             {
                                 Id = Guid.NewGuid().ToString("N"),
                                 Name = cnt,
-                                Details = details,
+                                Details = cnt,
                                 Location = cntPath,
                                 Version = version,
                                 TargetPlatform = Path.GetFileNameWithoutExtension(reps),
