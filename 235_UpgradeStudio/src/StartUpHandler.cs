@@ -72,7 +72,7 @@ namespace UpgradeStudio
 
         private static bool CheckForDuplicateInstance()
         {
-            bool isMultipleInstances = false;
+            bool createdNew = false;
             // Throws if the assembly has no Guid attribute. LaunchApplication then shuts the
             // application down.
             string appGuid = ((System.Runtime.InteropServices.GuidAttribute)System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(
@@ -84,9 +84,8 @@ namespace UpgradeStudio
 
             // The out value is true only when this call created the mutex, so the result is true
             // when another copy already holds it.
-            _mutex = new Mutex(true, mutexId, out isMultipleInstances);
-            bool isOk = (!isMultipleInstances);
-            return isOk;
+            _mutex = new Mutex(true, mutexId, out createdNew);
+            return !createdNew;
         }
 
         private static void SetWindowFocus()
