@@ -201,15 +201,13 @@ namespace UpgradeStudio.ViewModel
         }
         
         /// <summary>
-        /// Gets the LandingPage2 view.
+        /// Gets the LandingPage view.
         /// </summary>
-        /// <value>The LandingPage2 view.</value>  
-        public LandingPageViewModel LandingPage2
+        /// <value>The LandingPage view.</value>  
+        public LandingPageViewModel LandingPage
         {
             get
             {
-                // Property name and resolved type differ: XAML binds to LandingPage2 but receives
-                // a LandingPageViewModel.
                 return _bootstrapper.Container.Resolve<LandingPageViewModel>();
             }
         }
