@@ -508,19 +508,19 @@ namespace TDC
             zipComm = zipComm.Substring(0, zipComm.LastIndexOf('-'));
             // Day, month, year, then hour, minute, second and four fraction digits, so runs within
             // the same second still get different names.
-            string zptetf = Path.Combine(Program.TDCOutputFolder, "TDC" + DateTime.Now.ToString("_ddMMyyyy_HHmmssffff") + ".zip");
+            string zipFilePath = Path.Combine(Program.TDCOutputFolder, "TDC" + DateTime.Now.ToString("_ddMMyyyy_HHmmssffff") + ".zip");
             string newLog = createLogFolders();
 
             // For example, "<TDCFolder>\Log\O\0" becomes "<TDCFolder>\Log\*".
             string exclude = newLog.Replace(Path.Combine("O", "0"), "*");
 
-            psi.Arguments = string.Format(zipComm, zptetf, exclude);
+            psi.Arguments = string.Format(zipComm, zipFilePath, exclude);
 
             m_Logger.Debug("7zip exe: " + psi.FileName);
             m_Logger.Debug("7zip args: " + psi.Arguments);
 
             // This must come before m_Logger.Close so the output location still reaches the log.
-            saveOutputLocation(zptetf);
+            saveOutputLocation(zipFilePath);
             // The log is closed first so TDC.log is complete and released before it is copied.
             m_Logger.Close();
 
@@ -534,7 +534,7 @@ namespace TDC
             // files.
             m_Logger.DeleteLog();            
             
-            ZipO(zptetf, preZipPass);             
+            ZipO(zipFilePath, preZipPass);             
 		}
 
         private void ZipO(string zip, string pass)

@@ -357,15 +357,15 @@ namespace UpgradeStudio
             {
                 // .Result blocks the calling thread until the saved user has been read. If the
                 // read faults, the exception surfaces here wrapped in an AggregateException.
-                AuthenticationServiceResult ewis = new IpsAuthenticationService().ReadSavedDordanorUser().Result;
+                AuthenticationServiceResult savedUserResult = new IpsAuthenticationService().ReadSavedDordanorUser().Result;
        
                 // A null user name means nothing was saved, and the current user is left as it is.
-                if (ewis.UserAccount.UserName != null) //data exists in registry
+                if (savedUserResult.UserAccount.UserName != null) //data exists in registry
                 {
                     DordanorConnectionInfo.DORDANORUser = new UpgradeStudioUser();
-                    var userName = ewis.UserAccount.UserName;
+                    var userName = savedUserResult.UserAccount.UserName;
                     DordanorConnectionInfo.DORDANORUser.UserName = userName; //username 
-                    DordanorConnectionInfo.DORDANORUser.SecurePassword = ewis.UserAccount.SecurePassword; //password
+                    DordanorConnectionInfo.DORDANORUser.SecurePassword = savedUserResult.UserAccount.SecurePassword; //password
                 }
             }
         }

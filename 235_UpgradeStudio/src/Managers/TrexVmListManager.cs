@@ -450,10 +450,10 @@ namespace UpgradeStudio.Managers
         /// </summary>
         public async void RefreshOldTvmPlatforms(List<IPlatform> allOldPlatforms, List<IContent> contents)
         {
-            foreach (var aop in allOldPlatforms)
+            foreach (var oldPlatform in allOldPlatforms)
             {
                 List<IContent> _contents = new List<IContent>();
-                TrexViewModel alreadyThere = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == aop.Id);
+                TrexViewModel alreadyThere = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == oldPlatform.Id);
 
                 // If refreshing entitlement fails, the platform's entitled contents are reset to
                 // an empty list. The item then stays in the busy state, because the line that
@@ -463,15 +463,15 @@ namespace UpgradeStudio.Managers
                     if (alreadyThere != null)
                     {
                         alreadyThere.DisplayBusyState(true, MainResources.LoadingContents);
-                        await _platformManager.RefreshPlatformEntitlementAsync(aop);
+                        await _platformManager.RefreshPlatformEntitlementAsync(oldPlatform);
                         alreadyThere.DisplayBusyState(false, string.Empty);
                     }
                 }
                 catch (Exception e)
                 {
                     _logger.Exception(e);
-                    aop.EntitledContents = _contents;
-                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", aop.Id, _contents.Count));
+                    oldPlatform.EntitledContents = _contents;
+                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", oldPlatform.Id, _contents.Count));
                 }
             }
         }
@@ -479,10 +479,10 @@ namespace UpgradeStudio.Managers
         {
             // Unlike the old-platform path, the given contents list is passed to the refresh of
             // each new platform.
-            foreach (var aop in allNewPlatforms)
+            foreach (var newPlatform in allNewPlatforms)
             {
                 List<IContent> _contents = new List<IContent>();
-                TrexViewModel alreadyThere = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == aop.Id);
+                TrexViewModel alreadyThere = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == newPlatform.Id);
                 try
                 {
                     // Only platforms with no item yet are added. Both calls run on a pool thread
@@ -491,15 +491,15 @@ namespace UpgradeStudio.Managers
                     if (alreadyThere == null)
                         Task.Run(() =>
                         {
-                            _platformManager.AddPlatform(aop, false);
-                            _platformManager.RefreshPlatformEntitlementAsync(aop, contents);
+                            _platformManager.AddPlatform(newPlatform, false);
+                            _platformManager.RefreshPlatformEntitlementAsync(newPlatform, contents);
                         });
                 }
                 catch (Exception e)
                 {
                     _logger.Exception(e);
-                    aop.EntitledContents = _contents;
-                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", aop.Id, _contents.Count));
+                    newPlatform.EntitledContents = _contents;
+                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", newPlatform.Id, _contents.Count));
                 }
             }
         }

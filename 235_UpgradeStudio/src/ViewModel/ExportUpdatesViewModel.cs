@@ -508,21 +508,21 @@ namespace UpgradeStudio.ViewModel
         {
             try
             {
-                var rf = removedContents.Where(c => c.ContentType == Content.NotApplicable).ToList();
-                var ur = removedContents.Where(c => c.ContentType != Content.NotApplicable).ToList();
+                var removedRegistrations = removedContents.Where(c => c.ContentType == Content.NotApplicable).ToList();
+                var removedUpdates = removedContents.Where(c => c.ContentType != Content.NotApplicable).ToList();
 
                 ApplicationInfo.Instance.IsBusy = false;
 
                 try
                 {
-                    if (rf.Count > 0)
+                    if (removedRegistrations.Count > 0)
                     {
                         // The device list is fetched fresh before the exported platforms are
                         // removed, so the removal acts on the current list.
                         await _trexVmManager.GetFreshTrexViewList().ConfigureAwait(false);
 
                         // remove exported platforms with empty RF folder
-                        var updatedContents = rf.Select(p => p.Id).ToList();
+                        var updatedContents = removedRegistrations.Select(p => p.Id).ToList();
                         if (updatedContents != null)
                         {
                             _platformManager.RemovePlatforms(updatedContents);
@@ -534,10 +534,10 @@ namespace UpgradeStudio.ViewModel
                     _logger.Error("Error removing rfs.");
                 }
 
-                if (ur != null && ur.Count > 0)
+                if (removedUpdates != null && removedUpdates.Count > 0)
                 {
                     // remove exported contents from platform contents lits.
-                    _contentManager.RemoveContents(ur);
+                    _contentManager.RemoveContents(removedUpdates);
                     var contents = _contentManager.GetContents();
                     var updatedPlatforms = _platformManager.GetPlatforms();
                     foreach (var p in updatedPlatforms)
@@ -949,7 +949,7 @@ namespace UpgradeStudio.ViewModel
         /// </summary>
         private bool ValidateContentLocation(IList<IContent> contents)
         {
-            bool result_ = true;
+            bool result = true;
             try
             {
                 if (contents != null && contents.Count > 0)
@@ -958,7 +958,7 @@ namespace UpgradeStudio.ViewModel
                     {
                         if (!File.Exists(c.Location))
                         {
-                            result_ = false;
+                            result = false;
                             break;
                         }
                     }
@@ -966,9 +966,9 @@ namespace UpgradeStudio.ViewModel
             }
             catch
             {
-                result_ = false;
+                result = false;
             }
-            return result_;
+            return result;
         }
 
         /// <summary>
@@ -1033,8 +1033,8 @@ namespace UpgradeStudio.ViewModel
                         foreach (var content in rskResult)
                         {
                             // determine the unknown PC/RS
-                            var result_ = platforms.Where(x => IpsDataResolver.ResolveToPlatformId(x.Id) == IpsDataResolver.ResolveToPlatformId(content.Id)).ToList();
-                            if (result_.Count == 0)
+                            var matchingPlatforms = platforms.Where(x => IpsDataResolver.ResolveToPlatformId(x.Id) == IpsDataResolver.ResolveToPlatformId(content.Id)).ToList();
+                            if (matchingPlatforms.Count == 0)
                             {
                                 uncontacted.Add(content);
                             }

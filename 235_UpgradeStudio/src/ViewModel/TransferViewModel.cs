@@ -177,7 +177,7 @@ namespace UpgradeStudio.ViewModel
         /// Only the connection state of the selected unit matters here; the changed platform lists
         /// are ignored.
         /// </summary>
-        void OnPlatformManager_ConnectedPlatformsListChanged(IList<IPlatform> arg1, IList<IPlatform> arg2)
+        void OnPlatformManager_ConnectedPlatformsListChanged(IList<IPlatform> newlyConnectedPlatforms, IList<IPlatform> disconnectedPlatforms)
         {
             if (this.SelectedTrex != null)
             {

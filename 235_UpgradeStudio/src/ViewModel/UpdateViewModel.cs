@@ -578,19 +578,19 @@ namespace UpgradeStudio.ViewModel
                 }
                 else if (validationResult.HasWarning)
                 {
-                    string warningSMessages = string.Empty;
+                    string suggestionMessages = string.Empty;
                     string warningMessages = string.Empty;
                     foreach (ValidationResult vr in validationResult.WarningResults)
                     {
-                        warningSMessages = string.IsNullOrWhiteSpace(warningSMessages) ? vr.SuggestionMessage : warningSMessages + "\n\n" + vr.SuggestionMessage;
+                        suggestionMessages = string.IsNullOrWhiteSpace(suggestionMessages) ? vr.SuggestionMessage : suggestionMessages + "\n\n" + vr.SuggestionMessage;
                         warningMessages = string.IsNullOrWhiteSpace(warningMessages) ? vr.ValidationMessage : warningMessages + "\n\n" + vr.ValidationMessage;
                     }
 
-                    if (!string.IsNullOrWhiteSpace(warningSMessages))
+                    if (!string.IsNullOrWhiteSpace(suggestionMessages))
                     {
                         // Appends a blank line and the continue question to the joined
                         // suggestions.
-                        warningSMessages = String.Format("{0}{1}{1}{2}", warningSMessages, Environment.NewLine, MainResources.WouldYouLikeToContinue);
+                        suggestionMessages = String.Format("{0}{1}{1}{2}", suggestionMessages, Environment.NewLine, MainResources.WouldYouLikeToContinue);
                     }
 
                     // The Yes/No question is asked only if a MainWindow instance is open. Without
@@ -602,7 +602,7 @@ namespace UpgradeStudio.ViewModel
                             if (win.GetType() == typeof(MainWindow))
                             {
                                 Application.Current.MainWindow = win;
-                                MessageBoxResult result = MessageBox.Show(Application.Current.MainWindow, warningSMessages, MainResources.Warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+                                MessageBoxResult result = MessageBox.Show(Application.Current.MainWindow, suggestionMessages, MainResources.Warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
                                 if (result != MessageBoxResult.Yes)
                                 {
                                     continueInstall = false;
