@@ -363,8 +363,7 @@ namespace UpgradeStudio
                 if (savedUserResult.UserAccount.UserName != null) //data exists in registry
                 {
                     DordanorConnectionInfo.DORDANORUser = new UpgradeStudioUser();
-                    var userName = savedUserResult.UserAccount.UserName;
-                    DordanorConnectionInfo.DORDANORUser.UserName = userName; //username 
+                    DordanorConnectionInfo.DORDANORUser.UserName = savedUserResult.UserAccount.UserName; //username 
                     DordanorConnectionInfo.DORDANORUser.SecurePassword = savedUserResult.UserAccount.SecurePassword; //password
                 }
             }

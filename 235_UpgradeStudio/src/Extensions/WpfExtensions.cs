@@ -15,8 +15,7 @@ namespace UpgradeStudio.Extensions
             // The visual must be shown in a window, otherwise there is no HwndSource to read a
             // handle from.
             var source = PresentationSource.FromVisual(visual) as HwndSource;
-            var win = new OldWindow(source.Handle); 
-            return win;
+            return new OldWindow(source.Handle);
         }
 
         private class OldWindow : System.Windows.Forms.IWin32Window

@@ -365,8 +365,7 @@ namespace UpgradeStudio.Managers
 
         public TrexViewModel GetTrexViewModel(string modelId)
         {
-            TrexViewModel tvm = TrexLisTrexViewModels.SingleOrDefault(tvm1 => tvm1.Model.Id == modelId);
-            return tvm;
+            return TrexLisTrexViewModels.SingleOrDefault(tvm1 => tvm1.Model.Id == modelId);
         }
 
         private void UpdateTrexListViewModel(TrexViewModel tvm)

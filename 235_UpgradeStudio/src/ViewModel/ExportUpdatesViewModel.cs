@@ -292,14 +292,12 @@ namespace UpgradeStudio.ViewModel
                     };
 
 
-                    var glasResult =
+                    var result = await
                         _orchestratorService.ExecuteOrchestratorAsync(srequestSpecification,
                         cts.Token, new Progress<ServiceRequestProgressResult>(ServiceRequestProgressReporterCallback)).ConfigureAwait(false);
 
                     // Only a Completed request gives contents. Any other state, or a null result
                     // container, leaves the list empty and shows the "no contents" message.
-                    var result = await glasResult;
-
                     if (result.RequestState == ServiceRequestState.Completed)
                     {
                         var rskResult = (List<IContent>)result.ResultContainer;
@@ -1013,11 +1011,9 @@ namespace UpgradeStudio.ViewModel
                 };
 
 
-                var glasResult =
+                var result = await
                     _orchestratorService.ExecuteOrchestratorAsync(srequestSpecification,
                     cts.Token, new Progress<ServiceRequestProgressResult>(ServiceRequestProgressReporterCallback)).ConfigureAwait(false);
-
-                var result = await glasResult;
 
                 if (result.RequestState == ServiceRequestState.Completed)
                 {

@@ -44,8 +44,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Settings {
          }
          object value;
          values.TryGetValue(key, out value);
-         T obj = (T) value;
-         return obj;
+         return (T) value;
       }
 
       public object ReadValue(string sectionName, string key, SettingsValueKind valueKind, object defaultValue) {
@@ -73,8 +72,7 @@ namespace Velledex.InPlant.Services.Platform.Upgrade.Settings {
             valueKind = SettingsValueKind.String;
          else
             throw new NotSupportedException(string.Format("The specified type {0} is not valid", typeof(T)));
-         T obj = (T) ReadValue(sectionName, key, valueKind, defaultValue);
-         return obj;
+         return (T) ReadValue(sectionName, key, valueKind, defaultValue);
       }
 
       public string ReadStringValue(string sectionName, string key) {
