@@ -246,7 +246,7 @@ namespace TDC
                 settings.Indent = true;
 
                 this.m_Logger.Info("Started generating TDC.xml");
-                this.m_XWriter = XmlWriter.Create((string)this.m_OutputDir + "\\TDC.xml", settings);
+                this.m_XWriter = XmlWriter.Create(this.m_OutputDir + "\\TDC.xml", settings);
                 this.m_XWriter.WriteProcessingInstruction("xml", "version='1.0' encoding='UTF-8'");
                 this.m_XWriter.WriteStartElement("TDC");
 

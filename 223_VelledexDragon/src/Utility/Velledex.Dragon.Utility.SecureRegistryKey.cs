@@ -97,13 +97,13 @@ namespace Velledex.Dragon.Utility
 
 		public static SecureRegistryKey LocalMachine(String name, bool writable = false)
 		{
-			if ((Object)name == null)
+			if (name == null)
 			{
 				throw new ArgumentNullException("name");
 			}
 			// A missing subkey gives null here, and the caller gets null rather than a wrapper.
 			RegistryKey key = Registry.LocalMachine.OpenSubKey(name, writable);
-			if ((Object)key == null)
+			if (key == null)
 			{
 				return null;
 			}
@@ -112,12 +112,12 @@ namespace Velledex.Dragon.Utility
 
 		public static SecureRegistryKey ClassesRoot(String name, bool writable = false)
 		{
-			if ((Object)name == null)
+			if (name == null)
 			{
 				throw new ArgumentNullException("name");
 			}
 			RegistryKey key = Registry.ClassesRoot.OpenSubKey(name, writable);
-			if ((Object)key == null)
+			if (key == null)
 			{
 				return null;
 			}
@@ -126,12 +126,12 @@ namespace Velledex.Dragon.Utility
 
 		public static SecureRegistryKey CurrentUser(String name, bool writable = false)
 		{
-			if ((Object)name == null)
+			if (name == null)
 			{
 				throw new ArgumentNullException("name");
 			}
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(name, writable);
-			if ((Object)key == null)
+			if (key == null)
 			{
 				return null;
 			}
@@ -140,12 +140,12 @@ namespace Velledex.Dragon.Utility
 
 		public static SecureRegistryKey Users(String name, bool writable = false)
 		{
-			if ((Object)name == null)
+			if (name == null)
 			{
 				throw new ArgumentNullException("name");
 			}
 			RegistryKey key = Registry.Users.OpenSubKey(name, writable);
-			if ((Object)key == null)
+			if (key == null)
 			{
 				return null;
 			}
@@ -197,12 +197,12 @@ namespace Velledex.Dragon.Utility
 		public SecureRegistryKey OpenSubKey(String name, bool writable)
 		{
 			EnsureNotDisposed();
-			if ((Object)name == null)
+			if (name == null)
 			{
 				throw new ArgumentNullException("name");
 			}
 			RegistryKey result = _key.OpenSubKey(name, writable);
-			if ((Object)result == null)
+			if (result == null)
 			{
 				return null;
 			}
@@ -242,7 +242,7 @@ namespace Velledex.Dragon.Utility
 		public SecureRegistryKey CreateSubKey(String subkey)
 		{
 			EnsureNotDisposed();
-			if ((Object)subkey == null)
+			if (subkey == null)
 			{
 				throw new ArgumentNullException("subkey");
 			}
@@ -259,7 +259,7 @@ namespace Velledex.Dragon.Utility
 		public void DeleteSubKey(String subkey, bool throwOnMissingSubKey)
 		{
 			EnsureNotDisposed();
-			if ((Object)subkey == null)
+			if (subkey == null)
 			{
 				throw new ArgumentNullException("subkey");
 			}
@@ -269,7 +269,7 @@ namespace Velledex.Dragon.Utility
 		public void DeleteSubKeyTree(String subkey)
 		{
 			EnsureNotDisposed();
-			if ((Object)subkey == null)
+			if (subkey == null)
 			{
 				throw new ArgumentNullException("subkey");
 			}
@@ -295,7 +295,7 @@ namespace Velledex.Dragon.Utility
 
 		private void EnsureNotDisposed()
 		{
-			if ((Object)_key == null)
+			if (_key == null)
 			{
 				throw new ObjectDisposedException("SecureRegistryKey");
 			}

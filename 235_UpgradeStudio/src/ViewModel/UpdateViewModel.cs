@@ -675,7 +675,7 @@ namespace UpgradeStudio.ViewModel
                                     ServiceRequestId = serviceRequestId,
                                     UseCaseWorkItem = "EuDoPlatformInstallation",
                                     PlatformId = SetPlatformId(trexVm.Model.Id),
-                                    ServiceRequestPayload = (object)contentList,
+                                    ServiceRequestPayload = contentList,
                                     UserAccount = DordanorConnectionInfo.DORDANORUser
                                 };
 
@@ -1241,7 +1241,7 @@ namespace UpgradeStudio.ViewModel
                                 ServiceRequestId = serviceRequestId,
                                 UseCaseWorkItem = "EuDoPlatformUninstallation",
                                 PlatformId = trexVm.Model.Id,
-                                ServiceRequestPayload = (object)contentList,
+                                ServiceRequestPayload = contentList,
                                 UserAccount = DordanorConnectionInfo.DORDANORUser                                
 
                             };
