@@ -18,7 +18,7 @@ namespace UpgradeStudio.Managers
         event Action<TrexViewModel> SetSelectedTvm;
 
         TrexVmContentHandler ContentHandler { get; }
-        ObservableCollection<TrexViewModel> TrexLisTrexViewModels { get; set; }
+        ObservableCollection<TrexViewModel> TrexViewModels { get; set; }
 
         void OnPlatformListRefreshed(List<IPlatform> platforms);
         Task GetFreshTrexViewList();

@@ -26,7 +26,7 @@ namespace UpgradeStudio.Managers
         /// This is static, so every instance of this manager shares one lock.
         /// </summary>
         private static object _lock = new object();
-        private ObservableCollection<TrexViewModel> _trexLisTrexViewModels;
+        private ObservableCollection<TrexViewModel> _trexViewModels;
         private IPlatformManager _platformManager;
         private IContentManager _contentManager;
         private IOrchestratorService _orchestratorService;
@@ -48,11 +48,11 @@ namespace UpgradeStudio.Managers
         public TrexVmListManager(IPlatformManager platformManager, IPlatformSupportService serviceContractService,
                                  IContentManager contentManager, IOrchestratorService orchestratorService)
         {
-            this.TrexLisTrexViewModels = new ObservableCollection<TrexViewModel>();
+            this.TrexViewModels = new ObservableCollection<TrexViewModel>();
             // The collection is changed from pool threads, such as InitTvm started through
             // Task.Run. This lets WPF bindings read it under _lock instead of needing the UI
             // dispatcher. Only TvmBusy takes _lock itself here.
-            BindingOperations.EnableCollectionSynchronization(this.TrexLisTrexViewModels, _lock);
+            BindingOperations.EnableCollectionSynchronization(this.TrexViewModels, _lock);
             this._platformManager = platformManager;
             this._scService = serviceContractService;
             this._contentManager = contentManager;
@@ -79,7 +79,7 @@ namespace UpgradeStudio.Managers
             get { return _contentHandler; }
         }
 
-        public ObservableCollection<TrexViewModel> TrexLisTrexViewModels
+        public ObservableCollection<TrexViewModel> TrexViewModels
         {
             get;
             set;
@@ -89,9 +89,9 @@ namespace UpgradeStudio.Managers
         {
             foreach (var p in platforms)
             {
-                var item = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == p);
+                var item = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == p);
                 if (item != null)
-                    this.TrexLisTrexViewModels.Remove(item);
+                    this.TrexViewModels.Remove(item);
             }
         }
 
@@ -109,7 +109,7 @@ namespace UpgradeStudio.Managers
         {
             lock (_lock)
             {
-                var tvm = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == tvmId);
+                var tvm = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == tvmId);
                 if (tvm != null)
                     tvm.DisplayBusyState(true, busymessage);
             }
@@ -189,7 +189,7 @@ namespace UpgradeStudio.Managers
             // The entitled and installed contents are copied onto the model before the count is
             // updated, because UpdateEntitlementCount is given the platform. Busy is then cleared,
             // since this is the end of the busy state that InitTvm sets.
-            var tvm = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
+            var tvm = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
             if (tvm != null)
             {
                 tvm.Model.EntitledContents = platform.EntitledContents;
@@ -204,7 +204,7 @@ namespace UpgradeStudio.Managers
 
         private void OnPlatformServiceContractRefreshed(IPlatform platform)
         {
-            TrexViewModel tvm = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
+            TrexViewModel tvm = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
             if (tvm != null)
             {
                 tvm.Model.ServiceContractDetails = platform.ServiceContractDetails;
@@ -226,7 +226,7 @@ namespace UpgradeStudio.Managers
                     // SingleOrDefault throws if two items share an Id. UpdateTrexListViewModel
                     // removes an older entry before adding, but InitTvm runs on pool threads here,
                     // so two inits for one platform can race past that check.
-                    TrexViewModel tvm = this.TrexLisTrexViewModels.SingleOrDefault(p => p.Model.Id == platform.Id);
+                    TrexViewModel tvm = this.TrexViewModels.SingleOrDefault(p => p.Model.Id == platform.Id);
                     if (tvm != null)
                     {
                         // A full init is done when activation is still unknown or the platform has
@@ -324,7 +324,7 @@ namespace UpgradeStudio.Managers
                 // The item is looked up again rather than using tvm, because another thread may
                 // have replaced it in the list since it was added. If it was removed in between,
                 // item is null and the exception is logged by the catch below.
-                var item = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
+                var item = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
                 item.DisplayBusyState(true, MainResources.TrexListPopulatingTrexInfo);
                 if (this.RefreshTrexModel != null)
                     this.RefreshTrexModel(item);
@@ -351,7 +351,7 @@ namespace UpgradeStudio.Managers
             try
             {
                 _logger.Info("TVMgr refresh tvm info-" + platform.Id);
-                var item = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
+                var item = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == platform.Id);
                 await item.UpdateTrexViewModelDetails(platform).ConfigureAwait(false);
                 item.DisplayBusyState(false, string.Empty);
                 if (this.RefreshTvmAfterUpdate != null)
@@ -365,7 +365,7 @@ namespace UpgradeStudio.Managers
 
         public TrexViewModel GetTrexViewModel(string modelId)
         {
-            return TrexLisTrexViewModels.SingleOrDefault(tvm1 => tvm1.Model.Id == modelId);
+            return TrexViewModels.SingleOrDefault(tvm1 => tvm1.Model.Id == modelId);
         }
 
         private void UpdateTrexListViewModel(TrexViewModel tvm)
@@ -375,15 +375,15 @@ namespace UpgradeStudio.Managers
                 if (tvm != null)
                 {
                     // Removing duplicate entry for this platform
-                    TrexViewModel removeItem = TrexLisTrexViewModels.SingleOrDefault(vm => vm.Model.Id == tvm.Model.Id);
+                    TrexViewModel removeItem = TrexViewModels.SingleOrDefault(vm => vm.Model.Id == tvm.Model.Id);
                     if (removeItem != null)
-                        TrexLisTrexViewModels.Remove(removeItem);
+                        TrexViewModels.Remove(removeItem);
 
                     // if list is having multiple platform then this platform is getting added with 
                     //connected platform at the top, we need to set this as selected model
-                    if (TrexLisTrexViewModels.Count == 0)
+                    if (TrexViewModels.Count == 0)
                     {
-                        TrexLisTrexViewModels.Add(tvm);
+                        TrexViewModels.Add(tvm);
                         // A network-reachable platform becomes the selected one, both when it is
                         // the first item and when it is inserted at the top. With several such
                         // platforms, the last one initialised ends up selected.
@@ -399,13 +399,13 @@ namespace UpgradeStudio.Managers
                         {
                             // Connected platforms go to index 0, so the most recently initialised
                             // one is shown first. Others are added at the end.
-                            TrexLisTrexViewModels.Insert(0, tvm);
+                            TrexViewModels.Insert(0, tvm);
                             if (this.SetSelectedTvm != null)
                                 this.SetSelectedTvm(tvm);
                         }
                         else
                         {
-                            TrexLisTrexViewModels.Add(tvm);
+                            TrexViewModels.Add(tvm);
                         }
                     }
                 }
@@ -418,7 +418,7 @@ namespace UpgradeStudio.Managers
 
         private void ClearTrexViewmodelList()
         {
-            TrexLisTrexViewModels.Clear();
+            TrexViewModels.Clear();
         }
 
         #region after Events
@@ -452,7 +452,7 @@ namespace UpgradeStudio.Managers
             foreach (var oldPlatform in allOldPlatforms)
             {
                 List<IContent> _contents = new List<IContent>();
-                TrexViewModel alreadyThere = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == oldPlatform.Id);
+                TrexViewModel alreadyThere = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == oldPlatform.Id);
 
                 // If refreshing entitlement fails, the platform's entitled contents are reset to
                 // an empty list. The item then stays in the busy state, because the line that
@@ -481,7 +481,7 @@ namespace UpgradeStudio.Managers
             foreach (var newPlatform in allNewPlatforms)
             {
                 List<IContent> _contents = new List<IContent>();
-                TrexViewModel alreadyThere = this.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == newPlatform.Id);
+                TrexViewModel alreadyThere = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == newPlatform.Id);
                 try
                 {
                     // Only platforms with no item yet are added. Both calls run on a pool thread

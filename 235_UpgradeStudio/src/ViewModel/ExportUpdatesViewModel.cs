@@ -549,7 +549,7 @@ namespace UpgradeStudio.ViewModel
 
                             // SingleOrDefault throws if two view models share an id. The catch
                             // below then logs it and moves on to the next platform.
-                            var tvm = _trexVmManager.TrexLisTrexViewModels.SingleOrDefault(t => t.Model.Id == p.Id);
+                            var tvm = _trexVmManager.TrexViewModels.SingleOrDefault(t => t.Model.Id == p.Id);
                             if (tvm != null)
                             {
                                 tvm.UpdateTrexViewModelDetails(p);
@@ -976,7 +976,7 @@ namespace UpgradeStudio.ViewModel
         private void GotoPreviousPage()
         {
             _logger.Info("goto previouspage");
-            if (_trexVmManager.TrexLisTrexViewModels.Count == 0)
+            if (_trexVmManager.TrexViewModels.Count == 0)
             {
                 _navigationManager.GotoView(ViewType.LandingPage);
             }

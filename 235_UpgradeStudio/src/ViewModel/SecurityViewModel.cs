@@ -990,11 +990,11 @@ namespace UpgradeStudio.ViewModel
         /// </summary>
         public void HandleTrexTypeComboBoxSelection()
         {
-            int total = this._trexVmManager.TrexLisTrexViewModels.Count;
+            int total = this._trexVmManager.TrexViewModels.Count;
 
-            if (_trexVmManager.TrexLisTrexViewModels.Count > 0)
+            if (_trexVmManager.TrexViewModels.Count > 0)
             {
-                foreach (TrexViewModel trex in _trexVmManager.TrexLisTrexViewModels)
+                foreach (TrexViewModel trex in _trexVmManager.TrexViewModels)
                 {
                     if (trex != null)
                     {
@@ -1427,9 +1427,9 @@ namespace UpgradeStudio.ViewModel
         private void ShowTrexList()
         {
             
-            var total = this._trexVmManager.TrexLisTrexViewModels.Count;
+            var total = this._trexVmManager.TrexViewModels.Count;
 
-            if (_trexVmManager.TrexLisTrexViewModels.Count > 0)
+            if (_trexVmManager.TrexViewModels.Count > 0)
             {                
                 this.IsFilterEnabled = true;
                 this.IsTrexListBusy = false;

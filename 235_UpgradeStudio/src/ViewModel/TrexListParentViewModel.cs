@@ -54,7 +54,7 @@ namespace UpgradeStudio.ViewModel
             {
                 // Without a manager, each read returns a new empty collection, and the setter
                 // below does nothing.
-                return _trexVmManager != null ?_trexVmManager.TrexLisTrexViewModels : new ObservableCollection<TrexViewModel>();
+                return _trexVmManager != null ?_trexVmManager.TrexViewModels : new ObservableCollection<TrexViewModel>();
             }
 
 			set
@@ -62,7 +62,7 @@ namespace UpgradeStudio.ViewModel
 				if(_trexVmManager != null)
 				{
 					RaisePropertyChanging("TrexVMs");
-					_trexVmManager.TrexLisTrexViewModels = value;
+					_trexVmManager.TrexViewModels = value;
 					RaisePropertyChanged("TrexVMs");
 				}
 			}
@@ -503,7 +503,7 @@ namespace UpgradeStudio.ViewModel
 				if (_landingWindow == null)
 					_landingWindow = new LandingPageView();
 				Body = _landingWindow;
-                int trexCount = _trexVmManager.TrexLisTrexViewModels.Count;
+                int trexCount = _trexVmManager.TrexViewModels.Count;
             }
 
 			if(ParentType == ViewType.FileTransfer)
@@ -825,13 +825,13 @@ namespace UpgradeStudio.ViewModel
             try
             {
                 _logger.Info("Update cache loaded.");
-                if (_trexVmManager.TrexLisTrexViewModels.Count > 0)
+                if (_trexVmManager.TrexViewModels.Count > 0)
                 {
                     SetDefaultSelected();
 
                     // Repeats the check the branch above already made, before the list is shown
                     // and filtered.
-                    if (_trexVmManager.TrexLisTrexViewModels.Count > 0)
+                    if (_trexVmManager.TrexViewModels.Count > 0)
                     {
                         ApplicationInfo.Instance.IsBusy = true;
                         ShowTrexList();
@@ -864,7 +864,7 @@ namespace UpgradeStudio.ViewModel
             {
                 // ToList never returns null, so the null checks below always pass; an empty result
                 // means no unit is connected.
-                System.Collections.Generic.List<TrexViewModel> connectedTvms = _trexVmManager.TrexLisTrexViewModels.Where((tvm) => tvm.PlatformIsConnected).ToList<TrexViewModel>();
+                System.Collections.Generic.List<TrexViewModel> connectedTvms = _trexVmManager.TrexViewModels.Where((tvm) => tvm.PlatformIsConnected).ToList<TrexViewModel>();
 
                 if (SelectedTrexes.Count > 0 && connectedTvms != null)
                 {

@@ -2047,7 +2047,7 @@ namespace UpgradeStudio.ViewModel
         /// </summary>
         public void RefreshConnectedTvm()
         {
-            foreach (var tvm in _trexVmManager.TrexLisTrexViewModels)
+            foreach (var tvm in _trexVmManager.TrexViewModels)
             {
                 try
                 {
