@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.Dragon.Utility.Settings;
 using Velledex.InPlant.Services.Platform.Upgrade;
 
@@ -19,7 +20,7 @@ namespace UpgradeStudio.HostedProcesses
 
         public string GetProcessName()
         {
-            return "UpgradeRequestReceiver";
+            return ApplicationConstants.ProcessNames.UPGRADEPROCESSNAME;
         }
 
         /// <summary>

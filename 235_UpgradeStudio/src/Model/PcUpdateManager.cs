@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 
+using Velledex.InPlant.Application.Fred.Common.Helpers;
 using Velledex.InPlant.Application.Fred.Common.Interfaces;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.DataTransferObjects;
 using Velledex.InPlant.Application.Fred.Common.Interfaces.Models.Progress;
@@ -36,7 +37,7 @@ namespace UpgradeStudio.Model
             _hostsManager = hostsManager;
 
             // The receiver process is started once per manager, as soon as it is constructed.
-            _hostsManager.Run("UpgradeRequestReceiver");
+            _hostsManager.Run(ApplicationConstants.ProcessNames.UPGRADEPROCESSNAME);
         }
         #endregion
 
