@@ -70,7 +70,7 @@ namespace UpgradeStudio
             RegisterValidationRules();
             // Only "mock" and "live" are accepted; any other value, including a missing setting,
             // stops startup with ArgumentOutOfRangeException.
-            var bootstrapSetting = _appSettings.GetValue("FredBootstrapSetting");
+            var bootstrapSetting = _appSettings.GetValue(AppConfigKey.FredBootstrapSetting);
             switch (bootstrapSetting)
             {
                 case "mock":

@@ -972,7 +972,7 @@ namespace UpgradeStudio.ViewModel
                         // or Convert throws here.
                         if (needsRestart)
                         {
-                            await Task.Delay(new TimeSpan(0, 0, Convert.ToInt32(_appSettings.GetValue("RegistrationDelayTime"))));
+                            await Task.Delay(new TimeSpan(0, 0, Convert.ToInt32(_appSettings.GetValue(AppConfigKey.RegistrationDelayTime))));
                         }
 
                         IPlatform installedPlatform = selectedTrex.Model;

@@ -32,7 +32,7 @@ namespace Velledex.Dragon.Utility {
          }
 
          // Removal uses the same quoting and silent mode as Install, with /x.
-         using (Process process = Process.Start("msiexec.exe", string.Format("/x\"{0}\"/qn", (object) msiFile))) {
+         using (Process process = Process.Start(MsiExePath, string.Format("/x\"{0}\"/qn", (object) msiFile))) {
             process.WaitForExit();
             return process.ExitCode;
          }
