@@ -17,7 +17,7 @@ namespace Velledex.Dragon.Utility {
 
          // /qn runs with no UI. The call blocks until msiexec exits and returns its exit code
          // unchanged.
-         using (Process process = Process.Start(MsiExePath, string.Format("/i\"{0}\"/qn", (object) msiFile))) {
+         using (Process process = Process.Start(MsiExePath, string.Format("/i\"{0}\"/qn", msiFile))) {
             process.WaitForExit();
             return process.ExitCode;
          }
@@ -32,7 +32,7 @@ namespace Velledex.Dragon.Utility {
          }
 
          // Removal uses the same quoting and silent mode as Install, with /x.
-         using (Process process = Process.Start(MsiExePath, string.Format("/x\"{0}\"/qn", (object) msiFile))) {
+         using (Process process = Process.Start(MsiExePath, string.Format("/x\"{0}\"/qn", msiFile))) {
             process.WaitForExit();
             return process.ExitCode;
          }
