@@ -198,8 +198,7 @@ namespace UpgradeStudio
             {
                 // The rethrown exception keeps only the original message; the original exception,
                 // with its type and stack, is kept as the inner exception.
-                var message = exc.Message;
-                throw new Exception(message, exc);
+                throw new Exception(exc.Message, exc);
             }
         }
         

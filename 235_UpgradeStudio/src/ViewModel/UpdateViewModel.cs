@@ -977,8 +977,7 @@ namespace UpgradeStudio.ViewModel
 
                         IPlatform installedPlatform = selectedTrex.Model;
 
-                        Task t = _platformManager.RefreshPlatformByIdAsync(installedPlatform.Id);
-                        await t;
+                        await _platformManager.RefreshPlatformByIdAsync(installedPlatform.Id);
 
                         installedPlatform = _platformManager.GetPlatformById(installedPlatform.Id);
 

@@ -32,8 +32,7 @@ namespace PlatformServiceManager.Dragon
          IAsyncOperation asyncOp = _fileSystemRequestSender.BeginGetLdtItems(browseRequestSpecifier, (ao => { }));
          LdtItemsData ldtItemsData = await System.Threading.Tasks.Task<LdtItemsData>.Factory.StartNew(() =>
          {
-            RequestResult<LdtItemsData> rr = _fileSystemRequestSender.EndRequest(asyncOp);
-            return rr.TopicResultData.Data;
+            return _fileSystemRequestSender.EndRequest(asyncOp).TopicResultData.Data;
          });
 
          // Browse returns files and folders together; only File entries are kept here, and the
