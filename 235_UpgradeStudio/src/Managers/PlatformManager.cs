@@ -575,9 +575,9 @@ namespace UpgradeStudio.Managers
         /// </summary>
         public bool IsLoadedCorrectly(IPlatform platform)
         {
-            IPlatform _platform = GetPlatformById(platform.Id);
+            IPlatform storedPlatform = GetPlatformById(platform.Id);
 
-            if (_platform.InstalledContents == null) return false;
+            if (storedPlatform.InstalledContents == null) return false;
 
             return platform.InstalledContents != null && platform.InstalledContents.Count > 0;
         }

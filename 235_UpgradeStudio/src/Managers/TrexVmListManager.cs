@@ -451,7 +451,7 @@ namespace UpgradeStudio.Managers
         {
             foreach (var oldPlatform in allOldPlatforms)
             {
-                List<IContent> _contents = new List<IContent>();
+                List<IContent> emptyContents = new List<IContent>();
                 TrexViewModel alreadyThere = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == oldPlatform.Id);
 
                 // If refreshing entitlement fails, the platform's entitled contents are reset to
@@ -469,8 +469,8 @@ namespace UpgradeStudio.Managers
                 catch (Exception e)
                 {
                     _logger.Exception(e);
-                    oldPlatform.EntitledContents = _contents;
-                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", oldPlatform.Id, _contents.Count));
+                    oldPlatform.EntitledContents = emptyContents;
+                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", oldPlatform.Id, emptyContents.Count));
                 }
             }
         }
@@ -480,7 +480,7 @@ namespace UpgradeStudio.Managers
             // each new platform.
             foreach (var newPlatform in allNewPlatforms)
             {
-                List<IContent> _contents = new List<IContent>();
+                List<IContent> emptyContents = new List<IContent>();
                 TrexViewModel alreadyThere = this.TrexViewModels.SingleOrDefault(t => t.Model.Id == newPlatform.Id);
                 try
                 {
@@ -497,8 +497,8 @@ namespace UpgradeStudio.Managers
                 catch (Exception e)
                 {
                     _logger.Exception(e);
-                    newPlatform.EntitledContents = _contents;
-                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", newPlatform.Id, _contents.Count));
+                    newPlatform.EntitledContents = emptyContents;
+                    _logger.Info(string.Format("Error PM refresh entitlement:{0}-{1}", newPlatform.Id, emptyContents.Count));
                 }
             }
         }
