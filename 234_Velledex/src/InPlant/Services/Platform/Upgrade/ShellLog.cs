@@ -59,12 +59,12 @@ namespace Velledex.InPlant.Services.Platform.Upgrade {
          lock (_lockObject) {
             // Any formatting or I/O failure drops the line without reporting it.
             try {
-               string str = DateTime.Now + " " + level + " " + string.Format(format, args) + Environment.NewLine;
+               string line = DateTime.Now + " " + level + " " + string.Format(format, args) + Environment.NewLine;
                // OpenWrite does not truncate, so moving to the end makes each call append. The
                // file is opened and closed on every line.
                using (FileStream fileStream = File.OpenWrite(_fileName)) {
                   fileStream.Position = fileStream.Length;
-                  byte[] bytes = Encoding.UTF8.GetBytes(str);
+                  byte[] bytes = Encoding.UTF8.GetBytes(line);
                   fileStream.Write(bytes, 0, bytes.Length);
                }
             }
