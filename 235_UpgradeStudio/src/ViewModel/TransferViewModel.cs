@@ -342,13 +342,13 @@ namespace UpgradeStudio.ViewModel
             IEnumerable<TransferOperator> serviceList = _fileTransferService.GetOperators();
             ObservableCollection<TransferOperatorModel> simpleList = new ObservableCollection<TransferOperatorModel>();
             ObservableCollection<TransferOperatorModel> directList = new ObservableCollection<TransferOperatorModel>();
-            TransferOperatorModel temp;
+            TransferOperatorModel operatorModel;
             foreach (TransferOperator transferOperator in serviceList)
             {
-                temp = new TransferOperatorModel(transferOperator);
-                if (temp.HasUserInput)
+                operatorModel = new TransferOperatorModel(transferOperator);
+                if (operatorModel.HasUserInput)
                 {
-                    directList.Add(temp);
+                    directList.Add(operatorModel);
                 }
             }
             UserOperators = directList;
@@ -358,10 +358,10 @@ namespace UpgradeStudio.ViewModel
             // something that can be walked twice.
             foreach (TransferOperator transferOperator in serviceList)
             {
-                temp = new TransferOperatorModel(transferOperator);
-                if (!temp.HasUserInput)
+                operatorModel = new TransferOperatorModel(transferOperator);
+                if (!operatorModel.HasUserInput)
                 {
-                    simpleList.Add(temp);
+                    simpleList.Add(operatorModel);
                 }
             }
 

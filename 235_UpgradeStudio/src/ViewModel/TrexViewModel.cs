@@ -559,14 +559,14 @@ namespace UpgradeStudio.ViewModel
                     if (newlyConnectedPlatforms.Any(p => p.Id == Model.Id))
                     {
 						//update the platform of interest with the connected platform list
-                        var temp = newlyConnectedPlatforms.SingleOrDefault(p => p.Id == Model.Id);
+                        var connectedPlatform = newlyConnectedPlatforms.SingleOrDefault(p => p.Id == Model.Id);
 
 						//update the trex model to be the connected one to bind the data
 						//only update when the data is different to prevent unnecessary platform data bombard in the UI
-						if (Model.AvailableConnectionTypes != temp.AvailableConnectionTypes)
+						if (Model.AvailableConnectionTypes != connectedPlatform.AvailableConnectionTypes)
 						{
-							Model.AvailableConnectionTypes = temp.AvailableConnectionTypes;
-							Model.ConnectionState = temp.ConnectionState;
+							Model.AvailableConnectionTypes = connectedPlatform.AvailableConnectionTypes;
+							Model.ConnectionState = connectedPlatform.ConnectionState;
 							RaisePropertyChanged(ModelPropertyName);
 							//Set the connection badge -- for SerialNumber Conflict
 							UpdateConnectionBadge(Model);
