@@ -1104,11 +1104,11 @@ namespace UpgradeStudio.ViewModel
             {
                 string platformId = this.SetPlatformId(tvm.Model.Id);
 
-                TrexSecurityType ret;
+                TrexSecurityType securityType;
                 
                 // Because of ConfigureAwait(false), everything after this line stays off the UI
                 // thread. Only the busy-indicator update is sent through the Dispatcher.
-                ret = await this._secService.GetPlatformSecurity(platformId).ConfigureAwait(false);
+                securityType = await this._secService.GetPlatformSecurity(platformId).ConfigureAwait(false);
 
                 Application.Current.Dispatcher.BeginInvoke(
                 new Action<TrexViewModel, bool>(DisplaytrexBusy), tvm, false);
@@ -1119,11 +1119,11 @@ namespace UpgradeStudio.ViewModel
                 {
                     // Only these three values fill in the change pane. Every other value shows a
                     // message instead, and a value not listed below leaves NoOptionText empty.
-                    if (ret
+                    if (securityType
                         == TrexSecurityType.None
-                        || ret
+                        || securityType
                         == TrexSecurityType.Local
-                        || ret
+                        || securityType
                         == TrexSecurityType.Enterprise)
                     {                      
                         // set the security option
@@ -1131,12 +1131,12 @@ namespace UpgradeStudio.ViewModel
                         this.RaisePropertyChanged(ChangeTypePaneVisibilityPropertyName);
 
                         this.TrexSecurityCurrentType = this.SelectedTrex.Model.Name + " "
-                            + string.Format(MainResources.TrexSecurityCurrentType, SecurityTypeText(ret));
-                        this.SelectedTrex.CurrentPlatformSecurityType = ret;
+                            + string.Format(MainResources.TrexSecurityCurrentType, SecurityTypeText(securityType));
+                        this.SelectedTrex.CurrentPlatformSecurityType = securityType;
                         // This goes through the radio setters, so TrexSecurityUiOption is also set
                         // to the mode read from the device. A Change pressed straight away would
                         // therefore compare equal and send nothing.
-                        SetCurrentSecType(ret);
+                        SetCurrentSecType(securityType);
                         this.ChangeTypePaneVisibility = System.Windows.Visibility.Visible;
                         this.NoOptionTextVisibility = System.Windows.Visibility.Hidden;
                         this.NoOptionText = string.Empty;
@@ -1153,15 +1153,15 @@ namespace UpgradeStudio.ViewModel
                         this.NoOptionTextVisibility = System.Windows.Visibility.Visible;
                         this.TrexSecurityCurrentType = string.Empty;
 
-                        if (ret == TrexSecurityType.UpuRXNotSupported)
+                        if (securityType == TrexSecurityType.UpuRXNotSupported)
                         {
                             this.NoOptionText = MainResources.TrexSecurityNotSupported;
                         }
-                        else if (ret == TrexSecurityType.NotAuthorized)
+                        else if (securityType == TrexSecurityType.NotAuthorized)
                         {
                             this.NoOptionText = MainResources.TrexSecurityNotAuthorized;
                         }
-                        else if (ret == TrexSecurityType.Exception || ret == TrexSecurityType.Error)
+                        else if (securityType == TrexSecurityType.Exception || securityType == TrexSecurityType.Error)
                         {
                             this.NoOptionText = MainResources.TrexSecurityFailedGet;
                         }
@@ -1187,19 +1187,19 @@ namespace UpgradeStudio.ViewModel
         /// Sets only the radio that matches. Clearing the others relies on radio-button grouping in
         /// the view. Values other than the three modes change nothing.
         /// </summary>
-        private void SetCurrentSecType(TrexSecurityType ret)
+        private void SetCurrentSecType(TrexSecurityType securityType)
         {
-            if(ret == TrexSecurityType.None)
+            if(securityType == TrexSecurityType.None)
             {               
                 this.SelectedSecTypeNone = true;
                 this.RaisePropertyChanged(SelectedSecTypeNonePropertyName);
             }
-            if(ret == TrexSecurityType.Local)
+            if(securityType == TrexSecurityType.Local)
             {
                 this.SelectedSecTypeLocal = true;
                 this.RaisePropertyChanged(SelectedSecTypeLocalPropertyName);
             }
-            if (ret == TrexSecurityType.Enterprise)
+            if (securityType == TrexSecurityType.Enterprise)
             {
                 this.SelectedSecTypeEnterprise = true;
                 this.RaisePropertyChanged(SelectedSecTypeEnterprisePropertyName);
@@ -1355,7 +1355,7 @@ namespace UpgradeStudio.ViewModel
                         // and the value it leaves there is what gets stored as
                         // CurrentPlatformSecurityType on success. The success text, though, is
                         // built from TrexSecurityUiOption and not from pst.
-                        bool ret = await Task.Run(() => _secService.SetPlatformSecurityType(platformId, ref pst)).ConfigureAwait(false);
+                        bool succeeded = await Task.Run(() => _secService.SetPlatformSecurityType(platformId, ref pst)).ConfigureAwait(false);
 
                         this._progressDialogVm.PercentageCompletion = 20;
 
@@ -1379,7 +1379,7 @@ namespace UpgradeStudio.ViewModel
 
                         this._progressDialogVm.EndProcessNoReportItems(string.Empty, string.Empty);
 
-                        if (ret)
+                        if (succeeded)
                         {
                            
                             this.SelectedTrex.CurrentPlatformSecurityType = pst;
