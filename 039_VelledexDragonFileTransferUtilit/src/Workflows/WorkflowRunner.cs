@@ -105,7 +105,7 @@ namespace Velledex.Dragon.FileTransferUtility.App.Api.Workflows
             _progressNotifier(new ProgressResult
             {
                 Message = string.Format("The workflow '{0}' is finished", profile.ProfileUserFriendlyName),
-                TotalProgress = 100, //percent
+                TotalProgress = ProgressResult.MaxPercentage,
                 State = State.Completed
             });
             _log.Info(string.Format("The workflow '{0}' is finished", profile.ProfileUserFriendlyName));
