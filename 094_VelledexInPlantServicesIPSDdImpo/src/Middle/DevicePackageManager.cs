@@ -25,7 +25,7 @@ namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
     /// </summary>
     public class DevicePackageManager
     {
-        private static readonly IWriter _commandService = new Writer();
+        private static readonly IWriter _packageWriter = new Writer();
 
         /// <summary>
         /// Device packages are written under "Devices" below this folder, and each content entry's
@@ -96,7 +96,7 @@ namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
 
             // CreatePackage writes the finished file into the DdToolTemp folder, which is then
             // copied out and deleted, so the temp folder never keeps it.
-            _commandService.CreatePackage(packageContent, packageSourceFileRepository, Path.Combine(Path.GetTempPath(), "DdToolCreator"));
+            _packageWriter.CreatePackage(packageContent, packageSourceFileRepository, Path.Combine(Path.GetTempPath(), "DdToolCreator"));
             string cmsfilename = packageContent.PackageInformation.PackageFileName;
 
             // Without serial numbers, the package goes straight into the output directory rather
@@ -176,7 +176,7 @@ namespace Velledex.InPlant.Services.IPS.DdImportService.Middle
 
             string outFolder = outputDirectory;
 
-            _commandService.CreatePackage(packageContent, packageSourceFileRepository, Path.Combine(Path.GetTempPath(), "DdToolCreator"));
+            _packageWriter.CreatePackage(packageContent, packageSourceFileRepository, Path.Combine(Path.GetTempPath(), "DdToolCreator"));
             string cmsfilename = packageContent.PackageInformation.PackageFileName;
 
             if (serialNumbers == null)
