@@ -95,9 +95,7 @@ namespace Velledex.Dragon.Controls.Models
             // Missing means false; a non-bool value throws InvalidCastException.
             TitleMinorHighlight = data != null ? (bool)data : false;
             if (DataSource != null) DataSource.TryGetValue("FullTitleScrollable", out data);
-            // Only whether the entry is present and non-null matters, so a stored false still
-            // makes the title scrollable.
-            FullTitleScrollable = data != null ? true : false;
+            FullTitleScrollable = data != null ? (bool)data : false;
         }
         #endregion
     }

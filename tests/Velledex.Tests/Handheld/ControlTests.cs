@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -8,6 +9,7 @@ using EvreRex.Common.Environment;
 using EvreRex.Common.TextRenderer;
 using EvreRex.LineChart;
 using Velledex.Dragon.Controls.Interface;
+using Velledex.Dragon.Controls.Models;
 using Xunit;
 
 namespace Velledex.Tests.Handheld
@@ -218,6 +220,17 @@ namespace Velledex.Tests.Handheld
                 tabs.TabPages.Remove(one);
                 Assert.Same(three, tabs.SelectedTabPage);
                 Assert.Equal(0, tabs.Controls.GetChildIndex(three));
+            }
+        }
+
+        [Fact]
+        public void MajorMinorTitle_is_scrollable_only_when_its_entry_says_true()
+        {
+            foreach (bool scrollable in new[] { false, true })
+            {
+                var model = new DialogMajorMinorTitleModel(new Dictionary<string, object> { { "TitleMajor", "Major" }, { "FullTitleScrollable", scrollable } });
+                model.Fill();
+                Assert.Equal(scrollable, model.FullTitleScrollable);
             }
         }
     }
