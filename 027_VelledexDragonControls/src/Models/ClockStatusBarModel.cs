@@ -65,6 +65,7 @@ namespace Velledex.Dragon.Controls.Models
 		/// Defines the ClockTimerElapsed event handler. This method notifies the presenter that the UpdateClock event is invoked.
 		protected void OnTimerElapsed(object sender, ClockTimerElapsedEventArgs e)
 		{
+			CurrentTime = e.ElapsedTime;
 			// Copying the event to a local first means a handler removed on another thread between
 			// the null check and the call cannot cause a null reference.
 			var handler = UpdateClock;

@@ -20,8 +20,7 @@ namespace Velledex.Dragon.Controls.Models
 		public WiFiStatusBarModel(IWiFiTimerTask timer)
 		{
 			this._timer = timer;
-			// The level stays Disconnected until the timer reports a value, since nothing else here
-			// sets it.
+			// The level stays Disconnected until the timer reports a value.
 			Level = Scheduler.Periodic.Interface.WiFiLevel.Disconnected;
 		}
 		#endregion
@@ -62,6 +61,7 @@ namespace Velledex.Dragon.Controls.Models
 		/// Defines the WiFiTimerElapsed event handler. This method notifies the presenter that the UpdateWiFi event is invoked.
 		protected void OnTimerElapsed(object sender, WiFiTimerElapsedEventArgs e)
 		{
+			Level = e.Level;
 			// Copying the event to a local first prevents a null reference if the last handler is
 			// removed between the check and the call.
 			var handler = UpdateWiFi;

@@ -10,6 +10,7 @@ using EvreRex.Common.TextRenderer;
 using EvreRex.LineChart;
 using Velledex.Dragon.Controls.Interface;
 using Velledex.Dragon.Controls.Models;
+using Velledex.Dragon.Scheduler.Periodic.Interface;
 using Xunit;
 
 namespace Velledex.Tests.Handheld
@@ -232,6 +233,38 @@ namespace Velledex.Tests.Handheld
                 model.Fill();
                 Assert.Equal(scrollable, model.FullTitleScrollable);
             }
+        }
+
+        private sealed class SteppedTimer : IWiFiTimerTask, IClockTimerTask
+        {
+            public event EventHandler<WiFiTimerElapsedEventArgs> TimerElapsed;
+            private EventHandler<ClockTimerElapsedEventArgs> _clockElapsed;
+            event EventHandler<ClockTimerElapsedEventArgs> IClockTimerTask.TimerElapsed { add { _clockElapsed += value; } remove { _clockElapsed -= value; } }
+            public void Start(DateTime dt) { }
+            public DateTime Stop(bool dispose = true) { return DateTime.Now; }
+            public void Dispose() { }
+            public void Tick(WiFiLevel level, DateTime time)
+            {
+                TimerElapsed(this, new WiFiTimerElapsedEventArgs(time, level));
+                _clockElapsed(this, new ClockTimerElapsedEventArgs(time));
+            }
+        }
+
+        [Fact]
+        public void StatusBar_models_show_what_the_last_timer_tick_reported()
+        {
+            var timer = new SteppedTimer();
+            var wifi = new WiFiStatusBarModel(timer);
+            var clock = new ClockStatusBarModel(timer);
+            var seen = new List<WiFiLevel>();
+            wifi.UpdateWiFi += (sender, e) => seen.Add(((IWiFiStatusBarModel)sender).Level);
+            wifi.Fill();
+            clock.Fill();
+            DateTime tick = new DateTime(2020, 1, 2, 10, 15, 20);
+            timer.Tick(WiFiLevel.Good, tick);
+            Assert.Equal(WiFiLevel.Good, Assert.Single(seen));
+            Assert.Equal(WiFiLevel.Good, wifi.Level);
+            Assert.Equal(tick, clock.CurrentTime);
         }
     }
 }
