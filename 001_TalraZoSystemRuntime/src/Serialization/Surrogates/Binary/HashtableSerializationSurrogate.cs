@@ -6,8 +6,8 @@ using System.Collections.Generic;
 namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
 {
     /// <summary>
-    /// Stores a Hashtable as parallel key and value arrays and refills it in the deserialization
-    /// callback.
+    /// Stores a Hashtable as parallel key and value arrays and its key comparer, and refills it in
+    /// the deserialization callback.
     /// </summary>
     public class HashtableSerializationSurrogate : ISerializationSurrogate, IDeserializationCallback
     {
@@ -22,11 +22,12 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
             // belongs to the same entry.
             hash.Keys.CopyTo(keys, 0);
             hash.Values.CopyTo(values, 0);
-            info.AddValue("Version", 0, typeof(int));
+            info.AddValue("Version", 1, typeof(int));
             info.AddValue("Keys", keys, typeof(object[]));
             info.AddValue("Values", values, typeof(object[]));
             // Reads a private field. This throws if the field is not found on this runtime.
             info.AddValue("HashSize", ((Array)bucketsField.GetValue(obj)).Length);
+            info.AddValue("Comparer", keycomparerField.GetValue(obj), typeof(IEqualityComparer));
         }
 
         object ISerializationSurrogate.SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
@@ -45,6 +46,11 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
 
             object[] keys = (object[])dcc.SerializationInfo.GetValue("Keys", typeof(object[]));
             object[] values = (object[])dcc.SerializationInfo.GetValue("Values", typeof(object[]));
+            // Version 0 tables were written without their comparer and keep the default one.
+            if (dcc.SerializationInfo.GetInt32("Version") > 0)
+            {
+                keycomparerField.SetValue(hash, dcc.SerializationInfo.GetValue("Comparer", typeof(IEqualityComparer)));
+            }
             
             for (int i = 0; i < keys.Length; i++)
             {
@@ -57,5 +63,6 @@ namespace TalraZo.System.Runtime.Serialization.Surrogates.Binary
         #endregion
 
         private static FieldInfo bucketsField = typeof(Hashtable).GetField("buckets", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static FieldInfo keycomparerField = typeof(Hashtable).GetField("_keycomparer", BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 }
