@@ -124,19 +124,16 @@ namespace Velledex.Dragon.DevicePackageSupport.DevicePackageData
 			}
 			else
 			{
-				// The prefix is cut three characters short, the same way GetOtherVersions does it.
-				// The "%" wildcard is added further down, when the parameter is bound.
+				// The prefix is cut three characters short and ends in the "%" wildcard, the same
+				// way GetOtherVersions does it.
 				packageName = manifest.PackageName.Remove(
-					(manifest.PackageName).Count() - 3, 3);
+					(manifest.PackageName).Count() - 3, 3) + "%";
 				commandText = String.Format(
 					@"SELECT COUNT(*) FROM {0} WHERE PackageName like @PackageName", ManifestsTableName);
 			}
 			using (DbCommand command = SqliteConnection.Create(commandText, conn))
 			{
-				// The trailing "%" is also appended in the dictionary branch. Because that branch
-				// compares with "=", it then looks for a name that literally ends in "%", not for
-				// the package name itself.
-				command.Parameters.Add(SqliteConnection.Create("@PackageName", packageName + "%"));
+				command.Parameters.Add(SqliteConnection.Create("@PackageName", packageName));
 				long count = (long)command.ExecuteScalar();
 				retval = count != 0;
 			}
