@@ -28,10 +28,10 @@ namespace Velledex.InPlant.Application.Fred.Common.Helpers
                 // gives "-1".
                 newValue = int.Parse(value, NumberStyles.HexNumber).ToString();
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
-                // Only FormatException is caught, so a null input throws ArgumentNullException and
-                // a string longer than eight hex digits throws OverflowException.
+                // A null input is not caught and throws ArgumentNullException; a string longer
+                // than eight hex digits comes back unchanged.
                 newValue = value;
             }
 
@@ -55,10 +55,9 @@ namespace Velledex.InPlant.Application.Fred.Common.Helpers
                 // and the text is returned as-is. " 42" is trimmed to "42".
                 newValue = int.Parse(value).ToString();
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
-                // Overflow and null are not caught here either; "3000000000" throws instead of
-                // coming back unchanged.
+                // Null is not caught here either; "3000000000" comes back unchanged.
                 newValue = value;
             }
 

@@ -677,6 +677,18 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The number helpers give back a number too large for an int as it was given, as they do
+        /// any text that is not a number.
+        /// </summary>
+        [Fact]
+        public void NumberHelpersGiveBackANumberTooLargeAsGiven()
+        {
+            Assert.Equal("31", "1F".ToDecimalFromHex());
+            Assert.Equal("1122334455667788", "1122334455667788".ToDecimalFromHex());
+            Assert.Equal("3000000000", "3000000000".ToDecimal());
+        }
+
+        /// <summary>
         /// The transfer screen (TransferViewModel.DoRefreshOperators) offers the FTU profiles as
         /// its operators, through the FTU adapter, which makes each one's destination folder and
         /// refuses to run an operator it does not offer. Running one starts its plug-in over the
