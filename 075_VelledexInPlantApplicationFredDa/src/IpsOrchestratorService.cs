@@ -1622,7 +1622,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                 case "DcExportContentsFromDordanor":
                     {
-                        var result = (GetPlatformUpdateOrchestratorResult)orchResult;
+                        var result = (ExportContentsOrchestratorResult)orchResult;
 
                         if (result.Status.IsSuccessful)
                         {

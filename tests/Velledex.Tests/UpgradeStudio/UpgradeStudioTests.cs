@@ -380,6 +380,24 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The export of contents taken from DORDANOR (DcExportContentsFromDordanor) copies what it is
+        /// given, here the listed registration file, to the chosen folder, as the export does.
+        /// </summary>
+        [Fact]
+        public void ExportFromDordanorCopiesTheGivenRegistrationFile()
+        {
+            var registrationFolder = Path.Combine(_fixture.Folder("IpsRegistrationFiles"), Serial);
+            Directory.CreateDirectory(registrationFolder);
+            Velledex.InPlant.Common.Helpers.XmlToolkit.ConvertObjectToXmlAndSaveToFile(_fixture.Platform("APP-1", "1.0"), Path.Combine(registrationFolder, Serial + ".xml"));
+            var listed = Completed<List<IContent>>(Execute("EuCheckLocalRepo", platformId: string.Empty));
+            var target = _fixture.Folder("export");
+
+            Completed<object>(Execute("DcExportContentsFromDordanor", new object[] { target, listed.Where(c => c.ContentType == Content.FileDefinition).ToList() }));
+
+            Assert.True(File.Exists(Path.Combine(target, Serial, Serial + ".xml")));
+        }
+
+        /// <summary>
         /// The import (ImportViewModel): the contents of an exported folder's platform folders and
         /// their registration files join the local repository and the content list; a folder not
         /// named by a serial number is left out.
