@@ -2195,12 +2195,15 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                     break;
 
-                // Both use cases map the same multi-platform result type, so the single-platform
-                // check must also be answered with that type.
+                // The single-platform check returns its own result type, whose status and
+                // contents are taken into the multi-platform one, so both map the same way.
                 case "EuCheckPlatformUpdate":
                 case "EuCheckMultiplePlatformUpdates":
                     {
-                        var result = (CheckPlatformsUpdateOrchestratorResult)orchResult;
+                        var singleResult = orchResult as CheckPlatformUpdateOrchestratorResult;
+                        var result = singleResult != null
+                                         ? new CheckPlatformsUpdateOrchestratorResult { Status = singleResult.Status, Contents = singleResult.Contents }
+                                         : (CheckPlatformsUpdateOrchestratorResult)orchResult;
 
                         if (result.Status.IsSuccessful)
                         {

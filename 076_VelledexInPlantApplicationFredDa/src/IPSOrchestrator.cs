@@ -648,13 +648,16 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices.Test.Mocks
                 #endregion
 
                 #region Workflow - CheckPlatformUpdate
-                // Both update-check work items expect CheckPlatformsUpdateOrchestratorResult. The
-                // single-platform specifier built for EuCheckPlatformUpdate differs from the
-                // multi-platform one, so the cast must hold for whatever the manager returns.
+                // The single-platform specifier built for EuCheckPlatformUpdate gets its own result
+                // type, whose status and contents are taken into the multi-platform one, so both
+                // update-check work items map the same way.
                 case "EuCheckPlatformUpdate":
                 case "EuCheckMultiplePlatformUpdates":
                     {
-                        var res = (CheckPlatformsUpdateOrchestratorResult)orchResult;
+                        var singleRes = orchResult as CheckPlatformUpdateOrchestratorResult;
+                        var res = singleRes != null
+                            ? new CheckPlatformsUpdateOrchestratorResult { Status = singleRes.Status, Contents = singleRes.Contents }
+                            : (CheckPlatformsUpdateOrchestratorResult)orchResult;
 
                         // A failed check does not throw. It leaves the result empty and with its
                         // default RequestState.

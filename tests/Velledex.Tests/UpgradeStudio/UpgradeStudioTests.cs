@@ -498,6 +498,22 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The upgrade check of one unit (EuCheckPlatformUpdate), refused by the service, completes
+        /// as the check of several units does, with no updates.
+        /// </summary>
+        [Fact]
+        public void SingleUnitUpgradeCheckRefusedByTheServiceListsNoUpdates()
+        {
+            Unit("APP-1", "1.0");
+            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+
+            using (DordanorStandIn())
+            {
+                Assert.Empty(Completed<List<IContent>>(Execute("EuCheckPlatformUpdate", platformId: PlatformId, user: new UpgradeStudioUser { UserName = "field.engineer" })));
+            }
+        }
+
+        /// <summary>
         /// The upgrade check's entitlement (ContentManager.ComparePlatformEntitlementAsync) keeps
         /// one firmware variant per trimmed id: the one of the highest version.
         /// </summary>
