@@ -89,18 +89,27 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.ThreadSafeSessio
             // every operation of this database.
             IDataTransferSession session = null;
 
-            if (SessionDatabase.Exists(dataId.Id, dataId.SourceServer))
+            try
             {
-                // Find the session by its ID and source server
-                session = SessionDatabase.GetSessions().Single(s => s.SessionId.Cmp(dataId.Id) && s.SourceServer.Cmp(dataId.SourceServer));
-                Log.Trace("An exclusive access for the session has been acquired (actually, for the whole database)");
+                if (SessionDatabase.Exists(dataId.Id, dataId.SourceServer))
+                {
+                    // Find the session by its ID and source server
+                    session = SessionDatabase.GetSessions().Single(s => s.SessionId.Cmp(dataId.Id) && s.SourceServer.Cmp(dataId.SourceServer));
+                    Log.Trace("An exclusive access for the session has been acquired (actually, for the whole database)");
+                }
+                else
+                {
+                    // No session was found
+                    Log.Trace("No session exists in the database. Nothing to return");
+                    // On a null return nothing is held, so the caller must not release anything.
+                    Monitor.Exit(SessionDatabase);
+                }
             }
-            else
+            catch
             {
-                // No session was found
-                Log.Trace("No session exists in the database. Nothing to return");
-                // On a null return nothing is held, so the caller must not release anything.
+                // A failed lookup (a null dataId among them) holds nothing either.
                 Monitor.Exit(SessionDatabase);
+                throw;
             }
 
             return session;

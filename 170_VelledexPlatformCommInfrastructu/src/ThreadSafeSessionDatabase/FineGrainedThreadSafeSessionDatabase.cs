@@ -113,15 +113,24 @@ namespace Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.ThreadSafeSessio
             instantiatedSession.AcquireLock();
 
             // To make sure the lock acquiring thread hasn't deleted this session from the database by the previous owner
-            lock (SessionDatabase)
+            try
             {
-                if (!SessionDatabase.Exists(dataId.Id, dataId.SourceServer) || !SessionExists(dataId) || !ReferenceEquals(GetSession(dataId), instantiatedSession))
+                lock (SessionDatabase)
                 {
-                    Log.Warn("The session has been deleted by the previous owner during the lock acquiring. Nothing to return");
-                    instantiatedSession.ReleaseLock();
+                    if (!SessionDatabase.Exists(dataId.Id, dataId.SourceServer) || !SessionExists(dataId) || !ReferenceEquals(GetSession(dataId), instantiatedSession))
+                    {
+                        Log.Warn("The session has been deleted by the previous owner during the lock acquiring. Nothing to return");
+                        instantiatedSession.ReleaseLock();
 
-                    return null;
+                        return null;
+                    }
                 }
+            }
+            catch
+            {
+                // A failed check holds nothing either, or the session would stay locked.
+                instantiatedSession.ReleaseLock();
+                throw;
             }
 
             Log.Trace("An exclusive access for the session has been acquired");

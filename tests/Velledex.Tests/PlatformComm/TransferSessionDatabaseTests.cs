@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Velledex.Dragon.Utility.Settings;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.Session;
 using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.SessionDatabase;
+using Velledex.PlatformComm.Infrastructure.LargeDataTrasfer.ThreadSafeSessionDatabase;
 using Xunit;
 
 namespace Velledex.Tests.PlatformComm
@@ -53,6 +56,19 @@ namespace Velledex.Tests.PlatformComm
 
             database.Database.Delete(resumed);
             Assert.False(database.Database.Exists("data.bin", "SRV"));
+        }
+
+        [Fact]
+        public void AFailedExclusiveAccessLeavesTheDatabaseToOtherThreads()
+        {
+            var settings = new MemorySettings();
+            settings.WriteValue("002C0022-2697-0777-8992-54600EED57BC", "IncomingFolder", SettingsValueKind.String, _folder);
+            var database = Open(Path.Combine(_folder, "sessions.db"));
+            var threadSafe = new CoarseGrainedThreadSafeSessionDatabase(settings, database.Database, database.Factory);
+
+            Assert.Throws<NullReferenceException>(() => threadSafe.TryAcquireExclusiveAccess(null));
+            Assert.True(Task.Run(() => threadSafe.GetSessionIds()).Wait(TimeSpan.FromSeconds(5)));
+            database.Database.Dispose();
         }
 
         private static (SqliteDataTransferSessionDatabase Database, IDataTransferSessionFactory Factory) Open(string file)
