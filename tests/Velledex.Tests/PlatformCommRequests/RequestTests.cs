@@ -99,6 +99,27 @@ namespace Velledex.Tests.PlatformCommRequests
         }
 
         [Fact]
+        public void APathOutsideTheReceiversFolderIsRefused()
+        {
+            var outside = Path.Combine(Path.GetTempPath(), "fs-outside-" + Guid.NewGuid().ToString("N"));
+            File.WriteAllText(outside, "kept");
+            try
+            {
+                using (var sender = new FileSystemRequestSender("RequestTestsOutsideSender"))
+                {
+                    var delete = FileSystemRequestSender.BuildDeleteItemSpecifier(PlatformManager.LocalPlatformName, new LdtItem(LdtItemType.File, outside));
+                    Assert.ThrowsAny<Exception>(() => sender.EndGetLdtItems(sender.BeginGetLdtItems(delete, null)));
+                }
+
+                Assert.True(File.Exists(outside));
+            }
+            finally
+            {
+                File.Delete(outside);
+            }
+        }
+
+        [Fact]
         public void AZeroDeliveryTimeoutEndsANotGuaranteedRequestAfterTheFallbackButLeavesAGuaranteedOneWaiting()
         {
             // An application that takes the requests and never answers them.

@@ -49,7 +49,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
                     case "LDT_BROWSE":
                         if (!string.IsNullOrEmpty(ldtItem.Path))
                         {
-                            targetDirectory = ldtItem.Path;
+                            targetDirectory = KeepInFolder(ldtItem.Path);
                         }
 
                         if (!string.IsNullOrEmpty(ldtItem.NewPath))
@@ -59,6 +59,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
 
                         break;
                     case "LDT_CREATE":
+                        ldtItem.Path = KeepInFolder(ldtItem.Path);
                         targetDirectory = Path.GetDirectoryName(ldtItem.Path);
                         if (ldtItem.Type == LdtItemType.File)
                         {
@@ -70,6 +71,7 @@ namespace Velledex.PlatformComm.LargeDataTransfer
                         }
                         break;
                     case "LDT_DELETE":
+                        ldtItem.Path = KeepInFolder(ldtItem.Path);
                         targetDirectory = Path.GetDirectoryName(ldtItem.Path);
                         if (ldtItem.Type == LdtItemType.File)
                         {
@@ -81,6 +83,8 @@ namespace Velledex.PlatformComm.LargeDataTransfer
                         }
                         break;
                     case "LDT_MOVE":
+                        ldtItem.Path = KeepInFolder(ldtItem.Path);
+                        ldtItem.NewPath = KeepInFolder(ldtItem.NewPath);
                         targetDirectory = Path.GetDirectoryName(ldtItem.NewPath);
                         if (ldtItem.Type == LdtItemType.File)
                         {
@@ -92,6 +96,8 @@ namespace Velledex.PlatformComm.LargeDataTransfer
                         }
                         break;
                     case "LDT_COPY":
+                        ldtItem.Path = KeepInFolder(ldtItem.Path);
+                        ldtItem.NewPath = KeepInFolder(ldtItem.NewPath);
                         targetDirectory = Path.GetDirectoryName(ldtItem.NewPath);
                         if (ldtItem.Type == LdtItemType.File)
                         {
@@ -140,6 +146,23 @@ namespace Velledex.PlatformComm.LargeDataTransfer
 
         protected override void ProcessResuming(RequestSpecifier<LdtItem> requestSpecifier)
         {
+        }
+
+        /// <summary>
+        /// The full path of an absolute path, or of one relative to the receiver's folder; a path
+        /// outside that folder is refused.
+        /// </summary>
+        private string KeepInFolder(string path)
+        {
+            var folder = Path.GetFullPath(_path);
+            var fullPath = Path.GetFullPath(Path.Combine(folder, path));
+            var inFolder = folder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (!(fullPath + Path.DirectorySeparatorChar).StartsWith(inFolder, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new UnauthorizedAccessException(string.Format("The path is outside the folder {0}: {1}", _path, path));
+            }
+
+            return fullPath;
         }
 
         private LdtItem[] GetFilesFromDirectory(string targetDirectory, string searchPattern)
