@@ -15,7 +15,7 @@ namespace Velledex.Tests.PlatformCommRequests
     /// </summary>
     public sealed class HostFixture : IDisposable
     {
-        private const string Root = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\HCP\Velledex_Process_Management\PlatformCommunications\";
+        internal const string Root = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\HCP\Velledex_Process_Management\PlatformCommunications\";
         private const string MessageStorage = Root + "00169CE1-2841-0777-AEDC-CBC70800783D";
         private const string EnrollmentStorage = Root + "008C00D4-DE71-0777-8D91-D92B8D6E4C4A";
 
@@ -53,7 +53,7 @@ namespace Velledex.Tests.PlatformCommRequests
             Directory.Delete(Folder, true);
         }
 
-        private static void Restore(string key, string name, object value)
+        internal static void Restore(string key, string name, object value)
         {
             if (value != null)
             {

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Win32;
 using PlatformServiceManager.Dragon;
 using Velledex.InPlant.Services.Platform.PlatformServiceManager.Interface;
 using Velledex.PlatformComm.Enrollment.Local.Management;
@@ -12,6 +14,7 @@ using Velledex.PlatformComm.Infrastructure.Messaging.Common;
 using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.Requests;
 using Velledex.PlatformComm.LargeDataTransfer;
+using Velledex.PlatformComm.Requests;
 using Xunit;
 using ApplicationId = Velledex.PlatformComm.Interfaces.Requests.ApplicationId;
 
@@ -116,6 +119,42 @@ namespace Velledex.Tests.PlatformCommRequests
             finally
             {
                 File.Delete(outside);
+            }
+        }
+
+        [Fact]
+        public void ALargeRequestGoesByFileAndLeavesTheCallersTopicAndData()
+        {
+            var key = HostFixture.Root + Velledex.PlatformComm.Interfaces.LargeMessage.Constants.ServiceId;
+            var location = Registry.GetValue(key, "PcLargeMessageTransfersLocation", null);
+            Registry.SetValue(key, "PcLargeMessageTransfersLocation", _folder);
+            var broker = MessageBrokerBootstrapper.Resolve("SILENT_RECEIVER");
+            var marker = new BlockingCollection<string>();
+            broker.RegisterForMessageReceiving("SILENT_RECEIVER", message => marker.Add(message.Header.Task));
+            try
+            {
+                var topic = new Topic<string>("LARGE_REQUEST");
+                var local = new EndPoint(new PlatformId(PlatformManager.LocalPlatformName), new ApplicationId("RequestTestsLargeSender"));
+                using (var sender = new LargeMessageRequestSenderMessageBasedEx<LdtItem, LdtItemsData>(null, local,
+                    new[] { topic, new Topic<string>("FILEBASED_MESSAGE") }, false))
+                {
+                    var item = new LdtItem(LdtItemType.File, new string('x', 600000));
+                    var specifier = new RequestSpecifier<LdtItem>(topic, new TopicData<LdtItem>(item),
+                        new EndPoint(new PlatformId(PlatformManager.LocalPlatformName), new ApplicationId("SILENT_RECEIVER")), new Velledex.PlatformComm.Interfaces.UserContext());
+
+                    sender.BeginLargeMessageRequest(specifier, null, null);
+
+                    Assert.True(File.Exists(Path.Combine(_folder, specifier.Id + "_Request.plcmlmf")));
+                    Assert.Equal("LARGE_REQUEST", topic.Tag);
+                    Assert.Same(item, specifier.TopicRequestData.Data);
+                    Assert.True(marker.TryTake(out var task, TimeSpan.FromSeconds(10)));
+                    Assert.Equal("FILEBASED_MESSAGE_REQUEST_BEGIN", task);
+                }
+            }
+            finally
+            {
+                broker.UnregisterForMessageReceiving("SILENT_RECEIVER");
+                HostFixture.Restore(key, "PcLargeMessageTransfersLocation", location);
             }
         }
 

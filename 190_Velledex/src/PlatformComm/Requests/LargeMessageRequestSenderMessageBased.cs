@@ -58,8 +58,8 @@ namespace Velledex.PlatformComm.Requests
         public IAsyncOperation BeginLargeMessageRequest(RequestSpecifier<TTopicData> requestData, AsyncOperationCallback callback, Object state)
         {
             Log.Trace("BeginLargeMessageRequest start");
-            // Saved before sending, so the original topic tag is still known after it is replaced
-            // by the marker tag below.
+            // Saved before sending, so the original topic tag is still known after the marker copy
+            // below is sent in its place.
             SaveSpecifier(requestData);
             string s = Serializer.Serialize(requestData);
 
@@ -73,10 +73,11 @@ namespace Velledex.PlatformComm.Requests
                 PlatformInfo remotePlatformInfo = Helper.GetRemotePlatformInfo(_connectedPlatforms, requestData.RequestEndPoint.Platform.Id);
                 PlatformInfo localPlatformInfo = Helper.GetLocalPlatformInfo();
                 TransferRequestToFileResult transferRequestToFileResult =  LargeMessageRequestSenderFileBased<TTopicData>.TransferRequestToFile(localPlatformInfo, remotePlatformInfo, requestData, _localEndPoint);
-                // The message becomes a marker: a marker tag and empty data, since the real
-                // request now travels as a file.
-                requestData.Topic.Tag = "FILEBASED_MESSAGE";
-                requestData.TopicRequestData.Data = new TTopicData();
+                // A marker copy with the marker tag and empty data is sent instead, since the real
+                // request now travels as a file; the caller's topic and data stay as they were.
+                requestData = new RequestSpecifier<TTopicData>(new Topic<string>("FILEBASED_MESSAGE"), new TopicData<TTopicData>(new TTopicData()),
+                    requestData.RequestEndPoint, requestData.UserContext, requestData.ConnectionType, requestData.DeliveryTimeout,
+                    requestData.DeliveryType, requestData.VerificationType) { Id = requestData.Id, ResponseEndPoint = requestData.ResponseEndPoint };
             }
             Log.Trace("BeginLargeMessageRequest end");
             return BeginRequest(requestData, callback, state);

@@ -63,21 +63,23 @@ namespace Velledex.PlatformComm.Requests
 
         public IAsyncOperation BeginLargeMessageRequest(RequestSpecifier<TTopicData> requestData, AsyncOperationCallback callback, Object state)
         {
-            // The specifier and its topic tag are stored before the payload is emptied below, so the
-            // original tag survives for restoring it on the result; a repeated request Id throws
-            // here and nothing is sent.
+            // The specifier and its topic tag are stored before a marker copy may take its place
+            // below, so the original tag survives for restoring it on the result; a repeated
+            // request Id throws here and nothing is sent.
             SaveSpecifier(requestData);
             String jsonString = Serializer.Serialize(requestData);
             Int32 length = jsonString.Length; //Get Message length in characters
-            // Above 500000 characters of serialized text the payload goes to a file and only an
-            // empty TTopicData is sent, flagged by the FILEBASED_MESSAGE tag; the receiver must
-            // recognise that tag to load the real data.
+            // Above 500000 characters of serialized text the payload goes to a file and only a copy
+            // of the specifier with an empty TTopicData is sent, flagged by the FILEBASED_MESSAGE
+            // tag, so the caller's topic and data stay as they were; the receiver must recognise
+            // that tag to load the real data.
             if (length > Interfaces.LargeMessage.Constants.MaxMessageBasedDataSize)
             {
                 PlatformInfo localInfo = Helper.GetLocalPlatformInfo();
                 LargeMessageRequestSenderFileBased<TTopicData>.WriteToFile(localInfo, requestData, _localEndPoint);
-                requestData.Topic.Tag = "FILEBASED_MESSAGE";
-                requestData.TopicRequestData.Data = new TTopicData();
+                requestData = new RequestSpecifier<TTopicData>(new Topic<string>("FILEBASED_MESSAGE"), new TopicData<TTopicData>(new TTopicData()),
+                    requestData.RequestEndPoint, requestData.UserContext, requestData.ConnectionType, requestData.DeliveryTimeout,
+                    requestData.DeliveryType, requestData.VerificationType) { Id = requestData.Id, ResponseEndPoint = requestData.ResponseEndPoint };
             }
             // Each request carries its own caller's callback, so overlapping calls complete to the
             // callback that started them.
