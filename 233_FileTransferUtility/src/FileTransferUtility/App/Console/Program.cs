@@ -20,6 +20,8 @@ namespace FileTransferUtility.App.Console
 
         private static readonly object ProgressSync = new object();
 
+        private static readonly SetConsoleCtrlEventHandler CtrlHandler = ConsoleCtrlHandler;
+
         private static bool _quietMode;
 
         private static Bootstrapper _fileTransferService;
@@ -333,7 +335,7 @@ namespace FileTransferUtility.App.Console
         {
             try
             {
-                SetConsoleCtrlHandler(ConsoleCtrlHandler, true);
+                SetConsoleCtrlHandler(CtrlHandler, true);
             }
             catch (DllNotFoundException)
             {
