@@ -51,7 +51,7 @@ namespace UpgradeStudio.Managers
             this.TrexViewModels = new ObservableCollection<TrexViewModel>();
             // The collection is changed from pool threads, such as InitTvm started through
             // Task.Run. This lets WPF bindings read it under _lock instead of needing the UI
-            // dispatcher. Only TvmBusy takes _lock itself here.
+            // dispatcher. Only TvmBusy and InitTvm's list update take _lock themselves here.
             BindingOperations.EnableCollectionSynchronization(this.TrexViewModels, _lock);
             this._platformManager = platformManager;
             this._scService = serviceContractService;
@@ -223,9 +223,9 @@ namespace UpgradeStudio.Managers
                 foreach (var platform in newlyConnectedPlatforms)
                 {
 
-                    // SingleOrDefault throws if two items share an Id. UpdateTrexListViewModel
-                    // removes an older entry before adding, but InitTvm runs on pool threads here,
-                    // so two inits for one platform can race past that check.
+                    // SingleOrDefault throws if two items share an Id. InitTvm runs on pool threads
+                    // here, and UpdateTrexListViewModel removes an older entry before adding under
+                    // _lock, so two inits for one platform still leave one item.
                     TrexViewModel tvm = this.TrexViewModels.SingleOrDefault(p => p.Model.Id == platform.Id);
                     if (tvm != null)
                     {
@@ -319,7 +319,10 @@ namespace UpgradeStudio.Managers
                 else
                     tvm.Model.Name = platform.Id;
 
-                UpdateTrexListViewModel(tvm);
+                lock (_lock)
+                {
+                    UpdateTrexListViewModel(tvm);
+                }
 
                 // The item is looked up again rather than using tvm, because another thread may
                 // have replaced it in the list since it was added. If it was removed in between,
