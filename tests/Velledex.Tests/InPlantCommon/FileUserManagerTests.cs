@@ -47,5 +47,14 @@ namespace Velledex.Tests.InPlantCommon
             Assert.Equal("second", userManager.GetCredential(Environment.UserDomainName + "#%winuser2").Username);
             Assert.Null(userManager.GetCredential(Environment.UserDomainName + "#%nobody"));
         }
+
+        [Fact]
+        public void CredentialSavedForANamedUserIsReadBackByThatName()
+        {
+            var userManager = new FileUserManager(_directory);
+            userManager.SaveCredential(new DordanorCredential("first", SecureStringCrypthograpy.ToSecureString("one")), "winuser1");
+
+            Assert.Equal("first", userManager.GetCredential("winuser1").Username);
+        }
     }
 }

@@ -25,10 +25,12 @@ namespace Velledex.InPlant.Common.UserManager
 
         public DordanorCredential GetCredential(string windowsUserName = null)
         {
-            // With no name given, the lookup key is built the same way the save path is, with the
-            // current domain and user.
+            // With no name given, or a bare user name, the lookup key is built the same way the save
+            // path is, with the current domain; a "domain#%user" key is used as it is.
             if (windowsUserName == null)
                 windowsUserName = System.Environment.UserDomainName + SeperatorExt + GetCurrentWindowsUsername();
+            else if (!windowsUserName.Contains(SeperatorExt))
+                windowsUserName = System.Environment.UserDomainName + SeperatorExt + windowsUserName;
 
             // A missing file gives null instead of an exception.
             if (File.Exists(_directory + windowsUserName + CredentialExt))
