@@ -19,6 +19,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
         #region constructor
         public AuthenticateDordanorUser(IDordanorLogger logger)
         {
+            _container = new UnityContainer();
             _logger = logger;
             // The user repository location comes from the "UsersRepository" setting in the user
             // configuration.
@@ -27,7 +28,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
         }
 
         /// <summary>
-        /// Only this constructor sets the container that ProcessTask needs to reach the cloud.
+        /// This constructor stores the container it is given; an instance built with just a logger
+        /// uses a new container of its own to reach the cloud.
         /// </summary>
         public AuthenticateDordanorUser(IUnityContainer container)
         {

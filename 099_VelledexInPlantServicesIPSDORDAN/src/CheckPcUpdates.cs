@@ -27,6 +27,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
         /// <param name="logger">The logger instance used to log data.</param>
         public CheckPcUpdates(IDordanorLogger logger)
         {
+            this._container = new UnityContainer();
             this._logger = logger;
         }
 

@@ -26,13 +26,13 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
         public GetDefaultComponents(IDordanorLogger  logger)
         {
+            _container = new UnityContainer();
             _logger = logger;
         }
 
         /// <summary>
-        /// Only this constructor stores the container; an instance built with just a logger fails
-        /// when it resolves the cryptography service, and the failure is returned as a failed
-        /// status.
+        /// This constructor stores the container it is given; an instance built with just a logger
+        /// uses a new container of its own to build the cryptography service.
         /// </summary>
         public GetDefaultComponents(IUnityContainer container)
         {

@@ -35,13 +35,14 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
         public RegisterComponents(IDordanorLogger logger)
         {
+            this._container = new UnityContainer();
             this._logger = logger;
         }
 
 
         /// <summary>
-        /// ProcessTask resolves CloudServicesCryptography from the container, so the container has
-        /// to be supplied through this constructor.
+        /// ProcessTask resolves CloudServicesCryptography from the container given here; an instance
+        /// built with just a logger uses a new container of its own.
         /// </summary>
         public RegisterComponents(IUnityContainer container)
         {

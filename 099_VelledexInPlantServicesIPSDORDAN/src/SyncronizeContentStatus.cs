@@ -24,8 +24,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
         /// <param name="logger"></param>
         public SyncronizeContentStatus(IDordanorLogger logger)
         {
-            // This constructor leaves the container null, so every call made through it ends as a
-            // failed status.
+            // With no container given, the task uses a new one of its own, from which ProcessTask
+            // builds the cloud service.
+            this._container = new UnityContainer();
             this._logger = logger;
         }
 
