@@ -8,7 +8,7 @@ namespace EvreRex.Common.Drawing
 	internal class GdipInitAndDispose
 	{
 		/// <summary>
-		/// Starts as NotSet; the first failed startup or shutdown call moves it to NotPresent for
+		/// Starts as NotYetChecked; the first failed startup or shutdown call moves it to NotPresent for
 		/// the whole process.
 		/// </summary>
 		private static FeatureCheck _GdiPlusSupported;
@@ -29,7 +29,7 @@ namespace EvreRex.Common.Drawing
 		internal static GpStatus GdiplusStartup(out IntPtr token, GdiplusStartupInput input, out GdiplusStartupOutput output)
 		{
             GpStatus result;
-            // NotSet is treated like Present so that the first call probes the library.
+            // NotYetChecked is treated like Present so that the first call probes the library.
             if (GdipInitAndDispose.GdiPlusSupported == FeatureCheck.NotYetChecked || GdipInitAndDispose.GdiPlusSupported == FeatureCheck.Present)
             {
                 try
