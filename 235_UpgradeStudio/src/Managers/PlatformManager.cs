@@ -50,8 +50,8 @@ namespace UpgradeStudio.Managers
         private List<IPlatform> _newlyConnectedPlatforms;
 
         /// <summary>
-        /// Null until the first refresh or add. Every writer checks for null before using it, and
-        /// GetPlatforms then returns an empty list.
+        /// Null until the first refresh, add or connection event. Every writer checks for null
+        /// before using it, and GetPlatforms then returns an empty list.
         /// </summary>
         private List<IPlatform> Platforms { get; set; }
         private IContentManager _contentManager;
@@ -605,6 +605,11 @@ namespace UpgradeStudio.Managers
             List<IPlatform> entitledPlatform = null;
             lock (_platformsLock)
             {
+                if (Platforms == null)
+                {
+                    Platforms = new List<IPlatform>();
+                }
+
                 if (Platforms != null)
                 {
                     // A unit is missing when no connected unit shares its trimmed, case-insensitive

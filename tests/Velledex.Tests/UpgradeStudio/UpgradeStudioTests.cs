@@ -7,6 +7,7 @@ using System.Net;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Threading.Tasks;
 using UpgradeStudio.HostedProcesses;
 using UpgradeStudio.Managers;
 using UpgradeStudio.Model;
@@ -235,6 +236,39 @@ namespace Velledex.Tests.UpgradeStudio
             Assert.Equal(new[] { PlatformId, "Trex87654321" }, platforms.Select(p => p.Id));
             Assert.Equal(new[] { PlatformConnectionState.Connected, PlatformConnectionState.None }, platforms.Select(p => p.ConnectionState).ToArray());
             Assert.Contains(PlatformConnectionType.Live, platforms[0].AvailableConnectionTypes);
+        }
+
+        private sealed class ReportedConnections : IPlatformConnectionService
+        {
+            public event EventHandler<List<IPlatform>> ConnectedPlatformsListChanged;
+
+            public Task<List<IPlatform>> GetConnectedPlatformsAsync(CancellationToken cancellationToken, IProgress<ConnectionProgressResult> progress)
+            {
+                return Task.FromResult(new List<IPlatform>());
+            }
+
+            public void Report(params IPlatform[] platforms)
+            {
+                ConnectedPlatformsListChanged(this, platforms.ToList());
+            }
+        }
+
+        /// <summary>
+        /// A unit that connects before the unit list was first built is kept and announced.
+        /// </summary>
+        [Fact]
+        public void UnitConnectingBeforeTheFirstRefreshIsListedAndAnnounced()
+        {
+            var connections = new ReportedConnections();
+            var platformManager = new PlatformManager(connections, _container.Resolve<IPlatformEnrollmentService>(), _container.Resolve<IOrchestratorService>(),
+                _container.Resolve<IPlatformSupportService>(), _container.Resolve<IContentManager>());
+            var announced = new List<IPlatform>();
+            platformManager.ConnectedPlatformsListChanged += (connected, missing) => announced.AddRange(connected);
+
+            connections.Report(new DragonProduct { Id = PlatformId, ConnectionState = PlatformConnectionState.Connected, AvailableConnectionTypes = new List<PlatformConnectionType> { PlatformConnectionType.Live } });
+
+            Assert.Equal(PlatformId, Assert.Single(announced).Id);
+            Assert.Equal(PlatformId, Assert.Single(platformManager.GetPlatforms()).Id);
         }
 
         [Fact]
