@@ -45,6 +45,7 @@ namespace UpgradeStudio
             // appended directly.
             var path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + _applicationName + "\\";
             _path = path;
+            _xmlSettingsRootPath = path;
         }
 
         #endregion
@@ -62,7 +63,7 @@ namespace UpgradeStudio
             if (!String.IsNullOrEmpty(xmlSettingsRootPath))
             {
                 // An empty argument keeps the root path from the previous call; on the first call
-                // that field is still null.
+                // that is the internal settings folder.
                 _xmlSettingsRootPath = xmlSettingsRootPath;
             }
 

@@ -718,6 +718,33 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// Without a path, the settings manager loads the settings it saved in its own folder of
+        /// the roaming application data; the test puts a file found there back.
+        /// </summary>
+        [Fact]
+        public void SettingsAreLoadedFromTheirOwnFolderWhenNoPathIsGiven()
+        {
+            var type = typeof(AboutViewModel).Assembly.GetType("UpgradeStudio.SettingsManager");
+            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UpgradeStudio", "UpgradeStudio.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            var previous = File.Exists(file) ? File.ReadAllText(file) : null;
+            try
+            {
+                var saving = (ISettingsManager)Activator.CreateInstance(type, new UpgradeStudioSettings());
+                saving.WriteSetting(new Setting { Key = "ExportFolder", Value = @"D:\Exports" });
+                saving.UpdateSettingsFile();
+
+                var loaded = ((ISettingsManager)Activator.CreateInstance(type, new UpgradeStudioSettings())).LoadSettings(null);
+
+                Assert.Equal(@"D:\Exports", Assert.Single(loaded.SettingsList).Value);
+            }
+            finally
+            {
+                if (previous == null) File.Delete(file); else File.WriteAllText(file, previous);
+            }
+        }
+
+        /// <summary>
         /// The language choice (LanguagesViewModel) is kept in the user settings, where the next
         /// start (App) takes its culture from. The settings provider keeps them in the running
         /// program's user profile; the test puts the previous choice back.
