@@ -1251,7 +1251,9 @@ namespace UpgradeStudio.ViewModel
             }
             catch (Exception ex)
             {
+                // A failed request or result reaches the import, which then reports it as failed.
                 _logger.Info(ex.Message);
+                throw;
             }
             return contents;
         }
