@@ -433,7 +433,8 @@ namespace ConfigurationManagementApp.BaseClasses
         /// <param name="platformId">The platformId of Trex Device.</param>
         /// <param name="tocEntry">The toc entry.</param>
         /// <param name="fileName">Name of the file.</param>
-        public void UpdateTocForAdd(string platformId, IConfigTocEntry tocEntry, string fileName)
+        /// <returns>true if the updated toc reached the device.</returns>
+        public bool UpdateTocForAdd(string platformId, IConfigTocEntry tocEntry, string fileName)
         {
             try
             {
@@ -489,15 +490,16 @@ namespace ConfigurationManagementApp.BaseClasses
                         fourThousandTocEntryXml.Update(tocEntryStored.Name, tocEntry, false);
                     }
                     var localFilePath = Path.Combine(_localTrexTocDestination, ConfigTocFileName);
-                    // The transfer result is ignored, so a failed push leaves the device TOC out
-                    // of step with the local one, and nothing is reported.
-                    SendFileTransferRequestToDevice(platformId, localFilePath);
+                    // A failed push leaves the device TOC out of step with the local one, and is
+                    // reported to the caller.
+                    return SendFileTransferRequestToDevice(platformId, localFilePath);
                 }
             }
             catch (Exception exception)
             {
                 _logger.Error(string.Format("Error trying to update toc for add for config ({0}) for platform ({1}). {2}", fileName,
                     platformId, exception.Message + exception.StackTrace));
+                return false;
             }
         }
 

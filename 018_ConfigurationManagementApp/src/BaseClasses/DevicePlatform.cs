@@ -121,9 +121,9 @@ namespace ConfigurationManagementApp.BaseClasses
             return tocEntry;
         }
 
-        public void UpdateTocForAdd(IConfigTocEntry tocEntry, string configName)
+        public bool UpdateTocForAdd(IConfigTocEntry tocEntry, string configName)
         {
-            _commManager.UpdateTocForAdd(_id, tocEntry, configName);
+            return _commManager.UpdateTocForAdd(_id, tocEntry, configName);
         }
 
         public bool TransferFileToPc(string fileName, string incomingFolderPath)

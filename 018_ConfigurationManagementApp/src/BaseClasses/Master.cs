@@ -889,7 +889,7 @@ namespace ConfigurationManagementApp.BaseClasses
                         // The TOC entry is looked up under the PC source name and added to the
                         // device under the name the device received, or under its own name when
                         // null is passed.
-                        ObjDevPlatform.UpdateTocForAdd(sourceToc, isRenameFile ? newfileName : (originalFileName == sourceFileName ? null : originalFileName));
+                        isFileTransfered &= ObjDevPlatform.UpdateTocForAdd(sourceToc, isRenameFile ? newfileName : (originalFileName == sourceFileName ? null : originalFileName));
                     }
                 }
             }

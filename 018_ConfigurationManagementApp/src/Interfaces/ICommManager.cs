@@ -45,9 +45,10 @@ namespace ConfigurationManagementApp.Interfaces
         bool DeleteConfig(string platformId, string configName);
 
         /// <summary>
-        /// Adds or updates the unit's TOC entry for a configuration, under fileName when given.
+        /// Adds or updates the unit's TOC entry for a configuration, under fileName when given;
+        /// false when the updated TOC did not reach the unit.
         /// </summary>
-        void UpdateTocForAdd(string platformId, IConfigTocEntry tocEntry, string fileName);
+        bool UpdateTocForAdd(string platformId, IConfigTocEntry tocEntry, string fileName);
 
         /// <summary>
         /// Copies a configuration file from the unit into a PC folder.

@@ -64,9 +64,10 @@ namespace ConfigurationManagementApp.Interfaces
         IConfigTocEntry GetTocEntry(string configName);
 
         /// <summary>
-        /// Adds or updates the unit's TOC entry, under configName when given.
+        /// Adds or updates the unit's TOC entry, under configName when given; false when the
+        /// updated TOC did not reach the unit.
         /// </summary>
-        void UpdateTocForAdd(IConfigTocEntry tocEntry, string configName);
+        bool UpdateTocForAdd(IConfigTocEntry tocEntry, string configName);
 
         /// <summary>
         /// Copies a configuration file from the unit into a PC folder.

@@ -9,6 +9,7 @@ using Velledex.Dragon.Utility.Log;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Connections;
 using Velledex.PlatformComm.Infrastructure.Connectivity.Platforms;
 using Velledex.PlatformComm.Interfaces.Enrollment;
+using Velledex.PlatformComm.Interfaces.LargeDataTransfer;
 using Velledex.PlatformComm.Interfaces.Requests;
 using Xunit;
 using Platform = Velledex.PlatformComm.Interfaces.Enrollment.Platform;
@@ -54,6 +55,25 @@ namespace Velledex.Tests.ConfigurationManagement
                 Platforms = platforms.ToList();
                 ConnectedPlatformsListChanged(this, EventArgs.Empty);
             }
+        }
+
+        private class FailingTransfers : ILargeDataTransfer
+        {
+            public IAsyncOperation BeginTransfer(RequestSpecifier<TransferTopicData> specifier, AsyncOperationCallback callback, object state)
+            {
+                return null;
+            }
+
+            public LargeDataTransferResult EndTransfer(IAsyncOperation asyncResult)
+            {
+                return new LargeDataTransferResult(LargeDataTransferState.Cancelled, new Status(false));
+            }
+
+            public void Pause(IAsyncOperation asyncResult) { }
+
+            public void Resume(IAsyncOperation asyncResult) { }
+
+            public void Cancel(IAsyncOperation asyncResult) { }
         }
 
         private static Platform Unit(string id, PlatformType type, params ConnectionType[] connections)
@@ -106,6 +126,18 @@ namespace Velledex.Tests.ConfigurationManagement
             Assert.False(changes[0].NewDevicesAdded);
             Assert.Equal(new[] { "T1", "T3" }, changes[1].AvailableDevices);
             Assert.True(changes[1].NewDevicesAdded);
+        }
+
+        /// <summary>
+        /// Adding a configuration tells the caller when the unit's updated TOC did not reach it.
+        /// </summary>
+        [Fact]
+        public void AddingAConfigurationReportsATocThatDidNotReachTheUnit()
+        {
+            var comm = (ICommManager)Activator.CreateInstance(typeof(FileManager).Assembly.GetType("ConfigurationManagementApp.BaseClasses.CommManager"),
+                new ReportedPlatforms(), null, new FailingTransfers(), LogManager.Logger);
+
+            Assert.False(comm.UpdateTocForAdd("T1", ConfigTocTests.Entry("Pump1"), null));
         }
     }
 }
