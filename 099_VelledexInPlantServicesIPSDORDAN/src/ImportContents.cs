@@ -279,7 +279,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 responsePayload.RegistrationFile = moveRegFiles;
 
                 response.Payload = responsePayload;
-                response.Status = DordanorResponseMessages.SuccessfulMessageData();
+                response.Status = statusMessages.Count == 0 ? DordanorResponseMessages.SuccessfulMessageData() : DordanorResponseMessages.FailedMessageData(statusMessages);
             }
             catch (Exception ex)
             {

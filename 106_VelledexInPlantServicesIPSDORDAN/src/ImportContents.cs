@@ -193,9 +193,9 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.MockServices.Tasks
                     RegistrationFile = filteredRfs
                 };
 
-                // Success is reported even when individual moves failed; those errors are only
-                // collected and logged, not returned.
-                responseSpecifier.Status = DordanorResponseMessages.SuccessfulMessageData();
+                // Errors collected from individual moves fail the response; the items that did
+                // move are still returned.
+                responseSpecifier.Status = contentImportErrorStatus.Count == 0 ? DordanorResponseMessages.SuccessfulMessageData() : DordanorResponseMessages.FailedMessageData(contentImportErrorStatus);
 
             }
             catch (Exception ex)

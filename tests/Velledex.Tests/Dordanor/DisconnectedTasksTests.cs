@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Velledex.InPlant.Common.DataTransferObjects;
 using Velledex.InPlant.Common.Helpers;
 using Velledex.InPlant.InformationModel.Platform;
 using Velledex.InPlant.Services.IPS.CmsPackageSupport.VersionedInformationModel.CmsPackageBase.Content;
+using Velledex.InPlant.Services.IPS.DORDANOR.Common;
+using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
 using Velledex.InPlant.Services.IPS.DORDANOR.LocalRepository;
 using Xunit;
@@ -137,6 +140,29 @@ namespace Velledex.Tests.Dordanor
 
             Assert.Equal(new[] { "APP-1", "FW-1" }, Ids(response));
             Assert.Equal(Serial, response.Payload.InstallBase.PlatformInformation.SerialNumber);
+        }
+
+        [Fact]
+        public void AnImportThatCannotMoveItsContentFails()
+        {
+            var content = new Content { Id = "APP-1", Version = "1.0", Location = Path.Combine(_folders.Folder("new-packages"), "APP-1.cmspkg"), ContentTypeDetail = new ContentTypeDetail(ContentType.Application) };
+            var tasks = new IGetContents[]
+            {
+                new InPlant.Services.IPS.DORDANOR.Disconnected.Tasks.ImportContents(new DordanorLogger()),
+                new InPlant.Services.IPS.DORDANOR.CloudServices.Tasks.ImportContents(new DordanorLogger()),
+                new InPlant.Services.IPS.DORDANOR.MockServices.Tasks.ImportContents(new DordanorLogger())
+            };
+
+            foreach (var task in tasks)
+            {
+                var response = task.ProcessTask(new DordanorGetContentRequestSpecifier
+                {
+                    Header = DordanorFolders.Header(DordanorRequestType.ImportContents),
+                    Payload = new DordanorGetContentRequestPayload { InstallBase = InstallBase(content), RegistrationFile = new List<RegistrationFile>() }
+                }, new DordanorUserContext(), CancellationToken.None, new Progress<DordanorRequestProgress>()).Result;
+
+                Assert.False(response.Status.IsSuccessful, task.GetType().FullName);
+            }
         }
     }
 }

@@ -229,7 +229,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.Disconnected.Tasks
                     },
                     RegistrationFile = movedRegistrationFiles
                 };
-                importContentsResponse.Status = DordanorResponseMessages.SuccessfulMessageData();
+                importContentsResponse.Status = failedStatus.Count == 0 ? DordanorResponseMessages.SuccessfulMessageData() : DordanorResponseMessages.FailedMessageData(failedStatus);
             }
             catch (Exception ex)
             {
