@@ -28,6 +28,7 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
 
         public DownloadContent(IDordanorLogger logger)
         {
+            _container = new UnityContainer();
             _logger = logger;
         }
 
@@ -63,8 +64,8 @@ namespace Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks
                 },
             };
 
-            // Requires the container constructor. An instance built with only a logger has a null
-            // _container and fails here.
+            // An instance built with only a logger builds the service from a container of its
+            // own.
             var proxyCloudServices = _container.Resolve<CloudServicesCryptography>();
 
             try

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.InformationModel.Platform;
+using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Proxy.VelledexCloudServices;
 using Velledex.InPlant.Services.IPS.DORDANOR.CloudServices.Tasks;
 using Velledex.InPlant.Services.IPS.DORDANOR.Common;
 using Velledex.InPlant.Services.IPS.DORDANOR.Interfaces.Specifiers;
@@ -52,9 +53,13 @@ namespace Velledex.Tests.Dordanor
                 Header = DordanorFolders.Header(DordanorRequestType.AuthenticateUserCredentials),
                 Payload = new DordanorAuthenticateUserRequestPayload { InstallBase = InstallBase() }
             }, new DordanorUserContext(), CancellationToken.None, new Progress<DordanorRequestProgress>()).Result;
+            var download = new DownloadContent(new DordanorLogger()).Download(new FileRequest { SerialNumber = "210112345678", ApplicationName = "APP-1.cmspkg", ContentType = ContentType.Application },
+                new RequestSystemInformation(), null, null, new Progress<DordanorRequestProgress>());
 
             Assert.Contains("20318", Convert.ToString(components.Status.StatusData));
             Assert.Contains("20317", Convert.ToString(signIn.Status.StatusData));
+            // The service's refusal carries no download link, so the download fails as such.
+            Assert.Contains("20320", Assert.Throws<AggregateException>(() => download.Wait()).InnerException.Message);
         }
     }
 }
