@@ -123,9 +123,9 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
                 // AnvaGeneral patch (description)
                 if (content.ContentType == ContentType.AnvaGeneral2)
                 {
-                    // Only the first detail is read; an empty ContentDetails array throws
-                    // IndexOutOfRangeException.
-                    if (content.ContentDetails != null && content.ContentDetails[0].Value != null)
+                    // Only the first detail is read; with no details the description stays as
+                    // mapped.
+                    if (content.ContentDetails != null && content.ContentDetails.Any() && content.ContentDetails[0].Value != null)
                     {
                         // For this content type the first detail value becomes the description,
                         // and no detail items are copied.
@@ -260,9 +260,8 @@ namespace Velledex.InPlant.Services.IPS.Orchestrator.Common
             if (content.ContentType == ContentType.AnvaGeneral2 ||
                 content.ContentType == ContentType.SwappableHardware)
             {
-                // A null ContentDetails throws here; an empty one leaves the mapped items
-                // unchanged.
-                if (content.ContentDetails.Any())
+                // A null or empty ContentDetails leaves the mapped items unchanged.
+                if (content.ContentDetails != null && content.ContentDetails.Any())
                 {
                     contentIm.ContentTypeDetail.Items = content.ContentDetails.Select(
                         cd => new CmsPackageBase.Content.Data() { Key = cd.Key, Value = cd.Value, Detail = cd.Detail }).ToArray();

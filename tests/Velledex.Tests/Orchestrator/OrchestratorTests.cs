@@ -84,5 +84,15 @@ namespace Velledex.Tests.Orchestrator
             Assert.Equal(stored, result.Contents.Single().Location);
             Assert.True(File.Exists(stored));
         }
+
+        [Fact]
+        public void AnvaGeneralContentWithoutDetailsStillMaps()
+        {
+            var content = new Content { Id = "ANVA-1", Name = "ANVA-1", Version = "1.0", ContentType = ContentType.AnvaGeneral2, ContentDetails = new Data[0] };
+
+            Assert.Equal("ANVA-1", new List<Content> { content }.MapContentsToContentIms().Single().Id);
+            content.ContentDetails = null;
+            Assert.Equal("ANVA-1", OrchestratorMapper.MapContentToRegistrationInformation(Serial, content).Contents.Single().Id);
+        }
     }
 }
