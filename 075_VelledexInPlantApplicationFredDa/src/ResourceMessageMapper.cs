@@ -112,15 +112,13 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
         /// <summary>
         /// Extracts an 18-character code such as "IPS-DORDANOR:20317" (13-character prefix plus 5 digits)
-        /// from anywhere in the message after its first character.
+        /// from anywhere in the message.
         /// </summary>
         private static string GetDordanorCode(string dordanorMessage)
         {
             string dordanorCode = string.Empty;
             int position = dordanorMessage.IndexOf("IPS-DORDANOR:", 0, System.StringComparison.InvariantCultureIgnoreCase);
-            // A prefix at position 0 is not accepted, so a message that starts with the code
-            // yields an empty string and falls to the default case.
-            if (position > 0)
+            if (position >= 0)
             {
                 // The code is the prefix and its five digits ("IPS-DORDANOR:20317"); throws if
                 // fewer than five characters follow the prefix, and the exception propagates to

@@ -476,6 +476,17 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// A service message is mapped by its DORDANOR code, one at the message's start too.
+        /// </summary>
+        [Fact]
+        public void DordanorCodeAtTheStartOfTheMessageIsMapped()
+        {
+            bool matched;
+            Assert.Equal(MainResources.DordanorLoginInvalidCredential, ResourceMessageMapper.GetDORDANORMessage("IPS-DORDANOR:20318 Invalid credentials.", out matched));
+            Assert.True(matched);
+        }
+
+        /// <summary>
         /// The start's connectivity check (PingService.PingDordanor, run by the Bootstrapper): the
         /// service is found reachable while its stand-in runs, and unreachable once it is gone.
         /// </summary>
