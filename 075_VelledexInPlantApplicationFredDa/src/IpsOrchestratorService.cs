@@ -1581,6 +1581,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                     break;
 
                 case "DcCheckPlatformUpdates":
+                case "DcQueryDordanorForContents":
                     {
                         var result = (CheckPlatformUpdateOrchestratorResult)orchResult;
 
@@ -2266,6 +2267,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                     break;
 
                 case "EuCheckLocalRepo":
+                case "EuGetSupportInformation":
                     {
                         var result = (ViewLocalContentsOrchestratorResult)orchResult;
 

@@ -559,6 +559,24 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The support information (EuGetSupportInformation) lists the local repository as its
+        /// check does, and the DORDANOR query for contents (DcQueryDordanorForContents) gives the
+        /// unit's updates as the platform update check does: none, refused by the service.
+        /// </summary>
+        [Fact]
+        public void SupportInformationAndTheContentQueryGiveTheirLists()
+        {
+            Unit("APP-1", "1.0");
+            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+
+            Assert.Contains(Completed<List<IContent>>(Execute("EuGetSupportInformation", platformId: string.Empty)), c => c.Id == "APP-1");
+            using (DordanorStandIn())
+            {
+                Assert.Empty(Completed<List<IContent>>(Execute("DcQueryDordanorForContents", platformId: PlatformId, user: new UpgradeStudioUser { UserName = "field.engineer" })));
+            }
+        }
+
+        /// <summary>
         /// The upgrade check's entitlement (ContentManager.ComparePlatformEntitlementAsync) keeps
         /// one firmware variant per trimmed id: the one of the highest version.
         /// </summary>
