@@ -197,18 +197,18 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
 
                 serviceRequestResult.RequestState = ServiceRequestState.Error;
                 serviceRequestResult.ResultContainer = ex;
+                serviceRequestState = ServiceRequestState.Error;
 
                 taskCompletionSource.TrySetResult(serviceRequestResult);
             }
             finally
             {
                 // Raised from finally so listeners hear about every request, including ones that
-                // failed before a specifier was built. In that case the id comes from the request
-                // itself.
+                // failed before a specifier was built, by the id the request itself carries.
                 if (this.OnExecuteRequestCompleted != null)
                 {
                     this.OnExecuteRequestCompleted(
-                        specifier != null ? specifier.ServiceRequestId : requestSpecifier.ServiceRequestId,
+                        requestSpecifier.ServiceRequestId,
                         serviceRequestState);
                 }
             }

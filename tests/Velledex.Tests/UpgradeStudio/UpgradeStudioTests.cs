@@ -26,6 +26,9 @@ using Velledex.InPlant.Application.Fred.Common.Interfaces.Models;
 using Velledex.InPlant.Common.Configurations;
 using Velledex.InPlant.Services.Platform.PlatformSecurityService.Interface;
 using Velledex.InPlant.Services.IPS.OrchestratorManager.Interfaces;
+using Velledex.InPlant.Services.IPS.Orchestrator;
+using Velledex.InPlant.Services.IPS.Orchestrator.Common;
+using Velledex.InPlant.Services.IPS.Orchestrator.Interfaces;
 using Velledex.Dragon.FileTransferUtility.Plugin.Api;
 using Velledex.InPlant.Services.IPS.FtuAdapter;
 using Velledex.Tests.FileTransferUtility;
@@ -573,6 +576,45 @@ namespace Velledex.Tests.UpgradeStudio
             using (DordanorStandIn())
             {
                 Assert.Empty(Completed<List<IContent>>(Execute("DcQueryDordanorForContents", platformId: PlatformId, user: new UpgradeStudioUser { UserName = "field.engineer" })));
+            }
+        }
+
+        /// <summary>
+        /// An update check the orchestrator reports failed ends as an error carrying the
+        /// orchestrator's exception, and its listeners hear that the request, by its id, ended so.
+        /// </summary>
+        [Fact]
+        public void FailedUpdateChecksEndAsErrorsAnnouncedByTheirRequestsId()
+        {
+            var service = new IpsOrchestratorService(new RefusingManager());
+            var heard = new List<string>();
+            service.OnExecuteRequestCompleted += (id, state) => heard.Add(id + " " + state);
+
+            foreach (var useCase in new[] { "DcCheckPlatformUpdateDc" })
+            {
+                var request = new ServiceRequestSpecifier { ServiceRequestId = Guid.NewGuid(), UseCaseWorkItem = useCase, PlatformId = PlatformId };
+                var result = service.ExecuteOrchestratorAsync(request, CancellationToken.None, new Progress<ServiceRequestProgressResult>()).Result;
+
+                Assert.Equal(ServiceRequestState.Error, result.RequestState);
+                Assert.Equal("Refused", Assert.IsType<Exception>(result.ResultContainer).Message);
+                Assert.Equal(request.ServiceRequestId + " " + ServiceRequestState.Error, heard.Last());
+            }
+        }
+
+        /// <summary>
+        /// An orchestrator that reports every update check failed with its exception.
+        /// </summary>
+        private sealed class RefusingManager : IOrchestratorManager
+        {
+            public event Action<Guid, List<string>> OnExecuteRequestStarted { add { } remove { } }
+
+            public event Action<Guid> OnExecuteRequestCompleted { add { } remove { } }
+
+            public System.Threading.Tasks.Task<OrchestratorResultBase> ExecuteAsync(OrchestratorSpecifierBase specifier, object userContext, CancellationToken cancellationToken, IProgress<OrchestratorProgressInfo> progress)
+            {
+                var result = specifier is CheckPlatformUpdateOrchestratorSpecifier ? (OrchestratorResultBase)new CheckPlatformUpdateOrchestratorResult() : new CheckUpdatePerPlatformIdOrchestratorResult();
+                result.Status = new Velledex.InPlant.Common.Status.Status(new Exception("Refused"), Velledex.InPlant.Common.Status.StatusType.Failure, false);
+                return System.Threading.Tasks.Task.FromResult(result);
             }
         }
 
