@@ -1617,6 +1617,14 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                             serviceRequestResult.RequestState = ServiceRequestState.Completed;
                             serviceRequestResult.ResultContainer = newContents;
                         }
+                        else
+                        {
+                            var exception = result.Status.StatusData as Exception ?? new Exception((string)result.Status.StatusData);
+
+                            this._logger.Exception(exception);
+
+                            throw exception;
+                        }
                     }
 
                     break;
@@ -1958,9 +1966,9 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                             serviceRequestResult.RequestState = ServiceRequestState.Completed;
                             serviceRequestResult.ResultContainer = contents;
                         }
-                        else if (result.Status.StatusData is string)
+                        else if (result.Status.StatusData is string || result.Status.StatusData is Exception)
                         {
-                            var exception = new Exception((string)result.Status.StatusData);
+                            var exception = result.Status.StatusData as Exception ?? new Exception((string)result.Status.StatusData);
                             this._logger.Exception(exception);
                             throw exception;
                         }
@@ -2256,9 +2264,9 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                             serviceRequestResult.RequestState = ServiceRequestState.Completed;
                             serviceRequestResult.ResultContainer = contents;
                         }
-                        else if (result.Status.StatusData is string)
+                        else if (result.Status.StatusData is string || result.Status.StatusData is Exception)
                         {
-                            var exception = new Exception((string)result.Status.StatusData);
+                            var exception = result.Status.StatusData as Exception ?? new Exception((string)result.Status.StatusData);
                             this._logger.Exception(exception);
                             throw exception;
                         }

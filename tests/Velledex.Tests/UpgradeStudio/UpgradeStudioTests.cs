@@ -590,7 +590,7 @@ namespace Velledex.Tests.UpgradeStudio
             var heard = new List<string>();
             service.OnExecuteRequestCompleted += (id, state) => heard.Add(id + " " + state);
 
-            foreach (var useCase in new[] { "DcCheckPlatformUpdateDc" })
+            foreach (var useCase in new[] { "DcCheckPlatformUpdateDc", "DcCheckPlatformUpdates", "DcCheckUpdatesPerPlatformId" })
             {
                 var request = new ServiceRequestSpecifier { ServiceRequestId = Guid.NewGuid(), UseCaseWorkItem = useCase, PlatformId = PlatformId };
                 var result = service.ExecuteOrchestratorAsync(request, CancellationToken.None, new Progress<ServiceRequestProgressResult>()).Result;
