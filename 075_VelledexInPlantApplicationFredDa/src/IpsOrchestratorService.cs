@@ -1841,7 +1841,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                 Processor = registrationFile.SystemAttributes.Processor,
                                 DiskDrive =
                                     fileToolkit.GetHumanReadableFileSize(
-                                        double.Parse(registrationFile.SystemAttributes.DiskDrive)),
+                                        double.Parse(registrationFile.SystemAttributes.DiskDrive ?? "0")),
                                 ActivationState =
                                     IpsDataResolver.GetActivationState(
                                         registrationFile.RegistrationFlag),
@@ -2445,7 +2445,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                 Processor = registrationFile.SystemAttributes.Processor,
                                 DiskDrive =
                                     fileToolkit.GetHumanReadableFileSize(
-                                        double.Parse(registrationFile.SystemAttributes.DiskDrive)),
+                                        double.Parse(registrationFile.SystemAttributes.DiskDrive ?? "0")),
                                 ActivationState =
                                     IpsDataResolver.GetActivationState(
                                         registrationFile.RegistrationFlag),
@@ -2939,7 +2939,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                                           double.Parse(
                                                               registrationFile
                                                               .SystemAttributes
-                                                              .DiskDrive)),
+                                                              .DiskDrive ?? "0")),
                                                   ConnectionState =
                                                       state,
                                                   ActivationState =
@@ -2954,7 +2954,7 @@ namespace Velledex.InPlant.Application.Fred.DataAccessServices
                                                               double.Parse(
                                                                   registrationFile
                                                                   .SystemAttributes
-                                                                  .Memory)),
+                                                                  .Memory ?? "0")),
                                                   InstalledContents
                                                       =
                                                           items

@@ -619,6 +619,22 @@ namespace Velledex.Tests.UpgradeStudio
         }
 
         /// <summary>
+        /// The install of contents (DcInstalContents) and the uninstall return the unit also when
+        /// its registration file gives no disk or memory size.
+        /// </summary>
+        [Fact]
+        public void InstallAndUninstallReturnAUnitThatGivesNoDiskSize()
+        {
+            _fixture.Platform("APP-1", "1.0", "APP-2", "1.0");
+            _fixture.Package(IpsPlatformFolder, "APP-1", "1.1");
+            var contentManager = _container.Resolve<IContentManager>();
+            contentManager.RefreshPlatformContentsAsync().Wait();
+
+            Assert.Equal(PlatformId, Assert.Single(Completed<List<IPlatform>>(Execute("DcInstalContents", contentManager.GetContents(PlatformId), PlatformId))).Id);
+            Assert.Equal(PlatformId, Assert.Single(Completed<List<IPlatform>>(Execute("EuDoPlatformUninstallation", new List<IContent> { new DragonContent { Id = "APP-2", Version = "1.0" } }, PlatformId))).Id);
+        }
+
+        /// <summary>
         /// The upgrade check's entitlement (ContentManager.ComparePlatformEntitlementAsync) keeps
         /// one firmware variant per trimmed id: the one of the highest version.
         /// </summary>
