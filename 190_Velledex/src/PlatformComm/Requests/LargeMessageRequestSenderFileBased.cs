@@ -82,5 +82,17 @@ namespace Velledex.PlatformComm.Requests
             }
             return path;
         }
+
+        /// <summary>
+        /// The marker sent in place of a request that travels as a file: a copy of the specifier
+        /// with the FILEBASED_MESSAGE tag and the given empty data, so the caller's topic and data
+        /// stay as they were.
+        /// </summary>
+        public static RequestSpecifier<TTopicData> MarkerCopy(RequestSpecifier<TTopicData> requestData, TTopicData emptyData)
+        {
+            return new RequestSpecifier<TTopicData>(new Topic<string>("FILEBASED_MESSAGE"), new TopicData<TTopicData>(emptyData),
+                requestData.RequestEndPoint, requestData.UserContext, requestData.ConnectionType, requestData.DeliveryTimeout,
+                requestData.DeliveryType, requestData.VerificationType) { Id = requestData.Id, ResponseEndPoint = requestData.ResponseEndPoint };
+        }
     }
 }

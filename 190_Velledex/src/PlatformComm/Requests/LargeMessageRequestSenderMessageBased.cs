@@ -75,9 +75,7 @@ namespace Velledex.PlatformComm.Requests
                 TransferRequestToFileResult transferRequestToFileResult =  LargeMessageRequestSenderFileBased<TTopicData>.TransferRequestToFile(localPlatformInfo, remotePlatformInfo, requestData, _localEndPoint);
                 // A marker copy with the marker tag and empty data is sent instead, since the real
                 // request now travels as a file; the caller's topic and data stay as they were.
-                requestData = new RequestSpecifier<TTopicData>(new Topic<string>("FILEBASED_MESSAGE"), new TopicData<TTopicData>(new TTopicData()),
-                    requestData.RequestEndPoint, requestData.UserContext, requestData.ConnectionType, requestData.DeliveryTimeout,
-                    requestData.DeliveryType, requestData.VerificationType) { Id = requestData.Id, ResponseEndPoint = requestData.ResponseEndPoint };
+                requestData = LargeMessageRequestSenderFileBased<TTopicData>.MarkerCopy(requestData, new TTopicData());
             }
             Log.Trace("BeginLargeMessageRequest end");
             return BeginRequest(requestData, callback, state);

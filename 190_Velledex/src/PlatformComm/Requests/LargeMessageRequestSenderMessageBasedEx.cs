@@ -77,9 +77,7 @@ namespace Velledex.PlatformComm.Requests
             {
                 PlatformInfo localInfo = Helper.GetLocalPlatformInfo();
                 LargeMessageRequestSenderFileBased<TTopicData>.WriteToFile(localInfo, requestData, _localEndPoint);
-                requestData = new RequestSpecifier<TTopicData>(new Topic<string>("FILEBASED_MESSAGE"), new TopicData<TTopicData>(new TTopicData()),
-                    requestData.RequestEndPoint, requestData.UserContext, requestData.ConnectionType, requestData.DeliveryTimeout,
-                    requestData.DeliveryType, requestData.VerificationType) { Id = requestData.Id, ResponseEndPoint = requestData.ResponseEndPoint };
+                requestData = LargeMessageRequestSenderFileBased<TTopicData>.MarkerCopy(requestData, new TTopicData());
             }
             // Each request carries its own caller's callback, so overlapping calls complete to the
             // callback that started them.
