@@ -3,7 +3,7 @@ namespace Velledex.PlatformComm.Interfaces.LargeDataTransfer
     /// <summary>
     /// Undefined is the default value of a new field.
     /// </summary>
-    public enum TransferringState
+    public enum TransferringStateCopyStages
     {
         Undefined,
         Preparing,
